@@ -1,0 +1,11 @@
+using System;
+namespace Client.Common.Exceptions
+{
+    /// <summary>
+    /// The tax calculation parameters were not found.
+    /// </summary>
+    public class ParametrosCalculoTributarioNotFoundException : Exception
+    {
+        public ParametrosCalculoTributarioNotFoundException() { }
+    }
+}

@@ -1,0 +1,11 @@
+namespace Client.Common.Models
+{
+    /// <summary>
+    /// Starts at 1; 0 is undefined.
+    /// </summary>
+    public enum SituacaoServico
+    {
+        Online = 1,
+        Contingencia = 2
+    }
+}

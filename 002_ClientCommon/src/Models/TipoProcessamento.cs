@@ -1,0 +1,13 @@
+namespace Client.Common.Models
+{
+    /// <summary>
+    /// Value 4 is unused; Consulta is 5.
+    /// </summary>
+    public enum TipoProcessamento
+    {
+        Autorizacao = 1,
+        Cancelamento = 2,
+        Inutilizacao = 3,
+        Consulta = 5
+    }
+}

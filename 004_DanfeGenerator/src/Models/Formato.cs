@@ -1,0 +1,11 @@
+namespace DanfeGenerator.Models
+{
+    /// <summary>
+    /// Selects the full or summarized receipt content.
+    /// </summary>
+    public enum Formato
+    {
+        Normal = 0,
+        Resumido = 1
+    }
+}

@@ -1,0 +1,16 @@
+using MidaZa.Domain.Helpers;
+using MidaZa.Domain.Interfaces;
+using MidaZa.Domain.Models;
+
+namespace MidaZa.Common.Infrastructure.Authorization.CnpjExtractor
+{
+    public class AttemptExtractRequest : IPayloadCnpjExtractor
+    {
+        public string? GetCnpj(object? payload)
+        {
+            var jobject = JsonConvertHelper.Deserialize<RequestBase>(payload.ToString());
+            // Returns the payload's Cnpj field. A null lets the resolver try the next extractor.
+            return jobject?.Cnpj;
+        }
+    }
+}

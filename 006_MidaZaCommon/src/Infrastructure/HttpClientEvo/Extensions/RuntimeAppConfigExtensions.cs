@@ -1,0 +1,42 @@
+using MidaZa.Domain.Interfaces;
+using System.Diagnostics.CodeAnalysis;
+using System.Threading.Tasks;
+
+namespace MidaZa.Common.Infrastructure.HttpClientEvo.Extensions
+{
+    /// <summary>
+    /// Lookups are keyed by a config id and an entry name; every value falls back to an empty
+    /// string when missing.
+    /// </summary>
+    [ExcludeFromCodeCoverage]
+    public static class RuntimeAppConfigExtensions
+    {
+        /// <summary>
+        /// Despite its name, this id holds the Mide user and password.
+        /// </summary>
+        private const string DocumentsStorageConfigId = "mide-credential";
+        private const string MideCredentialPassword = "mide-credential-password";
+        private const string MideCredentialUser = "mide-credential-user";
+        private const string PortalCredential = "portal-credential";
+        private const string PortalKey = "portal-key";
+        private const string PortalUrlConfigId = "portal-url";
+        private const string UrlConfigId = "mide-url";
+        /// <summary>
+        /// Both the Mide and Portal URLs use this entry name under different config ids.
+        /// </summary>
+        private const string UrlBase = "url-base";
+        public static async Task<string> GetMideCredentialPasswordAsync(this IRuntimeAppConfig runtimeAppConfig)
+            => await runtimeAppConfig.GetStringValueAsync(DocumentsStorageConfigId, MideCredentialPassword, string.Empty);
+
+        public static async Task<string> GetMideCredentialUserAsync(this IRuntimeAppConfig runtimeAppConfig)
+            => await runtimeAppConfig.GetStringValueAsync(DocumentsStorageConfigId, MideCredentialUser, string.Empty);
+
+        public static async Task<string> GetMideUrlBaseAsync(this IRuntimeAppConfig runtimeAppConfig)
+            => await runtimeAppConfig.GetStringValueAsync(UrlConfigId, UrlBase, string.Empty);
+
+        public static async Task<string> GetPortalKeyAsync(this IRuntimeAppConfig runtimeAppConfig)
+            => await runtimeAppConfig.GetStringValueAsync(PortalCredential, PortalKey, string.Empty);
+        public static async Task<string> GetPortalUrlBaseAsync(this IRuntimeAppConfig runtimeAppConfig)
+            => await runtimeAppConfig.GetStringValueAsync(PortalUrlConfigId, UrlBase, string.Empty);
+    }
+}

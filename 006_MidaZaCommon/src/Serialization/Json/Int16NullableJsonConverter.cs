@@ -1,0 +1,37 @@
+using System.Diagnostics.CodeAnalysis;
+using System.Text.Json;
+using System.Text.Json.Serialization;
+
+namespace MidaZa.Common.Serialization.Json
+{
+    public class Int16NullableJsonConverter : BaseJsonConverter<short?>
+    {
+        protected override short? ParseString(string value)
+        {
+            if (string.IsNullOrWhiteSpace(value))
+            {
+                return null;
+            }
+            return short.Parse(value);
+        }
+
+        protected override short? ReadNumber(ref Utf8JsonReader reader)
+        {
+            return reader.GetInt16();
+        }
+
+        [ExcludeFromCodeCoverage]
+        protected override void WriteValue(Utf8JsonWriter writer, short? value, JsonSerializerOptions options)
+        {
+            if (value.HasValue)
+            {
+                writer.WriteNumberValue(value.Value);
+            }
+            else
+            {
+                writer.WriteNullValue();
+            }
+            
+        }
+    }
+}

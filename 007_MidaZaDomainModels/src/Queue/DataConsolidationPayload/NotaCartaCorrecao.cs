@@ -1,0 +1,12 @@
+using System.Diagnostics.CodeAnalysis;
+
+namespace MidaZa.Domain.Models.Queue.DataConsolidationPayload
+{
+    /// <summary>
+    /// Carries only the inherited identity.
+    /// </summary>
+    [ExcludeFromCodeCoverage]
+    public class NotaCartaCorrecao : EntityIdentity
+    {
+    }
+}

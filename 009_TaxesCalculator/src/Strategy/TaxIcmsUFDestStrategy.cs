@@ -1,0 +1,25 @@
+using TaxesCalculator.Core.Context;
+using TaxesCalculator.Core.Models;
+using TaxesCalculator.Interfaces;
+using TaxesCalculator.Models;
+
+namespace TaxesCalculator.Strategy
+{
+    public class TaxIcmsUFDestStrategy : TaxStrategy
+    {
+        public override void CalculateTaxValue(PaymentContext context)
+        {
+            context.Item.vBCUFDest = NumericValueHelper.ToDouble(context.Expression.BcValue);
+            // Base times the rate difference times the sharing percentage, e.g. 1000 × (0.18 −
+            // 0.12) × 100 / 100 = 60.
+            context.Item.vICMSUFDest = NumericValueHelper
+                .ToDouble(context.Item.vBCUFDest *
+                    ((context.Item.pICMSUFDest / 100) -
+                    (context.Item.pICMSInter / 100)) *
+                    context.Item.pICMSInterPart / 100);
+        }
+
+        public override double GetTaxValue(PaymentContext context) =>
+            NumericValueHelper.ToDouble(context.Item.vICMSUFDest);
+    }
+}
