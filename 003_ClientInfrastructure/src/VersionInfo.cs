@@ -1,7 +1,6 @@
 namespace Client.Infrastructure;
 
 using Client.VALNENEX;
-using Client.Infrastructure.Extensions.Pdv;
 using Client.Infrastructure.Interfaces.Repositories;
 using Client.Tools.Extensions;
 using Client.Tools.IO;

@@ -1,5 +1,4 @@
 using Client.VALNENEX;
-using Client.VALNENEX.Enum;
 using Client.VALNENEX.Interface;
 using Client.VALNENEX.Model;
 using MidaZa.Domain.Helpers;

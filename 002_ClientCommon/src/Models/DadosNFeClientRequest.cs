@@ -1,5 +1,4 @@
 using MidaZa.Domain.Models.RequestPayload.Autorizacao;
-using MidaZa.Domain.Models.RequestPayload.Atributes;
 
 namespace Client.Common.Models
 {

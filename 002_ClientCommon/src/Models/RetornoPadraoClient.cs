@@ -1,5 +1,4 @@
 using Client.Common.Interfaces;
-using MidaZa.Domain.Models.Enums;
 using MidaZa.Domain.Models;
 using MidaZa.Domain.Models.RequestPayload.Autorizacao;
 using System;

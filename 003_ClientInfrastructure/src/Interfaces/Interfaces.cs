@@ -2,7 +2,6 @@ using Client.VALNENEX;
 using Client.VALNENEX.Interface;
 using Client.VALNENEX.Model;
 using Client.Common.Models.IntegradorFiscal;
-using DanfeGenerator.NFCe;
 using MidaZa.Domain.Models;
 using MidaZa.Domain.Models.RequestPayload.Autorizacao;
 using MidaZa.Domain.Models.RequestPayload.Cancelamento;

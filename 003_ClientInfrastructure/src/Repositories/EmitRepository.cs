@@ -4,7 +4,6 @@ using Client.VALNENEX.DataBaseRepository;
 using Client.Common.Helpers;
 using Client.Common.Models;
 using Client.Common.Util;
-using Client.Common.Util.Log;
 using Client.Infrastructure.Interfaces.Repositories;
 using System;
 using System.Collections.Generic;

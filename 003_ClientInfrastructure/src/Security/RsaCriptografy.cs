@@ -1,5 +1,4 @@
 using Client.VALNENEX;
-using client.core.Integration.Models.Certificates;
 using Client.Infrastructure.Interfaces.Repositories;
 using System.Security.Cryptography;
 using System.Text;

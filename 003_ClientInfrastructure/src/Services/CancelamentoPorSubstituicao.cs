@@ -1,5 +1,4 @@
 using Client.VALNENEX.Model;
-using Client.VALNENEX.Model.Utils;
 using Client.Common.Models;
 using Client.Infrastructure.Interfaces.Repositories;
 using MidaZa.Domain.Extensions;

@@ -13,7 +13,6 @@ using Client.Common.External;
 using Client.Common.External.Model;
 using Client.Common.Helpers;
 using Client.Common.Interfaces;
-using Client.Common.Interfaces.Services;
 using Client.Common.Models;
 using Client.Common.Util;
 using Client.Infrastructure.Classes;

@@ -2,8 +2,6 @@ using Client.VALNENEX;
 using Client.VALNENEX.Interface;
 using Client.VALNENEX.Model;
 using Client.Common;
-using Client.Common.Enums;
-using Client.Common.Erros;
 using Client.Common.External;
 using Client.Common.Helpers;
 using Client.Common.Interfaces;
@@ -21,17 +19,12 @@ using MidaZa.Domain.Models.RequestPayload;
 using MidaZa.Domain.Models.RequestPayload.Autorizacao;
 using MidaZa.Domain.Models.RequestPayload.Cancelamento;
 using MidaZa.Domain.Models.RequestPayload.Consulta;
-using MidaZa.Domain.Models.RequestPayload.Cte;
 using MidaZa.Domain.Models.RequestPayload.Inutilizacao;
-using MidaZa.Domain.Models.RequestPayload.ManifestaXml;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Web;
-using Client.VALNENEX.Model.Apuracao;
-using Client.Common.Models.ApuracaoACC;
-using static MidaZa.Domain.Models.Constants;
 
 namespace Client.Infrastructure.Services
 {

@@ -1,6 +1,4 @@
-using Client.Common.Enums;
 using Client.Infrastructure.Interfaces;
-using Client.Infrastructure.Repository;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,15 +1,10 @@
 using Client.VALNENEX.Context;
-using Client.VALNENEX.Entities;
 using Client.Infrastructure.Interfaces;
 using Client.Infrastructure.Interfaces.Repositories;
 using Client.Tools;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore.Storage;
 using MidaZa.Common;
-using MidaZa.Common.Core;
-using MidaZa.Common.Exceptions;
-using MidaZa.Common.Interfaces;
-using MidaZa.Common.Logging;
 using System.Data;
 using System.Data.Common;
 using static Client.Infrastructure.SettingsDomain.DatabaseSqlServer;

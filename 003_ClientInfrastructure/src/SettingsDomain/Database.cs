@@ -1,4 +1,3 @@
-using Client.Infrastructure.Attributes;
 using Client.Infrastructure.Interfaces;
 using Client.Infrastructure.Interfaces.Repositories;
 using Client.Tools.Extensions;
@@ -6,7 +5,6 @@ using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using MidaZa.Common;
-using static Client.Common.Constants.Configuracao;
 using System.Runtime.InteropServices;
 
 namespace Client.Infrastructure.SettingsDomain

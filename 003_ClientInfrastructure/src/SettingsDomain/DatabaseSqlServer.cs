@@ -1,10 +1,7 @@
 using Client.VALNENEX.Context;
-using Client.VALNENEX.Model.Utils;
 using Client.Common.Helpers;
 using Client.Infrastructure.Interfaces.Repositories;
-using Client.Model.Context;
 using Client.Tools;
-using Client.Tools.Utils;
 using Microsoft.Data.SqlClient;
 using Microsoft.EntityFrameworkCore;
 using System.Data;

@@ -1,6 +1,5 @@
 using System.Xml.Linq;
 using Client.VALNENEX;
-using Client.VALNENEX.Enums;
 using Client.Common.Exceptions;
 using Client.Common.External.Model;
 using Client.Infrastructure.Classes;

@@ -1,6 +1,5 @@
 using Client.VALNENEX;
 using Client.Common.Models;
-using Client.Handler.Base;
 using Client.Infrastructure.Classes;
 using Client.Infrastructure.Interfaces.Repositories;
 using Client.Interfaces;

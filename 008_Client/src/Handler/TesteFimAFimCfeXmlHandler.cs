@@ -3,7 +3,6 @@ using MidaZa.Domain.Models.RequestPayload.Autorizacao;
 using XmlFactory.Handlers;
 using MidaZa.Domain.Interfaces;
 using Microsoft.Extensions.Configuration;
-using XmlFactory.Models.Cfe;
 using System.Threading.Tasks;
 using System.Xml.Linq;
 using MidaZa.Domain.Models;

@@ -1,11 +1,7 @@
 #nullable disable
 
-using MidaZa.Domain.Models.RequestPayload.Emissao;
 using MidaZa.Domain.Models.RequestPayload.Inutilizacao;
-using MidaZa.Domain.Models.RequestPayload.Distribuicao;
-using MidaZa.Domain.Models.RequestPayload.Evento;
 using MidaZa.Domain.Models.RequestPayload.Cancelamento;
-using MidaZa.Domain.Models.RequestPayload.ObterXml;
 
 using System;
 using System.Linq.Expressions;
@@ -13,24 +9,18 @@ using System.Collections.Generic;
 using Client.VALNENEX;
 using Client.VALNENEX.Domains;
 using System.Threading.Tasks;
-using Client.Infrastructure.Services.Conciliacao;
 using Client.VALNENEX.Interface;
 using Microsoft.EntityFrameworkCore;
 using Client.Common;
-using MidaZa.Domain.Services.Core;
 using MidaZa.Domain.Models.RequestPayload;
 using System.Linq;
-using MidaZa.Domain.Models.Exceptions;
 using Client.Extensions;
 using Client.Common.Helpers;
 using Client.Common.Models;
 using Client.Common.External.Model;
-using Client.Common.Contract;
-using Client.Common.External.Interface;
 using Client.Infrastructure.Services;
 using Client.Infrastructure;
 using System.Threading;
-using Client.VALNENEX.Interfaces.Servicies;
 using Microsoft.Extensions.DependencyInjection;
 using Client.Common.Interfaces;
 

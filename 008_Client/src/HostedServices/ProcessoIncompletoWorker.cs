@@ -1,7 +1,6 @@
 using Client.VALNENEX;
 using Client.VALNENEX.Model;
 using Client.Common.Helpers;
-using Client.Common.Http;
 using Client.Common.Interfaces;
 using Client.Common.Models;
 using Client.Extensions;

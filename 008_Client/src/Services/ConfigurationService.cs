@@ -1,5 +1,3 @@
-using Client.ApplicationSettings.Interfaces;
-using Client.ApplicationSettings.Models;
 using Client.Common.Models.Configuracoes;
 using Client.Infrastructure.Interfaces.Repositories;
 using Client.Interfaces;
@@ -9,7 +7,6 @@ using System.Threading.Tasks;
 using System.Security.Claims;
 using ClientParameters = Client.ClientParameters;
 using Client.ViewModels;
-using Client.ApplicationSettings.DataBase;
 using Client.Helpers;
 using Microsoft.Extensions.Logging;
 using Client.Resources;

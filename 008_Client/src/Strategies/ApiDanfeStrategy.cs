@@ -2,7 +2,6 @@ using Client.Common.Helpers;
 using Client.Common.Interfaces;
 using Client.Common.Models;
 using Client.Interfaces.DanfeGenerator;
-using Client.Loggers;
 using Client.Extensions;
 using DanfeGenerator.Interfaces;
 using DanfeGenerator.Models;

@@ -1,6 +1,5 @@
 using Client.VALNENEX;
 using Client.Common.Models;
-using Client.Common.Utility;
 using Client.Extensions;
 using Client.Models.Validation;
 using FluentValidation;

@@ -1,5 +1,4 @@
 using Client.Common.Models;
-using Client.Common.Utility;
 using Client.Extensions;
 using Client.Models.Validation;
 using FluentValidation;

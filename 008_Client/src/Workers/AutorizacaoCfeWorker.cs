@@ -16,7 +16,6 @@ using MidaZa.Domain.Interfaces;
 using MidaZa.Domain.Models;
 using MidaZa.Domain.Models.Config;
 using MidaZa.Domain.Models.RequestPayload.Autorizacao;
-using MidaZa.Domain.Models.Retornos;
 using System.Diagnostics;
 using FluentValidation;
 

@@ -10,7 +10,6 @@ using Client.Common.Helpers;
 using Client.Common.Models;
 using Client.Extensions;
 using Client.Infrastructure.Interfaces.Repositories;
-using Client.Infrastructure.Models.Db;
 using Client.Interfaces;
 using Client.Interfaces.DanfeGenerator;
 using Client.Interfaces.Workers;
@@ -26,8 +25,6 @@ using MidaZa.Domain.Extensions;
 using MidaZa.Domain.Helpers;
 using MidaZa.Domain.Interfaces;
 using MidaZa.Domain.Interfaces.Calculos;
-using MidaZa.Domain.Interfaces.Models.RequestPayload;
-using MidaZa.Domain.Interfaces.SapEvo.Biblioteca;
 using MidaZa.Domain.Interfaces.SefazXml;
 using MidaZa.Domain.Models;
 using MidaZa.Domain.Models.Config;
@@ -38,7 +35,6 @@ using Client.Infrastructure.Services;
 using XmlFactory;
 using Microsoft.AspNetCore.Builder.Extensions;
 using Client.VALNENEX;
-using MidaZa.Domain.Models.Nfe;
 
 namespace Client.Workers;
 

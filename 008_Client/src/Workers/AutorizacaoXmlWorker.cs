@@ -6,7 +6,6 @@ using Client.Common;
 using Client.Common.Exceptions;
 using Client.Common.Helpers;
 using Client.Common.Models;
-using Client.Common.Models.Workers;
 using Client.Infrastructure.Interfaces.Repositories;
 using Client.Interfaces;
 using Client.Interfaces.DanfeGenerator;

@@ -1,7 +1,5 @@
 using System.Threading.Tasks;
 using TaxesCalculator.Core.Context;
-using TaxesCalculator.Core.Models;
-using TaxesCalculator.Interfaces;
 using TaxesCalculator.Models;
 
 namespace TaxesCalculator.Strategy

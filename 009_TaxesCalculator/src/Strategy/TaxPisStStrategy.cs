@@ -1,8 +1,6 @@
 using MidaZa.Domain.Models.RequestPayload;
 using System.Threading.Tasks;
 using TaxesCalculator.Core.Context;
-using TaxesCalculator.Core.Models;
-using TaxesCalculator.Interfaces;
 using TaxesCalculator.Models;
 
 namespace TaxesCalculator.Strategy

@@ -1,6 +1,4 @@
 using TaxesCalculator.Core.Context;
-using TaxesCalculator.Core.Models;
-using TaxesCalculator.Interfaces;
 using TaxesCalculator.Models;
 
 namespace TaxesCalculator.Strategy

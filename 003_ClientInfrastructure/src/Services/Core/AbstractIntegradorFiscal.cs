@@ -17,7 +17,6 @@ using MidaZa.Domain.Models.RequestPayload;
 using MidaZa.Domain.Models.RequestPayload.Autorizacao;
 using MidaZa.Domain.Models.RequestPayload.Inutilizacao;
 using DanfeGenerator.Interfaces;
-using Client.Common.Util;
 
 namespace Client.Infrastructure.Services.Core;
 

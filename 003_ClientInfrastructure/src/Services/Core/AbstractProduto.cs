@@ -18,7 +18,6 @@ using MidaZa.Domain.Models.RequestPayload;
 using MidaZa.Domain.Models.RequestPayload.Autorizacao;
 using MidaZa.Domain.Models.RequestPayload.Cancelamento;
 using MidaZa.Domain.Models.RequestPayload.Inutilizacao;
-using MidaZa.Domain.Models.RequestPayload.MDFe;
 using System;
 using System.Reflection;
 using System.Text;

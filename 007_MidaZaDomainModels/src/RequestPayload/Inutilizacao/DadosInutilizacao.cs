@@ -1,4 +1,3 @@
-using MidaZa.Domain.Enumerations;
 using MidaZa.Domain.Interfaces.RequestPayload;
 using System.Diagnostics.CodeAnalysis;
 

@@ -20,25 +20,19 @@ using Client.Infrastructure.Services;
 using System.Linq;
 using MidaZa.Domain.Models.Config;
 using Client.Common.Helpers;
-using MidaZa.Domain.Models.FiscalIntegration;
 using System.Linq.Expressions;
 using Client.Tools.Extensions;
 using Client.Infrastructure.Security;
 using Client.Common.Models;
-using Client.Infrastructure.Services.SAT;
 using System.Threading.Tasks;
-using Client.Infrastructure.Services.Emitters;
 using Client.Common.External;
-using MidaZa.Domain.Models.API;
 using Client.Infrastructure;
 using Client.Infrastructure.Services.Core;
-using Client.Common.WebServiceReferenceObfuscated;
 using Client.Common.Models.Configuracoes;
 using Microsoft.AspNetCore.Http;
 using Client.Common.Interfaces;
 using Client.Models.Middlewares;
 using System.Text.Json;
-using Client.Infrastructure.Services.External;
 
 
 

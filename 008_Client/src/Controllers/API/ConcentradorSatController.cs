@@ -1,7 +1,6 @@
 using System;
 using System.Threading.Tasks;
 using Client.Common.External.Model;
-using Client.Common.External.Model.Generic;
 using Client.Common.Interfaces;
 using Client.Common.Models;
 using Client.Extensions;

@@ -1,9 +1,7 @@
 using Client.VALNENEX;
 using Client.VALNENEX.Model;
-using Client.Common.Enum;
 using Client.Common.External.Model;
 using Client.Common.Models;
-using Client.Common.Validadores;
 using Client.Extensions;
 using Client.Infrastructure;
 using Client.Infrastructure.Classes;
@@ -14,7 +12,6 @@ using Client.Models;
 using MidaZa.Domain.Models;
 using Microsoft.AspNetCore.Mvc;
 using System.Threading.Tasks;
-using Testably.Abstractions.FileSystem.Interface;
 
 namespace Client.Controllers.API
 {

@@ -3,7 +3,6 @@ using Client.Interfaces;
 using Client.Models;
 using Client.Models.Middlewares;
 using Microsoft.AspNetCore.Mvc;
-using static Client.Constants;
 
 namespace Client.Controllers.UserInterface
 {

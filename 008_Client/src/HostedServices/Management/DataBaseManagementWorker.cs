@@ -1,6 +1,5 @@
 using Client.Common;
 using Client.Extensions;
-using Client.HostedServices.ConfigurationOptions;
 using Client.Infrastructure;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.Hosting;

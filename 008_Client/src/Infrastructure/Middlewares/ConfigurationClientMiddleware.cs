@@ -1,4 +1,3 @@
-using Client.Common.Util;
 using Client.Models.Middlewares;
 
 using Microsoft.AspNetCore.Http;

@@ -3,7 +3,6 @@ using MidaZa.Domain.Extensions;
 using MidaZa.Domain.Interfaces.RequestPayload;
 using MidaZa.Domain.Models;
 using MidaZa.Domain.Models.RequestPayload.Autorizacao;
-using MidaZa.Domain.Models.RequestPayload.Autorizacao.Validation;
 using System.Text.Json.Serialization;
 
 namespace Client.Models.RequestPayload
