@@ -1,6 +1,6 @@
 using System.Text.Json;
 using System.Text.Json.Serialization;
-using Client.Tools.Json;
+using MidaZa.Common.Serialization.Json;
 
 namespace Client.Tools.Extensions;
 

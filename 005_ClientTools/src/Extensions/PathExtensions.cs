@@ -10,7 +10,7 @@ public static class PathExtensions
     /// <summary>
     /// Only backslashes are replaced; forward slashes are left as they are.
     /// </summary>
-    public static string NormalizeToOSPlatform(string path) => path.Replace('\\', Path.DirectorySeparatorChar);
+    public static string NormalizeToOSPlatform(this string path) => path.Replace('\\', Path.DirectorySeparatorChar);
     
     /// <summary>
     /// Path.Combine drops earlier parts when a later one is rooted.

@@ -285,7 +285,7 @@ namespace MidaZa.Domain.Models.Config
         /// <summary>
         /// Shares code 147 with UtilizaNT2025_001Cnpj. This variant also filters by UF.
         /// </summary>
-        public static ParametroConfig UtilizaNT2025_001(string uf, string cnpj)
+        public static ParametroConfig UtilizaNT2025_001(string uf = null, string cnpj = null)
         {
             return new ParametroConfig
             {

@@ -1,0 +1,10 @@
+namespace MidaZa.Domain.Models
+{
+    public enum BucketType
+    {
+        DefaultXml,
+        Rejections,
+        Cancellations,
+        Events
+    }
+}

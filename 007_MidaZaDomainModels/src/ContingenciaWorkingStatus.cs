@@ -1,0 +1,6 @@
+namespace MidaZa.Domain.Models
+{
+    public enum ContingenciaWorkingStatus
+    {
+    }
+}

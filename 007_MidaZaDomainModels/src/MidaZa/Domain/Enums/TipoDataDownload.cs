@@ -1,0 +1,6 @@
+namespace MidaZa.Domain.Enums
+{
+    public enum TipoDataDownload
+    {
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace MidaZa.Domain.Exceptions
+{
+    public class TokenValidationException : Exception
+    {
+        public TokenValidationException(string message) : base(message)
+        {
+        }
+    }
+}

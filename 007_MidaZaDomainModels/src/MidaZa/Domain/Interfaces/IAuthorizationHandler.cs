@@ -1,0 +1,11 @@
+using System.Threading.Tasks;
+using Microsoft.Extensions.Primitives;
+using MidaZa.Domain.Models;
+
+namespace MidaZa.Domain.Interfaces
+{
+    public interface IAuthorizationHandler
+    {
+        Task<AuthorizationResponse> AuthorizeAsync(StringValues authTokenValue, string callerSourceAddress, string cnpj);
+    }
+}

@@ -1,0 +1,10 @@
+namespace MidaZa.Domain.Interfaces
+{
+    /// <summary>
+    /// A request that names its own output-cache key.
+    /// </summary>
+    public interface IOutputCacheKeyResolver
+    {
+        string Resolve();
+    }
+}

@@ -1,0 +1,7 @@
+namespace MidaZa.Domain.Interfaces
+{
+    public interface IPayloadCnpjExtractor
+    {
+        string GetCnpj(object payload);
+    }
+}

@@ -1,0 +1,7 @@
+namespace MidaZa.Domain.Interfaces.SefazXml
+{
+    public interface IXmlDistribuicaoBuilder
+    {
+        string BuildXmlDistribuicao(IXmlDistribuicaoBuilderContext context);
+    }
+}

@@ -1,0 +1,10 @@
+using System.Diagnostics.CodeAnalysis;
+
+namespace MidaZa.Domain.Models.RequestPayload.Autorizacao;
+
+[ExcludeFromCodeCoverage]
+public class ObsContPayload
+{
+    public string XCampo { get; set; }
+    public string XTexto { get; set; }
+}

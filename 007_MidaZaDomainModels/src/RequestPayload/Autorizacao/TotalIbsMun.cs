@@ -1,0 +1,11 @@
+using System.Diagnostics.CodeAnalysis;
+
+namespace MidaZa.Domain.Models.RequestPayload.Autorizacao;
+
+[ExcludeFromCodeCoverage]
+public class TotalIbsMun
+{
+    public double? vDevTrib { get; set; }
+    public double? vDif { get; set; }
+    public double? vIBSMun { get; set; }
+}

@@ -1,0 +1,8 @@
+namespace MidaZa.Domain.Models.SolucaoFiscal.Taxes;
+
+public enum TaxType
+{
+    ImpostoSelectivo,
+    IbsEstadoDevido,
+    IbsMunicipioDevido
+}

@@ -1,0 +1,6 @@
+namespace MidaZa.Domain.Models.SolucaoFiscal
+{
+    public enum TipoPagamento
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace MidaZa.Domain.Models.StorageManager
+{
+    public enum StatusCartaCorrecao
+    {
+    }
+}
