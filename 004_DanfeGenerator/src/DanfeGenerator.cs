@@ -8,7 +8,7 @@ using DanfeGenerator.Exceptions;
 using DanfeGenerator.Extensions;
 using DanfeGenerator.Helpers;
 using DanfeGenerator.Models;
-using DanfeGenerator.Models.Consts;
+using static DanfeGenerator.Models.Consts;
 using DanfeGenerator.Models.Datasource;
 
 namespace DanfeGenerator

@@ -21,6 +21,20 @@ namespace DanfeGenerator.Models
         NFePaisagem = 12,
         NFeVarejo = 13,
         NFeVarejoEcologica = 14,
-        NFeVarejo56mm = 15
+        NFeVarejo56mm = 15,
+
+        // The names the program's resolvers use, each on the layout it prints.
+        ExtratoConsumo = NFCeDanfe,
+        ExtratoConsumoEcologico = NFCeDanfeEcologica,
+        MonoPagina = NFCeDanfe56mm,
+        ExtratoConsumoNFCe = CFeDanfe,
+        ExtratoConsumoNFCeEcologico = CFeDanfe56mm,
+        ExtratoConsumoNFCeEmitida = CFeDanfeCanc,
+        ExtratoConsumoNFCeEcologicoEmitida = CFeDanfeCanc56mm,
+        DanfeRetratoA4 = NFeDanfe,
+        DanfeRetratoA4PaginaUnica = NFeDanfe,
+        DanfeA4Simplificado = NFeDanfeSimplificado,
+        DanfeRetratoA4SimplificadoPaginaUnica = NFeEtiquetaSC,
+        DanfeRetratoA4SimplificadoResumidoPaginaUnica = NFeEtiqueta
     }
 }

@@ -63,7 +63,7 @@ namespace DanfeGenerator.FastReport.NFe
 
         protected override void CustomizeReport(CustomizacaoDanfe customizacao, Report report)
         {
-            CustomizaCanhoto(customizacao.Canhoto, (DanfeNfeReport)report);
+            CustomizaCanhoto((CustomizacaoCanhoto)customizacao.Canhoto, (DanfeNfeReport)report);
         }
 
         protected override byte[] GerarBytes(DanfeDataSet dataSet, DadosDanfe dadosDanfe, Via via, Formato formato)

@@ -50,7 +50,7 @@ public class NfePaisagemDanfe : DanfeBase
     }
 
     protected override void CustomizeReport(CustomizacaoDanfe customizacao, Report report) =>
-        CustomizaCanhoto(customizacao.Canhoto, (DanfeNfePaisagemReport)report);
+        CustomizaCanhoto((CustomizacaoCanhoto)customizacao.Canhoto, (DanfeNfePaisagemReport)report);
 
     protected override byte[] GerarBytes(DanfeDataSet dataSet, DadosDanfe dadosDanfe, Via via, Formato formato)
     {
