@@ -31,12 +31,36 @@ public class DanfeGeneratorFactoryTests
     public void Cfe_layouts_print_issuer_key_and_total(DanfeType tipo) =>
         AssertPrints(tipo, NotaXml.Cfe(Chave, Emitente), Chave, "12,34");
 
-    private static void AssertPrints(DanfeType tipo, string xml, string chave, string total)
+    [Fact]
+    public void Cfe_cancellation_prints_the_cancelled_sale_key() =>
+        AssertPrints(DanfeType.ExtratoConsumoNFCeEmitida, NotaXml.CfeCanc(Chave, Chave.Replace("0195", "0196"), Emitente), Chave, "12,34");
+
+    [Fact]
+    public void Nfce_prints_the_note_ibs_cbs_totals_not_an_item_s()
+    {
+        var xml = NotaXml.Nfe("65", Chave, Emitente)
+            .Replace("</ICMSTot>", "</ICMSTot><IBSCBSTot><vBCIBSCBS>12.34</vBCIBSCBS><gIBS><gIBSUF><vIBSUF>0.01</vIBSUF></gIBSUF>" +
+                                   "<gIBSMun><vIBSMun>0.02</vIBSMun></gIBSMun></gIBS><gCBS><vCBS>0.11</vCBS></gCBS></IBSCBSTot>")
+            .Replace("</ICMS></imposto>", "</ICMS><IBSCBS><gIBSCBS><gIBSUF><vIBSUF>9.99</vIBSUF></gIBSUF><gIBSMun><vIBSMun>9.98</vIBSMun>" +
+                                          "</gIBSMun><gCBS><vCBS>9.97</vCBS></gCBS></gIBSCBS></IBSCBS></imposto>");
+
+        var text = PdfText(DanfeType.ExtratoConsumo, xml);
+
+        Assert.Contains("Valor IBS UF R$ 0.01", text);
+        Assert.Contains("Valor IBS Mun. R$ 0.02", text);
+        Assert.Contains("Valor CBS R$ 0.11", text);
+    }
+
+    private static string PdfText(DanfeType tipo, string xml)
     {
         var pdf = new DanfeGeneratorFactory().Create(tipo).GetReportBytes(new DadosDanfe { Xml = xml, ImprimeVlrNfe = true });
-
         using var document = PdfDocument.Open(pdf);
-        var text = string.Concat(document.GetPages().Select(page => page.Text));
+        return string.Concat(document.GetPages().Select(page => page.Text));
+    }
+
+    private static void AssertPrints(DanfeType tipo, string xml, string chave, string total)
+    {
+        var text = PdfText(tipo, xml);
         Assert.Contains(Emitente.ToUpper(), text.ToUpper());
         Assert.Contains(chave, text.Replace(" ", ""));
         Assert.Contains(total, text);

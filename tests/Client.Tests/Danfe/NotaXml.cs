@@ -1,6 +1,6 @@
 namespace Client.Tests.Danfe;
 
-/// <summary>Small authorised notes: an NF-e/NFC-e (model 55/65, layout 4.00) and a SAT CF-e, one item of 12,34.</summary>
+/// <summary>Small authorised notes: an NF-e/NFC-e (model 55/65, layout 4.00), a SAT CF-e and its cancellation, one item of 12,34.</summary>
 internal static class NotaXml
 {
     public static string Nfe(string modelo, string chave, string emitente) => $"""
@@ -22,5 +22,12 @@ internal static class NotaXml
         <imposto><vItem12741>1.00</vItem12741><ICMS><ICMS00><Orig>0</Orig><CST>00</CST><pICMS>18.00</pICMS><vICMS>2.22</vICMS></ICMS00></ICMS></imposto></det>
         <total><ICMSTot><vICMS>2.22</vICMS><vProd>12.34</vProd><vDesc>0.00</vDesc><vPIS>0.00</vPIS><vCOFINS>0.00</vCOFINS><vOutro>0.00</vOutro></ICMSTot><vCFe>12.34</vCFe><vCFeLei12741>1.00</vCFeLei12741></total>
         <pgto><MP><cMP>01</cMP><vMP>20.00</vMP></MP><vTroco>7.66</vTroco></pgto></infCFe></CFe>
+        """;
+
+    public static string CfeCanc(string chaveCancelada, string chave, string emitente) => $"""
+        <CFeCanc><infCFe Id="CFe{chave}" chCanc="CFe{chaveCancelada}" versao="0.08"><dEmi>20250110</dEmi><hEmi>102030</hEmi>
+        <ide><cUF>35</cUF><signAC>x</signAC><nCFe>000124</nCFe><dEmi>20250110</dEmi><hEmi>103000</hEmi><nserieSAT>900004019</nserieSAT></ide>
+        <emit><CNPJ>12345678000195</CNPJ><xNome>{emitente}</xNome><enderEmit><xLgr>Rua A</xLgr><nro>10</nro><xBairro>Centro</xBairro><xMun>São Paulo</xMun><CEP>01001000</CEP></enderEmit><IE>111222333444</IE></emit>
+        <dest/><total><vCFe>12.34</vCFe></total></infCFe></CFeCanc>
         """;
 }
