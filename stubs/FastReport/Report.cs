@@ -106,8 +106,7 @@ namespace FastReport
             foreach (var attribute in element.Attributes())
             {
                 var property = type.GetProperty(attribute.Name.LocalName);
-                if (property?.CanWrite == true && property.PropertyType != typeof(object) &&
-                    (property.PropertyType == typeof(string) || property.PropertyType.IsPrimitive))
+                if (property?.CanWrite == true && (property.PropertyType == typeof(string) || property.PropertyType.IsPrimitive))
                 {
                     property.SetValue(obj, Convert.ChangeType(attribute.Value, property.PropertyType, CultureInfo.InvariantCulture));
                 }

@@ -8,6 +8,7 @@ namespace Client.Tests.Danfe;
 public class DanfeGeneratorFactoryTests
 {
     private const string Chave = "35250112345678000195650010000001231123456780";
+    private const string ChaveNfe = "35250112345678000195550010000001231123456780";
     private const string Emitente = "Padaria São João Ltda";
 
     [Theory]
@@ -23,7 +24,7 @@ public class DanfeGeneratorFactoryTests
     [InlineData(DanfeType.DanfeRetratoA4SimplificadoResumidoPaginaUnica)]
     [InlineData(DanfeType.NFePaisagem)]
     public void Nfe_layouts_print_issuer_key_and_total(DanfeType tipo) =>
-        AssertPrints(tipo, NotaXml.Nfe("55", Chave.Remove(20, 2).Insert(20, "55"), Emitente), Chave.Remove(20, 2).Insert(20, "55"), "12,34");
+        AssertPrints(tipo, NotaXml.Nfe("55", ChaveNfe, Emitente), ChaveNfe, "12,34");
 
     [Theory]
     [InlineData(DanfeType.ExtratoConsumoNFCe)]
