@@ -86,9 +86,10 @@ namespace FastReport
 
     public class PictureObject : ReportComponentBase
     {
-        public byte[] ImageData { get; private set; }
+        private byte[] _imageData;
 
-        public void SetImageData(byte[] data) => ImageData = data;
+        /// <summary>The picture's image; the PDF export draws no pictures.</summary>
+        public void SetImageData(byte[] data) => _imageData = data;
     }
 
     public class TextOutline
