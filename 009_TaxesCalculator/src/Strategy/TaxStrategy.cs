@@ -18,7 +18,7 @@ namespace TaxesCalculator.Strategy
             expr = Regex.Replace(expr, @"[−–—]", "-");
             // A lone x or multiplication sign becomes "*"; word boundaries stop letters inside
             // identifiers such as "vUnit" from changing.
-            expr = Regex.Replace(expr, @"\b[xX×✕✖]\b", "*");
+            expr = Regex.Replace(expr, @"\b[xX]\b|[×✕✖]", "*");
             expr = Regex.Replace(expr, @"[÷]", "/");
             // Whitespace is stripped after the operator replacements, because "\b" needs the
             // spaces around a lone x.
@@ -47,7 +47,7 @@ namespace TaxesCalculator.Strategy
             // Every identifier must match a public property of PaymentContext, case-insensitively,
             // or evaluation fails.
             var tokens = TokenizedExpression(expr);
-            var expression = new AsyncExpression(expr);
+            var expression = new Expression(expr);
 
             foreach (var prop in tokens)
             {
