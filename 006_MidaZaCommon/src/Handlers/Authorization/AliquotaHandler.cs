@@ -15,12 +15,12 @@ namespace MidaZa.Common.Handlers.Authorization
         /// <summary>
         /// The fallback overrides ignore data and fetch straight from the provider by key.
         /// </summary>
-        protected override async Task<T?> GetAsAsync<T>(AliquotaResponse? data, string key) // fallback
+        protected override async Task<T?> GetAsAsync<T>(AliquotaResponse? data, string key) where T : default // fallback
         {
             return await _aliquotaHandlerProvider.GetAsAsync<T>(key);
         }
 
-        protected override async Task<T?> GetHashFieldAsync<T>(AliquotaResponse? data, string hashKey, string field) // fallback
+        protected override async Task<T?> GetHashFieldAsync<T>(AliquotaResponse? data, string hashKey, string field) where T : default // fallback
         {
             return await _aliquotaHandlerProvider.GetHashFieldAsync<T>(hashKey, field);
         }

@@ -1,0 +1,7 @@
+namespace MidaZa.Common.Infrastructure.HttpClientEvo.Interfaces
+{
+    public interface IAuthenticateHandlerFactory
+    {
+        IAuthenticateHandler CreateHandler(string handlerType);
+    }
+}

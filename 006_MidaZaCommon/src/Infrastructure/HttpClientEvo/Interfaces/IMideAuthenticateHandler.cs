@@ -1,0 +1,6 @@
+namespace MidaZa.Common.Infrastructure.HttpClientEvo.Interfaces
+{
+    public interface IMideAuthenticateHandler : IAuthenticateHandler
+    {
+    }
+}
