@@ -68,8 +68,8 @@ namespace XmlFactory
                 partialKey.Append(payload.dhEmi.Substring(2, 2));
                 partialKey.Append(payload.dhEmi.Substring(5, 2));
                 partialKey.Append(payload.CNPJ.PadLeft(14, '0'));
-                // Any product id other than the NFCe value yields "65".
-                partialKey.Append((payload.IdProduto == (TipoProduto.NFCe).ToIntValue()) ? "55" : "65");
+                // NFC-e is model 65; any other product id yields NF-e model "55".
+                partialKey.Append((payload.IdProduto == (TipoProduto.NFCe).ToIntValue()) ? "65" : "55");
                 partialKey.Append(payload.serie.ToString().PadLeft(3, '0'));
                 partialKey.Append(payload.nNF.ToString().PadLeft(9, '0'));
                 partialKey.Append(payload.tpEmis);

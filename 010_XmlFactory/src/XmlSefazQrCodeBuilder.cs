@@ -79,7 +79,8 @@ namespace XmlFactory
             var config = new WsSefazConfig
             {
                 Produto = product == "55" ? TipoProduto.NFE : TipoProduto.NFCE,
-                SefazActionType = SefazAction.QrCode,
+                // The DANFE URLs are cached with the authorization entry of each product.
+                SefazActionType = product == "55" ? SefazAction.NfeAutorizacao : SefazAction.Autorizacao,
                 UF = dataEmissor.Pessoa.Endereco.UF,
                 Version = version,
                 Enviroment = sefazEnvironment

@@ -16,7 +16,6 @@ using System.Security.Cryptography.X509Certificates;
 using System.Security.Cryptography.Xml;
 using System.Xml;
 using System.Xml.Linq;
-using XmlFactory.BouncyCastle;
 
 namespace XmlFactory
 {
@@ -35,7 +34,7 @@ namespace XmlFactory
         {
             RsaKeyPairGenerator rsaKeyPairGenerator = new RsaKeyPairGenerator();
 
-            rsaKeyPairGenerator.Init(new KeyGenerationParameters(new SecureRandom(new BouncyCastleCryptoApiRandomGenerator()), 1024));
+            rsaKeyPairGenerator.Init(new KeyGenerationParameters(new SecureRandom(new CryptoApiRandomGenerator()), 1024));
 
             AsymmetricCipherKeyPair subjectKeyPair = rsaKeyPairGenerator.GenerateKeyPair();
 
@@ -67,11 +66,11 @@ namespace XmlFactory
             // Add extensions
             certificateGenerator.AddExtension(X509Extensions.AuthorityKeyIdentifier.Id, false, new AuthorityKeyIdentifier(SubjectPublicKeyInfoFactory.CreateSubjectPublicKeyInfo(subjectKeyPair.Public), new GeneralNames(new GeneralName(subjectDN)), serialNumber));
 
-            certificateGenerator.AddExtension(X509Extensions.ExtendedKeyUsage.Id, false, new ExtendedKeyUsage(new ArrayList { new DerObjectIdentifier("1.3.6.1.5.5.7.3.1") }));
+            certificateGenerator.AddExtension(X509Extensions.ExtendedKeyUsage.Id, false, new ExtendedKeyUsage(new List<DerObjectIdentifier> { new DerObjectIdentifier("1.3.6.1.5.5.7.3.1") }));
 
             Org.BouncyCastle.X509.X509Certificate bouncyCastleCertificate = certificateGenerator.Generate(signatureFactory);
 
-            return bouncyCastleCertificate.ToX509Certificate().Export(X509ContentType.Pfx, password);
+            return DotNetUtilities.ToX509Certificate(bouncyCastleCertificate).Export(X509ContentType.Pfx, password);
         }
 
         /// <summary>

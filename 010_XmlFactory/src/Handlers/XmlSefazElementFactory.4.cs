@@ -8,7 +8,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Linq;
-using XmlFactory.Extensions;
 using XmlFactory.Models.Autorizacao;
 namespace XmlFactory.Handlers
 {

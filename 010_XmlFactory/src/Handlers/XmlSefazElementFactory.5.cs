@@ -10,7 +10,6 @@ using MidaZa.Domain.Models.RequestPayload;
 using System.Collections.Generic;
 using System;
 using XmlFactory.Models.Autorizacao;
-using XmlFactory.Extensions;
 
 namespace XmlFactory.Handlers
 {
@@ -152,10 +151,10 @@ namespace XmlFactory.Handlers
                 listElementTotal.Add(elementIssqnTot);
             }
 
-            listElementTotal.AddIfNotIsNull(elementRetencaoTributosFederais);
-            listElementTotal.AddIfNotIsNull(elementTotIS);
-            listElementTotal.AddIfNotIsNull(elementTotIBSCBS);
-            listElementTotal.AddIfNotIsNull(elementVNFTot);
+            listElementTotal.AddNotNull(elementRetencaoTributosFederais);
+            listElementTotal.AddNotNull(elementTotIS);
+            listElementTotal.AddNotNull(elementTotIBSCBS);
+            listElementTotal.AddNotNull(elementVNFTot);
 
             return new XElement(CommonConsts.NameSpaceSchemaNFCe + "total",
                                         listElementTotal

@@ -453,7 +453,7 @@ namespace XmlFactory.Handlers
                 return;
             }
 
-            var combHelper = new Comb
+            var combHelper = new XmlFactory.Models.Autorizacao.Comb
             {
                 cProdANP = p.cProdANP,
                 descANP = p.descANP,
@@ -468,7 +468,7 @@ namespace XmlFactory.Handlers
 
             if (p.qBCProd != null)
             {
-                combHelper.CIDE = new Cide
+                combHelper.CIDE = new XmlFactory.Models.Autorizacao.Cide
                 {
                     QuantidadeBCProd = _transform.FormataValor(p.qBCProd, 4),
                     ValorAliqProd = _transform.FormataValor(p.vAliqProd, 4),
@@ -478,7 +478,7 @@ namespace XmlFactory.Handlers
 
             if (p.nBico != null)
             {
-                combHelper.encerrante = new Encerrante
+                combHelper.encerrante = new XmlFactory.Models.Autorizacao.Encerrante
                 {
                     nBico = p.nBico,
                     nBomba = p.nBomba,
