@@ -126,4 +126,32 @@ public class NfceXmlTests
         signedXml.LoadXml((XmlElement)document.GetElementsByTagName("Signature", SignedXml.XmlDsigNamespaceUrl)[0]);
         Assert.True(signedXml.CheckSignature());
     }
+
+    [Fact]
+    public async Task Cfe_sale_is_built_in_layout_order_with_csosn_500_under_icmssn102()
+    {
+        var handler = new AutorizacaoCfeXmlSefazHandler(new MemoryCache(), null, new ConfigurationBuilder().Build());
+        var payload = new DadosCfe
+        {
+            CNPJ = Cnpj, VersaoLayout = "0.08", CNPJ_Software_House = "99888777000166", SignAC = "SGR-SAT", NumeroCaixa = 1,
+            ItemNFCeList = new List<IItemNFCe>
+            {
+                new ItemNFCe
+                {
+                    cProd = "1", xProd = "PRODUTO", NCM = "21069090", CFOP = "5405", uCom = "UN", qCom = 1, vUnCom = 10,
+                    indRegra = "A", orig = "0", CST_CSOSN = "500", CST_PIS = "49", CST_COF = "49"
+                }
+            },
+            PagNFCeList = new List<PagNFCePayload> { new() { TPag = 1, VPag = 10 } }
+        };
+
+        var xml = await handler.TransformAsync(payload, Emissor());
+
+        var infCFe = xml.Root.Element("infCFe");
+        Assert.Equal("0.08", infCFe.Attribute("versaoDadosEnt").Value);
+        Assert.Equal("ide emit dest det total pgto", string.Join(" ", infCFe.Elements().Select(e => e.Name.LocalName)));
+        Assert.Equal("001", infCFe.Element("ide").Element("numeroCaixa").Value);
+        Assert.Equal("500", infCFe.Descendants("ICMSSN102").Single().Element("CSOSN").Value);
+        Assert.Equal("10.00", infCFe.Element("pgto").Element("MP").Element("vMP").Value);
+    }
 }
