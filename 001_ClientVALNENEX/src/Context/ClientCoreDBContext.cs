@@ -26,7 +26,7 @@ namespace Client.VALNENEX.Context
         public DbSet<Autenticacao> Autenticacao { get; set; }
         public DbSet<AutorizacoesPendentes> AutorizacoesPendentes { get; set; }
         public DbSet<CacheDatabase> CacheDatabase { get; set; }
-        public DbSet<Certificado> Certificado { get; set; }
+        public DbSet<Domains.Certificado> Certificado { get; set; }
         public DbSet<Comunicacoes> Comunicacoes { get; set; }
         public DbSet<ComunicacoesHist> ComunicacoesHist { get; set; }
         public DbSet<ConciliacaoPendente> ConciliacaoPendente { get; set; }

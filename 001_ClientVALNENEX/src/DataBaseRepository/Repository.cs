@@ -21,24 +21,26 @@ public class Repository<TEntity>: IRepository<TEntity> where TEntity: class
         _context = context;
     }
 
-    public async Task AddAsync(TEntity entity)
+    public async Task<TEntity> AddAsync(TEntity entity)
     {
         await _context.Set<TEntity>().AddAsync(entity);
         await _context.SaveChangesAsync();
+        return entity;
     }
 
-    public async Task DeleteAsync(int id)
+    public async Task<TEntity> DeleteAsync(int id)
     {
         // FindAsync only takes the key value; an entity whose key is not one int does not match.
         var model = await _context.Set<TEntity>().FindAsync(id);
         _context.Set<TEntity>().Remove(model);
         await _context.SaveChangesAsync();
+        return model;
     }
 
     /// <summary>
-    /// Func, not Expression, so every row is loaded and filtered in memory before deleting.
+    /// The filter runs in the database; the matching rows are then removed in one save.
     /// </summary>
-    public async Task DeleteAsync(Func<TEntity,bool> predicate)
+    public async Task DeleteAsync(Expression<Func<TEntity,bool>> predicate)
     {
         _context.Set<TEntity>().Where(predicate).ToList().ForEach(del => _context.Set<TEntity>().Remove(del));
         await _context.SaveChangesAsync();
@@ -66,6 +68,11 @@ public class Repository<TEntity>: IRepository<TEntity> where TEntity: class
         return await _context.Set<TEntity>().AsNoTracking().FirstOrDefaultAsync();
     }
 
+    public async Task<TEntity> FirstOrDefaultAsync(Expression<Func<TEntity, bool>> predicate)
+    {
+        return await _context.Set<TEntity>().AsNoTracking().FirstOrDefaultAsync(predicate);
+    }
+
     public async Task<IEnumerable<TEntity>> GetAllAsync()
     {
         return await _context.Set<TEntity>().AsNoTracking().ToListAsync();
@@ -76,7 +83,7 @@ public class Repository<TEntity>: IRepository<TEntity> where TEntity: class
         return await _context.Set<TEntity>().AsNoTracking().Where(predicate).ToListAsync();
     }
 
-    public async Task UpdateAsync(TEntity entity)
+    public virtual async Task UpdateAsync(TEntity entity)
     {
         // Clearing the tracker stops a conflict with an already tracked copy of the same key, but
         // drops any unsaved changes on this context.
@@ -84,5 +91,25 @@ public class Repository<TEntity>: IRepository<TEntity> where TEntity: class
         // Marks every column modified, so the whole row is overwritten with the passed values.
         _context.Set<TEntity>().Entry(entity).State = EntityState.Modified;
         await _context.SaveChangesAsync();
+    }
+
+    public async Task<IEnumerable<TEntity>> FromSqlAsync(string sql, params object[] parameters)
+    {
+        return await _context.Set<TEntity>().FromSqlRaw(sql, parameters).AsNoTracking().ToListAsync();
+    }
+
+    public async Task<int> ExecuteSqlAsync(string sql, params object[] parameters)
+    {
+        return await _context.Database.ExecuteSqlRawAsync(sql, parameters);
+    }
+
+    public async Task<IEnumerable<TEntity>> FromSqlInterpolatedAsync(FormattableString sql)
+    {
+        return await _context.Set<TEntity>().FromSqlInterpolated(sql).AsNoTracking().ToListAsync();
+    }
+
+    public async Task<int> ExecuteSqlInterpolatedAsync(FormattableString sql)
+    {
+        return await _context.Database.ExecuteSqlInterpolatedAsync(sql);
     }
 }

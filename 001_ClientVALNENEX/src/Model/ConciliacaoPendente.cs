@@ -3,7 +3,7 @@ using System.ComponentModel.DataAnnotations;
 using System.ComponentModel.DataAnnotations.Schema;
 using System.Security.AccessControl;
 
-namespace Client.VALNENEX.Model
+namespace Client.VALNENEX.Domains
 {
     /// <summary>
     /// Queue of financial reconciliations waiting to be sent, keyed by identity.

@@ -1,14 +1,18 @@
 using Client.Common.Models;
-using Microsoft.AspNetCore.Mvc;
 using System;
 
 namespace Client.Common.Exceptions
 {
     /// <summary>
-    /// API problem error. Problem is only readable, and no constructor shown assigns it.
+    /// API problem error; Problem holds the parsed problem details.
     /// </summary>
     public class HttpClientEvoApiProblemException : Exception
     {
+        public HttpClientEvoApiProblemException(EvoApiProblemDetails problem) : base(BuildMessage(problem))
+        {
+            Problem = problem;
+        }
+
         /// <summary>
         /// Builds the message text, for example "Erro HTTP 404: Not Found. Detalhes: ... (TraceId:
         /// x)".

@@ -10,7 +10,7 @@ namespace Client.Common.Interfaces
     /// </summary>
     public interface ICertificado
     {
-        string DecryptCertificado(Certificado certificado, SecurityKeys securityKeys);
+        string DecryptCertificado(Client.VALNENEX.Domains.Certificado certificado, SecurityKeys securityKeys);
 
         /// <summary>
         /// updateCertificate requests a refresh.

@@ -77,9 +77,6 @@ namespace Client.Common.Models
         NotaEmProcessoIncompleto = 21,
         [Description("Usuário ou senha incorretos.")]
         UsuarioSenhaInvalidos = 22,
-        /// <summary>
-        /// Values 23 to 33 are unused, so this code jumps from 22 to 34.
-        /// </summary>
         [Description("Nota aguardando envio de contingência para a Nuvem.")]
         NotaAguardandoEnvioContingencia = 34,
         [Description("Client sem comunicação, ative o modo OffLine através do Pdv.")]
@@ -174,6 +171,174 @@ namespace Client.Common.Models
         [Description("Rejeição: Falha no Schema XML do lote de NFe")]
         CodStatusFalhaSchema = 2225,
         [Description("Data/hora de emissão atrasada")]
-        DataEmissaoAtrasada = 2704
+        DataEmissaoAtrasada = 2704,
+        /// <summary>
+        /// Codes 23 to 31 and from 98 up were added for the callers; codes below 100 also go to the local
+        /// status table (see the status-table load).
+        /// </summary>
+        [Description("O serviço da Nuvem está indisponível.")]
+        MidIndisponivel = 23,
+        [Description("Não foi possível concluir a operação. {0}")]
+        Erro024 = 24,
+        [Description("Serviço da Sefaz indisponível.")]
+        SefazIndisponivel = 25,
+        [Description("Serviço da Sefaz indisponível: tempo de resposta esgotado.")]
+        SefazIndisponivelTempo = 26,
+        [Description("Serviço da Sefaz indisponível: falha no schema.")]
+        SefazIndisponivelSchema = 27,
+        [Description("Certificado A1 do emissor não encontrado.")]
+        CertificadoA1Ausente = 28,
+        [Description("Nota em duplicidade na Nuvem.")]
+        RetornoMIDDuplicidade = 29,
+        [Description("Consulta à Sefaz repetida em intervalo curto. Aguarde para consultar novamente.")]
+        RedundanciaConsultaSefaz = 30,
+        [Description("Existem notas anteriores pendentes de envio. {0}")]
+        Erro031 = 31,
+        [Description("Erro desconhecido.")]
+        Desconhecido = 98,
+        [Description("Tipo de emissão não permitido. {0}")]
+        Retorno99 = 99,
+        [Description("{0}")]
+        ERROR = 100,
+        [Description("Exceção no processamento. {0}")]
+        Exception = 101,
+        [Description("Erro interno no processamento. {0}")]
+        ExceptionInterno = 102,
+        [Description("Erro interno da API. {0}")]
+        ErroInternoApi = 103,
+        [Description("Erro interno. {0}")]
+        ERRO_INTERNO = 104,
+        [Description("Exceção no processamento do Client. {0}")]
+        EXCECAO_WORKER_CLIENT = 105,
+        [Description("Erro não mapeado. {0}")]
+        ErroNaoMapeado = 106,
+        [Description("Erro: {0}")]
+        ErroGenerico = 107,
+        [Description("Erro ao obter o retorno. {0}")]
+        ErroRetorno = 108,
+        [Description("Falha no envio para a Sefaz. {0}")]
+        FALHAENVIOSEFAZ = 109,
+        [Description("Falha na emissão: a nota ficou sem retorno e está em tratamento pelo Client.")]
+        FalhaEmissaoRetorno = 110,
+        [Description("Falha na validação do schema do Xml.")]
+        FalhaValidacaoSchema = 111,
+        [Description("Erro no processamento do Xml da NFC-e. {0}")]
+        GERACAO_XML_ERRO_PROCESSAMENTO_XMLNFCE = 112,
+        [Description("Erro na geração do Xml. Campo inválido: {0}")]
+        ERRO_GERACAO_XML = 113,
+        [Description("Data de emissão retroativa além do prazo permitido: {0}")]
+        ERRO_DATA_RETROATIVA_INVALIDA = 114,
+        [Description("Tamanho inválido: {0}")]
+        ERRO_TAMANHO_INVALIDO = 115,
+        [Description("Sem comunicação com a Nuvem: URL de comunicação não cadastrada.")]
+        ERRO_NUVEM_OFFLINE = 116,
+        [Description("Dados de autenticação não encontrados. Verifique o usuário e a senha da Nuvem.")]
+        ERRO_NUVEM_SEM_TOKEN = 117,
+        [Description("Dados de autenticação não encontrados.")]
+        XMOTIVO_NAO_ENCONTRADO = 118,
+        [Description("Propriedade inválida: {0}")]
+        XPropInvalid = 119,
+        [Description("Xml inválido.")]
+        XMLInvalido = 120,
+        [Description("Xml fora do schema: atributo Id da infNFe não encontrado.")]
+        XMLSCHEMAERRADO = 121,
+        [Description("Xml com informações faltando.")]
+        XMLFALTANDOINF = 122,
+        [Description("Data de emissão da NFC-e retroativa: {0}")]
+        XMLNFCeDataRetroativa = 123,
+        [Description("Erro ao carregar o emissor. {0}")]
+        XML047_ErrorReading = 124,
+        [Description("Data/hora de emissão inválida. {0}")]
+        XML049_DataHoraInvalida = 125,
+        [Description("Data de emissão do Xml fora do prazo permitido.")]
+        XmlNFZOutDated = 126,
+        [Description("Campo inválido para a inutilização: {0}")]
+        InutilizacaoNf_Erro_CampoInvalido = 127,
+        [Description("Campo inválido: {0}")]
+        ErroCSTLivrosFiscais = 128,
+        [Description("CF-e não identificado ou já cancelado.")]
+        CFeNaoIdentificadoOuEstaCancelada = 129,
+        [Description("O cancelamento de CF-e deve informar o número do caixa.")]
+        CFesDevemUtilizarNCXCancelamento = 130,
+        [Description("Código de envio não listado. {0}")]
+        CodigoDeEnviosConsultaNaoListado = 131,
+        [Description("Não foi possível inutilizar a nota. {0}")]
+        NotaInutilizada = 132,
+        [Description("Existem notas pendentes de autorização.")]
+        NotaPendenteAutorizacao = 133,
+        [Description("SAT não ativado. {0}")]
+        SatNaoAtivado = 134,
+        [Description("Não há emissor para o envio. {0}")]
+        SemEmissorParaEnviar = 135,
+        [Description("O CNPJ {0} não está cadastrado no Client.")]
+        CNPJemissorNaoCadastrado = 136,
+        [Description("Nota emitida em contingência. Consulte pela chave original.")]
+        ContingenciaPlusChaveOriginal = 137,
+        [Description("Usuário migrado para outra versão do Client.")]
+        USUARIOMIGRADOVERSAO = 138,
+        [Description("Erro na comunicação com a Nuvem. {0}")]
+        WEB = 139,
+        [Description("Entrada inválida.")]
+        EntradaInvalida = 140,
+        [Description("Dados de autenticação não definidos no banco de dados.")]
+        DataBase_Erro_DefinicaoDataBase = 141,
+        [Description("{0}")]
+        DataBase_Erro_SatNaoConfigurado = 142,
+        /// <summary>
+        /// Older codes that name their own status: 3000s give X, 4000s Y and 5000s Z, followed by the
+        /// last three digits (3001 is X001). Erros.RetornaCodErro reads them that way.
+        /// </summary>
+        [Description("Dados da requisição não informados.")]
+        X001 = 3001,
+        [Description("Xml não informado ou com formato inválido.")]
+        X002 = 3002,
+        [Description("Emissor {0} não está cadastrado no Client.")]
+        X003 = 3003,
+        [Description("Url de Comunicação não cadastrada no Client.")]
+        X011 = 3011,
+        [Description("Dados de autenticação não cadastrados no Client.")]
+        X012 = 3012,
+        [Description("Carregar novo Cnpj")]
+        X999 = 3999,
+        [Description("Usuário ou senha incorretos.")]
+        Y003 = 4003,
+        [Description("Falha ao obter configurações")]
+        Z022 = 5022,
+        /// <summary>
+        /// Other names callers use for codes above; each takes the code and the description of the
+        /// name it points at.
+        /// </summary>
+        Retorno5 = ErroComunicacaoMid,
+        Erro005 = ErroComunicacaoMid,
+        Rejection7 = ChavedaNFNaoInformada,
+        MSG_IntegradorNaoRetornouRequisicao = SemRetornoDoIntegrador,
+        Erro020 = ProcessoIncompleto,
+        UsuarioSenhaInvalido = UsuarioSenhaInvalidos,
+        DataBase_Erro_UsuarioSenhaInvalida = UsuarioSenhaInvalidos,
+        DataBase_Erro_EmitNaoCadastrado = EmissorNaoExiste,
+        SemUrlAutenticacao = UrlComunicacaoNaoExiste,
+        MSG_NaoHaConfiguracaoComunicacao = UrlComunicacaoNaoExiste,
+        DataBase_Erro_URL = UrlComunicacaoNaoExiste,
+        Erro039 = CancelamentoAgendado,
+        AgendamentoInut = InutilizacaoAgendada,
+        Sucesso = ConsultaSucesso,
+        Erro042 = ErroComunicacaoSat,
+        NotNFe42 = ErroComunicacaoSat,
+        NenhumRetornoSAT = ErroComunicacaoSat,
+        MensagemSAT = CaixaNaoInformado,
+        Defined = ProtocoloNaoInformado,
+        AguardeNotaEmProcessamento = NotaEmProcessamento,
+        Erro049 = TipoProdutoInvalido,
+        Erro061 = InformacaoInvalida,
+        XMLNaoGerado = XmlNaoGerado,
+        Emissor_Erro_Inativo = CodStatusEmissorInativo,
+        InativoAuto = CodStatusEmissorInativo,
+        InativacaoDesenvolvedor = CodStatusEmissorInativo,
+        Emissor_Erro_Produto_NaoEncontrado = ProdutoNaoVinculado,
+        Emissor_Erro_Produto_Inativo = ProdutoInativo,
+        TpAmbDiferenteEmissorWS = CodStatusAmbienteInvalido,
+        ERRO_SISTEMA_CONFIGURADO_AMBIENTE = CodStatusAmbienteInvalido,
+        InutilizacaoNf_Erro_AmbienteInvalido = CodStatusAmbienteInvalido,
+        USUARIOSENHAINVALIDO = Y003
     }
 }

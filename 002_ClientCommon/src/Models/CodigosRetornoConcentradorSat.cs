@@ -10,5 +10,7 @@ namespace Client.Common.Models
         ExcessoDeFila = 2,
         ErroNoSAT = 3,
         SimulandoFalha = 4,
+        ErroInesperado = 5,
+        Excesso = ExcessoDeFila
     }
 }

@@ -20,6 +20,19 @@ namespace Client.Common.Models
         SATID = 11,
         CSDEVICES = 12,
         DESABILITADO = 90,
-        HOMOLOGACAO = 99
+        HOMOLOGACAO = 99,
+        SAT_CARE = 13,
+        /// <summary>
+        /// Other spellings callers use: 99 is the emulator used in homologation, 90 means no device.
+        /// </summary>
+        NITEREI = NITERE,
+        SAT_ID = SATID,
+        Vazio = DESABILITADO,
+        Unknown = DESABILITADO,
+        EMULADOR = HOMOLOGACAO,
+        Emulador = HOMOLOGACAO,
+        SAT_Emulador = HOMOLOGACAO,
+        EMULADORESSSTCF_IDEAL_WS = HOMOLOGACAO,
+        ELGIN_OU_HOMOLOGACAO_MFE = HOMOLOGACAO
     }
 }

@@ -6,6 +6,8 @@ namespace Client.Common.Models
     public enum SefazActionSchema
     {
         Autorizacao = 0,
-        Cancelamento = 1
+        Cancelamento = 1,
+        Cfe = Autorizacao,
+        CancelarSchema = Cancelamento
     }
 }

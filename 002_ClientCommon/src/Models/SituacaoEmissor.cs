@@ -6,6 +6,7 @@ namespace Client.Common.Models
     public enum SituacaoEmissor
     {
         Ativo = 0,
-        Inativo = 1
+        Inativo = 1,
+        INATIVO = Inativo
     }
 }

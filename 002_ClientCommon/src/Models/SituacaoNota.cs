@@ -10,6 +10,7 @@ namespace Client.Common.Models
         Inutilizada = 3,
         Denegado = 4,
         Rejeitada = 5,
-        Pendente = 6
+        Pendente = 6,
+        cancelada = Cancelada
     }
 }

@@ -6,6 +6,8 @@ namespace Client.Common.Models
     public enum SituacaoServico
     {
         Online = 1,
-        Contingencia = 2
+        Contingencia = 2,
+        Cancelado = 3,
+        OFFLINE = Contingencia
     }
 }

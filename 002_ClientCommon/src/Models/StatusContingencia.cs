@@ -20,5 +20,34 @@ namespace Client.Common.Models
         Enviando_Inutilizacao = 22,
         Enviado_Inutilizacao = 23,
         Cancelado_Inutilizacao = 24,
+        /// <summary>
+        /// Other names callers use for the same stages. With several names on one value, ToString may
+        /// return any of them.
+        /// </summary>
+        PendenteAutorizar = Pendente,
+        VendaPendente = Pendente,
+        EnviandoAutorizar = Enviando,
+        Envio = Enviando,
+        Sat = Enviando,
+        AutorizadoSaida = Enviado,
+        VendaLiberadaRecebimento = Enviado,
+        Aut_Sefaz_Erro = XmlAutCancInvalido,
+        CancelamentoPendente = Pendente_Cancelamento,
+        Cancelar_Pendente = Pendente_Cancelamento,
+        CancelamentoEnviando = Enviando_Cancelamento,
+        Cancelar_Enviando = Enviando_Cancelamento,
+        Cancelando = Enviando_Cancelamento,
+        EnviandoCFeSatCanc = Enviando_Cancelamento,
+        CancelamentoEnviado = Enviado_Cancelamento,
+        CanceladoSaida = Enviado_Cancelamento,
+        CancelamentoLiberadoRecebimento = Enviado_Cancelamento,
+        CancelamentoCancelado = Cancelado_Cancelamento,
+        InutilizacaoPendente = Pendente_Inutilizacao,
+        ExclusaoPendente = Pendente_Inutilizacao,
+        InutilizacaoEnviando = Enviando_Inutilizacao,
+        Excluindo = Enviando_Inutilizacao,
+        InutilizacaoEnviada = Enviado_Inutilizacao,
+        InutilizarLiberadoRecebimento = Enviado_Inutilizacao,
+        InutilizacaoCancelada = Cancelado_Inutilizacao
     }
 }

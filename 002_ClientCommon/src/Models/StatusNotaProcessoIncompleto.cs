@@ -9,5 +9,11 @@ namespace Client.Common.Models
         Enviando = 2,
         Enviado = 3,
         Cancelado = 4,
+        Resolvido = 5,
+        Processando_Sefaz = 6,
+        AguardandoEnvio = Pendente,
+        Enviada = Enviado,
+        Cancelada = Cancelado,
+        Ok = Resolvido
     }
 }

@@ -8,6 +8,8 @@ namespace Client.Common.Models
         Pendente = 0,
         AguardandoSincronizacao = 1,
         Sincronizado = 2,
-        Erro = 3
+        Erro = 3,
+        Offline = 4,
+        Enviando = AguardandoSincronizacao
     }
 }

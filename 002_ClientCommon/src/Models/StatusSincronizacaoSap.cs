@@ -9,5 +9,11 @@ namespace Client.Common.Models
         AguardandoSincronizacao = 1,
         Sincronizado = 2,
         Erro = 3,
+        IgnorarEnvioSAP = 4,
+        NaoIniciado = Pendente,
+        Gravada = AguardandoSincronizacao,
+        Sucesso = Sincronizado,
+        Concluido = Sincronizado,
+        Falha = Erro
     }
 }

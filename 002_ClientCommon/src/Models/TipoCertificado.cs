@@ -7,6 +7,6 @@ namespace Client.Common.Models
     {
         ACSAT_SEFAZ = 1,
         ICP_BRASIL = 2,
-
+        AcSat = ACSAT_SEFAZ
     }
 }

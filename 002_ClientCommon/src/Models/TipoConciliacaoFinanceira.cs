@@ -7,5 +7,7 @@ namespace Client.Common.Models
     {
         Emissao = 1,
         Cancelamento = 2,
+        Geracao = Emissao,
+        Conciliacao = Emissao
     }
 }

@@ -8,5 +8,10 @@ namespace Client.Common.Models
         POST = 1,
         GET = 2,
         DELETE = 3,
+        PUT = 4,
+        Post = POST,
+        Get = GET,
+        Put = PUT,
+        Delete = DELETE
     }
 }

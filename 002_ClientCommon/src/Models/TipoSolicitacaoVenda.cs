@@ -6,6 +6,14 @@ namespace Client.Common.Models
     public enum TipoSolicitacaoVenda
     {
         Nfce = 0,
-        Cfe = 1
+        Cfe = 1,
+        NFCe = Nfce,
+        Nenhum = Nfce,
+        Offline = Nfce,
+        CFe = Cfe,
+        SAT = Cfe,
+        Sat = Cfe,
+        Mfe = Cfe,
+        Online = Cfe
     }
 }

@@ -11,5 +11,8 @@ namespace Client.Common.Models
         Producao = 1,
         [Display(Name = "Homologação")]
         Homologacao = 2,
+        Production = Producao,
+        Homolog = Homologacao,
+        Homologation = Homologacao
     }
 }

@@ -4,12 +4,12 @@ using Microsoft.EntityFrameworkCore.Metadata.Builders;
 
 namespace Client.VALNENEX.Context.ModelConfiguration
 {
-    public class CertificadoConfiguration : IEntityTypeConfiguration<Certificado>
+    public class CertificadoConfiguration : IEntityTypeConfiguration<Domains.Certificado>
     {
         /// <summary>
         /// Empty: Certificado keeps EF convention mapping with no extra rules.
         /// </summary>
-        public void Configure(EntityTypeBuilder<Certificado> builder)
+        public void Configure(EntityTypeBuilder<Domains.Certificado> builder)
         {
         }
     }

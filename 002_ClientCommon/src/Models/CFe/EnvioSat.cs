@@ -22,9 +22,54 @@ namespace Client.Common.Models.CFe
         public string Xml { get; set; }
         public string XmlCompactado { get; set; }
         public string xMotivo { get; set; }
+        public bool GetCentralContingencia()
+        {
+            return false;
+        }
         public string GetCodStatus()
         {
             return cStat;
+        }
+        public bool GetDesvioConsumoIndevido()
+        {
+            return false;
+        }
+        public string GetKeyNfe()
+        {
+            return null;
+        }
+        public string GetMensagemInteresseCodigo(string codigo)
+        {
+            return null;
+        }
+        public string GetMotivo()
+        {
+            return xMotivo;
+        }
+        public string GetUrlDanfe()
+        {
+            return null;
+        }
+        public string GetXml()
+        {
+            return Xml;
+        }
+        public string GetXmlEvento()
+        {
+            return null;
+        }
+        public void SetCentralContingencia(bool? centralContingencia)
+        {
+        }
+        public void SetCodStatus(string codStatus)
+        {
+            cStat = codStatus;
+        }
+        public void SetDevolveXml(bool? devolveXml)
+        {
+        }
+        public void SetKeyNfe(string keyNfe)
+        {
         }
         public byte[] GetDanfe()
         {

@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Linq;
+using System.Reflection;
 
 namespace MidaZa.Domain.Extensions
 {
@@ -19,5 +21,15 @@ namespace MidaZa.Domain.Extensions
             source == null || !source.Any();
 
         public static int ToIntValue(this Enum value) => Convert.ToInt32(value);
+
+        /// <summary>
+        /// The [Description] text of the value; where several names share the value, the first one
+        /// that has a description. Without one, the value's name.
+        /// </summary>
+        public static string GetDescription(this Enum value) =>
+            value.GetType().GetFields(BindingFlags.Public | BindingFlags.Static)
+                .Where(field => Equals(field.GetValue(null), value))
+                .Select(field => field.GetCustomAttribute<DescriptionAttribute>()?.Description)
+                .FirstOrDefault(description => description != null) ?? value.ToString();
     }
 }
