@@ -10,6 +10,8 @@ namespace Client.Common.External
     /// <summary>
     /// Reads tags and attributes straight from the XML text, so what they return is a piece of
     /// that text (it can be replaced in it) and a missing tag or text gives an empty string.
+    /// Plain statics, so that a using static imports them; UtilTransformadoresExtensions gives the
+    /// extension form.
     /// </summary>
     public static class UtilTransformadores
     {
@@ -17,7 +19,7 @@ namespace Client.Common.External
         /// Content of the first &lt;tag&gt;: its text when it holds only text, the whole element
         /// (tag and attributes included) when it holds other elements; empty for &lt;tag/&gt;.
         /// </summary>
-        public static string GetConteudoTag(this string xml, string tag) =>
+        public static string GetConteudoTag(string xml, string tag) =>
             GetConteudoTagToList(xml, tag).FirstOrDefault() ?? string.Empty;
 
         /// <summary>
@@ -57,7 +59,7 @@ namespace Client.Common.External
         /// <summary>
         /// Value of the attribute on the first element of the text.
         /// </summary>
-        public static string GetConteudoAtributo(this string xml, string atributo)
+        public static string GetConteudoAtributo(string xml, string atributo)
         {
             var primeiraTag = Elementos(xml).FirstOrDefault();
             return primeiraTag is null ? string.Empty : ValorAtributo(primeiraTag.Value, atributo);
@@ -66,7 +68,7 @@ namespace Client.Common.External
         /// <summary>
         /// Value of the attribute on the first element, at any depth, that has it.
         /// </summary>
-        public static string GetConteudoAtributoRecursivo(this string xml, string atributo) =>
+        public static string GetConteudoAtributoRecursivo(string xml, string atributo) =>
             Elementos(xml).Select(tag => ValorAtributo(tag.Value, atributo)).FirstOrDefault(valor => valor.Length > 0) ?? string.Empty;
 
         /// <summary>

@@ -6,7 +6,8 @@ using System.IO;
 namespace Client.Common.Util
 {
     /// <summary>
-    /// Processing times and file data written into the log messages and returns.
+    /// Processing times and file data written into the log messages and returns. Plain statics, so
+    /// that a using static imports them; InfrastructureUtilExtensions gives the extension form.
     /// </summary>
     public static class InfrastructureUtil
     {
@@ -22,7 +23,7 @@ namespace Client.Common.Util
         /// Prefix of a log message or reply with the total time and, when given, the cloud
         /// authentication and authorization times: "Tempo: 1,2s (Autenticação: 0,3s Autorização: 0,8s) - ".
         /// </summary>
-        public static string TempoRetornoProcessamento(this DateTime inicio, string tAutenticacao = null, string tAutorizacao = null)
+        public static string TempoRetornoProcessamento(DateTime inicio, string tAutenticacao = null, string tAutorizacao = null)
         {
             var detalhe = string.Empty;
             if (!string.IsNullOrWhiteSpace(tAutenticacao))
