@@ -104,6 +104,12 @@ namespace Client.VALNENEX
         [Column("Indica_Zalvirel", Order = 36)]
         public byte Indica_Zalvirel { get; set; }
 
+        /// <summary>
+        /// The name the NFC-e authorization reads Indica_Zalvirel by.
+        /// </summary>
+        [NotMapped]
+        public byte Indica_Boticario => Indica_Zalvirel;
+
         [Column("Iniciar_Contingencia", Order = 37)]
         public byte Iniciar_Contingencia { get; set; }
 
