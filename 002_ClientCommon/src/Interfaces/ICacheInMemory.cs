@@ -15,7 +15,7 @@ namespace Client.Common.Interfaces
         /// <summary>
         /// The tuple's bool reports a hit, and the other items are meaningful only when it is true.
         /// </summary>
-        Task<(bool result, byte[] certificado, string senha, string solucao)> CheckCertificadoAsync(string cnpj, string certificadoKey);
+        Task<(bool Exists, byte[]? ArrayBytesCertificado, string? Password, string? NumeroSerie)> CheckCertificadoAsync(string cnpj, string certificadoKey);
         bool ChecksIfIssuerExistsInCache(string emissorKey);
         /// <summary>
         /// prazoSegundos is the lifetime in seconds.
@@ -33,8 +33,8 @@ namespace Client.Common.Interfaces
         void SetCache<T>(string key, T value, int? expirationTimeSeconds);
         void SetCache<T>(string key, T value);
         /// <summary>
-        /// Returns whether the cache is missing, with a related message.
+        /// Returns whether the issuer is in the cache, with its cache key.
         /// </summary>
-        Task<(bool, string)> ThereIsNoCacheAsync(bool verifyExists, string cnpj, string uf);
+        Task<(bool ExistInCache, string EmissorKey)> ThereIsNoCacheAsync(bool verifyExists, string cnpj, string uf);
     }
 }

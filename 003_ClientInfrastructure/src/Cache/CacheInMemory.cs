@@ -1,5 +1,4 @@
 using Client.VALNENEX.Domains;
-using Client.VALNENEX.Interface;
 using Client.Common.Interfaces;
 using Client.Common.Models;
 using Client.Common.Models.Certificado;

@@ -34,6 +34,14 @@ namespace Client.Infrastructure.Interfaces
             Task<Lote> SalvarAsync(Lote lote);
         }
 
+        public interface ICacheDatabaseRepository : IRepository<VALNENEX.Domains.CacheDatabase>
+        {
+        }
+
+        public interface IExcessoRepository : IRepository<VALNENEX.Excesso>
+        {
+        }
+
         /// <summary>
         /// Repositório de modelos SAT
         /// </summary>
@@ -473,6 +481,16 @@ namespace Client.Infrastructure.Interfaces
             Task<RetornoPadrao> GuardaNFCeIntegradorAsync(DateTime dtInicio, List<RetornoAutorizacoes> notasParaGuarda, bool bIntegracaoPDV = false);
 
             RetornoIntegrador Inutilizar(InutilizaNFCeIntegrador inutilizaNFCeIntegrador);
+        }
+
+        /// <summary>
+        /// The operations Contexto forwards; ConsultaAsync is reached by casting to IConsulta.
+        /// </summary>
+        public interface IOperacoes : ICancela, IInutiliza, IManifesta, IManifestaXml, IRecebeNF
+        {
+            Task<RetornoPadrao> GetUltimaNotaAsync(string CNPJ, string serie);
+
+            Task<RetornoPadrao> GetValidadeCertificadoAsync(DadosConsulta dadosConsulta);
         }
 
         /// <summary>

@@ -13,7 +13,7 @@ namespace Client.Infrastructure.Services
     /// Implements every operation interface by forwarding to IOperacoes, so callers can depend on a
     /// narrow interface while one implementation serves them all.
     /// </summary>
-    public class Contexto : IAutoriza, IConsulta, IInutiliza, ICancela, IAutorizaContingencia, ICartaCorrecao, IManifesta, IManifestaXml, IRecebeNF
+    public class Contexto : IConsulta, IInutiliza, ICancela, IManifesta, IManifestaXml, IRecebeNF
     {
         private readonly IOperacoes operacoes;
 

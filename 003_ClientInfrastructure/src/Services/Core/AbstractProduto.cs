@@ -1,5 +1,4 @@
 using Client.VALNENEX;
-using Client.VALNENEX.Interface;
 using Client.VALNENEX.Model;
 using Client.Common;
 using Client.Common.Exceptions;
