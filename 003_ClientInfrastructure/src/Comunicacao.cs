@@ -481,7 +481,7 @@ namespace Client.Infrastructure
             return Proxy;
         }
 
-        public async Task<string> ExecutaHttpAsync(TipoHttp t, string api, string conteudo, string contentType, int timeOut, bool getHeaders = false, string publicKey = null)
+        public async Task<string> ExecutaHttpAsync(TipoHttp t, string api, string conteudo, string contentType = ConstsCommon.ContentTypeJsonUtf8, int timeOut = 0, bool getHeaders = false, string publicKey = null)
         {
             return await ExecuteHttpRequestAsync(t, api, conteudo, contentType, timeOut, getHeaders, publicKey);
         }

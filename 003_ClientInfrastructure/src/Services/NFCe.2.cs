@@ -86,7 +86,7 @@ namespace Client.Infrastructure.Services
                     string uri;
                     try {
                         uri = JsonSerializerHelper.Serialize(dadosConsulta);
-                        string restext = await comunicacao.ExecutaHttpAsync(TipoHttp.Post, "api/NFCWebApi/ConsultaCFe", uri, "application/json; charset=utf-8", 0, validaVersaoHomologacao: false);
+                        string restext = await comunicacao.ExecutaHttpAsync(TipoHttp.Post, "api/NFCWebApi/ConsultaCFe", uri, "application/json; charset=utf-8", 0);
                         retorno = JsonSerializerHelper.Deserialize<RetornoPadrao>(restext);
                         if(retorno.cStat == "06000" || retorno.cStat == "07000")
                             bPassouSat = true;
@@ -209,7 +209,7 @@ namespace Client.Infrastructure.Services
                             
                             return (RetornoPadrao: retorno, sURLConsultaEspecifica);
                         }
-                        else if (RetornaContingencia_Cancelamento_Nao_EnviadoAsync(dadosConsulta.Cnpj, dadosConsulta.Serie.ToString(), dadosConsulta.NNF.ToString()) != null)
+                        else if (await RetornaContingencia_Cancelamento_Nao_EnviadoAsync(dadosConsulta.Cnpj, dadosConsulta.Serie.ToString(), dadosConsulta.NNF.ToString()) != null)
                         {
                             await _utilRetorno.Complementa_Informacoes_RetornoAsync(retorno, config, emissor);
                             _logger.LogAsInformation(InfrastructureUtil.TempoRetornoProcessamento(dtInicio_Autorizacao)+
@@ -217,7 +217,7 @@ namespace Client.Infrastructure.Services
                             
                             return (RetornoPadrao: retorno, sURLConsultaEspecifica);
                         }
-                        else if (RetornaContingencia_Inutilizacao_Nao_EnviadaAsync(dadosConsulta.Cnpj, dadosConsulta.Serie.ToString(), dadosConsulta.NNF.ToString()) != null)
+                        else if (await RetornaContingencia_Inutilizacao_Nao_EnviadaAsync(dadosConsulta.Cnpj, dadosConsulta.Serie.ToString(), dadosConsulta.NNF.ToString()) != null)
                         {
                             await _utilRetorno.Complementa_Informacoes_RetornoAsync(retorno, config, emissor);
                             _logger.LogAsInformation(InfrastructureUtil.TempoRetornoProcessamento(dtInicio_Autorizacao)+

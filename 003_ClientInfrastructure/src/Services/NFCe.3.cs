@@ -26,6 +26,9 @@ namespace Client.Infrastructure.Services
     public partial class NFCe(IUnitOfWork unitOfWork, string? ipAdress, ILoggerAdapter loggerDelegate, 
         IHttpClientEvo? httpClient = null, IDanfeFactory? danfeFactory = null) : AbstractProduto(unitOfWork: unitOfWork, loggerDelegate: loggerDelegate, utilCommon: new UtilCommon(unitOfWork: unitOfWork, loggerDelegate: loggerDelegate, danfeFactory: danfeFactory), httpClient: httpClient), IOperacoes, IConsulta, ICancela, IInutiliza, IRecebeNF, IManifesta, IManifestaXml
     {
+        private readonly IHttpClientEvo _httpClientEvo = httpClient;
+        private string _ipAdress = ipAdress;
+
         /// <summary>
         /// Exposes the base secondary query on the NFCe product so callers holding this type can
         /// reach it; the log flag is passed through unchanged and defaults to not logging.

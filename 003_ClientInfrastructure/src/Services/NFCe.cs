@@ -38,9 +38,6 @@ namespace Client.Infrastructure.Services
         
         public const string sCodigos_Contingencia = "#MC005#MC009#MC034#M0003#M0004#M0005#M0007#M0014#M0016#M0019#M0020#M0022#M0032#M0034#M0036#M0037#M0038#M0045#M9999#108#109#202#213#280#281#282#283#284#285#286#290#291#292#293#294#295#296#297#298#299#999#";
 
-        private readonly IHttpClientEvo _httpClientEvo;
-
-        private string _ipAdress;
         private NFCeIntegrador _NFCeIntegrador;
         private Configuracoes config;
         private DataAutorizacaoBll dadosAutorizacao;

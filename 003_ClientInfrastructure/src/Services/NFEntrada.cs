@@ -23,7 +23,7 @@ namespace Client.Infrastructure.Services
     /// resolves communication data, POSTs JSON to the remote fiscal API and logs the total and
     /// per-phase timings.
     /// </summary>
-    public class NFEntrada : AbstractProduto, IOperacoes, ICancela, IConsulta, IInutiliza, IManifesta, IManifestaXml, IRecebeNF
+    public class NFEntrada : AbstractProduto, IManifesta, IManifestaXml, IRecebeNF
     {
         private string enderecoManifestaNFeEntrada = "";
 

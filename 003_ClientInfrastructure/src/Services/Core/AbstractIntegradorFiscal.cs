@@ -26,11 +26,11 @@ namespace Client.Infrastructure.Services.Core;
 /// </summary>
 public abstract class AbstractIntegradorFiscal : AbstractProduto
 {
-    protected AbstractIntegradorFiscal(Configuracoes configuracoes, IUnitOfWork unitOfWork, ILoggerAdapter logger) : base(unitOfWork, logger)
+    protected AbstractIntegradorFiscal(Configuracoes configuracoes, IUnitOfWork unitOfWork, ILoggerAdapter loggerDelegate) : base(unitOfWork, loggerDelegate)
     {
         Configuracoes = configuracoes;
         NomeArquivoLog = GeraNomeArquivoLog();
-        _logger = logger;
+        _logger = loggerDelegate;
 
         // Runs after Configuracoes is assigned, so a missing input or output folder makes
         // construction throw instead of failing later on a file call.

@@ -16,6 +16,7 @@ using MidaZa.Domain.Models.Config;
 using MidaZa.Domain.Models.RequestPayload;
 using MidaZa.Domain.Models.RequestPayload.Autorizacao;
 using MidaZa.Domain.Models.RequestPayload.Cancelamento;
+using MidaZa.Domain.Models.RequestPayload.Consulta;
 using MidaZa.Domain.Models.RequestPayload.Inutilizacao;
 using System;
 using System.Reflection;
@@ -47,6 +48,18 @@ public class AbstractProduto
         CodigosRejeicaoIntegracaoSap = "#MC005#MC009#M0003#M0004#M0005#M0007#M0016#M0020#M0036#M0037#M0038#M9999#108#109#202#213#280#281#282#283#284#285#286#290#291#292#293#294#295#296#297#298#299#999#";
     }
 
+
+    /// <summary>
+    /// The form the products build: their own UtilCommon (with the DANFE factory they were given)
+    /// and the HTTP client for the cloud.
+    /// </summary>
+    public AbstractProduto(IUnitOfWork unitOfWork, ILoggerAdapter loggerDelegate, UtilCommon utilCommon, IHttpClientEvo httpClient) : this(unitOfWork, loggerDelegate)
+    {
+        _utilRetorno = utilCommon;
+        _httpClient = httpClient;
+    }
+
+    protected readonly IHttpClientEvo _httpClient;
 
     protected const string erroValidacao = "Erro na Validação";
 
@@ -540,6 +553,33 @@ public class AbstractProduto
             
             throw new RetornoPadraoException(retorno);
         }
+    }
+
+    /// <summary>
+    /// Asks the cloud for the note without the local checks of the product; the string is the URL
+    /// that answered.
+    /// </summary>
+    protected async Task<(RetornoPadrao?, string)> ConsultaNFSecundaria(DadosConsulta dadosConsulta, bool bGravarLog = false)
+    {
+        var dtInicio = DateTime.Now;
+        comunicacao = new Comunicacao(_unitOfWork, _dadosAutorizacao, _logger);
+        (retorno, _dadosAutorizacao) = await comunicacao.RetornaDadosComunicacao(_dadosAutorizacao);
+        if (retorno is not null)
+            return (retorno, null);
+
+        try
+        {
+            retorno = JsonSerializerHelper.Deserialize<RetornoPadrao>(await comunicacao.ExecutaHttpAsync(TipoHttp.POST, "api/NFCWebApi/ConsultaNFCeNumero", JsonSerializerHelper.Serialize(dadosConsulta)));
+        }
+        catch (Exception ex)
+        {
+            retorno = msgErros.RetornaErro(CodigosErro.ErroRetorno, ex.Message);
+        }
+
+        if (bGravarLog)
+            _logger.LogAsInformation(InfrastructureUtil.TempoRetornoProcessamento(dtInicio, comunicacao.Tempo_Autenticacao, comunicacao.Tempo_Autorizacao), retorno, false, nameof(ConsultaNFSecundaria));
+
+        return (retorno, _dadosAutorizacao.UrlAutorizacao);
     }
 
     public async Task<(RetornoPadrao, DataAutorizacaoBll)> ValidateRequestData(object objeto, DataAutorizacaoBll dadosAutorizacao, string cnpjAux = null)
