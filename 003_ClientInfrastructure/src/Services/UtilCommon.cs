@@ -137,12 +137,12 @@ namespace Client.Infrastructure.Services
         };
 
         /// <summary>
-        /// Loads the CF-e the SAT returned into xmlDocument and returns the issuer CNPJ of the
+        /// Loads the CF-e the SAT returned (as the SAT reply parse leaves it, decoded) into xmlDocument and returns the issuer CNPJ of the
         /// XML when it or the key differs from the request; an empty string means it matches.
         /// </summary>
         public static string CheckXmlIsValid(XmlDocument xmlDocument, string arquivoCFeBase64, string cnpjCpf, string chaveConsulta)
         {
-            var xml = arquivoCFeBase64.ToBase64Decode();
+            var xml = arquivoCFeBase64;
             xmlDocument.LoadXml(xml);
 
             var cnpjXml = UtilTransformadores.GetConteudoTag(UtilTransformadores.GetConteudoTag(xml, "emit"), "CNPJ");
