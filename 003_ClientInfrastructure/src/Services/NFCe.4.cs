@@ -125,37 +125,12 @@ namespace Client.Infrastructure.Services
 
         public async Task<RetornoPadrao> GetUltimaNotaAsync(string CNPJ, string serie)
         {
-            return await ConsultaCloudAsync(new { CNPJ }, TipoHttp.Get, ConstsApi.ApiGetUltimaNota, $"?cnpj={CNPJ}&serie={serie}");
+            return await EnviaCloudAsync<RetornoPadrao>(new { CNPJ }, ConstsApi.ApiGetUltimaNota, CNPJ, TipoHttp.Get, $"?cnpj={CNPJ}&serie={serie}");
         }
 
         public async Task<RetornoPadrao> GetValidadeCertificadoAsync(DadosConsulta dadosConsulta)
         {
-            return await ConsultaCloudAsync(dadosConsulta, TipoHttp.POST, "api/NFCWebApi/GetValidadeCertificado", JsonSerializerHelper.Serialize(dadosConsulta));
-        }
-
-        private async Task<RetornoPadrao> ConsultaCloudAsync(object dados, TipoHttp tipoHttp, string api, string conteudo)
-        {
-            var dtInicio = DateTime.Now;
-            (retorno, _) = await ValidateDataBeforeSendingAsync(dados, new DataAutorizacaoBll());
-            if (retorno is not null)
-                return retorno;
-
-            comunicacao = new Comunicacao(_unitOfWork, _dadosAutorizacao, _logger);
-            (retorno, _dadosAutorizacao) = await comunicacao.RetornaDadosComunicacao(_dadosAutorizacao);
-            if (retorno is not null)
-                return retorno;
-
-            try
-            {
-                retorno = JsonSerializerHelper.Deserialize<RetornoPadrao>(await comunicacao.ExecutaHttpAsync(tipoHttp, api, conteudo));
-            }
-            catch (Exception ex)
-            {
-                retorno = msgErros.RetornaErro(CodigosErro.WEB, ex.Message);
-            }
-
-            _logger.LogAsInformation(InfrastructureUtil.TempoRetornoProcessamento(dtInicio, comunicacao.Tempo_Autenticacao, comunicacao.Tempo_Autorizacao), retorno, false, api);
-            return retorno;
+            return await EnviaCloudAsync<RetornoPadrao>(dadosConsulta, "api/NFCWebApi/GetValidadeCertificado");
         }
 
         // NFC-e has no recipient manifestation of its own: these go the NF-e inbound way.
@@ -257,30 +232,7 @@ namespace Client.Infrastructure.Services
             return retorno;
         }
 
-        /// <summary>
-        /// The stored notes of the CNPJ (and series and number when given) changed since the
-        /// query's emission date, newest first.
-        /// </summary>
-        public async Task<IEnumerable<NotaDetalheRetorno>> GetByStatusAlteracaoAsync(DadosConsulta dadosConsulta)
-        {
-            var query = _unitOfWork.RetornoAutorizacoesRepository.GetRetornoAutorizacoes().Where(f => f.cnpj == dadosConsulta.Cnpj && f.id_produto == idProdutoC);
-            if (dadosConsulta.Serie != 0)
-                query = query.Where(f => f.serie == dadosConsulta.Serie);
-            if (dadosConsulta.NNF != 0)
-                query = query.Where(f => f.numeroNota == dadosConsulta.NNF);
-
-            var notas = await query.OrderByDescending(f => f.data_alteracao).Take(500).ToListAsync();
-            return notas.Select(f => new NotaDetalheRetorno
-            {
-                IdNota = f.id_nota,
-                Nota = f.numeroNota,
-                Serie = f.serie.ToString(),
-                DataNota = f.data_solicitacao,
-                Motivo = f.retorno,
-                StatusMID = f.CodStatus,
-                TipoProduto = f.id_produto
-            });
-        }
+        public async Task<IEnumerable<NotaDetalheRetorno>> GetByStatusAlteracaoAsync(DadosConsulta dadosConsulta) => await ListaNotasAlteradasAsync(dadosConsulta, TipoProduto.NFCe);
 
         /// <summary>
         /// The replacement note (series and number) recorded for an incomplete process of the note.
@@ -323,37 +275,6 @@ namespace Client.Infrastructure.Services
             config ??= await _unitOfWork.ConfiguracaoRepository.GetConfiguracoesInDataBaseAndUpdateCacheAsync();
             _NFCeIntegrador ??= new NFCeIntegrador(_unitOfWork, config, _ipAdress, _logger);
             return await _NFCeIntegrador.GuardaNFCeIntegradorAsync(DateTime.Now, [nota], true);
-        }
-
-        /// <summary>
-        /// Records the e-Conf event as pending and sends it; when the cloud cannot be reached the
-        /// row stays pending for ProcessarConciliacaoFinanceiraWorker.
-        /// </summary>
-        public async Task<RetornoPadrao> GeraEventoConciliacaoFinanceiraAsync(DadosConciliacaoFinanceira dadosConciliacao, TipoConciliacaoFinanceira tipoConciliacao)
-        {
-            (retorno, _) = await ValidateDataBeforeSendingAsync(dadosConciliacao, new DataAutorizacaoBll());
-            if (retorno is not null)
-                return retorno;
-
-            var cnpj = UtilCommon.GetCNPJByChave(dadosConciliacao.ChNFe);
-            var pendente = await _unitOfWork.ConciliacaoPendenteRepository.GetConciliacaoPendenteByProtocoloECnpjAsync(dadosConciliacao.Protocolo, cnpj)
-                ?? new ConciliacaoPendente { Cnpj = cnpj, Protocolo = dadosConciliacao.Protocolo };
-            pendente.DadosConciliacaoFinanceira = JsonSerializerHelper.Serialize(dadosConciliacao);
-            pendente.TipoConciliacao = (int)tipoConciliacao;
-            pendente.LxStatus = (int)ConciliacaoPendenteStatus.Pendente;
-            pendente.Data = DateTime.Now;
-            pendente.DataLimite = DateTime.Now.AddDays(1);
-            await _unitOfWork.ConciliacaoPendenteRepository.SalvarAsync(pendente);
-
-            try
-            {
-                return await _utilRetorno.AutorizaECONFAsync(dadosConciliacao, tipoConciliacao, _dadosAutorizacao.UrlAutorizacao, _dadosAutorizacao);
-            }
-            catch (Exception ex)
-            {
-                _logger.LogAsError(ex, ex.Message);
-                return msgErros.RetornaErro(CodigosErro.WEB, ex.Message);
-            }
         }
 
         private string IP_Origem(string nome) => $"IP Origem: {_ipAdress} {nome}";

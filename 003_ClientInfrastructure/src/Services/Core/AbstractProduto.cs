@@ -3,6 +3,10 @@ using Client.VALNENEX.Model;
 using Client.Common;
 using Client.Common.Exceptions;
 using Client.Common.External;
+using Client.Common.External.Model;
+using Client.Common.Models.DTO;
+using Client.VALNENEX.Domains;
+using Microsoft.EntityFrameworkCore;
 using Client.Common.Helpers;
 using Client.Common.Interfaces;
 using Client.Common.Models;
@@ -580,6 +584,100 @@ public class AbstractProduto
             _logger.LogAsInformation(InfrastructureUtil.TempoRetornoProcessamento(dtInicio, comunicacao.Tempo_Autenticacao, comunicacao.Tempo_Autorizacao), retorno, false, nameof(ConsultaNFSecundaria));
 
         return (retorno, _dadosAutorizacao.UrlAutorizacao);
+    }
+
+    /// <summary>
+    /// Validates the request's issuer, sends it to the cloud path and returns the answer. For a
+    /// RetornoPadrao answer the failures come back as results; for any other a validation failure
+    /// throws RetornoPadraoException and a sending failure its own exception.
+    /// </summary>
+    protected async Task<T> EnviaCloudAsync<T>(object dados, string api, string cnpj = null, TipoHttp tipoHttp = TipoHttp.POST, string conteudo = null) where T : class
+    {
+        var dtInicio = DateTime.Now;
+        _logger.LogAsInformation(api, dados, false, nameof(EnviaCloudAsync));
+
+        (retorno, _) = await ValidateDataBeforeSendingAsync(dados, new DataAutorizacaoBll(), cnpj);
+        if (retorno is null)
+        {
+            comunicacao = new Comunicacao(_unitOfWork, _dadosAutorizacao, _logger);
+            (retorno, _dadosAutorizacao) = await comunicacao.RetornaDadosComunicacao(_dadosAutorizacao);
+        }
+
+        if (retorno is not null)
+        {
+            _logger.LogAsInformation(InfrastructureUtil.TempoRetornoProcessamento(dtInicio) + erroValidacao, retorno, false, api);
+            return retorno as T ?? throw new RetornoPadraoException(retorno);
+        }
+
+        T resposta;
+        try
+        {
+            resposta = JsonSerializerHelper.Deserialize<T>(await comunicacao.ExecutaHttpAsync(tipoHttp, api, conteudo ?? JsonSerializerHelper.Serialize(dados)));
+        }
+        catch (Exception ex) when (typeof(T) == typeof(RetornoPadrao))
+        {
+            _logger.LogAsError(ex, "Erro inesperado", api);
+            resposta = msgErros.RetornaErro(CodigosErro.WEB, ex.Message) as T;
+        }
+
+        _logger.LogAsInformation(InfrastructureUtil.TempoRetornoProcessamento(dtInicio, comunicacao.Tempo_Autenticacao, comunicacao.Tempo_Autorizacao), resposta, false, api);
+        return resposta;
+    }
+
+    /// <summary>
+    /// The stored notes of the product for the CNPJ (and series and number when given), newest
+    /// change first.
+    /// </summary>
+    protected async Task<IEnumerable<NotaDetalheRetorno>> ListaNotasAlteradasAsync(DadosConsulta dadosConsulta, TipoProduto produto)
+    {
+        var query = _unitOfWork.RetornoAutorizacoesRepository.GetRetornoAutorizacoes().Where(f => f.cnpj == dadosConsulta.Cnpj && f.id_produto == (int)produto);
+        if (dadosConsulta.Serie != 0)
+            query = query.Where(f => f.serie == dadosConsulta.Serie);
+        if (dadosConsulta.NNF != 0)
+            query = query.Where(f => f.numeroNota == dadosConsulta.NNF);
+
+        var notas = await query.OrderByDescending(f => f.data_alteracao).Take(500).ToListAsync();
+        return notas.Select(f => new NotaDetalheRetorno
+        {
+            IdNota = f.id_nota,
+            Nota = f.numeroNota,
+            Serie = f.serie.ToString(),
+            DataNota = f.data_solicitacao,
+            Motivo = f.retorno,
+            StatusMID = f.CodStatus,
+            TipoProduto = f.id_produto
+        });
+    }
+
+    /// <summary>
+    /// Records the e-Conf (financial reconciliation) event as pending and sends it; when the cloud
+    /// cannot be reached the row stays pending for ProcessarConciliacaoFinanceiraWorker.
+    /// </summary>
+    public async Task<RetornoPadrao> GeraEventoConciliacaoFinanceiraAsync(DadosConciliacaoFinanceira dadosConciliacao, TipoConciliacaoFinanceira tipoConciliacao)
+    {
+        (retorno, _) = await ValidateDataBeforeSendingAsync(dadosConciliacao, new DataAutorizacaoBll());
+        if (retorno is not null)
+            return retorno;
+
+        var cnpj = UtilCommon.GetCNPJByChave(dadosConciliacao.ChNFe);
+        var pendente = await _unitOfWork.ConciliacaoPendenteRepository.GetConciliacaoPendenteByProtocoloECnpjAsync(dadosConciliacao.Protocolo, cnpj)
+            ?? new ConciliacaoPendente { Cnpj = cnpj, Protocolo = dadosConciliacao.Protocolo };
+        pendente.DadosConciliacaoFinanceira = JsonSerializerHelper.Serialize(dadosConciliacao);
+        pendente.TipoConciliacao = (int)tipoConciliacao;
+        pendente.LxStatus = (int)ConciliacaoPendenteStatus.Pendente;
+        pendente.Data = DateTime.Now;
+        pendente.DataLimite = DateTime.Now.AddDays(1);
+        await _unitOfWork.ConciliacaoPendenteRepository.SalvarAsync(pendente);
+
+        try
+        {
+            return await _utilRetorno.AutorizaECONFAsync(dadosConciliacao, tipoConciliacao, _dadosAutorizacao.UrlAutorizacao, _dadosAutorizacao);
+        }
+        catch (Exception ex)
+        {
+            _logger.LogAsError(ex, ex.Message);
+            return msgErros.RetornaErro(CodigosErro.WEB, ex.Message);
+        }
     }
 
     public async Task<(RetornoPadrao, DataAutorizacaoBll)> ValidateRequestData(object objeto, DataAutorizacaoBll dadosAutorizacao, string cnpjAux = null)
