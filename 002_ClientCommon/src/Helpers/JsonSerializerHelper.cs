@@ -18,7 +18,7 @@ namespace Client.Common.Helpers
             PropertyNameCaseInsensitive = true
         };
 
-        public static T Deserialize<T>(string json)
+        public static T Deserialize<T>(this string json)
         {
             return JsonSerializer.Deserialize<T>(json, Options);
         }

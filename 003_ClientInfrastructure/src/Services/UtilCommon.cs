@@ -137,13 +137,12 @@ namespace Client.Infrastructure.Services
         };
 
         /// <summary>
-        /// Loads the CF-e the SAT returned (as the SAT reply parse leaves it, decoded) into xmlDocument and returns the issuer CNPJ of the
-        /// XML when it or the key differs from the request; an empty string means it matches.
+        /// Checks the CF-e the SAT returned (as the SAT reply parse leaves it, decoded; the caller holds it parsed in xmlDocument) and returns
+        /// the issuer CNPJ of the XML when it or the key differs from the request; an empty string means it matches.
         /// </summary>
-        public static string CheckXmlIsValid(XmlDocument xmlDocument, string arquivoCFeBase64, string cnpjCpf, string chaveConsulta)
+        public static string CheckXmlIsValid(System.Xml.Linq.XDocument xmlDocument, string arquivoCFeBase64, string cnpjCpf, string chaveConsulta)
         {
             var xml = arquivoCFeBase64;
-            xmlDocument.LoadXml(xml);
 
             var cnpjXml = UtilTransformadores.GetConteudoTag(UtilTransformadores.GetConteudoTag(xml, "emit"), "CNPJ");
             var chaveXml = UtilTransformadores.GetConteudoAtributo(UtilTransformadores.GetConteudoTag(xml, "infCFe"), "Id");

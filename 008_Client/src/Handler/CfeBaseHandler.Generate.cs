@@ -1,6 +1,5 @@
 using System.Xml.Linq;
 using Client.VALNENEX;
-using Client.VALNENEX.Interface;
 using Client.Common.Exceptions;
 using Client.Common.External;
 using Client.Common.Models;

@@ -12,8 +12,8 @@ using MidaZa.Domain.Helpers;
 using MidaZa.Domain.Models.Config;
 using Microsoft.EntityFrameworkCore;
 using System.Linq.Expressions;
-using Client.VALNENEX.Interface;
 using Client.Common.External;
+using Client.Extensions;
 
 namespace Client.Handler;
 

@@ -2,7 +2,6 @@ using System.Diagnostics;
 using System.Linq.Expressions;
 using System.Xml.Linq;
 using Client.VALNENEX;
-using Client.VALNENEX.Interface;
 using Client.Common.Exceptions;
 using Client.Common.External;
 using Client.Common.External.Model;
@@ -421,7 +420,7 @@ public abstract partial class CfeBaseHandler<TPayload>(
     /// <returns></returns>
     protected static RetornoPadraoClient RetornaMensagemComunicacaoPadrao(string mensagem)
     {
-        return GenerateRetornoPadraoHelper.DefaultResponse(CodigosErro.NenhumRetornoSAT, mensagem: mensagem);
+        return GenerateRetornoPadraoHelper.DefaultResponse(CodigosErro.NenhumRetornoSAT, descricao: mensagem);
     }
 
     #endregion Virtual Methods

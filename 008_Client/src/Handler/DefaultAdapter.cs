@@ -6,7 +6,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using Client.VALNENEX;
 using Client.VALNENEX.Domains;
-using Client.VALNENEX.Interface;
 using Client.VALNENEX.Model;
 using Client.Common.External.Model;
 using Client.Common.Helpers;
@@ -656,7 +655,7 @@ public class DefaultAdapter : IAdapter
 
         try
         {
-            IList<StatusSefaz> codigosInternos = await _statusSefazMidHandler.ListaCodigosAsync();
+            IList<Client.Common.External.Model.StatusSefaz> codigosInternos = await _statusSefazMidHandler.ListaCodigosAsync();
             await _statusSefazMidHandler.DownloadStatusSefazAsync(codigosInternos);
             return true;
         }

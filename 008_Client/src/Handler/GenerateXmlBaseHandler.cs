@@ -55,7 +55,7 @@ public abstract class GenerateXmlBaseHandler<TPayload>(ICache cache) : IGenerate
         return await _cache.GetAsAsync<DataEmissor>(CacheKeyNameBuilder.GenerateDataEmissorKey(cnpj));
     }
 
-    public async Task<(RetornoPadraoClient returnValidateSchema, XDocument xml, TimeSpan xmlGenerationTime)>
+    public async Task<(RetornoPadraoClient retornoPadraoClient, XDocument envXml, TimeSpan tempoValidacaoSchema)>
     GenerateAndValidateXmlSchemaAsync(TPayload payload,
         ValidateSchemaParameters validateSchemaParameters)
     {

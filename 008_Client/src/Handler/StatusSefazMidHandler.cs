@@ -1,6 +1,5 @@
 using System.Linq.Expressions;
 using Client.Common.External.Model;
-using Client.VALNENEX.Interface;
 using Client.VALNENEX.Model;
 using Client.Common.Interfaces;
 using Client.Common.Util;

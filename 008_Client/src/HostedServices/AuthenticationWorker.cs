@@ -35,7 +35,7 @@ namespace Client.HostedServices
                 return;
             }
 
-            _logger.LogAsInformation(message: "Authentication InMemory not found", method: nameof(CheckAutenticationAsync));
+            _logger.LogAsInformation(message: "Authentication InMemory not found", memberName: nameof(CheckAutenticationAsync));
 
             var utilCommon = new UtilCommon(_unitOfWork, _loggerAdapter, _httpClientEvo);
             // The flag is set before the request, so it is already in place even if the

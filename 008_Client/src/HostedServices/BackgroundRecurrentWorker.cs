@@ -8,6 +8,7 @@ using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Hosting;
 using Microsoft.Extensions.Logging;
 using System;
+using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Threading.Tasks;
 
@@ -85,7 +86,7 @@ namespace Client.HostedServices
 
             if (!processamentoDoCicloFinalizar)
             {
-                _logger.LogAsInformation(message: $"Autorização em andamento {UtilCommon.DtInicioAutorizacao} último Processamento {dtUltimoProcessamento}", method: nameof(AvailableToRun));
+                _logger.LogAsInformation(message: $"Autorização em andamento {UtilCommon.DtInicioAutorizacao} último Processamento {dtUltimoProcessamento}", memberName: nameof(AvailableToRun));
             }
 
             return !processamentoDoCicloFinalizar;
@@ -157,11 +158,20 @@ namespace Client.HostedServices
         public void WaitCustomPeriod(double milliseconds)
         {
             var duration = TimeSpan.FromMilliseconds(milliseconds);
-            _logger.LogAsDebug(message: $"Período customizado alterado para: {duration}", method: nameof(WaitCustomPeriod));
+            _logger.LogAsDebug(message: $"Período customizado alterado para: {duration}", memberName: nameof(WaitCustomPeriod));
             // This blocks the calling thread synchronously for the whole duration rather than
             // awaiting.
             duration.Wait();
         }
+
+        protected void LogAsInformation(string message, [CallerMemberName] string memberName = "")
+            => _logger.LogAsInformation(message, memberName);
+
+        protected void LogAsInformation<TStateObject>(string message, TStateObject stateObject, [CallerMemberName] string memberName = "")
+            => _logger.LogAsInformation(message, stateObject, memberName: memberName);
+
+        protected void LogAsError(Exception exception, string message, [CallerMemberName] string memberName = "")
+            => _logger.LogAsError(exception, message, memberName);
         #endregion
     }
 }

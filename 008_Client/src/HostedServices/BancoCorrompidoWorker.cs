@@ -94,9 +94,9 @@ namespace Client.HostedServices
 
         protected override async Task ExecuteRecurrenceAsync(CancellationToken stoppingToken)
         {
-            _logger.LogAsInformation(message: $"{nameof(BancoCorrompidoAsync).Replace("Async", "")} (START)", method: nameof(ExecuteRecurrenceAsync));
+            _logger.LogAsInformation(message: $"{nameof(BancoCorrompidoAsync).Replace("Async", "")} (START)", memberName: nameof(ExecuteRecurrenceAsync));
             await BancoCorrompidoAsync();
-            _logger.LogAsInformation(message: $"{nameof(BancoCorrompidoAsync).Replace("Async", "")} (END)", method: nameof(ExecuteRecurrenceAsync));
+            _logger.LogAsInformation(message: $"{nameof(BancoCorrompidoAsync).Replace("Async", "")} (END)", memberName: nameof(ExecuteRecurrenceAsync));
 
             await Task.CompletedTask;
         }

@@ -87,7 +87,7 @@ namespace Client.HostedServices
                 // as information, not as an error.
                 if (ex.Message.Contains(erro.RetornaErro(CodigosErro.XMOTIVO_NAO_ENCONTRADO).xMotivo))
                 {
-                    _logger.LogAsInformation(message: "Códigos de status SEFAZ não atualizados. Aguardando dados de autorização.", method: nameof(CarregaStatusSefazPrimeiraVezAsync));
+                    _logger.LogAsInformation(message: "Códigos de status SEFAZ não atualizados. Aguardando dados de autorização.", memberName: nameof(CarregaStatusSefazPrimeiraVezAsync));
                 }
                 else
                 {
@@ -100,9 +100,9 @@ namespace Client.HostedServices
 
         protected override async Task ExecuteRecurrenceAsync(CancellationToken stoppingToken)
         {
-            _logger.LogAsInformation(message: $"{nameof(CarregaStatusSefazPrimeiraVezAsync).Replace("Async", "")} (START)", method: nameof(ExecuteRecurrenceAsync));
+            _logger.LogAsInformation(message: $"{nameof(CarregaStatusSefazPrimeiraVezAsync).Replace("Async", "")} (START)", memberName: nameof(ExecuteRecurrenceAsync));
             await CarregaStatusSefazPrimeiraVezAsync();
-            _logger.LogAsInformation(message: $"{nameof(CarregaStatusSefazPrimeiraVezAsync).Replace("Async", "")} (END)", method: nameof(ExecuteRecurrenceAsync));
+            _logger.LogAsInformation(message: $"{nameof(CarregaStatusSefazPrimeiraVezAsync).Replace("Async", "")} (END)", memberName: nameof(ExecuteRecurrenceAsync));
 
             await Task.CompletedTask;
         }

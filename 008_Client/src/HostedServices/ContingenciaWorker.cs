@@ -1,5 +1,4 @@
 using Client.VALNENEX;
-using Client.VALNENEX.Interface;
 using Client.VALNENEX.Model;
 using Client.Common.External;
 using Client.Common.Helpers;
@@ -99,7 +98,7 @@ public class ContingenciaWorker : BackgroundRecurrentWorker
 
                     idAutorizacao = db.Id_autorizacao;
 
-                    _logger.LogAsDebug("Pendente", db, method: nameof(CancellingMoreThanOneHourAsync));
+                    _logger.LogAsDebug("Pendente", db, memberName: nameof(CancellingMoreThanOneHourAsync));
 
                     // Cancellations stuck in Cancelando longer than the limit are put back to
                     // CancelamentoPendente for a resend.
@@ -137,7 +136,7 @@ public class ContingenciaWorker : BackgroundRecurrentWorker
 
             while (true)
             {
-                _logger.LogAsInformation("Selecionando pendentes CFe", method: nameof(CFeSATProcessAutorization));
+                _logger.LogAsInformation("Selecionando pendentes CFe", memberName: nameof(CFeSATProcessAutorization));
 
                 var (retorno, autorizacoesPendentes) = await SelectPendingDocuments(produto.GetHashCode(), BDCorrompido, idAutorizacao, dtLimite, lxStatus);
 
@@ -170,7 +169,7 @@ public class ContingenciaWorker : BackgroundRecurrentWorker
                     if (await CheckPendingAuthorizationAsync(BDCorrompido, item))
                         continue;
 
-                    _logger.LogAsInformation("Autoriza SAT", item, method: nameof(CFeSATProcessAutorization));
+                    _logger.LogAsInformation("Autoriza SAT", item, memberName: nameof(CFeSATProcessAutorization));
 
                     var nFCe = new NFCe(_unitOfWork, _loggerAdapter);
 
@@ -221,12 +220,12 @@ public class ContingenciaWorker : BackgroundRecurrentWorker
         {
             urlAutenticada.Add(item.URL_Autorizacao);
 
-            _logger.LogAsInformation($"Iniciando Processamento {processo} para a URL={item.URL_Autorizacao}", method: nameof(CheckAutenticacaoAsync));
+            _logger.LogAsInformation($"Iniciando Processamento {processo} para a URL={item.URL_Autorizacao}", memberName: nameof(CheckAutenticacaoAsync));
 
             return false;
         }
 
-        _logger.LogAsInformation($"Erro de Autenticação - {processo}", method: nameof(CheckAutenticacaoAsync));
+        _logger.LogAsInformation($"Erro de Autenticação - {processo}", memberName: nameof(CheckAutenticacaoAsync));
 
         urlSemComunicacao.Add(item.URL_Autorizacao);
 
@@ -295,7 +294,7 @@ public class ContingenciaWorker : BackgroundRecurrentWorker
         }
         catch (Exception ex)
         {
-            _logger.LogAsError(ex, method: nameof(CheckPendingAuthorizationAsync));
+            _logger.LogAsError(ex, memberName: nameof(CheckPendingAuthorizationAsync));
 
             return false;
         }
@@ -325,7 +324,7 @@ public class ContingenciaWorker : BackgroundRecurrentWorker
         if (existeEnvio == null)
             return false;
 
-        _logger.LogAsInformation($"Autorização pendente de Envio. Nota={nnf}", method: nameof(CheckPendingAuthorizationAsync));
+        _logger.LogAsInformation($"Autorização pendente de Envio. Nota={nnf}", memberName: nameof(CheckPendingAuthorizationAsync));
 
         item.dataLimite = DateTime.Now.AddMinutes(5);
 
@@ -366,7 +365,7 @@ public class ContingenciaWorker : BackgroundRecurrentWorker
 
                     idAutorizacao = db.Id_autorizacao;
 
-                    _logger.LogAsDebug("Pendente", db, method: nameof(DisablingMoreThanOneHourAsync));
+                    _logger.LogAsDebug("Pendente", db, memberName: nameof(DisablingMoreThanOneHourAsync));
 
                     // Disablements stuck in Excluindo are put back to ExclusaoPendente.
                     db.Lx_status = (int)StatusContingencia.ExclusaoPendente;
@@ -519,7 +518,7 @@ public class ContingenciaWorker : BackgroundRecurrentWorker
 
                     idJson = item.Id_json;
 
-                    _logger.LogAsDebug("Processando", item, method: nameof(HistoricoSemProcessamentoAsync));
+                    _logger.LogAsDebug("Processando", item, memberName: nameof(HistoricoSemProcessamentoAsync));
 
                     item.status = "E";
                     item.retornoSAT = string.Format(ConfigurationMessages.FailInProcessCfeSat, "06099");
@@ -530,7 +529,7 @@ public class ContingenciaWorker : BackgroundRecurrentWorker
         }
         catch (Exception ex)
         {
-            _logger.LogAsError(ex, "Liberando notas em Processameto do Json.", method: nameof(HistoricoSemProcessamentoAsync));
+            _logger.LogAsError(ex, "Liberando notas em Processameto do Json.", memberName: nameof(HistoricoSemProcessamentoAsync));
             return false;
         }
     }
@@ -574,7 +573,7 @@ public class ContingenciaWorker : BackgroundRecurrentWorker
 
             try
             {
-                _logger.LogAsInformation("Selecionando pendentes NFC-e - Integrar SAP", method: nameof(IntegracaoSAPProcessAutorization));
+                _logger.LogAsInformation("Selecionando pendentes NFC-e - Integrar SAP", memberName: nameof(IntegracaoSAPProcessAutorization));
 
                 var query = _unitOfWork.AutorizacoesPendentesRepository.QueryContingenciaOff(produto.GetHashCode());
 
@@ -619,7 +618,7 @@ public class ContingenciaWorker : BackgroundRecurrentWorker
                     if (await CheckAutenticacaoAsync(item, "Integração SAP Pendente", 20))
                         continue;
 
-                    _logger.LogAsInformation("Autoriza SAP", item, method: nameof(IntegracaoSAPProcessAutorization));
+                    _logger.LogAsInformation("Autoriza SAP", item, memberName: nameof(IntegracaoSAPProcessAutorization));
 
                     // emissor is never assigned here, so Cnpj is always null in this method.
                     // numeroNota and serie must parse as integers. Otherwise the exception ends
@@ -733,7 +732,7 @@ public class ContingenciaWorker : BackgroundRecurrentWorker
         {
             while (true)
             {
-                _logger.LogAsInformation("Selecionando pendentes NFC-e", method: nameof(NFCeProcessAutorization));
+                _logger.LogAsInformation("Selecionando pendentes NFC-e", memberName: nameof(NFCeProcessAutorization));
 
                 var (retorno, autorizacoesPendentes) = await SelectPendingDocuments((int)TipoProduto.NFCe, BDCorrompido, idAutorizacao, dtLimite, lxStatus);
 
@@ -772,7 +771,7 @@ public class ContingenciaWorker : BackgroundRecurrentWorker
                     if (await CheckAutenticacaoAsync(item, "Contingência NFC-e Pendente", 5))
                         continue;
 
-                    _logger.LogAsInformation("Autoriza NFCe", item, method: nameof(NFCeProcessAutorization));
+                    _logger.LogAsInformation("Autoriza NFCe", item, memberName: nameof(NFCeProcessAutorization));
 
                     var nFCe = new NFCe(_unitOfWork, _loggerAdapter);
 
@@ -827,7 +826,7 @@ public class ContingenciaWorker : BackgroundRecurrentWorker
 
                     idHistoricoJson = item.ID_historicoJson;
 
-                    _logger.LogAsDebug("Processando", item, method: nameof(NotasSemProcessamentoAsync));
+                    _logger.LogAsDebug("Processando", item, memberName: nameof(NotasSemProcessamentoAsync));
 
                     item.status = "E";
                     item.retornoSAT = string.Format(ConfigurationMessages.FailInProcessCfeSat, "06099");
@@ -838,7 +837,7 @@ public class ContingenciaWorker : BackgroundRecurrentWorker
         }
         catch (Exception ex)
         {
-            _logger.LogAsError(ex, "Liberando notas em Processameto do Histórico de Json.", method: nameof(NotasSemProcessamentoAsync));
+            _logger.LogAsError(ex, "Liberando notas em Processameto do Histórico de Json.", memberName: nameof(NotasSemProcessamentoAsync));
             return false;
         }
     }
@@ -875,7 +874,7 @@ public class ContingenciaWorker : BackgroundRecurrentWorker
 
                     idAutorizacao = db.Id_autorizacao;
 
-                    _logger.LogAsDebug("Pendente", db, method: nameof(SATCancellingMoreThanOneHourAsync));
+                    _logger.LogAsDebug("Pendente", db, memberName: nameof(SATCancellingMoreThanOneHourAsync));
 
                     db.Lx_status = (int)StatusContingencia.CancelamentoPendente;
 
@@ -923,7 +922,7 @@ public class ContingenciaWorker : BackgroundRecurrentWorker
 
                     idAutorizacao = db.Id_autorizacao;
 
-                    _logger.LogAsDebug("Pendente", db, method: nameof(SATSendingMoreThanOneHourAsync));
+                    _logger.LogAsDebug("Pendente", db, memberName: nameof(SATSendingMoreThanOneHourAsync));
 
                     // SAT sales stuck in Envio are put back to VendaPendente.
                     db.Lx_status = (int)StatusContingencia.VendaPendente;
@@ -970,7 +969,7 @@ public class ContingenciaWorker : BackgroundRecurrentWorker
         }
         catch (Exception ex)
         {
-            _logger.LogAsError(ex, method: nameof(SelectPendingDocuments));
+            _logger.LogAsError(ex, memberName: nameof(SelectPendingDocuments));
 
             return (false, null);
         }
@@ -1006,7 +1005,7 @@ public class ContingenciaWorker : BackgroundRecurrentWorker
 
                     idAutorizacao = db.Id_autorizacao;
 
-                    _logger.LogAsDebug("Pendente", db, method: nameof(SendingMoreThanOneHourAsync));
+                    _logger.LogAsDebug("Pendente", db, memberName: nameof(SendingMoreThanOneHourAsync));
 
                     // itemAtual is never set in this loop, so a failure here is logged without
                     // marking any item.
@@ -1042,7 +1041,7 @@ public class ContingenciaWorker : BackgroundRecurrentWorker
         }
         catch (Exception ex)
         {
-            _logger.LogAsError(ex, ConfigurationMessages.FailInTransformXmlDistribuicao, method: nameof(Transforma_XML_Distribuicao));
+            _logger.LogAsError(ex, ConfigurationMessages.FailInTransformXmlDistribuicao, memberName: nameof(Transforma_XML_Distribuicao));
         }
 
         return null;
@@ -1092,11 +1091,11 @@ public class ContingenciaWorker : BackgroundRecurrentWorker
             {
                 var culturaAtual = new CultureInfo(Thread.CurrentThread.CurrentCulture.ToString());
 
-                _logger.LogAsInformation($"Inicio  - versão arquivo {Environment.ProcessPath}: {InfrastructureUtil.Versao_Aplicativo(Environment.ProcessPath)} Compilado em {InfrastructureUtil.Data_Arquivo(1, Environment.ProcessPath)} versão arquivo {InfrastructureUtil.Versao_Aplicativo(Environment.ProcessPath)}", method: nameof(VerificaContingenciaAsync));
+                _logger.LogAsInformation($"Inicio  - versão arquivo {Environment.ProcessPath}: {InfrastructureUtil.Versao_Aplicativo(Environment.ProcessPath)} Compilado em {InfrastructureUtil.Data_Arquivo(1, Environment.ProcessPath)} versão arquivo {InfrastructureUtil.Versao_Aplicativo(Environment.ProcessPath)}", memberName: nameof(VerificaContingenciaAsync));
 
-                _logger.LogAsInformation($"CULTURA ATUAL Nome: {culturaAtual.Name} Nome Pai: {culturaAtual.Parent.Name} Nome Exibido: {culturaAtual.DisplayName} Nome Inglês: {culturaAtual.EnglishName} Nome Nativo: {culturaAtual.NativeName} Calendário tipo: {culturaAtual.Calendar}", method: nameof(VerificaContingenciaAsync));
+                _logger.LogAsInformation($"CULTURA ATUAL Nome: {culturaAtual.Name} Nome Pai: {culturaAtual.Parent.Name} Nome Exibido: {culturaAtual.DisplayName} Nome Inglês: {culturaAtual.EnglishName} Nome Nativo: {culturaAtual.NativeName} Calendário tipo: {culturaAtual.Calendar}", memberName: nameof(VerificaContingenciaAsync));
 
-                _logger.LogAsInformation("Nome do Computador = " + Util.GetHostName() + " IP = " + Util.GetLocalIPAddress(), method: nameof(VerificaContingenciaAsync));
+                _logger.LogAsInformation("Nome do Computador = " + Util.GetHostName() + " IP = " + Util.GetLocalIPAddress(), memberName: nameof(VerificaContingenciaAsync));
 
                 LogInformationDate = DateTime.Now;
             }
@@ -1260,7 +1259,7 @@ public class ContingenciaWorker : BackgroundRecurrentWorker
 
     private async Task WriteExceptionLogAsync(Exception exception, AutorizacoesPendentes item, bool changeDataProximaConsulta = false)
     {
-        _logger.LogAsError(exception, method: nameof(WriteExceptionLogAsync));
+        _logger.LogAsError(exception, memberName: nameof(WriteExceptionLogAsync));
 
         var mensagem = "Falha no processamento ";
 
@@ -1295,7 +1294,7 @@ public class ContingenciaWorker : BackgroundRecurrentWorker
         }
         catch (Exception ex)
         {
-            _logger.LogAsError(ex, method: nameof(WriteExceptionLogAsync));
+            _logger.LogAsError(ex, memberName: nameof(WriteExceptionLogAsync));
         }
     }
 
@@ -1316,17 +1315,17 @@ public class ContingenciaWorker : BackgroundRecurrentWorker
         }
         catch (Exception ex)
         {
-            _logger.LogAsError(ex, method: nameof(WriteHistoricoComunicacaoAsync));
+            _logger.LogAsError(ex, memberName: nameof(WriteHistoricoComunicacaoAsync));
         }
     }
 
     protected override async Task ExecuteRecurrenceAsync(CancellationToken stoppingToken)
     {
-        _logger.LogAsInformation("Verifica Contingencia (START)", method: nameof(ExecuteRecurrenceAsync));
+        _logger.LogAsInformation("Verifica Contingencia (START)", memberName: nameof(ExecuteRecurrenceAsync));
 
         await VerificaContingenciaAsync();
 
-        _logger.LogAsInformation("Verifica Contingencia (END)", method: nameof(ExecuteRecurrenceAsync));
+        _logger.LogAsInformation("Verifica Contingencia (END)", memberName: nameof(ExecuteRecurrenceAsync));
 
         await Task.CompletedTask;
     }

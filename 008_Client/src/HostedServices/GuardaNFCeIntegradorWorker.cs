@@ -1,4 +1,3 @@
-using Client.VALNENEX.Interface;
 using Client.Common.Helpers;
 using Client.Common.Interfaces;
 using Client.Extensions;

@@ -1,5 +1,4 @@
 using Client.VALNENEX;
-using Client.VALNENEX.Interface;
 using Client.VALNENEX.Model;
 using Client.Common.Helpers;
 using Client.Common.Interfaces;

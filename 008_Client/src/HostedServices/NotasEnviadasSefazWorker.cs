@@ -1,7 +1,6 @@
 #nullable disable
 
 using Client.VALNENEX;
-using Client.VALNENEX.Interface;
 using Client.Common;
 using Client.Common.Interfaces;
 using Client.Extensions;

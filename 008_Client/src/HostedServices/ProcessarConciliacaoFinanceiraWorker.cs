@@ -9,7 +9,6 @@ using System.Collections.Generic;
 using Client.VALNENEX;
 using Client.VALNENEX.Domains;
 using System.Threading.Tasks;
-using Client.VALNENEX.Interface;
 using Microsoft.EntityFrameworkCore;
 using Client.Common;
 using MidaZa.Domain.Models.RequestPayload;

@@ -1,5 +1,4 @@
 using Client.VALNENEX;
-using Client.VALNENEX.Interface;
 using Client.Extensions;
 using Client.Infrastructure;
 using Microsoft.Extensions.DependencyInjection;

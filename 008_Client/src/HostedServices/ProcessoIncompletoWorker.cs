@@ -221,7 +221,7 @@ public class ProcessoIncompletoWorker : BackgroundRecurrentWorker
             foreach (NotaProcessoIncompleto Nota in Notas)
             {
                 idNota = Nota.id_nota;
-                this._logger.LogAsTrace("Nota enviando há mais de uma hora.", Nota, methodName: nameof(SendingMoreThanOneHourAsync));
+                this._logger.LogAsTrace("Nota enviando há mais de uma hora.", Nota, memberName: nameof(SendingMoreThanOneHourAsync));
                 Nota.lx_status_nota = StatusNotaProcessoIncompleto.AguardandoEnvio.GetHashCode();
                 await this._unitOfWork.NotaProcessoIncompletoRepository.AtualizarNotaProcessoIncompletoAsync(Nota);
             }

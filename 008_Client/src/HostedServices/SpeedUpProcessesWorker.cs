@@ -10,7 +10,6 @@ using Client.Common.Helpers;
 using Client.Common.Interfaces;
 using Client.Common.Models;
 using Client.Extensions;
-using Client.HostedServices.ConfigurationOptions;
 using Client.Interfaces;
 using Client.Models;
 using Microsoft.Extensions.Configuration;
@@ -133,13 +132,13 @@ public class SpeedUpProcessesWorker : BackgroundRecurrentWorker
             var resGenerateXmlAndValidateXmlSchema =
                 await _generateXmlNfceHandler.GenerateAndValidateXmlSchemaAsync(_payloadNfce, validateSchemaParameters);
 
-            if (resGenerateXmlAndValidateXmlSchema.clientResult is { } clientResult)
+            if (resGenerateXmlAndValidateXmlSchema.retornoPadraoClient is { } clientResult)
             {
                 _logger.LogAsInformation("Falha na Geração do Xml Nfce", clientResult);
             }
 
             // The second validation only runs when the first produced a document.
-            if (resGenerateXmlAndValidateXmlSchema.xDocument is null)
+            if (resGenerateXmlAndValidateXmlSchema.envXml is null)
                 return;
 
 
@@ -150,7 +149,7 @@ public class SpeedUpProcessesWorker : BackgroundRecurrentWorker
             resGenerateXmlAndValidateXmlSchema =
                 await _generateXmlNfceHandler.GenerateAndValidateXmlSchemaAsync(_payloadNfce, validateSchemaParameters);
 
-            if (resGenerateXmlAndValidateXmlSchema.clientResult is { } clientResult2)
+            if (resGenerateXmlAndValidateXmlSchema.retornoPadraoClient is { } clientResult2)
             {
                 _logger.LogAsInformation("Falha na Geração do Xml Nfce V1.30", clientResult2);
             }

@@ -58,6 +58,45 @@ namespace Client.Models
             return Cnpj;
         }
 
+        public string GetChave()
+        {
+            return null;
+        }
+
+        public bool GetControleRetornoPdv()
+        {
+            return DevolveXmlPdv();
+        }
+
+        public string GetEmail()
+        {
+            return Email;
+        }
+
+        public int GetSerieInteger()
+        {
+            return 0;
+        }
+
+        public SefazEnvironment GetTipoAmbiente()
+        {
+            return SefazEnvironment.None;
+        }
+
+        public TipoEmissao GetTipoEmissao()
+        {
+            return TipoEmissao.Normal;
+        }
+
+        public bool GetTipoEmissaoContingencia()
+        {
+            return false;
+        }
+
+        public void RemoveContingenciaPayload()
+        {
+        }
+
         public string GetDestaqueConsumidor()
         {
             return DanfeParams.ImpDestConsumidor;

@@ -142,7 +142,7 @@ public class ConfigurationService : IConfigurationService
         if (dataBaseOptions.ProviderName != null &&
             dataBaseOptions.ProviderName.Equals("Microsoft.EntityFrameworkCore.Sqlite", StringComparison.OrdinalIgnoreCase))
         {
-            dataBaseViewModel.DBType = DataBaseType.Sqlite;
+            dataBaseViewModel.DBType = DataBaseType.SqLite;
             return dataBaseViewModel;
         }
         dataBaseViewModel.DBType = DataBaseType.SqlServer;
@@ -339,7 +339,7 @@ public class ConfigurationService : IConfigurationService
         }
     }
 
-    public async Task<(bool IsValid, ClientConfigResponse? ErrorResponse)> ValidateClientConfigRequestAsync(ClientConfigRequest config)
+    public async Task<(bool isValid, ClientConfigResponse validationResult)> ValidateClientConfigRequestAsync(ClientConfigRequest config)
     {
         ClientConfigRequestValidator validator = new();
         var validationResult = await validator.ValidateAsync(config);

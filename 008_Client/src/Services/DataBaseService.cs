@@ -61,7 +61,7 @@ public class DataBaseService : IDataBaseService
     /// </summary>
     private static IDataBaseConfigurationOptions GetDataBaseConfigurationOptions(DataBaseViewModel dataBaseViewModel)
     {
-        if (dataBaseViewModel.DBType == DataBaseType.SQLITE)
+        if (dataBaseViewModel.DBType == DataBaseType.SqLite)
         {
             return new SqLiteConfigurationOptions();
         }
@@ -165,8 +165,7 @@ public class DataBaseService : IDataBaseService
         if (ClientParameters.DataBaseStatus == DataBaseStatus.NOT_STARTED)
         {
             // Uses the injected _unitOfWork, not the unitOfWork parameter.
-            var dataBaseTools = new DataBaseTools(_unitOfWork);
-            var exists = await dataBaseTools.VerificaSeExisteBancoDeDadosAsync();
+            var exists = await Infrastructure.DatabaseFactory.Create(_unitOfWork).VerificaSeExisteBancoDeDadosAsync();
 
             if (exists)
             {
@@ -186,24 +185,23 @@ public class DataBaseService : IDataBaseService
         {
             // GENERATING is set before the message is sent, so a page polling the status sees
             // creation in progress while it runs.
-            ClientParameters.DataBaseStatus = DataBaseStatus.GENERATING;
+            ClientParameters.SetDataBaseStatus(DataBaseStatus.GENERATING);
             await SendMessageToClientAsync("Criando o banco de dados");
-            ClientParameters.DataBaseStatus = await CreateDataBaseAsync();
+            ClientParameters.SetDataBaseStatus(await CreateDataBaseAsync());
         }
 
         // Runs after a fresh creation or for an existing database. If creation returned ERROR,
         // this is skipped and the status stays ERROR.
         if (ClientParameters.DataBaseStatus == DataBaseStatus.COMPLETED)
         {
-            ClientParameters.DataBaseStatus = DataBaseStatus.UPDATING;
+            ClientParameters.SetDataBaseStatus(DataBaseStatus.UPDATING);
             await SendMessageToClientAsync("Atualizando a estrutura do banco de dados");
 
-            var dataBaseTools = new DataBaseTools(_unitOfWork);
-            await dataBaseTools.RealizarAtualizacoesNecessariasStartupAsync();
-            await dataBaseTools.DBUpdates.CheckGeneratedDatabaseStructureAsync();
-            // COMPLETED is restored only if both update steps succeed. An exception leaves the
+            var dataBaseTools = new DataBaseTools(_unitOfWork, (m, c) => _loggerDatabaseService.LogAsInformation(m, c), (e, m, c) => _loggerDatabaseService.LogAsError(e, m, c));
+            await dataBaseTools.UpdateDataBaseAsync();
+            // COMPLETED (Updated) comes back only if the update succeeds. An exception leaves the
             // status at UPDATING and surfaces in DataBaseManagementAsync.
-            ClientParameters.DataBaseStatus = DataBaseStatus.COMPLETED;
+            ClientParameters.SetDataBaseStatus(dataBaseTools.GetDataBaseStatus());
         }
     }
 

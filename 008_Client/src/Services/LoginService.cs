@@ -134,7 +134,7 @@ namespace Client.Services
 
             var message = "O ambiente informado não é válido";
             var exception = new InvalidOperationException(message);
-            _loggerAdapter.LogAsError(exception, methodName: nameof(GetEnvironment));
+            _loggerAdapter.LogAsError(exception, memberName: nameof(GetEnvironment));
 
             throw exception;
         }
@@ -281,7 +281,7 @@ namespace Client.Services
             if (_loginModel.IsAuthenticated)
             {
                 _loginInfo.Message = "Login realizado com sucesso!";
-                _loggerAdapter.LogAsInformation(_loginInfo.Message, methodName: "CheckLoginAuthAsync");
+                _loggerAdapter.LogAsInformation(_loginInfo.Message, memberName: "CheckLoginAuthAsync");
             }
             else
             {
@@ -292,7 +292,7 @@ namespace Client.Services
                 else
                     _loginInfo.ErrorMessage = "Ocorreu um erro ao realizar o login";
 
-                _loggerAdapter.LogAsError(new Exception(_loginInfo.ErrorMessage), "Erro inesperado", methodName: "CheckLoginAuthAsync");
+                _loggerAdapter.LogAsError(new Exception(_loginInfo.ErrorMessage), "Erro inesperado", memberName: "CheckLoginAuthAsync");
             }
 
             // Ao realizar o login, registra a ativação do PDV.
@@ -320,14 +320,14 @@ namespace Client.Services
             if (_loginModel.IsAuthenticated)
             {
                 _loginInfo.Message = "Login realizado com sucesso!";
-                _loggerAdapter.LogAsInformation(_loginInfo.Message, methodName: "CheckLoginAuthFirstLoginAsync");
+                _loggerAdapter.LogAsInformation(_loginInfo.Message, memberName: "CheckLoginAuthFirstLoginAsync");
             }
             else
             {
                 // In the first-login flow any failure message from LoginAsync is ignored in favour
                 // of the generic text.
                 _loginInfo.ErrorMessage = "Ocorreu um erro ao realizar o login";
-                _loggerAdapter.LogAsError(new Exception(_loginInfo.ErrorMessage), "Erro inesperado", methodName: "CheckLoginAuthFirstLoginAsync");
+                _loggerAdapter.LogAsError(new Exception(_loginInfo.ErrorMessage), "Erro inesperado", memberName: "CheckLoginAuthFirstLoginAsync");
             }
 
             return _loginInfo;
@@ -439,7 +439,7 @@ namespace Client.Services
         private async Task EmissoresManagementAsync()
         {
             await SendMessageToClientAsync(message: "Gerenciando emissores...");
-            await _defaultAdapter.AtualizaEmissoresMidAsync(CxHost: false);
+            await _defaultAdapter.AtualizaEmissoresMidAsync(isBackgroundWorker: false);
             
             await SendMessageToClientAsync(message: "Buscando parâmetros tributários");
             await GetParametrosCalculoTributarioAsync();
@@ -474,14 +474,14 @@ namespace Client.Services
             {
                 // IsAuthenticated is not reset on this path, so it keeps whatever value it had
                 // from an earlier attempt.
-                _loggerAdapter.LogAsError(ex, "Erro inesperado", methodName: nameof(LoginAsync));
+                _loggerAdapter.LogAsError(ex, "Erro inesperado", memberName: nameof(LoginAsync));
                 _loginModel.Message = "Múltiplas autenticações para o mesmo usuário";
                 return;
             }
             catch (Exception ex)
             {
                 _loginModel.IsAuthenticated = false;
-                _loggerAdapter.LogAsError(ex, "Erro inesperado", methodName: "LoginAsync");
+                _loggerAdapter.LogAsError(ex, "Erro inesperado", memberName: "LoginAsync");
                 return;
             }
 
@@ -564,7 +564,7 @@ namespace Client.Services
 
             string message = "O ambiente informado não é válido";
             var exception = new InvalidOperationException(message);
-            _loggerAdapter.LogAsError(exception, methodName: nameof(SetEnvironmentAsync));
+            _loggerAdapter.LogAsError(exception, memberName: nameof(SetEnvironmentAsync));
 
             throw exception;
         }
@@ -660,7 +660,7 @@ namespace Client.Services
             }
             catch (TooManyRequestsException e)
             {
-                _loggerAdapter.LogAsError(e, "Erro inesperado", methodName: nameof(TryAuthenticationAsync));
+                _loggerAdapter.LogAsError(e, "Erro inesperado", memberName: nameof(TryAuthenticationAsync));
 
                 messageFail = "Múltiplas autenticações para o mesmo usuário";
                 // The catch blocks only record the message and rethrow. The finally block logs the
@@ -673,7 +673,7 @@ namespace Client.Services
                 var exceptionInnerMessage = ex.InnerException?.Message;
                 var exceptionType = ex.GetType().ToString();
                 var exceptionStakTrace = ex.StackTrace;
-                _loggerAdapter.LogAsError(ex, $"Message {exceptionMessage} ExceptionMessage {exceptionInnerMessage} ExceptionType {exceptionType} StackTrace {exceptionStakTrace}", methodName: "TryAuthenticationAsync");
+                _loggerAdapter.LogAsError(ex, $"Message {exceptionMessage} ExceptionMessage {exceptionInnerMessage} ExceptionType {exceptionType} StackTrace {exceptionStakTrace}", memberName: "TryAuthenticationAsync");
 
                 // When the server answered, the whole exception text is shown. When there is no
                 // response, only its message is shown together with a hint about the internet
@@ -688,7 +688,7 @@ namespace Client.Services
             }
             catch (Exception ex)
             {
-                _loggerAdapter.LogAsError(ex, "Erro inesperado", methodName: "TryAuthenticationAsync");
+                _loggerAdapter.LogAsError(ex, "Erro inesperado", memberName: "TryAuthenticationAsync");
                 messageFail = "O Client não conseguiu se conectar a Nuvem: " + ex.Message + " Verifique a conexão com a internet.";
                 isError = true;
                 throw;
@@ -703,7 +703,7 @@ namespace Client.Services
                 }
                 if (!string.IsNullOrWhiteSpace(messageFail))
                 {
-                    _loggerAdapter.LogAsInformation("Falha na autenticação. " + _loginModel.UrlConnection + " Exception: " + messageFail, methodName: nameof(TryAuthenticationAsync));
+                    _loggerAdapter.LogAsInformation("Falha na autenticação. " + _loginModel.UrlConnection + " Exception: " + messageFail, memberName: nameof(TryAuthenticationAsync));
                 }
             } 
         }
@@ -730,7 +730,7 @@ namespace Client.Services
             // This assignment happens before the request, so _communicationEnvUrl holds the last
             // URL tried even when the connection fails. The login model later reads it.
             _communicationEnvUrl = url;
-            _loggerAdapter.LogAsInformation($"Ambiente URL: {_communicationEnvUrl}", methodName: nameof(TryConnectWithUrlEmissor));
+            _loggerAdapter.LogAsInformation($"Ambiente URL: {_communicationEnvUrl}", memberName: nameof(TryConnectWithUrlEmissor));
             if (loginViewModel.EnableProxy)
             {
                 inboundProxyConfigurations = SetProxyConfiguration(loginViewModel);
@@ -753,7 +753,7 @@ namespace Client.Services
             }
             catch (Exception e)
             {
-                _loggerAdapter.LogAsError(e, "Erro inesperado", methodName: nameof(TryConnectWithUrlEmissor));
+                _loggerAdapter.LogAsError(e, "Erro inesperado", memberName: nameof(TryConnectWithUrlEmissor));
                 _loginInfo.ErrorMessage = "O Client não conseguiu se conectar a Nuvem. Verifique o log da aplicação.";
                 return false;
             }
@@ -768,11 +768,11 @@ namespace Client.Services
                 EmissorPrincipal emissorPrincipal = await _unitOfWork.EmissorPrincipalRepository.GetEmissorPrincipalAsync();
 
                 if (emissorPrincipal != null)
-                    await _defaultAdapter.AtualizaEmissoresMidAsync(CxHost: false);
+                    await _defaultAdapter.AtualizaEmissoresMidAsync(isBackgroundWorker: false);
             }
             catch (Exception ex)
             {
-                _loggerAdapter.LogAsError(ex, "Erro inesperado", methodName: "UpdateEmissoresAsync");
+                _loggerAdapter.LogAsError(ex, "Erro inesperado", memberName: "UpdateEmissoresAsync");
                 _loginInfo.ErrorMessage = "Ocorreu um erro ao tentar buscar os emissores";
             }
         }
@@ -793,7 +793,7 @@ namespace Client.Services
             }
             catch (Exception e)
             {
-                _loggerAdapter.LogAsError(e, "Erro inesperado", methodName: nameof(UsernameOrPasswordHasBeenChanged));
+                _loggerAdapter.LogAsError(e, "Erro inesperado", memberName: nameof(UsernameOrPasswordHasBeenChanged));
             }
 
             if (userName == loginViewModel.UserName && passwordTemp == loginViewModel.Password)

@@ -18,9 +18,8 @@ public class AuthConfigValidator : AbstractValidator<AuthConfig>
         RuleFor(authConfig => authConfig.Senha).NotNull().NotEmpty().WithMessage(ConfigurationMessages.SenhaRequired);
         RuleFor(authConfig => authConfig.Usuario).NotNull().NotEmpty().WithMessage(ConfigurationMessages.UsuarioRequired);
 
-        // Only an explicit false skips the URL check; true and null both require a custom
-        // authentication URL.
-        When(authConfig => authConfig.IsOnRenrilix is not false,
+        // Only 0 skips the URL check; any other value requires a custom authentication URL.
+        When(authConfig => authConfig.IsOnRenrilix is not 0,
             () =>
             {
                 RuleFor(authConfig => authConfig.CustomAuthUrl).NotNull().NotEmpty().WithMessage(ConfigurationMessages.CustomAuthUrlRequired);

@@ -23,7 +23,7 @@ public class AutorizacaoCfeValidator : AbstractValidator<ContextValidation<Dados
 
         // Zero is accepted; only negative numbers fail.
         RuleFor(data => data.Payload.NumeroCaixa.Value)
-            .GreaterThanOrEqualTo(0)
+            .GreaterThanOrEqualTo((short)0)
             .WithErrorByResponseMessage(CodigosErro.MensagemSAT)
             .DependentRules(BuildProtocoloValidator);
     }

@@ -122,7 +122,7 @@ public class AutorizacaoXmlValidator : AbstractValidator<AutorizacaoXmlValidatio
                 }
 
                 return false;
-            }).WithErrorByResponseMessage(CodigosErro.TpAmbDiferenteEmissorWS, null)
+            }).WithErrorByResponseMessage(CodigosErro.TpAmbDiferenteEmissorWS)
             .DependentRules(BuildTipoEmissaoValidator);
     }
 

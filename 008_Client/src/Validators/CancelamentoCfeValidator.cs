@@ -48,7 +48,7 @@ public class CancelamentoCfeValidator : AbstractValidator<ContextValidation<Dado
         // chained under the null check, so cascade stop at class level is what prevents a null
         // Value read.
         RuleFor(data => data.Payload.NumeroCaixa.Value)
-            .GreaterThanOrEqualTo(0)
+            .GreaterThanOrEqualTo((short)0)
             .WithErrorByResponseMessage(CodigosErro.CFesDevemUtilizarNCXCancelamento)
             .DependentRules(BuildProtocoloValidator);
     }

@@ -302,7 +302,7 @@ public class AutorizacaoNfeWorker : WorkerBase<AutorizaNfe, RetornoPadraoClient>
 
         // forceDanfeNfceConfig is false here, so the strategy is chosen from the provider's own
         // configuration and the Renrilix flag.
-        var danfeGeneratorStrategy = _danfeServices.DanfeProvider.GetDanfeGeneratorStrategy(forceDanfeNfceConfig: false, isOnRenrilix);
+        var danfeGeneratorStrategy = _danfeServices.DanfeProvider.GetDanfeGeneratorStrategy(hasContingency: false, isOnRenrilix);
 
 
         var byteArrayDanFe = await danfeGeneratorStrategy.GenerateDanfeAsync(danfeTypes, dadosDanfe, baseAdress);

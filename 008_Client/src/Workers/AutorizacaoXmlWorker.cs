@@ -53,7 +53,7 @@ namespace Client.Workers
             _workerName = nameof(AutorizacaoXmlWorker).ToLower();
         }
 
-        protected override (bool checkEmissorProduto, int idProduto) CheckEmissorProduto()
+        protected override (bool check, int idProduto) CheckEmissorProduto()
         {
             // The XML flow is recorded under the CfeNfce product, unlike the NF-e worker, which
             // uses Nfe.

@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.Threading.Tasks;
 using System.Xml.Linq;
 using Client.Common.Exceptions;
+using Client.VALNENEX;
 using Client.Common.Helpers;
 using Client.Common.Models;
 using Client.Common.Models.CFe;
@@ -142,7 +143,7 @@ public class GeraXmlCfeAutorizacaoWorker : WorkerBase<AutorizaNf, EnvioSat>, IGe
         context.Payload.SetSignAC(signAc);
 
         var (retornoIntegration, xml, span) = await _cfeAutorizacaoHandler
-            .GenerateAndValidateXmlSchemaAsync(context.Payload);
+            .GenerateAndValidateXmlSchemaAsync(context.Payload, SefazActionSchema.Autorizacao);
 
         _logger.LoggerInformation("Xml Gerado", xml?.ToString(SaveOptions.DisableFormatting));
 

@@ -1,5 +1,4 @@
 using Client.VALNENEX;
-using Client.VALNENEX.Interface;
 using Client.Common.Exceptions;
 using Client.Common.External.Model;
 using Client.Common.Helpers;

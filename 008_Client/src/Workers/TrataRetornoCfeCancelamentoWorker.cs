@@ -1,5 +1,4 @@
 using Client.VALNENEX;
-using Client.VALNENEX.Interface;
 using Client.Common.Exceptions;
 using Client.Common.External.Model;
 using Client.Common.Helpers;
@@ -146,6 +145,6 @@ public class TrataRetornoCfeCancelamentoWorker : WorkerBase<RetornoSatIntegracao
     /// <summary>
     /// Returns both the cancellation receipt URL and the one of the original authorization.
     /// </summary>
-    protected override (string xUrlDanfe, string xURLDanfeAutorizacao) GetUrlDanfe(RetornoPadraoClient response)
+    protected override (string linkDanfe, string linkDanfeAutorizacao) GetUrlDanfe(RetornoPadraoClient response)
         => (response.xUrlDanfe, response.xURLDanfeAutorizacao);
 }

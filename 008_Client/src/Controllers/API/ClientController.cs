@@ -1,5 +1,4 @@
 using Client.VALNENEX;
-using Client.VALNENEX.Interface;
 using Client.VALNENEX.Model;
 using Client.Common.External.Model;
 using Client.Common.Util;
@@ -242,7 +241,7 @@ public class ClientController : ControllerBase
 
         if (changeConfiguration)
         {
-            _ = await _unitOfWork.ConfiguracaoRepository.UpdateConfiguracoesInDatabaseAndCacheAsync(configDataBase);
+            await _unitOfWork.ConfiguracaoRepository.UpdateConfiguracoesInDatabaseAndCacheAsync(configDataBase);
         }
 
         return new RetornoSat

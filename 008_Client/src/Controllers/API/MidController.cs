@@ -228,9 +228,9 @@ namespace Client.Controllers.API
         => await _mid.IntegrarCupomAsync(dadosConsulta);
 
         [HttpPost("ListaCodigosStatusSefaz")]
-        public async Task<IList<StatusSefaz>> ListaCodigosStatusSefazAsync()
+        public async Task<IList<Client.VALNENEX.StatusSefaz>> ListaCodigosStatusSefazAsync()
         {
-            IList<StatusSefaz> statusSefaz = new List<StatusSefaz>();
+            IList<Client.VALNENEX.StatusSefaz> statusSefaz = new List<Client.VALNENEX.StatusSefaz>();
 
             try
             {

@@ -60,7 +60,7 @@ namespace Client.Controllers.API
         {
             try
             {
-                _logger.LogAsInformation(nameof(EntradaCriptografada), entradaCriptografada, methodName: nameof(AutorizaAsync));
+                _logger.LogAsInformation(nameof(EntradaCriptografada), entradaCriptografada, memberName: nameof(AutorizaAsync));
                 var dados = await RetornaConteudoDescriptografado(entradaCriptografada);
                 var autorizaNf = JsonSerializerHelper.Deserialize<AutorizaNf>(dados);
 
@@ -84,7 +84,7 @@ namespace Client.Controllers.API
         {
             try
             {
-                _logger.LogAsInformation(nameof(EntradaCriptografada), entradaCriptografada, methodName: nameof(AutorizaCompactado));
+                _logger.LogAsInformation(nameof(EntradaCriptografada), entradaCriptografada, memberName: nameof(AutorizaCompactado));
                 var dados = await RetornaConteudoDescriptografado(entradaCriptografada);
 
                 var objeto = JsonSerializerHelper.Deserialize<DadosNFCe>(dados);
@@ -142,7 +142,7 @@ namespace Client.Controllers.API
                 await _nfce.InitAsync();
                 RetornoPadrao retorno = await _nfce.AutorizaContingenciaSATAsync(idContingencia);
                 DefaultAdapter.UpdateIssuerData(_nfce.RecarregarCnpj);
-                _logger.LogAsInformation(nameof(retorno), retorno, methodName: nameof(AutorizaContingenciaSAT));
+                _logger.LogAsInformation(nameof(retorno), retorno, memberName: nameof(AutorizaContingenciaSAT));
                 return retorno;
             }
             catch (Exception ex)
@@ -237,7 +237,7 @@ namespace Client.Controllers.API
                 var retorno = await _nfce.AutorizaProcessoIncompletoAsync(idNota);
                 DefaultAdapter.UpdateIssuerData(_nfce.RecarregarCnpj);
 
-                _logger.LogAsInformation(nameof(retorno), retorno, methodName: nameof(AutorizaProcessoIncompleto));
+                _logger.LogAsInformation(nameof(retorno), retorno, memberName: nameof(AutorizaProcessoIncompleto));
 
                 return retorno;
             }
@@ -256,7 +256,7 @@ namespace Client.Controllers.API
         {
             try
             {
-                _logger.LogAsInformation(nameof(EntradaCriptografada), entradaCriptografada, methodName: nameof(CancelaAsync));
+                _logger.LogAsInformation(nameof(EntradaCriptografada), entradaCriptografada, memberName: nameof(CancelaAsync));
                 var dados = await RetornaConteudoDescriptografado(entradaCriptografada);
                 var cancelaNf = JsonSerializerHelper.Deserialize<CancelaNf>(dados);
 
@@ -277,7 +277,7 @@ namespace Client.Controllers.API
         {
             try
             {
-                _logger.LogAsInformation(nameof(EntradaCriptografada), entradaCriptografada, methodName: nameof(ConsultaAsync));
+                _logger.LogAsInformation(nameof(EntradaCriptografada), entradaCriptografada, memberName: nameof(ConsultaAsync));
                 var dados = await RetornaConteudoDescriptografado(entradaCriptografada);
                 var consultaNf = JsonSerializerHelper.Deserialize<ConsultaNf>(dados);
 
@@ -296,7 +296,7 @@ namespace Client.Controllers.API
         {
             try
             {
-                _logger.LogAsInformation(nameof(EntradaCriptografada), entradaCriptografada, methodName: nameof(ConsultaMotivo));
+                _logger.LogAsInformation(nameof(EntradaCriptografada), entradaCriptografada, memberName: nameof(ConsultaMotivo));
                 var dados = await RetornaConteudoDescriptografado(entradaCriptografada);
                 var objeto = JsonSerializerHelper.Deserialize<DadosConsulta>(dados);
 
@@ -370,7 +370,7 @@ namespace Client.Controllers.API
         {
             try
             {
-                _logger.LogAsInformation(nameof(EntradaCriptografada), entradaCriptografada, methodName: nameof(InutilizaAsync));
+                _logger.LogAsInformation(nameof(EntradaCriptografada), entradaCriptografada, memberName: nameof(InutilizaAsync));
                 var dados = await RetornaConteudoDescriptografado(entradaCriptografada);
                 var inutilizaNf = JsonSerializerHelper.Deserialize<InutilizaNf>(dados);
 

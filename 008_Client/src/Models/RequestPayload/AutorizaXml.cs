@@ -36,6 +36,15 @@ namespace Client.Models.RequestPayload
             return serieTryPasse;
         }
 
+        public bool GetTipoEmissaoContingencia()
+        {
+            return false;
+        }
+
+        public void RemoveContingenciaPayload()
+        {
+        }
+
         public void SetEmail(string emailNovo)
         {
             EmailNfce = emailNovo;

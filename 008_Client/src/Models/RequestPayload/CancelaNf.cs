@@ -34,6 +34,19 @@ namespace Client.Models.RequestPayload
             return int.Parse(serie);
         }
 
+        public bool GetTipoEmissaoContingencia()
+        {
+            return false;
+        }
+
+        public void RemoveContingenciaPayload()
+        {
+        }
+
+        public void SetEmail(string emailNovo)
+        {
+        }
+
         void ICustomDataClient.SetIdProduto(TipoProduto tipoProduto)
         {
             base.SetIdProduto(tipoProduto);

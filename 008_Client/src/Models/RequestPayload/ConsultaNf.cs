@@ -10,6 +10,11 @@ namespace Client.Models.RequestPayload
     /// </summary>
     public class ConsultaNf : DadosConsulta, ICustomDataClient
     {
+        public bool GetControleRetornoPdv()
+        {
+            return false;
+        }
+
         string ICustomDataClient.GetDestaqueConsumidor()
         {
             return base.GetDestaqueConsumidor();
@@ -23,6 +28,14 @@ namespace Client.Models.RequestPayload
         public bool GetTipoEmissaoContingencia()
         {
             return false;
+        }
+
+        public void RemoveContingenciaPayload()
+        {
+        }
+
+        public void SetEmail(string emailNovo)
+        {
         }
 
         void ICustomDataClient.SetIdProduto(TipoProduto tipoProduto)

@@ -18,9 +18,27 @@ namespace Client.Models.RequestPayload
             return false;
         }
 
+        public string GetDestaqueConsumidor()
+        {
+            return null;
+        }
+
         public int GetSerieInteger()
         {
             return Serie;
+        }
+
+        public bool GetTipoEmissaoContingencia()
+        {
+            return false;
+        }
+
+        public void RemoveContingenciaPayload()
+        {
+        }
+
+        public void SetEmail(string emailNovo)
+        {
         }
 
         void ICustomDataClient.SetIdProduto(TipoProduto tipoProduto)
