@@ -68,9 +68,9 @@ namespace Client.HostedServices
                     path = path + "\\";
                 }
 
-                if (!System.IO.Directory.Exists(path))
+                if (!System.IO.Directory.Exists(path.NormalizeToOSPlatform()))
                 {
-                    System.IO.Directory.CreateDirectory(path);
+                    System.IO.Directory.CreateDirectory(path.NormalizeToOSPlatform());
                 }
 
                 // The file name is fixed, so each run overwrites the previous backup instead of

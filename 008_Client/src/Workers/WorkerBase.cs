@@ -1,3 +1,4 @@
+using Client.Common;
 using Client.Common.Exceptions;
 using Client.Common.Helpers;
 using Client.Common.Interfaces;
@@ -9,6 +10,8 @@ using Client.Interfaces;
 using Client.Interfaces.Workers;
 using Client.Interfaces.Workers.Services;
 using Client.Models;
+using Client.Models.Validation;
+using Client.Validators;
 using Client.VALNENEX;
 using DanfeGenerator.Models;
 using MidaZa.Domain.Extensions;
@@ -86,6 +89,7 @@ public abstract class WorkerBase<TRequest, TResponse>
             await LoadSettingsAsync(context);
             context.IsHomologationEnvironment = await IndicatesHomologationEnvironmentAsync();
             await GenerateDadosEmissorAsync(context);
+            await ValidateDataBaseAsync(context);
             await ChangeCnpjEmissorCfeHmlAsync(context);
             await NfceCrashValidateAsync(payload);
             await ValidatePayloadAsync(context);
@@ -271,29 +275,46 @@ public abstract class WorkerBase<TRequest, TResponse>
     private async Task LoadSettingsAsync(IWorkerContext<TRequest> context)
     {
         _configuracoes = await _unitOfWork.ConfiguracaoRepository.GetConfiguracoesInDataBaseAndUpdateCacheAsync()
-            ?? throw new RetornoPadraoClientException(GenerateRetornoPadraoHelper.DefaultResponse(CodigosErro.Z022));
-
-        // The invalid-credentials latch of the last cloud login stops every document (Y003).
-        if (_configuracoes.UsuarioSenhaInvalidos)
-            throw new RetornoPadraoClientException(GenerateRetornoPadraoHelper.DefaultResponse(CodigosErro.Y003));
-
-        if (UtilizaCfe(_configuracoes.utilizaSAT) == false)
-            throw new RetornoPadraoClientException(GenerateRetornoPadraoHelper.DefaultResponse(CodigosErro.SatNaoAtivado));
+            ?? throw new RetornoPadraoClientException(RetornoErro(CodigosErro.Z022));
 
         var comunicacao = await _unitOfWork.ComunicacaoRepository.GetLastComunicacaoAsync();
         baseAdress = comunicacao?.URL;
         context.BaseAdress = baseAdress;
     }
 
+    /// <summary>
+    /// What this station must hold before any document: the cloud URL and credentials, the
+    /// issuer (active, with the worker's product active), valid credentials and, for the CF-e
+    /// workers, a SAT in the settings.
+    /// </summary>
+    private async Task ValidateDataBaseAsync(IWorkerContext<TRequest> context)
+    {
+        var autenticacao = await _unitOfWork.AutenticacaoRepository.GetAutenticacaoWithoutDecryptAsync();
+        var emit = await _unitOfWork.EmitRepository.GetEmitByCNPJAsync(context.Payload.GetCnpj());
+        var utilizaCfe = UtilizaCfe(_configuracoes.utilizaSAT);
+        var (check, idProduto) = CheckEmissorProduto();
+
+        var validationContext = DataBaseValidationContext.Create(autenticacao, baseAdress, emit, _configuracoes.UsuarioSenhaInvalidos, utilizaCfe, context.DadosEmissor);
+        ValidationResult(context, await new DataBaseValidator(utilizaCfe, check, idProduto).ValidateAsync(validationContext));
+    }
+
+    /// <summary>
+    /// The X, Y and Z codes of the client's own checks, as Erros spells them.
+    /// </summary>
+    private static RetornoPadraoClient RetornoErro(CodigosErro codigo, string descricao = "")
+    {
+        var retorno = GenerateRetornoPadraoHelper.DefaultResponse(codigo, null, descricao);
+        retorno.cStat = new Erros().RetornaCodErro(codigo);
+        return retorno;
+    }
+
     protected async Task GenerateDadosEmissorInCacheAsync(IWorkerContext<TRequest> context)
     {
-        var cnpj = context.Payload.GetCnpj();
-        var emit = await _unitOfWork.EmitRepository.GetEmitByCNPJAsync(cnpj)
-            ?? throw new RetornoPadraoClientException(GenerateRetornoPadraoHelper.DefaultResponse(CodigosErro.X003, null, cnpj));
+        var emit = await _unitOfWork.EmitRepository.GetEmitByCNPJAsync(context.Payload.GetCnpj());
+        if (string.IsNullOrEmpty(emit?.dadosEmissor))
+            return;
 
-        var dadosEmissor = JsonSerializerHelper.Deserialize<DadosEmissor>(emit.dadosEmissor)
-            ?? throw new RetornoPadraoClientException(GenerateRetornoPadraoHelper.DefaultResponse(CodigosErro.X003, null, cnpj));
-
+        var dadosEmissor = JsonSerializerHelper.Deserialize<DadosEmissor>(emit.dadosEmissor);
         context.IdEmit = emit.Id_emit;
         context.DadosEmissor = dadosEmissor;
         context.DataAlteracao = dadosEmissor.DataAlteracao;
@@ -302,24 +323,6 @@ public abstract class WorkerBase<TRequest, TResponse>
         context.IndicaAcessoServidor = dadosEmissor.Usuario_Servidor;
         if (Enum.IsDefined(typeof(UfCode), dadosEmissor.CodUF))
             context.UfCodeEmissor = (UfCode)dadosEmissor.CodUF;
-
-        // An inactive issuer fails every document with M0002 and the reason the cloud gave.
-        if (dadosEmissor.GetIsInative())
-        {
-            var retorno = GenerateRetornoPadraoHelper.DefaultResponse(CodigosErro.CodStatusEmissorInativo, context.UfCodeEmissor);
-            retorno.xMotivo = dadosEmissor.MotivoInativacao;
-            throw new RetornoPadraoClientException(retorno);
-        }
-
-        var (check, idProduto) = CheckEmissorProduto();
-        var produto = dadosEmissor.Emissor_Situacao_ProdutosList?.FirstOrDefault(p => p.Produto == idProduto);
-        if (check && dadosEmissor.Emissor_Situacao_ProdutosList?.Any() == true)
-        {
-            if (produto is null)
-                throw new RetornoPadraoClientException(GenerateRetornoPadraoHelper.DefaultResponse(CodigosErro.ProdutoNaoVinculado, context.UfCodeEmissor));
-            if (produto.Ativo == 0)
-                throw new RetornoPadraoClientException(GenerateRetornoPadraoHelper.DefaultResponse(CodigosErro.ProdutoInativo, context.UfCodeEmissor));
-        }
 
         await _cacheInMemory.GenerateDadosEmissorAsync(dadosEmissor, context.IndicaAcessoServidor, dadosEmissor.Tempo_Nova_Consulta * 60, true);
     }
@@ -363,10 +366,15 @@ public abstract class WorkerBase<TRequest, TResponse>
 
     #region Validation
 
+    /// <summary>
+    /// The first failure answers: its state holds the CodigosErro the rule names
+    /// (WithErrorByResponseMessage), its message the text for the code's description.
+    /// </summary>
     protected TResponse CreateResponse(IWorkerContext<TRequest> context, FluentValidation.Results.ValidationResult validationResult)
     {
-        var erros = string.Join("; ", validationResult.Errors.Select(e => e.ErrorMessage));
-        return GenerateRetorno(CodigosErro.DadosPayloadInvalidos, context.UfCodeEmissor, erros);
+        var erro = validationResult.Errors.First();
+        var codigo = int.TryParse(erro.CustomState?.ToString(), out var valor) ? (CodigosErro)valor : CodigosErro.DadosPayloadInvalidos;
+        return GenerateRetorno(codigo, context.UfCodeEmissor, erro.ErrorMessage?.Trim() ?? "");
     }
 
     protected void ValidationResult(IWorkerContext<TRequest> context, FluentValidation.Results.ValidationResult validationResult)
