@@ -13,10 +13,9 @@ public static class ServiceScopeFactoryExtensions
     /// <returns>ILogger</returns>
     public static ILogger<T> GetLogger<T>(this IServiceScopeFactory serviceScopeFactory)
     {
-        // The scope and factory are disposed on return, yet the logger created from them is still
-        // returned and used by the caller.
+        // The logger factory is the container's singleton: only the scope is disposed here.
         using var scope = serviceScopeFactory.CreateScope();
-        using var loggerFactory = scope.ServiceProvider.GetRequiredService<ILoggerFactory>();
+        var loggerFactory = scope.ServiceProvider.GetRequiredService<ILoggerFactory>();
         return loggerFactory.CreateLogger<T>();
     }
 }

@@ -28,12 +28,12 @@ public sealed class HostStartTests : IDisposable
             host.ConfigureServices(services => services.Configure<HostOptions>(o => o.ShutdownTimeout = TimeSpan.FromSeconds(1))));
         var client = factory.CreateClient();
 
+        Assert.Equal(HttpStatusCode.OK, (await client.GetAsync("/Client/Hc")).StatusCode);
+
+        // After the health check the container's services still serve the status screen.
         var status = await client.GetStringAsync("/");
         Assert.Contains("/initialization-progress", status);
         Assert.Contains("/initializationProgress", status);
-
-        var healthCheck = await client.GetAsync("/Client/Hc");
-        Assert.Equal(HttpStatusCode.OK, healthCheck.StatusCode);
         Assert.True(ClientParameters.DataBaseIsReady);
         Assert.True(File.Exists(DataBaseSettings));
         Assert.True(new FileInfo(DataBase).Length > 0);
