@@ -10,6 +10,7 @@ using Client.Interfaces;
 using Client.Interfaces.Workers;
 using Client.Interfaces.Workers.Services;
 using Client.Models;
+using Client.Tools.ApplicationSettings;
 using Client.Models.Validation;
 using Client.Validators;
 using Client.VALNENEX;
@@ -220,8 +221,11 @@ public abstract class WorkerBase<TRequest, TResponse>
 
     protected virtual IEnumerable<string> GetValidCodesListForSapIntegration() => [];
 
+    /// <summary>
+    /// The environment chosen at login (Settings/appsettings.json).
+    /// </summary>
     protected virtual Task<bool> IndicatesHomologationEnvironmentAsync()
-        => Task.FromResult(_configuracoes?.UtilizaIntegradorHomol == true);
+        => Task.FromResult(ConfigurationAppSettings.Environment == "Homologacao");
 
     protected virtual Task NfceCrashValidateAsync(TRequest payload) => Task.CompletedTask;
 
