@@ -10,7 +10,7 @@ namespace Client.Infrastructure;
 /// </summary>
 public class ExceptionHandlerGlobalMiddleware(RequestDelegate next, ILogger<ExceptionHandlerGlobalMiddleware> logger)
 {
-    private const string _apiNamespace = "Client.Controllers";
+    private const string _apiNamespace = "Client.Controllers.API";
     private const string _userInterfaceNamespace = "Client.Controllers.UserInterface";
 
     private readonly ILogger<ExceptionHandlerGlobalMiddleware> _logger = logger;
@@ -36,7 +36,7 @@ public class ExceptionHandlerGlobalMiddleware(RequestDelegate next, ILogger<Exce
     {
         // The error URL is built with plain http and the request host, so it never keeps an https
         // scheme.
-        string urlErro = $"http://{context.Request.Host}/Error/Default?statusCode={500}";
+        string urlErro = $"http://{context.Request.Host}/error-default?statusCode={500}";
         context.Response.Redirect(urlErro);
     }
 
