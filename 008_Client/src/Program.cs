@@ -1,4 +1,3 @@
-using Client.Common.Interfaces;
 using Client.Common.Models;
 using Client.Common.Models.Configuracoes;
 using Client.Extensions;
@@ -7,12 +6,10 @@ using Client.HostedServices;
 using Client.Infrastructure;
 using Client.Infrastructure.Filters;
 using Client.Infrastructure.Middlewares;
-using Client.Infrastructure.Services;
 using Client.Interfaces;
 using Client.Interfaces.ParametrosCalculoTributario;
 using Client.Interfaces.Workers;
 using Client.Models.Validation;
-using Client.Services;
 using Client.Tools.ApplicationSettings;
 using Client.Workers.ParametrosCalculoTributario;
 using FluentValidation;
@@ -63,11 +60,6 @@ services.AddHostedService(sp => ActivatorUtilities.CreateInstance<MonitoriaWorke
 services.AddHostedService(sp => ActivatorUtilities.CreateInstance<ProcessoIncompletoWorker>(sp, sp.CreateScope().ServiceProvider.GetRequiredService<IAutorizacaoNfCe>()));
 services.AddBackgroundWorkers();
 
-// These services use the scoped unit of work, adapter and login service: scoped, not singletons.
-services.Replace(ServiceDescriptor.Scoped<IDataBaseService, DataBaseService>());
-services.Replace(ServiceDescriptor.Scoped<IInitializationService, InitializationService>());
-services.Replace(ServiceDescriptor.Scoped<IConfigurationService, ConfigurationService>());
-services.Replace(ServiceDescriptor.Scoped<ICertificado, Certificado>());
 // Built with their arguments where they are used (WorkerBase, ClientConfigRequestValidator).
 services.RemoveAll<AbstractValidator<DataBaseValidationContext>>();
 services.RemoveAll<AbstractValidator<IntervalsConfig>>();

@@ -241,13 +241,13 @@ public static class ServiceCollectionExtensions
         });
         services.AddSingleton<IAesCriptografy, AesCriptografy>();
         services.AddSingleton<IDanfeFactory, DanfeGeneratorFactory>();
-        services.AddSingleton<IDataBaseService, DataBaseService>();
-        services.AddSingleton<IConfigurationService, ConfigurationService>();
-        services.AddSingleton<IInitializationService, InitializationService>();
-        services.AddSingleton<ICertificado, Certificado>();
         services.AddSingleton<IRsaCriptografy, RsaCriptografy>();
         
         // Injeção Scoped
+        services.AddScoped<IDataBaseService, DataBaseService>();
+        services.AddScoped<IConfigurationService, ConfigurationService>();
+        services.AddScoped<IInitializationService, InitializationService>();
+        services.AddScoped<ICertificado, Certificado>();
         services.AddScoped<ILoginService, LoginService>();
         services.AddScoped<IStatusSefazMidHandler, StatusSefazMidHandler>();
         services.AddScoped<IAdapter, DefaultAdapter>();
