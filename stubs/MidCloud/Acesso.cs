@@ -114,8 +114,16 @@ static class Acesso
     private static string Sha256(string texto) => Convert.ToHexString(SHA256.HashData(Encoding.ASCII.GetBytes(texto))).ToLowerInvariant();
 
     /// <summary>
-    /// GET api/MIDWebApi/GetDadosEmissor?cnpj=: the issuer record, always inactive. The certificate
-    /// password goes RSA-encrypted with the key pair Client sends in X-Public-Key.
+    /// The registry this stand-in keeps is plain: every CNPJ is registered under a name made from
+    /// it, at one address (São Paulo, SP), under the Simples Nacional.
+    /// </summary>
+    public static (string Nome, string UF, int CodUF, int CodMunicipio, string Municipio) Cadastro(string cnpj) =>
+        ($"EMISSOR {cnpj}", "SP", 35, 3550308, "SAO PAULO");
+
+    /// <summary>
+    /// GET api/MIDWebApi/GetDadosEmissor?cnpj=: the issuer record, always inactive, for every
+    /// product too. The certificate password goes RSA-encrypted with the key pair Client sends in
+    /// X-Public-Key.
     /// </summary>
     public static IResult DadosEmissor(HttpRequest request)
     {
@@ -125,15 +133,27 @@ static class Acesso
 
         Emissores.TryAdd(cnpj, Emissores.Count + 1);
         var certificado = CertificadoDaRaiz(cnpj);
+        var cadastro = Cadastro(cnpj);
         string chavePublica = request.Headers["X-Public-Key"];
         return Results.Json(new
         {
             CnpjCpf = cnpj,
+            RazaoSocial = cadastro.Nome,
+            NomeFantasia = cadastro.Nome,
+            CRT = 1,
+            UF = cadastro.UF,
+            CodUF = cadastro.CodUF,
+            CodMunicipioIBge = cadastro.CodMunicipio.ToString(),
+            DescMunicipio = cadastro.Municipio,
             Inativo = 1,
             MotivoInativacao,
+            Emissor_Situacao_ProdutosList = new[] { 1, 2, 5, 7 }.Select(produto => new { Produto = produto, Ativo = 0, MotivoInativacao }),
             Ambiente = 2,
             Ambiente_Homologacao = 1,
+            Tempo_Nova_Consulta = 15,
             DataAlteracao = Inicio,
+            VersaoSchemaPadraoNFCe = "4.00",
+            VersaoSchemaPadraoNFe = "4.00",
             NumeroSerieCertificado = certificado.NumeroSerie,
             ValidadeCertificado = certificado.Validade,
             SenhaCertificadoEncrypt = string.IsNullOrEmpty(chavePublica)

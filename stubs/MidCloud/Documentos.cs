@@ -3,6 +3,7 @@
 // protocol number and is kept in memory, and can then be consulted, cancelled, given events,
 // listed and counted; a voided range is recorded. Every answer comes from the request and from
 // what was kept; nothing is sent on to any SEFAZ.
+using System.Globalization;
 using System.IO.Compression;
 using System.Text.Json.Nodes;
 using System.Xml.Linq;
@@ -140,6 +141,58 @@ static class Documentos
     }
 
     /// <summary>
+    /// A sale sent as JSON (EnviaNFCeJsonCompactado, EnviaNFeJsonCompactado) becomes its note here,
+    /// as the cloud builds it: the access key (cUF, year and month, CNPJ, model, series, number,
+    /// emission type, a code made from the number, check digit), the issuer from the registry and
+    /// the items, totals and payments of the sale. It is not signed.
+    /// </summary>
+    private static XElement NotaDaVenda(JsonObject venda, string modelo)
+    {
+        XNamespace ns = "http://www.portalfiscal.inf.br/nfe";
+        var cnpj = Texto(venda, "CNPJ");
+        var cadastro = Acesso.Cadastro(cnpj);
+        var (serie, numero, tpEmis) = (Numero(venda, "serie"), Numero(venda, "nNF"), Math.Max(1, Numero(venda, "tpEmis")));
+        var dhEmi = DateTimeOffset.TryParse(Texto(venda, "dhEmi"), out var data) ? data : DateTimeOffset.Now;
+        var codigo = (numero * 7919 + serie) % 100000000;
+        var chave = $"{cadastro.CodUF}{dhEmi:yyMM}{cnpj}{modelo}{serie:D3}{numero:D9}{tpEmis}{codigo:D8}";
+        var soma = chave.Reverse().Select((c, i) => (c - '0') * (i % 8 + 2)).Sum() % 11;
+        chave += soma < 2 ? 0 : 11 - soma;
+
+        XElement E(string nome, object valor) => valor is null ? null : new XElement(ns + nome, valor);
+        string V(JsonObject o, string nome, string formato = "0.00") =>
+            (double.TryParse(Texto(o, nome), NumberStyles.Float, CultureInfo.InvariantCulture, out var v) ? v : 0).ToString(formato, CultureInfo.InvariantCulture);
+        XElement Det(JsonObject item, int i)
+        {
+            var cst = Texto(item, "CST_CSOSN") ?? "102";
+            var icms = cst.Length == 3 ? new XElement(ns + $"ICMSSN{cst}", E("orig", Texto(item, "orig") ?? "0"), E("CSOSN", cst))
+                : new XElement(ns + $"ICMS{cst}", E("orig", Texto(item, "orig") ?? "0"), E("CST", cst));
+            return new XElement(ns + "det", new XAttribute("nItem", i + 1),
+                new XElement(ns + "prod", E("cProd", Texto(item, "cProd")), E("cEAN", Texto(item, "cEAN") ?? "SEM GTIN"), E("xProd", Texto(item, "xProd")),
+                    E("NCM", Texto(item, "NCM")), E("CFOP", Texto(item, "CFOP")), E("uCom", Texto(item, "uCom")), E("qCom", V(item, "qCom", "0.0000")),
+                    E("vUnCom", V(item, "vUnCom", "0.0000")), E("vProd", V(item, "vProd")), E("cEANTrib", Texto(item, "cEANTrib") ?? Texto(item, "cEAN") ?? "SEM GTIN"),
+                    E("uTrib", Texto(item, "uTrib") ?? Texto(item, "uCom")), E("qTrib", V(item, Texto(item, "qTrib") is null ? "qCom" : "qTrib", "0.0000")),
+                    E("vUnTrib", V(item, Texto(item, "vUnTrib") is null ? "vUnCom" : "vUnTrib", "0.0000")), E("indTot", 1)),
+                new XElement(ns + "imposto", E("vTotTrib", V(item, "vTotTrib")), new XElement(ns + "ICMS", icms)));
+        }
+
+        var itens = (venda["ItemNFCeList"] as JsonArray ?? []).Select(i => i.AsObject()).ToList();
+        var pagamentos = (venda["PagNFCeList"] as JsonArray ?? []).Select(p => p.AsObject()).ToList();
+        string[] totais = ["vBC", "vICMS", "vICMSDeson", "vFCP", "vBCST", "vST", "vFCPST", "vFCPSTRet", "vProd", "vFrete", "vSeg", "vDesc", "vII", "vIPI", "vIPIDevol", "vPIS", "vCOFINS", "vOutro", "vNF", "vTotTrib"];
+        return new XElement(ns + "NFe", new XElement(ns + "infNFe", new XAttribute("Id", "NFe" + chave), new XAttribute("versao", "4.00"),
+            new XElement(ns + "ide", E("cUF", cadastro.CodUF), E("cNF", codigo.ToString("D8")), E("natOp", Texto(venda, "natOp") ?? "VENDA"), E("mod", modelo),
+                E("serie", serie), E("nNF", numero), E("dhEmi", dhEmi.ToString("yyyy-MM-ddTHH:mm:sszzz")), E("tpNF", 1), E("idDest", 1), E("cMunFG", cadastro.CodMunicipio),
+                E("tpImp", modelo == "65" ? 4 : 1), E("tpEmis", tpEmis), E("cDV", chave[^1]), E("tpAmb", Math.Max(1, Numero(venda, "TpAmb"))), E("finNFe", 1),
+                E("indFinal", 1), E("indPres", 1), E("procEmi", 0), E("verProc", "MidCloud")),
+            new XElement(ns + "emit", E("CNPJ", cnpj), E("xNome", cadastro.Nome),
+                new XElement(ns + "enderEmit", E("cMun", cadastro.CodMunicipio), E("xMun", cadastro.Municipio), E("UF", cadastro.UF)), E("CRT", 1)),
+            itens.Select(Det),
+            new XElement(ns + "total", new XElement(ns + "ICMSTot", totais.Select(t => E(t, V(venda, t))))),
+            new XElement(ns + "transp", E("modFrete", Texto(venda, "modFrete") ?? "9")),
+            new XElement(ns + "pag", pagamentos.Select(p => new XElement(ns + "detPag", E("tPag", Numero(p, "TPag").ToString("D2")), E("vPag", V(p, "VPag")))),
+                E("vTroco", V(venda, "vTroco")))));
+    }
+
+    /// <summary>
     /// EnviaNFCeJsonCompactado, EnviaNFCeXmlCompactado, EnviaNFeJsonCompactado, GuardaNFCeIntegrador:
     /// a new number is authorized (100, or 06000 for a CF-e), a number already used is a duplicate
     /// (204), a voided one is refused (206).
@@ -147,7 +200,7 @@ static class Documentos
     public static IResult Autoriza(string modelo, string texto, bool guarda)
     {
         var json = Json(texto);
-        var xml = Xml(texto, json);
+        var xml = Xml(texto, json) ?? (json.ContainsKey("nNF") ? NotaDaVenda(json, modelo) : null);
         if (guarda && Elemento(xml, "infEvento") is not null)
             return Evento(modelo, texto, guarda);
 

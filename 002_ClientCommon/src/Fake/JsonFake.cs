@@ -23,7 +23,7 @@ namespace Client.Common.Fake
         public const string GetDataEmissor = """
             {"CnpjCpf":"11111111111111","RazaoSocial":"EMULADOR","NomeFantasia":"EMULADOR","InscrEstadual":"0000000000","CRT":1,"UF":"RS","CodUF":43,
              "CodMunicipioIBge":"4314902","DescMunicipio":"Porto Alegre","Logradouro":"Rua Teste","Numero":"1","Bairro":"Centro","Cep":"90000000","Pais":1058,
-             "Ambiente":2,"Ambiente_Homologacao":1,"Inativo":0,"Permite_Contingencia":1,"Emissor_Situacao_ProdutosList":[{"Produto":2,"Ativo":1}]}
+             "Ambiente":2,"Ambiente_Homologacao":1,"VersaoSchemaPadraoNFCe":"4.00","Inativo":0,"Permite_Contingencia":1,"Emissor_Situacao_ProdutosList":[{"Produto":2,"Ativo":1}]}
             """;
     }
 }

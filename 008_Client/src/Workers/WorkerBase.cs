@@ -233,6 +233,10 @@ public abstract class WorkerBase<TRequest, TResponse>
     {
         var broadcastTime = Stopwatch.StartNew();
         var response = await SendApiAsync(context, broadcastTime);
+        // A last-number lookup names no note: the answer SendApiAsync built is final.
+        if (context.Payload is Models.RequestPayload.UltimaNotaNf)
+            return ConvertStandardReturnExceptionToTResponse(response);
+
         response = await ValidateRetornoProcessamentoAsync(context, response, context.Payload.GetControleRetornoPdv());
         await ReportProblemsToThePdvAsync(response);
 
@@ -589,7 +593,10 @@ public abstract class WorkerBase<TRequest, TResponse>
         nota.ProximaConsulta = incompleteProcess ? null : DateTime.Now.AddMinutes(context.DadosEmissor?.Tempo_Nova_Consulta ?? 0);
         nota.data_alteracao = DateTime.Now;
 
-        await _unitOfWork.RetornoAutorizacoesRepository.SalvarAsync(nota);
+        if (nota.id_nota == 0)
+            await _unitOfWork.RetornoAutorizacoesRepository.SalvarAsync(nota);
+        else
+            await _unitOfWork.RetornoAutorizacoesRepository.AtualizarRetornoAutorizacoesAsync(nota);
     }
 
     protected void DefineCentralContingencia(IWorkerContext<TRequest> context, RetornoPadraoClient retorno)
@@ -770,7 +777,7 @@ public abstract class WorkerBase<TRequest, TResponse>
         if (_fileIOWrapper is null || string.IsNullOrEmpty(xml) || string.IsNullOrWhiteSpace(_configuracoes?.PathXML) || _configuracoes.Permite_Salvar_XML_Danfe == 0)
             return;
 
-        var saved = await _fileIOWrapper.SaveXmlInDirectoryAsync(_configuracoes.PathXML, GetFileName(retorno.cStat) + retorno.chNFe + ".xml", xml.DecodeToZIP());
+        var saved = await _fileIOWrapper.SaveXmlInDirectoryAsync(_configuracoes.PathXML, GetFileName(retorno.cStat) + retorno.chNFe + ".xml", xml);
         if (saved)
             retorno.Arquivo_XML = Path.Combine(_configuracoes.PathXML, GetFileName(retorno.cStat) + retorno.chNFe + ".xml");
     }

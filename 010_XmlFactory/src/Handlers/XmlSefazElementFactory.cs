@@ -635,8 +635,13 @@ namespace XmlFactory.Handlers
 
         private void GenerateTagFatura(Cobranca cobr)
         {
-            // The invoice group is omitted when its number is empty and every amount is missing or
-            // zero. DadosFat itself must not be null.
+            // The invoice group is omitted when the sale has none (an NFC-e), or when its number is
+            // empty and every amount is missing or zero.
+            if (_payload.DadosFat is null)
+            {
+                return;
+            }
+
             if (string.IsNullOrEmpty(_payload.DadosFat.NFat) &&
                 (!_payload.DadosFat.VOrig.HasValue || _payload.DadosFat.VOrig.Value.CompareTo(0.00) == 0) &&
                 (!_payload.DadosFat.VDesc.HasValue || _payload.DadosFat.VDesc.Value.CompareTo(0.00) == 0) &&
