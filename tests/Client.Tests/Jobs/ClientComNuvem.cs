@@ -44,6 +44,9 @@ public sealed class ClientComNuvem : IAsyncLifetime
     private WebApplicationFactory<Program> _client;
     private string _settingsOriginal;
 
+    /// <summary>The cloud stand-in's base address, as Client's settings name it.</summary>
+    public string UrlNuvem => _nuvem.ClientOptions.BaseAddress.ToString();
+
     /// <summary>Calls Client's API, as a point of sale does.</summary>
     public HttpClient Http { get; private set; }
 
@@ -56,7 +59,7 @@ public sealed class ClientComNuvem : IAsyncLifetime
         _settingsOriginal = File.ReadAllText(Settings);
         var settings = JsonNode.Parse(_settingsOriginal)!;
         foreach (var url in new[] { "UrlHomologation", "UrlProduction", "UrlProductionAux" })
-            settings["CommunicationOptions"]![url] = _nuvem.ClientOptions.BaseAddress.ToString();
+            settings["CommunicationOptions"]![url] = UrlNuvem;
         File.WriteAllText(Settings, settings.ToJsonString());
 
         // A first start: the database is not ready until this host has created it.
