@@ -133,6 +133,8 @@ public sealed class ClientComNuvem : IAsyncLifetime
         if (_settingsOriginal is not null)
             File.WriteAllText(Settings, _settingsOriginal);
         Limpa();
+        // The next host of this test run starts first-time too.
+        ClientParameters.SetDataBaseStatus(Client.Common.Models.DataBaseStatus.NoExiste);
     }
 
     private static void Limpa()
