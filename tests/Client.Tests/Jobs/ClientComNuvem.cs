@@ -112,7 +112,8 @@ public sealed class ClientComNuvem : IAsyncLifetime
         var dados = await EmissorDaNuvemAsync();
         dados.Inativo = 0;
         dados.MotivoInativacao = null;
-        dados.Emissor_Situacao_ProdutosList = [new EmissorSituacaoProdutos { Produto = 2, Ativo = 1 }];
+        foreach (var produto in dados.Emissor_Situacao_ProdutosList)
+            produto.Ativo = 1;
         (dados.Logradouro, dados.Numero, dados.Bairro, dados.Cep, dados.InscrEstadual, dados.IdCadastroEmissor) =
             ("RUA A", "10", "CENTRO", "01001000", "111111111111", 1);
 
