@@ -73,6 +73,8 @@ app.MapMethods("/api/{servico}/{acao}", verbos, async (string servico, string ac
         ("nfentradawebapi", "recebenfeentrada") => Documentos.RecebeEntrada(texto),
         ("nfentradawebapi", "consultanfeentradalista") => Documentos.ListaEntradas(texto),
         ("nfentradawebapi", "alteranfeentradastatushubfiscal") => Documentos.AlteraStatusHubFiscal(texto),
+        // The e-Conf (financial reconciliation) event and its cancellation, before "cancela" below.
+        ("nfcwebapi", "conciliacaofinanceira" or "cancelaconciliacaofinanceira") => Documentos.Evento(modelo, texto),
         ("nfcwebapi" or "nfwebapi", var a) when a.StartsWith("envia") => Documentos.Autoriza(modelo, texto, guarda: false),
         ("nfcwebapi", var a) when a.StartsWith("guarda") => Documentos.Autoriza(modelo, texto, guarda: true),
         ("nfcwebapi" or "nfwebapi", var a) when a.StartsWith("consulta") => Documentos.Consulta(modelo, texto),

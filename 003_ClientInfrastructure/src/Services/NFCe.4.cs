@@ -195,7 +195,9 @@ namespace Client.Infrastructure.Services
             }
             else
             {
-                retorno = string.IsNullOrEmpty(item.retorno) ? msgErros.RetornaErro(CodigosErro.NenhumRetornoSAT) : JsonSerializerHelper.Deserialize<RetornoPadrao>(item.retorno);
+                retorno = string.IsNullOrEmpty(item.retorno)
+                    ? RetornoSat(new JsonTable { retornoSAT = item.retorno_SAT?.DecodeToZIP() }, false) ?? msgErros.RetornaErro(CodigosErro.NenhumRetornoSAT)
+                    : JsonSerializerHelper.Deserialize<RetornoPadrao>(item.retorno);
             }
 
             if (ConstsCommon.CodStatusFinalAutorizacao.Contains(retorno?.cStat) || ConstsCommon.CodStatusFinalCancelamento.Contains(retorno?.cStat))

@@ -383,11 +383,11 @@ namespace Client.Controllers.API
             }
         }
 
-        private static async Task<string> RetornaConteudoCriptografado(EntradaCriptografada entradaCriptografada)
+        private async Task<string> RetornaConteudoCriptografado(EntradaCriptografada entradaCriptografada)
         {
             try
             {
-                var encryptedText = await new Criptografia()
+                var encryptedText = await new Criptografia(_unitOfWork)
                                         .EncryptAsync(entradaCriptografada.Texto, entradaCriptografada.Indice, true);
 
                 return encryptedText;
@@ -398,11 +398,11 @@ namespace Client.Controllers.API
             }
         }
 
-        private static async Task<string> RetornaConteudoDescriptografado(EntradaCriptografada entradaCriptografada)
+        private async Task<string> RetornaConteudoDescriptografado(EntradaCriptografada entradaCriptografada)
         {
             try
             {
-                var decryptedText = await new Criptografia()
+                var decryptedText = await new Criptografia(_unitOfWork)
                                         .DecryptAsync(entradaCriptografada.Texto, entradaCriptografada.Indice, true);
 
                 return decryptedText;
