@@ -90,6 +90,9 @@ public sealed class ClientComNuvem : IAsyncLifetime
 
     public async Task<JsonNode> GetJsonAsync(string rota) => JsonNode.Parse(await Http.GetStringAsync(rota))!;
 
+    /// <summary>A scope of the running Client, to read or store through its own repositories.</summary>
+    public IServiceScope Escopo() => _client.Services.CreateScope();
+
     /// <summary>
     /// The issuer as the cloud stand-in keeps it: fetched again through POST
     /// /Client/AtualizaEmissoresMID and stored by Client, inactive (its licence answer).
