@@ -106,7 +106,7 @@ namespace Client.Infrastructure.Services
         public async Task<RetornoSat> ConsultarSATAsync() => await ExecutaAsync(nameof(SatDeviceDriver.ConsultarSAT), SatDeviceDriver.ConsultarSAT);
 
         public async Task<RetornoSat> ConsultarStatusOperacionalAsync(string codigoAtivacao)
-            => await ExecutaAsync(nameof(SatDeviceDriver.ConsultarStatusOperacional), sessao => SatDeviceDriver.ConsultarStatusOperacional(sessao, codigoAtivacao));
+            => await ExecutaAsync(nameof(SatDeviceDriver.ConsultarStatusOperacional), sessao => SatDeviceDriver.ConsultarStatusOperacional(sessao, codigoAtivacao ?? CodigoAtivacao));
 
         /// <summary>
         /// Queries an earlier session; when converter is false the reply's message is kept as the
@@ -124,12 +124,12 @@ namespace Client.Infrastructure.Services
             => await ExecutaAsync(nameof(SatDeviceDriver.AssociarAssinatura), sessao => SatDeviceDriver.AssociarAssinatura(sessao, CodigoAtivacao, (_config.cnpjSoftwareSAT ?? "") + cnpj, _config.assinaturaSAT));
 
         /// <summary>
-        /// dadosVenda is the test sale's CF-e XML, built by the caller (the concentrator's peers
-        /// send only the activation code).
+        /// dadosVenda is the test sale's CF-e XML, built by the caller (a concentrator's peer sends
+        /// it). A peer that sends no activation code gets this PC's, as in every other command.
         /// </summary>
         public async Task<RetornoPadrao> TesteFimAFimAsync(string codigoAtivacao, string dadosVenda = "")
         {
-            var retornoSat = await ExecutaAsync(nameof(SatDeviceDriver.TesteFimAFim), sessao => SatDeviceDriver.TesteFimAFim(sessao, codigoAtivacao, dadosVenda));
+            var retornoSat = await ExecutaAsync(nameof(SatDeviceDriver.TesteFimAFim), sessao => SatDeviceDriver.TesteFimAFim(sessao, codigoAtivacao ?? CodigoAtivacao, dadosVenda));
             return ToRetornoPadrao(retornoSat);
         }
 

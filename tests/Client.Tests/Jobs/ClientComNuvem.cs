@@ -50,6 +50,9 @@ public sealed class ClientComNuvem : IAsyncLifetime
     /// <summary>Calls Client's API, as a point of sale does.</summary>
     public HttpClient Http { get; private set; }
 
+    /// <summary>The Client host's services, for a test's own data behind the checks.</summary>
+    public IServiceProvider Services => _client.Services;
+
     public async Task InitializeAsync()
     {
         Limpa();

@@ -356,7 +356,7 @@ public class ConcentradorSatController : ControllerBase
             }
 
             // Only ret_padrao is set. codRetorno keeps its default from the constructor.
-            ret_concentrador_padrao.ret_padrao = await sat.TesteFimAFimAsync(dadosTesteFimAFimSAT.codigoDeAtivacao);
+            ret_concentrador_padrao.ret_padrao = await sat.TesteFimAFimAsync(dadosTesteFimAFimSAT.codigoDeAtivacao, dadosTesteFimAFimSAT.dadosVenda);
 
             return UtilCommon.CompactaCamposRetornoPadraoConcentradorSAT(ret_concentrador_padrao);
         }
