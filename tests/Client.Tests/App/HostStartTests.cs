@@ -42,7 +42,7 @@ public sealed class HostStartTests : IDisposable
     public void Dispose()
     {
         SqliteConnection.ClearAllPools();
-        foreach (var file in new[] { DataBaseSettings, DataBase, DataBase + "-shm", DataBase + "-wal" })
+        foreach (var file in new[] { DataBaseSettings, DataBase, DataBase + "-shm", DataBase + "-wal" }.Where(File.Exists))
             File.Delete(file);
     }
 }

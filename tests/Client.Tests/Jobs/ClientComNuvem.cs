@@ -144,7 +144,7 @@ public sealed class ClientComNuvem : IAsyncLifetime
     private static void Limpa()
     {
         SqliteConnection.ClearAllPools();
-        foreach (var arquivo in Arquivos)
+        foreach (var arquivo in Arquivos.Where(File.Exists))
             File.Delete(arquivo);
         if (Directory.Exists(Pasta))
             Directory.Delete(Pasta, true);
