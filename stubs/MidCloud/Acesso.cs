@@ -1,11 +1,14 @@
 // Plain stand-in for the maker's cloud service ("Mid"), which can't be had: its key pair, a plain
 // sign-in, the issuer record (a licence answer that always says inactive), the issuer's A1
-// certificate in the encrypted form Client downloads, and the PDV registration.
+// certificate in the encrypted form Client downloads (and the signing of an XML with it), and the PDV
+// registration.
 using System.Collections.Concurrent;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
+using System.Security.Cryptography.Xml;
 using System.Text;
 using System.Text.Json.Nodes;
+using System.Xml;
 using static MidCloud.Pedido;
 
 namespace MidCloud;
@@ -207,6 +210,50 @@ static class Acesso
         {
             return Results.Json(new { cStat = "999", xMotivo = $"Certificado não pôde ser aberto: {e.Message}" });
         }
+    }
+
+    /// <summary>
+    /// POST api/NFWebApi/AssinarXML {Xml}: the first element with an Id (infNFe, infEvento,
+    /// infInut) is signed with the A1 certificate this service holds for the issuer's CNPJ root
+    /// (enveloped, C14N, RSA-SHA1, the certificate in KeyInfo), and comes back compacted.
+    /// </summary>
+    public static IResult AssinaXml(string texto)
+    {
+        var documento = new XmlDocument { PreserveWhitespace = true };
+        try
+        {
+            documento.LoadXml(Xml(texto, Json(texto))?.ToString(System.Xml.Linq.SaveOptions.DisableFormatting) ?? "");
+        }
+        catch (XmlException)
+        {
+        }
+        var alvo = documento.SelectSingleNode("//*[@Id]") as XmlElement;
+        // The first CNPJ: the issuer's in a note (emit), the author's in an event or a void.
+        var cnpj = documento.SelectSingleNode("//*[local-name()='CNPJ']")?.InnerText;
+        if (alvo is null || cnpj?.Length != 14)
+            return Results.Json(new { cStat = "225", xMotivo = Documentos.Codigos["225"].Descricao });
+
+        var certificadoDaRaiz = CertificadoDaRaiz(cnpj);
+        using var certificado = X509CertificateLoader.LoadPkcs12(certificadoDaRaiz.Pfx, certificadoDaRaiz.Senha);
+        var assinatura = new SignedXml(documento) { SigningKey = certificado.GetRSAPrivateKey() };
+        assinatura.SignedInfo!.SignatureMethod = SignedXml.XmlDsigRSASHA1Url;
+        var referencia = new Reference("#" + alvo.GetAttribute("Id")) { DigestMethod = SignedXml.XmlDsigSHA1Url };
+        referencia.AddTransform(new XmlDsigEnvelopedSignatureTransform());
+        referencia.AddTransform(new XmlDsigC14NTransform());
+        assinatura.AddReference(referencia);
+        assinatura.KeyInfo = new KeyInfo();
+        assinatura.KeyInfo.AddClause(new KeyInfoX509Data(certificado));
+        assinatura.ComputeSignature();
+        alvo.ParentNode!.AppendChild(documento.ImportNode(assinatura.GetXml(), true));
+
+        var chave = new string(alvo.GetAttribute("Id").Where(char.IsAsciiDigit).ToArray());
+        return Results.Json(new
+        {
+            chNFe = chave.Length == 44 ? chave : null,
+            xMotivo = $"XML assinado com o certificado {certificadoDaRaiz.NumeroSerie} da raiz {cnpj[..8]}",
+            dhRetorno = DateTimeOffset.Now.ToString("yyyy-MM-ddTHH:mm:sszzz"),
+            XmlCompactado = Compacta(documento.OuterXml)
+        });
     }
 
     /// <summary>

@@ -27,7 +27,7 @@ sealed class Nota
     public DateTime? DataCancelamento { get; set; }
     public string XmlCancelamento { get; set; }
     public int StatusHubFiscal { get; set; }
-    public List<(string TpEvento, string Protocolo)> Eventos { get; } = [];
+    public List<(string TpEvento, string Protocolo, DateTime Data, string Xml)> Eventos { get; } = [];
 }
 
 sealed record Inutilizacao(string Cnpj, string Modelo, int Serie, long Inicio, long Fim, string Protocolo, DateTime Data);
@@ -43,14 +43,17 @@ static class Documentos
         ["100"] = ("Autorizado o uso da NF-e", "A", "R", "A"),
         ["101"] = ("Cancelamento de NF-e homologado", "R", "A", "A"),
         ["102"] = ("Inutilização de número homologado", "R", "A", "R"),
+        ["111"] = ("Consulta cadastro com uma ocorrência", "R", "R", "A"),
         ["135"] = ("Evento registrado e vinculado a NF-e", "R", "A", "R"),
         ["136"] = ("Evento registrado, mas não vinculado a NF-e", "R", "A", "R"),
         ["204"] = ("Rejeição: Duplicidade de NF-e", "R", "R", "R"),
         ["206"] = ("Rejeição: NF-e já está inutilizada na Base de dados da SEFAZ", "R", "R", "R"),
         ["217"] = ("Rejeição: NF-e não consta na base de dados da SEFAZ", "R", "R", "R"),
         ["218"] = ("Rejeição: NF-e já está cancelada na base de dados da SEFAZ", "R", "R", "R"),
+        ["225"] = ("Rejeição: Falha no Schema XML", "R", "R", "R"),
         ["241"] = ("Rejeição: Um número da faixa já foi utilizado", "R", "R", "R"),
         ["256"] = ("Rejeição: Uma NF-e da faixa já está inutilizada na Base de dados da SEFAZ", "R", "R", "R"),
+        ["259"] = ("Rejeição: CNPJ da consulta não cadastrado como contribuinte na UF", "R", "R", "R"),
         ["06000"] = ("Emitido com sucesso", "A", "R", "A"),
         ["07000"] = ("Cupom cancelado com sucesso", "R", "A", "A"),
         ["M0018"] = ("Nota não encontrada.", "R", "R", "R"),
@@ -195,9 +198,10 @@ static class Documentos
     /// <summary>
     /// EnviaNFCeJsonCompactado, EnviaNFCeXmlCompactado, EnviaNFeJsonCompactado, GuardaNFCeIntegrador:
     /// a new number is authorized (100, or 06000 for a CF-e), a number already used is a duplicate
-    /// (204), a voided one is refused (206).
+    /// (204), a voided one is refused (206). With entrada (AutorizaERecebeNFeEntrada) the authorized
+    /// note is also kept as an incoming note of its recipient.
     /// </summary>
-    public static IResult Autoriza(string modelo, string texto, bool guarda)
+    public static IResult Autoriza(string modelo, string texto, bool guarda, bool entrada = false)
     {
         var json = Json(texto);
         var xml = Xml(texto, json) ?? (json.ContainsKey("nNF") ? NotaDaVenda(json, modelo) : null);
@@ -221,6 +225,8 @@ static class Documentos
                 CnpjDestinatario = Valor(Elemento(xml, "dest"), "CNPJ") ?? Texto(json, "CNPJDest")
             };
             Notas.Add(nota);
+            if (entrada)
+                RecebeEntrada(nota.Xml);
             return Resposta(guarda ? "M0075" : modelo == "59" ? "06000" : "100", nota, xml: nota.Xml);
         }
     }
@@ -324,10 +330,10 @@ static class Documentos
             }
 
             var protocolo = NovoProtocolo(chave);
-            nota?.Eventos.Add((tpEvento, protocolo));
             var cStat = nota is null ? "136" : "135";
             var evento = xml?.ToString(SaveOptions.DisableFormatting)
                 ?? ProcEvento(nota ?? new Nota { Chave = chave, Cnpj = Texto(json, "CNPJDest"), Modelo = modelo }, tpEvento, Texto(json, "xCorrecao") ?? "Evento", protocolo, cStat);
+            nota?.Eventos.Add((tpEvento, protocolo, DateTime.Now, evento));
             return guarda ? Resposta("M0075", nota, protocolo) : Results.Json(new
             {
                 cStat,
@@ -337,6 +343,85 @@ static class Documentos
                 tpEvento,
                 dhRetorno = Agora,
                 XmlCompactado = Compacta(evento)
+            });
+        }
+    }
+
+    /// <summary>
+    /// ConsultaEventoEntrega: the delivery events (proof of delivery, failed delivery and their
+    /// cancellations) the note was given here.
+    /// </summary>
+    public static IResult EventosEntrega(string texto)
+    {
+        var chave = Texto(Json(texto), "ChNFe");
+        string[] entrega = ["110130", "110131", "110192", "110193"];
+        lock (Trava)
+            return Results.Json((Notas.LastOrDefault(n => n.Chave == chave)?.Eventos ?? []).Where(e => entrega.Contains(e.TpEvento)).Select((e, i) => new
+            {
+                CodStatus = "135", DescrStatus = Codigos["135"].Descricao, DataEvento = e.Data.ToString("dd/MM/yyyy HH:mm:ss"),
+                IndicaErro = false, Protocolo = e.Protocolo, Sequencia = i + 1, XmlRetorno = e.Xml
+            }).ToList());
+    }
+
+    /// <summary>
+    /// ConsultaCadastro: the plain registry of this service (every CNPJ or CPF in one UF) answers
+    /// whether the taxpayer is enabled to issue NF-e in the UF asked.
+    /// </summary>
+    public static IResult ConsultaCadastro(string texto)
+    {
+        var json = Json(texto);
+        var documento = Texto(json, "CNPJ") ?? Texto(json, "CPF") ?? "";
+        var habilitado = documento.Length is 11 or 14 && documento.All(char.IsAsciiDigit) && Texto(json, "UF") == Acesso.Cadastro(documento).UF;
+        var cStat = habilitado ? "111" : "259";
+        return Results.Json(new { Habilitado = habilitado, PodeEmitirCTe = false, PodeEmitirNFe = habilitado, RetornoPadrao = new { cStat, xMotivo = Codigos[cStat].Descricao, dhRetorno = Agora } });
+    }
+
+    /// <summary>
+    /// Envia_EFD_Reinf: each event of the batch (an element with an id) is received with a receipt
+    /// number; a batch without events is refused.
+    /// </summary>
+    public static IResult EfdReinf(string texto)
+    {
+        var json = Json(texto);
+        var eventos = Elemento(XElement.Parse(Texto(json, "XML") ?? "<vazio/>"), "eventos")?.Elements()
+            .Select(e => e.Attribute("id")?.Value ?? e.Descendants().Select(d => d.Attribute("id")?.Value).FirstOrDefault(id => id is not null))
+            .Where(id => id is not null).ToList() ?? [];
+        if (eventos.Count == 0)
+            return Results.Json(new[] { new { codigo = "1", descricao = "Lote sem eventos", localizacaoErroAviso = "eventos" } });
+        return Results.Json(eventos.Select(id => new
+        {
+            codigo = "0", descricao = $"Evento {id} recebido, recibo {Interlocked.Increment(ref sequencia)}-{Texto(json, "Periodo")}", localizacaoErroAviso = (string)null
+        }).ToList());
+    }
+
+    /// <summary>
+    /// GetChaves_Manifestacao: the NF-e kept here whose recipient is the CNPJ, numbered by NSU (the
+    /// order they came in), after the last NSU the caller has.
+    /// </summary>
+    public static IResult ChavesDestinadas(string texto)
+    {
+        var json = Json(texto);
+        var (cnpj, chave, ultimoNsu) = (Texto(json, "CNPJ"), Texto(json, "chNFe"), Numero(json, "UltimoNSU"));
+        lock (Trava)
+        {
+            var chaves = Notas.Select((n, i) => (Nota: n, Nsu: i + 1))
+                .Where(x => !x.Nota.Entrada && x.Nota.Modelo == "55" && x.Nota.CnpjDestinatario == cnpj && x.Nsu > ultimoNsu && (string.IsNullOrEmpty(chave) || x.Nota.Chave == chave))
+                .Select(x =>
+                {
+                    var xml = XElement.Parse(x.Nota.Xml);
+                    return new
+                    {
+                        chNFe = x.Nota.Chave, CNPJ = x.Nota.Cnpj, xNome = Valor(Elemento(xml, "emit"), "xNome"), IE = Valor(Elemento(xml, "emit"), "IE"),
+                        dhEmi = Valor(xml, "dhEmi"), dhRecbto = x.Nota.Data, nProt = x.Nota.Protocolo, digVal = Valor(xml, "DigestValue"), NSU = x.Nsu.ToString(),
+                        tpNF = short.TryParse(Valor(xml, "tpNF"), out var tpNF) ? tpNF : (short)1, cSitNFe = (short)(x.Nota.DataCancelamento is null ? 1 : 3),
+                        vNF = double.TryParse(Valor(xml, "vNF"), NumberStyles.Float, CultureInfo.InvariantCulture, out var vNF) ? vNF : 0, Tipo = 1,
+                        XML_Autorizacao = Texto(json, "IndicaResumo") == "true" ? null : x.Nota.Xml
+                    };
+                }).ToList();
+            return Results.Json(new
+            {
+                ChavesDestinacaoList = chaves, IndCont = "0", NSU = chaves.Select(c => int.Parse(c.NSU)).DefaultIfEmpty((int)ultimoNsu).Max(),
+                xMotivo = $"{chaves.Count} documento(s) localizado(s) para {cnpj}"
             });
         }
     }

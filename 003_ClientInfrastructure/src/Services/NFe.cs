@@ -16,12 +16,14 @@ namespace Client.Infrastructure.Services
     /// <summary>
     /// The NF-e (model 55) operations: each validates the issuer, posts to the cloud's
     /// api/NFWebApi/... path as NFCe and NFEntrada post theirs, and stores the answers that close
-    /// a note (authorization, cancellation, voiding, correction letter) against it.
+    /// a note (authorization, cancellation, voiding) against it.
     /// </summary>
     public class NFe(IUnitOfWork unitOfWork, ILoggerAdapter loggerDelegate, IDanfeFactory danfeFactory, IHttpClientEvo httpClient)
         : AbstractProduto(unitOfWork, loggerDelegate, new UtilCommon(unitOfWork, loggerDelegate, danfeFactory), httpClient)
     {
         private const string Api = "api/NFWebApi/";
+
+        protected override TipoProduto Produto => TipoProduto.NFe;
 
         public async Task<RetornoPadrao> AssinarXMLAsync(DadosXml dadosXml) => await EnviaCloudAsync<RetornoPadrao>(dadosXml, Api + "AssinarXML");
 
@@ -30,21 +32,50 @@ namespace Client.Infrastructure.Services
         public async Task<RetornoPadrao> EventoEntregaAsync(DadosCancelamento dadosEvento) => await EnviaCloudAsync<RetornoPadrao>(dadosEvento, Api + "EventoEntrega");
 
         public async Task<IEnumerable<DadosConsultaEventoInsucesso>> ConsultaEventoEntregaAsync(DadosCancelamento dadosEvento)
-            => await EnviaCloudAsync<List<DadosConsultaEventoInsucesso>>(dadosEvento, Api + "ConsultaEventoEntrega");
+            => await EnviaCloudAsync(dadosEvento, "ConsultaEventoEntrega", null, recusa => new List<DadosConsultaEventoInsucesso> { new() { CodStatus = recusa.cStat, DescrStatus = recusa.xMotivo, IndicaErro = true } });
 
         public async Task<RetornoConsultaCadastral> ConsultaCadastroAsync(DadosConsultaCadastral dadosConsulta)
-            => await EnviaCloudAsync<RetornoConsultaCadastral>(dadosConsulta, Api + "ConsultaCadastro", dadosConsulta.CNPJSolicitante);
+            => await EnviaCloudAsync(dadosConsulta, "ConsultaCadastro", dadosConsulta.CNPJSolicitante, recusa => new RetornoConsultaCadastral { RetornoPadrao = recusa });
 
         public async Task<List<RetornoEfdReinf>> Envia_EFD_ReinfAsync(DadosEFdReinf dadosEFdReinf)
-            => await EnviaCloudAsync<List<RetornoEfdReinf>>(dadosEFdReinf, Api + "Envia_EFD_Reinf", dadosEFdReinf.CNPJ);
+            => await EnviaCloudAsync(dadosEFdReinf, "Envia_EFD_Reinf", dadosEFdReinf.CNPJ, recusa => new List<RetornoEfdReinf> { new() { codigo = recusa.cStat, descricao = recusa.xMotivo } });
 
         public async Task<CabecalhoChavesDestinacao> GetChaves_ManifestacaoAsync(ConsultaDestinacao consultaDestinacao)
-            => await EnviaCloudAsync<CabecalhoChavesDestinacao>(consultaDestinacao, Api + "GetChaves_Manifestacao", consultaDestinacao.CNPJ);
+            => await EnviaCloudAsync(consultaDestinacao, "GetChaves_Manifestacao", consultaDestinacao.CNPJ, recusa => new CabecalhoChavesDestinacao { xMotivo = $"{recusa.cStat} - {recusa.xMotivo}" });
+
+        /// <summary>
+        /// An answer of its own type: a refusal before sending (an unknown or inactive issuer)
+        /// comes back in it.
+        /// </summary>
+        private async Task<T> EnviaCloudAsync<T>(object dados, string operacao, string cnpj, Func<RetornoPadrao, T> recusa) where T : class
+        {
+            try
+            {
+                return await EnviaCloudAsync<T>(dados, Api + operacao, cnpj);
+            }
+            catch (Common.Exceptions.RetornoPadraoException ex)
+            {
+                return recusa(ex.RetornoPadrao);
+            }
+        }
 
         public async Task<IEnumerable<NotaDetalheRetorno>> GetByStatusAlteracaoAsync(DadosConsulta dadosConsulta) => await ListaNotasAlteradasAsync(dadosConsulta, TipoProduto.NFe);
 
+        /// <summary>
+        /// The cloud answers the last number in plain digits, as UltimoDocumentoWorker reads it.
+        /// </summary>
         public async Task<RetornoPadrao> GetUltimaNotaAsync(string CNPJ, string serie)
-            => await EnviaCloudAsync<RetornoPadrao>(new { CNPJ }, ConstsApi.ApiGetUltimaNota, CNPJ, TipoHttp.Get, $"?cnpj={CNPJ}&serie={serie}&modelo=55");
+        {
+            try
+            {
+                var ultima = await EnviaCloudAsync<System.Text.Json.Nodes.JsonNode>(new { CNPJ }, ConstsApi.ApiGetUltimaNota, CNPJ, TipoHttp.Get, $"?IdProduto={(int)Produto}&Cnpj={CNPJ}&Serie={serie}");
+                return new RetornoPadrao { UltimoDocumento = ultima?.ToString() };
+            }
+            catch (Common.Exceptions.RetornoPadraoException ex)
+            {
+                return ex.RetornoPadrao;
+            }
+        }
 
         /// <summary>
         /// Authorizes the signed XML (recebeNFeEntrada also books it as an incoming note of the
@@ -76,8 +107,7 @@ namespace Client.Infrastructure.Services
         public async Task<RetornoPadrao> CancelaAsync(DadosCancelamento dadosCancelamento)
             => await FinalizaAsync(await EnviaCloudAsync<RetornoPadrao>(dadosCancelamento, Api + "Cancela"), TipoProcessamento.Cancelamento, dadosCancelamento.ChNFe);
 
-        public async Task<RetornoPadrao> CartaCorrecaoAsync(DadosCancelamento dadosEvento)
-            => await FinalizaAsync(await EnviaCloudAsync<RetornoPadrao>(dadosEvento, Api + "CartaCorrecao"), TipoProcessamento.Evento, dadosEvento.ChNFe);
+        public async Task<RetornoPadrao> CartaCorrecaoAsync(DadosCancelamento dadosEvento) => await EnviaCloudAsync<RetornoPadrao>(dadosEvento, Api + "CartaCorrecao");
 
         public async Task<RetornoPadrao> InutilizaAsync(DadosInutilizacao dadosInutilizacao)
         {

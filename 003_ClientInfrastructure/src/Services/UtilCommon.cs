@@ -321,7 +321,10 @@ namespace Client.Infrastructure.Services
             nota.ProximaConsulta = proximaConsulta;
             nota.data_alteracao = DateTime.Now;
 
-            await _unitOfWork.RetornoAutorizacoesRepository.SalvarAsync(nota);
+            if (nota.id_nota == 0)
+                await _unitOfWork.RetornoAutorizacoesRepository.SalvarAsync(nota);
+            else
+                await _unitOfWork.RetornoAutorizacoesRepository.AtualizarRetornoAutorizacoesAsync(nota);
         }
 
         /// <summary>

@@ -125,6 +125,15 @@ public sealed class ClientComNuvem : IAsyncLifetime
         await escopo.ServiceProvider.GetRequiredService<ICacheInMemory>().GenerateDadosEmissorAsync(dados, false, 900, false);
     }
 
+    /// <summary>
+    /// A test's own step on Client's database, through its unit of work.
+    /// </summary>
+    public async Task<T> NaBaseAsync<T>(Func<IUnitOfWork, Task<T>> passo)
+    {
+        using var escopo = _client.Services.CreateScope();
+        return await passo(escopo.ServiceProvider.GetRequiredService<IUnitOfWork>());
+    }
+
     public async Task DisposeAsync()
     {
         Http?.Dispose();

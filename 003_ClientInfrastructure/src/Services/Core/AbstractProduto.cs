@@ -100,6 +100,11 @@ public class AbstractProduto
 
     public string RecarregarCnpj { get; set; }
 
+    /// <summary>
+    /// The product whose licence EnviaCloudAsync checks; NFS-e (the default) skips the check.
+    /// </summary>
+    protected virtual TipoProduto Produto => TipoProduto.nfse;
+
     async Task<(RetornoPadrao, DataAutorizacaoBll)> ReturnAuthorizationData()
     {
         var dadosAutorizacao = await _unitOfWork.AutenticacaoRepository.BuscaDadosAutorizacaoAsync();
@@ -597,10 +602,19 @@ public class AbstractProduto
         _logger.LogAsInformation(api, dados, false, nameof(EnviaCloudAsync));
 
         (retorno, _) = await ValidateDataBeforeSendingAsync(dados, new DataAutorizacaoBll(), cnpj);
-        if (retorno is null)
+        try
         {
-            comunicacao = new Comunicacao(_unitOfWork, _dadosAutorizacao, _logger);
-            (retorno, _dadosAutorizacao) = await comunicacao.RetornaDadosComunicacao(_dadosAutorizacao);
+            if (retorno is null)
+            {
+                // The licence check of the product that sends (M0002 for an inactive issuer).
+                CheckIfIssuerIsActive(dtInicio, Produto);
+                comunicacao = new Comunicacao(_unitOfWork, _dadosAutorizacao, _logger);
+                (retorno, _dadosAutorizacao) = await comunicacao.RetornaDadosComunicacao(_dadosAutorizacao);
+            }
+        }
+        catch (RetornoPadraoException ex)
+        {
+            retorno = ex.RetornoPadrao;
         }
 
         if (retorno is not null)
