@@ -1,4 +1,5 @@
 using Client.Common;
+using Client.Common.Exceptions;
 using Client.Common.External.Model;
 using Client.Common.Interfaces;
 using Client.Common.Models;
@@ -53,7 +54,7 @@ namespace Client.Infrastructure.Services
             {
                 return await EnviaCloudAsync<T>(dados, Api + operacao, cnpj);
             }
-            catch (Common.Exceptions.RetornoPadraoException ex)
+            catch (RetornoPadraoException ex)
             {
                 return recusa(ex.RetornoPadrao);
             }
@@ -71,7 +72,7 @@ namespace Client.Infrastructure.Services
                 var ultima = await EnviaCloudAsync<System.Text.Json.Nodes.JsonNode>(new { CNPJ }, ConstsApi.ApiGetUltimaNota, CNPJ, TipoHttp.Get, $"?IdProduto={(int)Produto}&Cnpj={CNPJ}&Serie={serie}");
                 return new RetornoPadrao { UltimoDocumento = ultima?.ToString() };
             }
-            catch (Common.Exceptions.RetornoPadraoException ex)
+            catch (RetornoPadraoException ex)
             {
                 return ex.RetornoPadrao;
             }
