@@ -73,8 +73,14 @@ app.MapMethods("/api/{servico}/{acao}", verbos, async (string servico, string ac
         ("nfentradawebapi", "recebenfeentrada") => Documentos.RecebeEntrada(texto),
         ("nfentradawebapi", "consultanfeentradalista") => Documentos.ListaEntradas(texto),
         ("nfentradawebapi", "alteranfeentradastatushubfiscal") => Documentos.AlteraStatusHubFiscal(texto),
-        // The e-Conf (financial reconciliation) event and its cancellation, before "cancela" below.
+        // The e-Conf (financial reconciliation) events, before the prefixes below take them.
         ("nfcwebapi", "conciliacaofinanceira" or "cancelaconciliacaofinanceira") => Documentos.Evento(modelo, texto),
+        ("nfwebapi", "assinarxml") => Acesso.AssinaXml(texto),
+        ("nfwebapi", "consultacadastro") => Documentos.ConsultaCadastro(texto),
+        ("nfwebapi", "consultaeventoentrega") => Documentos.EventosEntrega(texto),
+        ("nfwebapi", "envia_efd_reinf") => Documentos.EfdReinf(texto),
+        ("nfwebapi", "getchaves_manifestacao") => Documentos.ChavesDestinadas(texto),
+        ("nfwebapi", var a) when a.StartsWith("autoriza") => Documentos.Autoriza(modelo, texto, guarda: false, entrada: a.EndsWith("entrada")),
         ("nfcwebapi" or "nfwebapi", var a) when a.StartsWith("envia") => Documentos.Autoriza(modelo, texto, guarda: false),
         ("nfcwebapi", var a) when a.StartsWith("guarda") => Documentos.Autoriza(modelo, texto, guarda: true),
         ("nfcwebapi" or "nfwebapi", var a) when a.StartsWith("consulta") => Documentos.Consulta(modelo, texto),
