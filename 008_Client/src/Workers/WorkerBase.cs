@@ -237,7 +237,7 @@ public abstract class WorkerBase<TRequest, TResponse>
         if (context.Payload is Models.RequestPayload.UltimaNotaNf)
             return ConvertStandardReturnExceptionToTResponse(response);
 
-        response = await ValidateRetornoProcessamentoAsync(context, response, context.Payload.GetControleRetornoPdv());
+        response = await ValidateRetornoProcessamentoAsync(context, response, context.Payload.DevolveXmlPdv());
         await ReportProblemsToThePdvAsync(response);
 
         return ConvertStandardReturnExceptionToTResponse(response);

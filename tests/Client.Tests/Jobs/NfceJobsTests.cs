@@ -16,7 +16,7 @@ public sealed class NfceJobsTests(ClientComNuvem client)
 
     private static string Venda(long numero) => $$"""
         {"CNPJ":"{{Cnpj}}","versao":"4.00","natOp":"VENDA","serie":1,"nNF":{{numero}},"dhEmi":"{{DateTimeOffset.Now:yyyy-MM-ddTHH:mm:sszzz}}",
-         "tpEmis":1,"tpImp":4,"finNFe":1,"IndPres":1,"modFrete":"9","vProd":12.34,"vNF":12.34,"GeraDanfe":true,
+         "tpEmis":1,"tpImp":4,"finNFe":1,"IndPres":1,"modFrete":"9","vProd":12.34,"vNF":12.34,"GeraDanfe":true,"DevolveXml":true,
          "ItemNFCeList":[{"cProd":"1","cEAN":"SEM GTIN","xProd":"PAO FRANCES","NCM":"19059090","CFOP":"5102","uCom":"UN","qCom":2,
                           "vUnCom":6.17,"vProd":12.34,"orig":"0","CST_CSOSN":"102","CST_PIS":"07","CST_COF":"07"}],
          "PagNFCeList":[{"TPag":1,"VPag":12.34}]}
@@ -41,6 +41,7 @@ public sealed class NfceJobsTests(ClientComNuvem client)
         var chave = (string)autorizacao["chNFe"];
         Assert.Equal(("100", 44), ((string)autorizacao["cStat"], chave?.Length));
         Assert.False(string.IsNullOrEmpty((string)autorizacao["nProt"]));
+        Assert.Contains(chave, ((string)autorizacao["XmlCompactado"]).DecodeToZIP());
         var danfe = (string)autorizacao["Arquivo_Danfe"];
         Assert.StartsWith(ClientComNuvem.Pasta, danfe);
         using (var pdf = PdfDocument.Open(danfe))
