@@ -210,6 +210,18 @@ static class Acesso
     }
 
     /// <summary>
+    /// POST api/NFCWebApi/GetValidadeCertificado {Cnpj}: the validity of the certificate served
+    /// for the CNPJ's root.
+    /// </summary>
+    public static IResult ValidadeCertificado(JsonObject pedido)
+    {
+        var cnpj = Texto(pedido, "Cnpj");
+        return cnpj?.Length == 14 && Certificados.TryGetValue(cnpj[..8], out var certificado)
+            ? Results.Json(new { cStat = "OK", xMotivo = $"Certificado {certificado.NumeroSerie} da raiz {cnpj[..8]} válido até {certificado.Validade:dd/MM/yyyy HH:mm:ss}" })
+            : Results.Json(new { cStat = "999", xMotivo = $"Não há certificado para o CNPJ {cnpj}" });
+    }
+
+    /// <summary>
     /// The issuers this service has been asked about that share the CNPJ's root.
     /// </summary>
     public static IResult EmissoresVinculados(string cnpj)

@@ -68,6 +68,7 @@ app.MapMethods("/api/{servico}/{acao}", verbos, async (string servico, string ac
         ("midwebapi", "enviadadospdv") => Documentos.EnviaDadosPdv(texto),
         // The DANFE renderer is not rebuilt here: any answer but M0072 makes Client print it locally.
         ("midwebapi", "gerardanfe") => Results.Json(new { cStat = "999", xMotivo = "Este serviço local não gera DANFE; gere-o localmente." }),
+        ("nfcwebapi", "getvalidadecertificado") => Acesso.ValidadeCertificado(Json(texto)),
         ("cfesatwebapi", "getassinaturasat") => Acesso.AssinaturaSat(Json(texto)),
         ("nfcwebapi", "atualiza_status_cfe") => Documentos.StatusCfe(texto),
         ("nfentradawebapi", "recebenfeentrada") => Documentos.RecebeEntrada(texto),

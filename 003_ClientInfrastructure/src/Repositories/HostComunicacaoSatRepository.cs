@@ -201,10 +201,9 @@ namespace Client.Infrastructure.Repositories
                 return;
             }
 
-            // nroSerieSAT is set on the loaded row, which the update then copies over field by
-            // field.
-            oHostComunicacao.nroSerieSAT = numeroSerieSat;
-            await UpdateHostComunicacaoSatAsync(oHostComunicacao);
+            // Only nroSerieSAT is written; UpdateHostComunicacaoSatAsync would copy prioridade and
+            // tempoEstabilizacao alone.
+            await UpdateNroSerieSATAsync(oHostComunicacao.ID_hostComunicacaoSAT, numeroSerieSat);
         }
 
         private static string RemoveDoubleBar(string url)

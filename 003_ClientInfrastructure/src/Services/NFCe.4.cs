@@ -320,8 +320,9 @@ namespace Client.Infrastructure.Services
 
         private async Task<AutorizacoesPendentes> RetornaContingenciaAsync(string cnpj, string serie, string nNF, StatusContingencia status)
         {
+            var idEmit = (await _unitOfWork.EmitRepository.GetEmitByCNPJAsync(cnpj))?.Id_emit;
             return await _unitOfWork.AutorizacoesPendentesRepository.GetQuery()
-                .Where(f => f.Id_produto == idProdutoC && f.Cnpj == cnpj && f.serie == serie && f.numeroNota == nNF && f.Lx_status == (int)status)
+                .Where(f => f.Id_produto == idProdutoC && f.Id_emit == idEmit && f.serie == serie && f.numeroNota == nNF && f.Lx_status == (int)status)
                 .OrderByDescending(f => f.Id_autorizacao).FirstOrDefaultAsync();
         }
 
@@ -335,8 +336,9 @@ namespace Client.Infrastructure.Services
         /// </summary>
         private async Task RetornaUlitmaContingencia_GeradaAsync(string cnpj, string serie, string nNF)
         {
+            var idEmit = (await _unitOfWork.EmitRepository.GetEmitByCNPJAsync(cnpj))?.Id_emit;
             var ultima = await _unitOfWork.AutorizacoesPendentesRepository.GetQuery()
-                .Where(f => f.Id_produto == idProdutoC && f.Cnpj == cnpj && f.serie == serie)
+                .Where(f => f.Id_produto == idProdutoC && f.Id_emit == idEmit && f.serie == serie)
                 .OrderByDescending(f => f.Id_autorizacao).FirstOrDefaultAsync();
             if (ultima is not null)
                 _logger.LogAsInformation($"Consulta da nota {nNF}: última contingência gerada {ultima.numeroNota} ({(StatusContingencia)ultima.Lx_status})", nameof(RetornaUlitmaContingencia_GeradaAsync));
@@ -379,7 +381,7 @@ namespace Client.Infrastructure.Services
             if (nota is null || string.IsNullOrEmpty(nota.jsonretornoAutorizacao) || !ConstsCommon.CodStatusFinalAutorizacao.Contains(nota.CodStatus))
                 return null;
 
-            var autorizada = JsonSerializerHelper.Deserialize<RetornoPadrao>(nota.jsonretornoAutorizacao);
+            var autorizada = JsonSerializerHelper.Deserialize<RetornoPadrao>(nota.jsonretornoAutorizacao.DecodeToZIP());
             _logger.LogAsInformation($"Nota {nNF} série {serie} já autorizada ({tipoProcessamento})", nameof(Verifica_Nota_Ja_AutorizadaAsync));
             return autorizada;
         }

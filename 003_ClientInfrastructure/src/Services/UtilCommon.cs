@@ -283,7 +283,7 @@ namespace Client.Infrastructure.Services
 
         /// <summary>
         /// Stores the cloud's answer for the note in RetornoAutorizacoes, one row per product,
-        /// CNPJ, series and number.
+        /// CNPJ, series and number; the answers are zipped JSON, as ConsultaNfceWorker reads them.
         /// </summary>
         public async Task Salva_Retorno_AutorizacaoAsync(TipoProduto produto, TipoProcessamento tipoProcessamento, long nNF, int serie, string cnpj, string xml, RetornoPadrao retorno, string urlAutorizacao, string chave = "", DateTime? proximaConsulta = null)
         {
@@ -295,7 +295,7 @@ namespace Client.Infrastructure.Services
                 .OrderByDescending(f => f.id_nota).FirstOrDefault()
                 ?? new RetornoAutorizacoes { id_produto = (int)produto, cnpj = cnpj, serie = serie, numeroNota = nNF, data_solicitacao = DateTime.Now, xml_enviado = "" };
 
-            var json = JsonSerializerHelper.Serialize(retorno);
+            var json = JsonSerializerHelper.Serialize(retorno).EncodeToZIP();
             if (tipoProcessamento == TipoProcessamento.Cancelamento)
                 nota.jsonretornoCancelamento = json;
             else if (tipoProcessamento == TipoProcessamento.Inutilizacao)
@@ -321,7 +321,10 @@ namespace Client.Infrastructure.Services
             nota.ProximaConsulta = proximaConsulta;
             nota.data_alteracao = DateTime.Now;
 
-            await _unitOfWork.RetornoAutorizacoesRepository.SalvarAsync(nota);
+            if (nota.id_nota == 0)
+                await _unitOfWork.RetornoAutorizacoesRepository.SalvarAsync(nota);
+            else
+                await _unitOfWork.RetornoAutorizacoesRepository.AtualizarRetornoAutorizacoesAsync(nota);
         }
 
         /// <summary>

@@ -1071,8 +1071,8 @@ public class DefaultAdapter : IAdapter
             tipoComunicacao = "Cadastro Client", data = DateTime.Now
         };
 
-        // Read before the try block; bool.Parse below throws if this value is null or is not
-        // "true" or "false", and the catch block then records the check as failed.
+        // Read before the try block. BancoCorrompidoWorker sets it only to "true" and removes it
+        // for a sound database, so a missing value means not corrupted.
         var bancoCorrompido = await _cache.GetAsAsync<string>("DataBaseCorrompido");
 
         try
@@ -1112,7 +1112,7 @@ public class DefaultAdapter : IAdapter
 
             foreach (var itemLista in lRetorno)
             {
-                itemLista.BancoCorrompido = bool.Parse(bancoCorrompido);
+                itemLista.BancoCorrompido = bancoCorrompido is not null && bool.Parse(bancoCorrompido);
                 // Only the first MID product entry sets offline mode, and the configuration is
                 // saved once for that entry.
                 if (itemLista.IdProduto == (int)TipoProduto.MID)

@@ -1,12 +1,13 @@
 using Client.Common.Helpers;
 using Client.Extensions;
+using Microsoft.AspNetCore.Mvc.Controllers;
 using MidaZa.Domain.Models;
 
 namespace Client.Infrastructure;
 
 /// <summary>
-/// Turns unhandled exceptions into a response. Which response depends on the namespace of the type
-/// that threw: JSON for API controllers, a redirect for UI controllers.
+/// Turns unhandled exceptions into a response. Which response depends on the namespace of the
+/// controller whose action threw: JSON for API controllers, a redirect for UI controllers.
 /// </summary>
 public class ExceptionHandlerGlobalMiddleware(RequestDelegate next, ILogger<ExceptionHandlerGlobalMiddleware> logger)
 {
@@ -44,16 +45,16 @@ public class ExceptionHandlerGlobalMiddleware(RequestDelegate next, ILogger<Exce
     {
         _logger.LogError(ex, "unexpected error");
 
-        // Only an exact namespace match counts. A throw inside a helper or library type matches
-        // neither branch, so the client gets the cleared response with whatever status it already
-        // had. TargetSite can be null, for example on some rethrown or dynamic exceptions, and
-        // would then throw here.
-        if (ex.TargetSite.DeclaringType.Namespace == _userInterfaceNamespace)
+        // Only an exact namespace match counts: the controller's, also when a service it called
+        // threw. Outside a controller action neither branch matches, so the client gets the
+        // cleared response with whatever status it already had.
+        var controllerNamespace = context.GetEndpoint()?.Metadata.GetMetadata<ControllerActionDescriptor>()?.ControllerTypeInfo.Namespace;
+        if (controllerNamespace == _userInterfaceNamespace)
         {
             ExceptionResolverView(context);
         }
 
-        if (ex.TargetSite.DeclaringType.Namespace == _apiNamespace)
+        if (controllerNamespace == _apiNamespace)
         {
             await ExceptionResolverApiAsync(context);
         }

@@ -50,6 +50,9 @@ public sealed class ClientComNuvem : IAsyncLifetime
     /// <summary>Calls Client's API, as a point of sale does.</summary>
     public HttpClient Http { get; private set; }
 
+    /// <summary>The running Client host, for a browser's own client (cookies, SignalR).</summary>
+    public WebApplicationFactory<Program> Programa => _client;
+
     public async Task InitializeAsync()
     {
         Limpa();
@@ -104,10 +107,10 @@ public sealed class ClientComNuvem : IAsyncLifetime
 
     /// <summary>
     /// The test's own issuer data behind the licence check: the stand-in's record, made active
-    /// with the registry data a note needs, stored where Client keeps it (the issuer's row and
-    /// the in-memory cache).
+    /// with the registry data a note needs (and what <paramref name="ajuste"/> sets), stored where
+    /// Client keeps it (the issuer's row and the in-memory cache).
     /// </summary>
-    public async Task AtivaEmissorAsync()
+    public async Task AtivaEmissorAsync(Action<DadosEmissor> ajuste = null)
     {
         var dados = await EmissorDaNuvemAsync();
         dados.Inativo = 0;
@@ -116,6 +119,7 @@ public sealed class ClientComNuvem : IAsyncLifetime
             produto.Ativo = 1;
         (dados.Logradouro, dados.Numero, dados.Bairro, dados.Cep, dados.InscrEstadual, dados.IdCadastroEmissor) =
             ("RUA A", "10", "CENTRO", "01001000", "111111111111", 1);
+        ajuste?.Invoke(dados);
 
         using var escopo = _client.Services.CreateScope();
         var emitRepository = escopo.ServiceProvider.GetRequiredService<IUnitOfWork>().EmitRepository;
