@@ -176,7 +176,8 @@ public abstract class WorkerBase<TRequest, TResponse>
             Tipo_Processamento = GetTipoProcessamentoSap(),
             data_inicio = DateTime.Now,
             Cod_Status_Sefaz = response.cStat,
-            xml = response.XmlCompactado?.DecodeToZIP(),
+            // Zipped, as TransferDataToRepositoryResolve stores and reads integracaoSAP.xml.
+            xml = response.XmlCompactado,
             StatusSincronizacaoSAP = StatusSincronizacaoSap.Gravada.GetHashCode()
         });
     }
