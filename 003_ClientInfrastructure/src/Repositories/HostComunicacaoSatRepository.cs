@@ -201,6 +201,8 @@ namespace Client.Infrastructure.Repositories
                 return;
             }
 
+            // Only nroSerieSAT is written; UpdateHostComunicacaoSatAsync would copy prioridade and
+            // tempoEstabilizacao alone.
             await UpdateNroSerieSATAsync(oHostComunicacao.ID_hostComunicacaoSAT, numeroSerieSat);
         }
 
