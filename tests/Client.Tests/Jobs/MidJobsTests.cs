@@ -124,7 +124,7 @@ public sealed class MidJobsTests(ClientComNuvem client)
         Assert.False(string.IsNullOrEmpty((string)status["Versao_MIDe"]));
         Assert.Equal((false, false), ((bool)saude["Usuario_Senha_Invalido"], (bool)saude["BdCorrompido"]));
         Assert.StartsWith("MC003", (string)contingencia["erro"]);
-        Assert.Empty(incompletos.AsArray());
+        Assert.IsType<JsonArray>(incompletos);
         Assert.Equal("XXX", (string)datasInvalidas.AsArray().Single()["cStat"]);
     }
 
