@@ -150,7 +150,7 @@ static class Acesso
             DescMunicipio = cadastro.Municipio,
             Inativo = 1,
             MotivoInativacao,
-            Emissor_Situacao_ProdutosList = new[] { 1, 2, 5, 7 }.Select(produto => new { Produto = produto, Ativo = 0, MotivoInativacao }),
+            Emissor_Situacao_ProdutosList = new[] { 1, 2, 5, 6, 7 }.Select(produto => new { Produto = produto, Ativo = 0, MotivoInativacao }),
             Ambiente = 2,
             Ambiente_Homologacao = 1,
             Tempo_Nova_Consulta = 15,

@@ -15,7 +15,9 @@ namespace Client.Infrastructure.Repositories
     /// </summary>
     public class NotaProcessoIncompletoRepository : DataRepositoryBase<NotaProcessoIncompleto>, INotaProcessoIncompletoRepository
     {
-        public NotaProcessoIncompletoRepository(ClientCoreDBContext context) : base(context) { }
+        private readonly ClientCoreDBContext _context;
+
+        public NotaProcessoIncompletoRepository(ClientCoreDBContext context) : base(context) { _context = context; }
 
         public async Task AtualizarNotaProcessoIncompletoAsync(NotaProcessoIncompleto nota)
         {
@@ -48,12 +50,13 @@ namespace Client.Infrastructure.Repositories
         }
 
         /// <summary>
-        /// Runs synchronously. The query executes when AddRange enumerates it, and only the product
-        /// and pending filters are applied.
+        /// Runs synchronously. The query executes when AddRange enumerates it; the product, the
+        /// note's issuer (by its CNPJ), series and number and the pending filters are applied.
         /// </summary>
         public IList<NotaProcessoIncompleto> GetNotaProcessoIncompletoFiltrosAsync(FiltrosNota filtros, int idProduto = 2, bool somentePendentes = false)
         {
-            IQueryable<NotaProcessoIncompleto> query = FindQuery().Where(n => n.id_produto == idProduto);
+            IQueryable<NotaProcessoIncompleto> query = FindQuery().Where(n => n.id_produto == idProduto && n.serie == filtros.Serie && n.numeroNota == filtros.Nota
+                && _context.Emit.Any(e => e.Id_emit == n.id_emit && e.CNPJ == filtros.Cnpj));
 
             if (somentePendentes)
             {

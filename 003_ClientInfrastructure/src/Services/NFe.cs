@@ -125,7 +125,8 @@ namespace Client.Infrastructure.Services
         }
 
         /// <summary>
-        /// Stores a final answer against its note and prints the DANFE of an authorized one.
+        /// Stores a final answer against its note, prints the DANFE of an authorized one and saves it
+        /// and its XML in the configured folders.
         /// </summary>
         private async Task<RetornoPadrao> FinalizaAsync(RetornoPadrao resposta, TipoProcessamento tipoProcessamento, string chave, string xml = null, MidaZa.Domain.Models.RequestPayload.DadosBase danfe = null)
         {
@@ -137,6 +138,8 @@ namespace Client.Infrastructure.Services
             if (final && danfe is not null && ConstsCommon.CodStatusFinalAutorizacao.Contains(resposta.cStat))
             {
                 await _utilRetorno.Gera_DanfeAsync(resposta, danfe.GeraDanfe, danfe.GeraDanfe56mm, danfe.TpDanfe, null, danfe.ExtensaoDanfe);
+                var config = await _unitOfWork.ConfiguracaoRepository.GetConfiguracoesAsync();
+                _utilRetorno.Salva_Danfe_XML(resposta, danfe.DevolveXml, config?.Permite_Salvar_XML_Danfe == 1 ? config.PathDanfe : "", config?.Permite_Salvar_XML_Danfe == 1 ? config.PathXML : "", danfe.ExtensaoDanfe);
                 if (danfe.DevolveXml != true)
                     resposta.XmlCompactado = null;
             }

@@ -253,8 +253,8 @@ namespace Client.Infrastructure.Services
         }
 
         /// <summary>
-        /// Writes the DANFE and the XML as &lt;key&gt;.pdf and &lt;key&gt;.xml into the folders given;
-        /// an empty folder skips its file.
+        /// Writes the DANFE and the XML as &lt;key&gt;.pdf and &lt;key&gt;.xml into the folders given,
+        /// creating them as the workers do; an empty folder skips its file.
         /// </summary>
         public void Salva_Danfe_XML(RetornoPadrao retorno, bool? devolveXml, string pathDanfe, string pathXml, int extensaoDanfe)
         {
@@ -265,13 +265,15 @@ namespace Client.Infrastructure.Services
             {
                 if (!string.IsNullOrWhiteSpace(pathDanfe) && retorno.Danfe is not null)
                 {
-                    retorno.Arquivo_Danfe = PathExtensions.CombineOSPlatform(pathDanfe, retorno.chNFe + ".pdf");
+                    retorno.Arquivo_Danfe = PathExtensions.PathCombineOSPlatform(pathDanfe, retorno.chNFe + ".pdf");
+                    Directory.CreateDirectory(Path.GetDirectoryName(retorno.Arquivo_Danfe));
                     File.WriteAllBytes(retorno.Arquivo_Danfe, retorno.Danfe);
                 }
 
                 if (!string.IsNullOrWhiteSpace(pathXml) && !string.IsNullOrEmpty(retorno.XmlCompactado))
                 {
-                    retorno.Arquivo_XML = PathExtensions.CombineOSPlatform(pathXml, retorno.chNFe + ".xml");
+                    retorno.Arquivo_XML = PathExtensions.PathCombineOSPlatform(pathXml, retorno.chNFe + ".xml");
+                    Directory.CreateDirectory(Path.GetDirectoryName(retorno.Arquivo_XML));
                     File.WriteAllText(retorno.Arquivo_XML, retorno.XmlCompactado.DecodeToZIP());
                 }
             }

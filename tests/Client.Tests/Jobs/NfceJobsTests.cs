@@ -81,4 +81,26 @@ public sealed class NfceJobsTests(ClientComNuvem client)
         Assert.Contains($"Id=\"NFe{retorno["chNFe"]}\"", xml);
         Assert.Contains("<nNF>20</nNF>", xml);
     }
+
+    [Fact]
+    public async Task Behind_the_check_an_svc_an_contingency_note_without_its_optional_totals_is_authorized_from_its_xml_with_its_danfe()
+    {
+        await client.AtivaEmissorAsync();
+        var venda = $$"""
+            {"CNPJ":"{{Cnpj}}","versao":"4.00","natOp":"VENDA","serie":1,"nNF":30,"dhEmi":"{{DateTimeOffset.Now:yyyy-MM-ddTHH:mm:sszzz}}","tpEmis":6,
+             "dhCont":"{{DateTimeOffset.Now:yyyy-MM-ddTHH:mm:sszzz}}","xJust":"Sefaz do estado fora do ar","tpImp":4,"finNFe":1,"IndPres":1,"modFrete":"9",
+             "vBC":0,"vICMS":0,"vBCST":0,"vST":0,"vFrete":0,"vSeg":0,"vDesc":0,"vII":0,"vIPI":0,"vPIS":0,"vCOFINS":0,"vOutro":0,"vProd":20.00,"vNF":20.00,
+             "ItemNFCeList":[{"cProd":"1","cEAN":"SEM GTIN","xProd":"PAO","NCM":"19059090","CFOP":"5102","uCom":"UN","qCom":2,"vUnCom":6.17,"vProd":12.34,"orig":"0","CST_CSOSN":"102","CST_PIS":"07","CST_COF":"07"},
+                             {"cProd":"2","cEAN":"SEM GTIN","xProd":"LEITE","NCM":"04012010","CFOP":"5102","uCom":"UN","qCom":1,"vUnCom":7.66,"vProd":7.66,"orig":"0","CST_CSOSN":"102","CST_PIS":"07","CST_COF":"07"}],
+             "PagNFCeList":[{"TPag":1,"VPag":20.00}]}
+            """;
+        var xml = ((string)(await client.PostJsonAsync("/NFCe/GeraXML", venda))["XmlCompactado"]).DecodeToZIP();
+        Assert.DoesNotContain("vTotTrib", xml);
+
+        var autorizacao = await client.PostJsonAsync("/NFCe/AutorizaXml", new System.Text.Json.Nodes.JsonObject { ["Xml"] = xml, ["GeraDanfe"] = true }.ToJsonString());
+
+        Assert.Equal("100", (string)autorizacao["cStat"]);
+        using var pdf = PdfDocument.Open((string)autorizacao["Arquivo_Danfe"]);
+        Assert.Contains((string)autorizacao["chNFe"], string.Concat(pdf.GetPages().Select(p => p.Text)).Replace(" ", ""));
+    }
 }

@@ -182,4 +182,20 @@ public sealed class NfceLegadoJobsTests(ClientComNuvem client)
         var integrador = await client.PostJsonAsync($"/NFCe/GuardaNFCeIntegradorTela?idNota={guardada["IdNota"]}", "");
         Assert.Equal("M0075", (string)integrador["cStat"]);
     }
+
+    [Fact]
+    public async Task The_replacement_of_a_note_is_answered_for_the_incomplete_process_of_that_note_alone()
+    {
+        await client.NaBaseAsync(async unitOfWork => await unitOfWork.NotaProcessoIncompletoRepository.AddAsync(new NotaProcessoIncompleto
+        {
+            id_produto = 2, id_emit = (await unitOfWork.EmitRepository.GetEmitByCNPJAsync(Cnpj)).Id_emit, serie = Serie.ToString(), numeroNota = "160",
+            serieSubs = "24", numeroNotaSubs = "161", data = DateTime.Now
+        }));
+
+        var motivo = await client.PostJsonAsync("/NFCe/ConsultaMotivo", $$"""{"Cnpj":"{{Cnpj}}","Serie":{{Serie}},"NNF":160}""");
+        var nuncaEnviada = await client.PostJsonAsync("/NFCe/ConsultaMotivo", $$"""{"Cnpj":"{{Cnpj}}","Serie":{{Serie}},"NNF":162}""");
+
+        Assert.Equal((161, 24), ((int)motivo["nNFSubs"], (int)motivo["SerieSubs"]));
+        Assert.Equal((0, 0), ((int)nuncaEnviada["nNFSubs"], (int)nuncaEnviada["SerieSubs"]));
+    }
 }

@@ -196,4 +196,15 @@ public sealed class NfeJobsTests(ClientComNuvem client)
         Assert.Equal("100", (string)autorizacao["cStat"]);
         Assert.Single(lista);
     }
+
+    [Fact]
+    public async Task Behind_the_check_an_authorized_note_leaves_its_danfe_and_xml_in_the_configured_folders()
+    {
+        await client.AtivaEmissorAsync();
+
+        var chave = (string)(await AutorizaAsync(90, geraDanfe: true))["chNFe"];
+
+        Assert.StartsWith("%PDF", File.ReadAllText(Path.Combine(ClientComNuvem.Pasta, "danfe", chave + ".pdf"))[..4]);
+        Assert.Contains($"<chNFe>{chave}</chNFe>", File.ReadAllText(Path.Combine(ClientComNuvem.Pasta, "xml", chave + ".xml")));
+    }
 }

@@ -37,10 +37,14 @@ public class DanfeDataTable<TRow> : DataTable, IEnumerable<TRow> where TRow : Da
     IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
 }
 
-/// <summary>Row of the typed DataSets: a property reads its column by its own name, null for an absent value.</summary>
+/// <summary>
+/// Row of the typed DataSets: a property reads its column by its own name. An absent value reads as
+/// empty text in a note's DataSet (the DANFE code reads those columns straight) and as null in the
+/// DANFE's own.
+/// </summary>
 public class DanfeDataRow(DataRowBuilder builder) : DataRow(builder)
 {
-    protected string Get([CallerMemberName] string column = null) => this[column] as string;
+    protected string Get([CallerMemberName] string column = null) => this[column] as string ?? (Table.DataSet is DanfeSourceDataSet ? string.Empty : null);
 
     protected void Set(string value, [CallerMemberName] string column = null) => this[column] = (object)value ?? DBNull.Value;
 
