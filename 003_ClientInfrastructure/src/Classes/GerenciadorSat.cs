@@ -522,6 +522,7 @@ namespace Client.Infrastructure.Classes
         private async Task<RetornoPadraoConcentradorSat> RequisitaRetornoPadraoAsync(MetodosSatDisponiveis metodoSAT, string sConteudo, HostSat oHostSAT = null)
         {
             RetornoPadraoConcentradorSat ret_concentrador_padrao = null;
+            await GetListHostSATAsync(_unitOfWork);
 
             try
             {
@@ -630,6 +631,7 @@ namespace Client.Infrastructure.Classes
         private async Task<RetornoSat> RequisitaRetornoSATAsync(MetodosSatDisponiveis metodoSAT, string sConteudo, HostSat oHostSAT = null)
         {
             RetornoSatConcentradorSat ret_concentrador_SAT = null;
+            await GetListHostSATAsync(_unitOfWork);
 
             if (oHostSAT != null)
             {
@@ -932,7 +934,7 @@ namespace Client.Infrastructure.Classes
 
         public async Task<RetornoSat> ConsultarAsync(HostSat hostSat = null)
         {
-            return await RequisitaRetornoSATAsync(MetodosSatDisponiveis.ConsultarStatusOperacional, "", hostSat);
+            return await RequisitaRetornoSATAsync(MetodosSatDisponiveis.ConsultarStatusOperacional, JsonSerializerHelper.Serialize(new DadosConsultarStatusSat()), hostSat);
         }
 
         /// <summary>

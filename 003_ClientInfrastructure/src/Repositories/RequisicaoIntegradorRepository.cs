@@ -35,6 +35,7 @@ namespace Client.Infrastructure.Repositories
             requisicaoIntegrador.XmlRecebido = dto.XmlRecebido;
             requisicaoIntegrador.ID_parent = dto.ID_parent;
             requisicaoIntegrador.Status = dto.Status;
+            requisicaoIntegrador.Etapa = dto.Etapa;
             requisicaoIntegrador.Id_json = dto.Id_json;
             requisicaoIntegrador.Id_nota = dto.Id_nota;
             requisicaoIntegrador.SincronizadoMID = dto.SincronizadoMID;

@@ -9,6 +9,7 @@ using Client.Infrastructure.Interfaces.Repositories;
 using Client.Infrastructure.Interfaces.Services;
 using Client.Infrastructure.Services.Core;
 using Client.VALNENEX;
+using MidaZa.Domain.Extensions;
 using MidaZa.Domain.Models;
 
 namespace Client.Infrastructure.Services
@@ -49,9 +50,29 @@ namespace Client.Infrastructure.Services
             foreach (var pagamento in pagamentos)
             {
                 var retorno = GeraRetornoIntegrador(pagamento.XmlRecebido);
-                var resposta = new RespostaFiscalEntity { Cnpj = pagamento.Cnpj, IdFila = retorno.IdFila, Identificador = pagamento.Identificador };
+                var nota = pagamento.Id_nota is int idNota ? await _unitOfWork.RetornoAutorizacoesRepository.GetByIdAsync(idNota) : null;
+                var chave = nota is null ? null : JsonSerializerHelper.Deserialize<RetornoPadrao>(nota.jsonretornoAutorizacao.DecodeToZIP())?.chNFe;
+                var resposta = new RespostaFiscalEntity { Cnpj = pagamento.Cnpj, IdFila = retorno.IdFila, Identificador = pagamento.Identificador, ChaveAcesso = chave };
                 await EnviaAsync("RespostaFiscal", UtilTransformadores.GetConteudoTag(pagamento.XmlEnvio, "Valor"), pagamento.Cnpj, resposta, pagamento.Id_requisicaoIntegrador);
                 pagamento.Etapa = 2;
+                await _unitOfWork.RequisicaoIntegradorRepository.UpdateRequisicaoIntegradorAsync(pagamento);
+            }
+        }
+
+        /// <summary>
+        /// Joins the approved payments of an authorized sale (by their queue ids) to its stored
+        /// note, so that their fiscal answer carries the note's key.
+        /// </summary>
+        public async Task VinculaNotaAsync(IEnumerable<long> idsFila, string chave)
+        {
+            var (cnpj, serie, numero) = (UtilCommon.GetCNPJByChave(chave), int.Parse(UtilCommon.GetSerieByChave(chave)), long.Parse(UtilCommon.GetnfNumeroByChave(chave)));
+            var nota = (await _unitOfWork.RetornoAutorizacoesRepository.SearchListAsync(n => n.id_produto == (int)TipoProduto.NFCe && n.cnpj == cnpj && n.serie == serie && n.numeroNota == numero))
+                .OrderByDescending(n => n.id_nota).FirstOrDefault();
+            var pagamentos = (await _unitOfWork.RequisicaoIntegradorRepository.GetByStatusAsync(Respondida))
+                .Where(f => f.Metodo == "EnviarPagamento" && idsFila.Contains(GeraRetornoIntegrador(f.XmlRecebido).IdFila));
+            foreach (var pagamento in pagamentos)
+            {
+                pagamento.Id_nota = nota?.id_nota;
                 await _unitOfWork.RequisicaoIntegradorRepository.UpdateRequisicaoIntegradorAsync(pagamento);
             }
         }

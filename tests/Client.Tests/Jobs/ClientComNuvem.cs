@@ -70,8 +70,11 @@ public sealed class ClientComNuvem : IAsyncLifetime
 
         // A first start: the database is not ready until this host has created it.
         ClientParameters.SetDataBaseStatus(Client.Common.Models.DataBaseStatus.NoExiste);
-        _client = new WebApplicationFactory<Program>().WithWebHostBuilder(host =>
-            host.ConfigureServices(services => services.Configure<HostOptions>(o => o.ShutdownTimeout = TimeSpan.FromSeconds(1))));
+        // Client listens on a free loopback port, as on a shop PC, where its peers and SAT hosts reach it.
+        _client = new WebApplicationFactory<Program>().WithWebHostBuilder(host => host.UseSetting("Kestrel:Endpoints:Http:Url", "http://127.0.0.1:0")
+            .ConfigureServices(services => services.Configure<HostOptions>(o => o.ShutdownTimeout = TimeSpan.FromSeconds(1))));
+        _client.UseKestrel();
+        _client.StartServer();
         Http = _client.CreateClient();
         (await Http.GetAsync("/Client/Hc")).EnsureSuccessStatusCode();
 

@@ -16,6 +16,8 @@ public sealed class IntegradorJobsTests(ClientComNuvem client)
     private static readonly string Input = Path.Combine(ClientComNuvem.Pasta, "integrador", "input");
     private static readonly string Output = Path.Combine(ClientComNuvem.Pasta, "integrador", "output");
 
+    private static int _fila = 700;
+
     /// <summary>
     /// The Integrador: takes each request from Input and answers it in Output under its
     /// identifier, the payment approved with an IdFila of its own; keeps the requests it took.
@@ -33,7 +35,7 @@ public sealed class IntegradorJobsTests(ClientComNuvem client)
                 var metodo = Regex.Match(pedido, @"<Metodo Nome=""(\w+)""").Groups[1].Value;
                 File.WriteAllText(Path.Combine(Output, identificador + ".xml"), $"""
                     <Integrador><IntegradorResposta><Codigo>AP</Codigo><Valor>{metodo}</Valor></IntegradorResposta>
-                    <Resposta><IdPagamento>{pedidos.Count}</IdPagamento><IdFila>{700 + pedidos.Count}</IdFila><StatusPagamento>APROVADO</StatusPagamento><Mensagem>{metodo} atendido</Mensagem></Resposta>
+                    <Resposta><IdPagamento>{pedidos.Count}</IdPagamento><IdFila>{Interlocked.Increment(ref _fila)}</IdFila><StatusPagamento>APROVADO</StatusPagamento><Mensagem>{metodo} atendido</Mensagem></Resposta>
                     <Identificador><Valor>{identificador}</Valor></Identificador></Integrador>
                     """);
             }
@@ -41,8 +43,8 @@ public sealed class IntegradorJobsTests(ClientComNuvem client)
         }
     }
 
-    [Fact]
-    public async Task A_payment_is_started_checked_and_given_its_fiscal_answer_through_the_integrador_folders()
+    /// <summary>The steps of a test with Client's settings naming the Integrador's folders and the test playing the Integrador.</summary>
+    private async Task ComIntegradorAsync(Func<List<string>, Task> passos)
     {
         Directory.CreateDirectory(Input);
         Directory.CreateDirectory(Output);
@@ -53,26 +55,7 @@ public sealed class IntegradorJobsTests(ClientComNuvem client)
         var integrador = IntegradorAsync(pedidos, parar.Token);
         try
         {
-            var venda = await client.PostJsonAsync("/Integrador/IniciarVenda", JsonSerializer.Serialize(new
-            {
-                ChaveAcessoValidador = "25CFE38D-3B92-46C0-91CA-CFF751A82D3D", Cnpj = ClientComNuvem.Cnpj, ValorTotalVenda = 12.34m, SerialPos = "POS-1"
-            }));
-            Assert.Equal(("AP", "EnviarPagamento atendido", 701), ((string)venda["cStat"], (string)venda["xMotivo"], (int)venda["RetornoIntegradorList"][0]["IdFila"]));
-            Assert.Contains("<Valor xsi:type=\"xsd:string\">12.34</Valor>", pedidos[0]);
-
-            var validacao = await client.PostJsonAsync("/Integrador/ValidarPagamento", JsonSerializer.Serialize(new
-            {
-                ChaveAcessoValidador = "25CFE38D-3B92-46C0-91CA-CFF751A82D3D", CNPJ = ClientComNuvem.Cnpj, IdFila = 701
-            }));
-            Assert.Equal("VerificarStatusValidador atendido", (string)validacao["xMotivo"]);
-
-            // The approved payment gets its fiscal answer, under the queue id the Integrador gave it.
-            (await client.PostAsync("/Integrador/Resposta_Fiscal", """{"Utiliza":true}""")).EnsureSuccessStatusCode();
-            Assert.Matches(@"<Metodo Nome=""RespostaFiscal"">[\s\S]*<Nome>idFila</Nome>\s*<Valor[^>]*>701</Valor>", pedidos[2]);
-
-            // No fiscal answer names a note's access key: the reconciliation of a note is not found.
-            var conciliacao = await client.PostJsonAsync("/Integrador/GetRetornoConciliacaoByChaveNota?chaveAcesso=35261211222333000181650010000000101000000108", "");
-            Assert.Equal("MC107", (string)conciliacao["cStat"]);
+            await passos(pedidos);
         }
         finally
         {
@@ -80,6 +63,60 @@ public sealed class IntegradorJobsTests(ClientComNuvem client)
             await integrador;
             await client.PostJsonAsync("/Client/UpdateConfig", original.ToJsonString());
         }
+    }
+
+    private Task<JsonNode> IniciaVendaAsync() => client.PostJsonAsync("/Integrador/IniciarVenda", JsonSerializer.Serialize(new
+    {
+        ChaveAcessoValidador = "25CFE38D-3B92-46C0-91CA-CFF751A82D3D", Cnpj = ClientComNuvem.Cnpj, ValorTotalVenda = 12.34m, SerialPos = "POS-1"
+    }));
+
+    private static string RespostaFiscal(int idFila) => $@"<Metodo Nome=""RespostaFiscal"">[\s\S]*<Nome>idFila</Nome>\s*<Valor[^>]*>{idFila}</Valor>";
+
+    [Fact]
+    public async Task A_payment_is_started_checked_and_given_its_fiscal_answer_once_through_the_integrador_folders() => await ComIntegradorAsync(async pedidos =>
+    {
+        var venda = await IniciaVendaAsync();
+        var idFila = (int)venda["RetornoIntegradorList"][0]["IdFila"];
+        Assert.Equal(("AP", "EnviarPagamento atendido"), ((string)venda["cStat"], (string)venda["xMotivo"]));
+        Assert.Contains("<Valor xsi:type=\"xsd:string\">12.34</Valor>", pedidos[0]);
+
+        var validacao = await client.PostJsonAsync("/Integrador/ValidarPagamento", JsonSerializer.Serialize(new
+        {
+            ChaveAcessoValidador = "25CFE38D-3B92-46C0-91CA-CFF751A82D3D", CNPJ = ClientComNuvem.Cnpj, IdFila = idFila
+        }));
+        Assert.Equal("VerificarStatusValidador atendido", (string)validacao["xMotivo"]);
+
+        // The approved payment gets its fiscal answer, under the queue id the Integrador gave it, once.
+        (await client.PostAsync("/Integrador/Resposta_Fiscal", """{"Utiliza":true}""")).EnsureSuccessStatusCode();
+        (await client.PostAsync("/Integrador/Resposta_Fiscal", """{"Utiliza":true}""")).EnsureSuccessStatusCode();
+        Assert.Single(pedidos, pedido => Regex.IsMatch(pedido, RespostaFiscal(idFila)));
+    });
+
+    [Fact]
+    public async Task Behind_the_check_a_sale_finished_with_its_payment_gets_a_fiscal_answer_found_by_the_note_s_key()
+    {
+        await client.AtivaEmissorAsync();
+        await ComIntegradorAsync(async pedidos =>
+        {
+            var idFila = (int)(await IniciaVendaAsync())["RetornoIntegradorList"][0]["IdFila"];
+
+            var venda = await client.PostJsonAsync("/Integrador/FinalizarVenda", $$"""
+                {"PagamentosPOS":[{"ChaveAcessoValidador":"25CFE38D-3B92-46C0-91CA-CFF751A82D3D","IdFila":{{idFila}}}],
+                 "DadosVenda":{"CNPJ":"{{ClientComNuvem.Cnpj}}","versao":"4.00","natOp":"VENDA","serie":1,"nNF":40,"dhEmi":"{{DateTimeOffset.Now:yyyy-MM-ddTHH:mm:sszzz}}",
+                  "tpEmis":1,"tpImp":4,"finNFe":1,"IndPres":1,"modFrete":"9","vProd":12.34,"vNF":12.34,
+                  "ItemNFCeList":[{"cProd":"1","cEAN":"SEM GTIN","xProd":"PAO FRANCES","NCM":"19059090","CFOP":"5102","uCom":"UN","qCom":2,
+                                   "vUnCom":6.17,"vProd":12.34,"orig":"0","CST_CSOSN":"102","CST_PIS":"07","CST_COF":"07"}],
+                  "PagNFCeList":[{"TPag":3,"VPag":12.34}]} }
+                """);
+            var chave = (string)venda["chNFe"];
+            Assert.Equal(("100", 44), ((string)venda["cStat"], chave?.Length));
+            (await client.PostAsync("/Integrador/Resposta_Fiscal", """{"Utiliza":true}""")).EnsureSuccessStatusCode();
+
+            var conciliacao = await client.PostJsonAsync($"/Integrador/GetRetornoConciliacaoByChaveNota?chaveAcesso={chave}", "");
+
+            Assert.Matches(RespostaFiscal(idFila), Assert.Single(pedidos, pedido => pedido.Contains($">{chave}</Valor>")));
+            Assert.Equal(("AP", "RespostaFiscal atendido"), ((string)conciliacao["cStat"], (string)conciliacao["xMotivo"]));
+        });
     }
 
     [Fact]
@@ -100,19 +137,33 @@ public sealed class IntegradorJobsTests(ClientComNuvem client)
     }
 
     [Fact]
-    public async Task Behind_the_check_a_sale_with_its_payments_is_finished_as_an_nfce()
+    public async Task With_the_sat_in_use_the_integrador_query_reaches_this_pc_s_sat_host()
     {
-        await client.AtivaEmissorAsync();
+        // This PC's SAT, the stand-in, set up and loaded; then its issuer is on the Integrador.
+        var configuracao = await client.GetJsonAsync("/Client/GetConfig");
+        var hosts = await client.GetJsonAsync("/Client/GetConfigHOSTsSAT");
+        var estadoSat = Path.Combine(AppContext.BaseDirectory, "LIBSAT", "DIMEP_D-SAT", "sat-estado.txt");
+        File.WriteAllText(estadoSat, "codigo=ativa1234\n");
+        await client.AjustaEmissorAsync((_, dados) => dados.Permite_CFe_SAT = 1);
+        await client.ConfiguraAsync(c => (c["utilizaSAT"], c["fabricante"], c["modeloSAT"], c["codigoAtivacaoSAT"]) = (1, 0, 1, "ativa1234"));
+        await client.AjustaEmissorAsync((emit, dados) => (emit.Utiliza_Integrador_Sefaz, dados.Utiliza_Integrador_Sefaz, dados.Permite_CFe_SAT) = (1, 1, 1));
+        // This PC's concentrator where the test's Client listens, first in the host list.
+        var esteHost = client.Http.BaseAddress!.ToString();
+        await client.PostAsync("/Client/SaveConfigHOSTsSAT", $$"""[{"url":"{{esteHost}}","prioridade":0,"tempoEstabilizacao":10},{{string.Join(",", hosts.AsArray().Select(h => h.ToJsonString()))}}]""");
+        try
+        {
+            var retorno = await client.GetJsonAsync("/Integrador/ConsultaIntegrador");
 
-        var retorno = await client.PostJsonAsync("/Integrador/FinalizarVenda", $$"""
-            {"PagamentosPOS":[{"ChaveAcessoValidador":"25CFE38D","IdFila":701}],
-             "DadosVenda":{"CNPJ":"{{ClientComNuvem.Cnpj}}","versao":"4.00","natOp":"VENDA","serie":1,"nNF":40,"dhEmi":"{{DateTimeOffset.Now:yyyy-MM-ddTHH:mm:sszzz}}",
-              "tpEmis":1,"tpImp":4,"finNFe":1,"IndPres":1,"modFrete":"9","vProd":12.34,"vNF":12.34,
-              "ItemNFCeList":[{"cProd":"1","cEAN":"SEM GTIN","xProd":"PAO FRANCES","NCM":"19059090","CFOP":"5102","uCom":"UN","qCom":2,
-                               "vUnCom":6.17,"vProd":12.34,"orig":"0","CST_CSOSN":"102","CST_PIS":"07","CST_COF":"07"}],
-              "PagNFCeList":[{"TPag":1,"VPag":12.34}]} }
-            """);
-
-        Assert.Equal(("100", 44), ((string)retorno["cStat"], ((string)retorno["chNFe"])?.Length));
+            var host = (await client.GetJsonAsync("/Client/GetConfigHOSTsSAT")).AsArray().Single(h => (string)h["url"] == esteHost);
+            Assert.Null((string)retorno["cStat"]);
+            Assert.False(string.IsNullOrEmpty((string)host["nroSerieSAT"]));
+        }
+        finally
+        {
+            await client.PostAsync("/Client/SaveConfigHOSTsSAT", hosts.ToJsonString());
+            await client.PostJsonAsync("/Client/UpdateConfig", configuracao.ToJsonString());
+            File.Delete(estadoSat);
+            await client.EmissorDaNuvemAsync();
+        }
     }
 }

@@ -23,11 +23,7 @@ public sealed class TelasJobsTests(ClientComNuvem client)
 
         var autenticando = new TaskCompletionSource<Progresso>(TaskCreationOptions.RunContinuationsAsynchronously);
         await using var progresso = new HubConnectionBuilder()
-            .WithUrl(new Uri(navegador.BaseAddress!, "loginProgress"), opcoes =>
-            {
-                opcoes.HttpMessageHandlerFactory = _ => client.Programa.Server.CreateHandler();
-                opcoes.Transports = HttpTransportType.LongPolling;
-            })
+            .WithUrl(new Uri(navegador.BaseAddress!, "loginProgress"), opcoes => opcoes.Transports = HttpTransportType.LongPolling)
             .Build();
         progresso.On<Progresso>("ReceiveMessage", mensagem => { if (mensagem.Message == "Realizando a autenticação") autenticando.TrySetResult(mensagem); });
         await progresso.StartAsync();

@@ -105,6 +105,13 @@ public class IntegradorController : ControllerBase
         pagamentoPOSTEFEntity?.DadosVenda.SetTipoEmissao((int)TipoEmissao.NORMAL);
         var retornoPadrao = await autorizacaoNfceWorker.ExecuteAsync(pagamentoPOSTEFEntity?.DadosVenda);
 
+        // The sale's approved payments are joined to its authorized note for their fiscal answer.
+        if (ConstsCommon.CodStatusFinalAutorizacao.Contains(retornoPadrao?.cStat) && pagamentoPOSTEFEntity.PagamentosPOS is { Count: > 0 } pagamentos)
+        {
+            var config = await _unitOfWork.ConfiguracaoRepository.GetConfiguracoesInDataBaseAndUpdateCacheAsync();
+            await new VFPe(config, new Erros(), _unitOfWork, new LoggerDelegate(_logger)).VinculaNotaAsync(pagamentos.Select(p => p.IdFila), retornoPadrao.chNFe);
+        }
+
         return retornoPadrao;
     }
 
