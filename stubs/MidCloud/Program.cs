@@ -1,7 +1,8 @@
 // Plain stand-in for the maker's cloud service ("Mid"), which can't be had. A small local server
 // that answers every path Client calls, in the shapes Client reads, computing each answer from the
 // request and from what it was sent before (kept in memory): sign-in, the issuer's licence record
-// (always inactive) and certificate in Acesso; the fiscal documents in Documentos.
+// (always inactive) and certificate in Acesso; the fiscal documents in Documentos; and, under
+// sap/, the issuer's SAP API in Sap.
 // Start beside Client: dotnet run --project stubs/MidCloud --urls http://127.0.0.1:5081
 using System.Text.Encodings.Web;
 using System.Text.Json.Serialization;
@@ -17,13 +18,13 @@ builder.Services.ConfigureHttpJsonOptions(opcoes =>
 });
 var app = builder.Build();
 
-// Every call but the key, the sign-in, the connectivity test and the bundles carries the header
+// Every call but the key, the sign-in, the connectivity test, the bundles and SAP's carries the header
 // pairs of a sign-in; an unknown token is answered as Client reads an expired one.
 app.Use(async (contexto, proximo) =>
 {
     var caminho = contexto.Request.Path.Value!.ToLowerInvariant();
     if (caminho is "/services/getpublickey" or "/auth/authentication" or "/api/midwebapi/getmid"
-        || caminho.StartsWith("/downloads/") || Acesso.TokenValido(contexto.Request))
+        || caminho.StartsWith("/downloads/") || caminho.StartsWith("/sap/") || Acesso.TokenValido(contexto.Request))
     {
         await proximo();
         return;
@@ -37,6 +38,9 @@ app.MapGet("/services/getpublickey", () => Results.Json(new { publicKey = Acesso
 app.MapPost("/auth/authentication", async (HttpRequest request) => Acesso.Autentica(Json(await CorpoAsync(request))));
 app.MapPost("/certificadomanager/download", async (HttpRequest request) => Acesso.DownloadCertificado(Json(await CorpoAsync(request))));
 app.MapGet("/downloads/{id:int}", (int id) => Documentos.Download(id));
+app.MapPost("/sap/{cnpj}", async (string cnpj, HttpRequest request) => Sap.Autorizacao(request, cnpj, await CorpoAsync(request)));
+app.MapPut("/sap/{tipo:int}/{cnpj}/{numero}/{serie}", async (int tipo, string cnpj, string numero, HttpRequest request) =>
+    Sap.CancelamentoInutilizacao(request, tipo, cnpj, numero, await CorpoAsync(request)));
 
 app.MapMethods("/client/{acao}", verbos, async (string acao, HttpRequest request) => acao.ToLowerInvariant() switch
 {

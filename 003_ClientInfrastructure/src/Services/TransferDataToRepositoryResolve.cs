@@ -338,6 +338,7 @@ public class TransferDataToRepositoryResolve
         var hasError = false;
         IntegracaoSap? notaIntegracao = null;
         string? messageError;
+        string? strRetorno = null;
 
         try
         {
@@ -479,7 +480,7 @@ public class TransferDataToRepositoryResolve
 
             // Cancellation and voiding go by PUT and return one object; authorization goes by POST
             // and returns a list.
-            var strRetorno = comunicacao.ExecutaHttpSAP(
+            strRetorno = comunicacao.ExecutaHttpSAP(
                 indicaCancelamento || indicaInutilizacao ? TipoHttp.Put : TipoHttp.Post,
                 dataNota.EnderecoApiSap, url, strIntegracao,
                 "application/json", emissor.Usuario_API_SAP);
@@ -526,8 +527,8 @@ public class TransferDataToRepositoryResolve
             _logger.LogAsError(ex, "Erro inesperado");
         }
         
-        // The status is persisted on its own, so a save failure is only logged and the reply is
-        // still produced.
+        // The status, with the error or else SAP's answer (as StatusCupom reads it), is persisted
+        // on its own, so a save failure is only logged and the reply is still produced.
         try
         {
             if (notaIntegracao != null)
@@ -538,12 +539,12 @@ public class TransferDataToRepositoryResolve
 
                 if (dataNota.TipoProcessamento == TipoProcessamento.Cancelamento.GetHashCode())
                 {
-                    notaIntegracao.RetornoEvento = messageError;
+                    notaIntegracao.RetornoEvento = messageError ?? strRetorno;
                     notaIntegracao.StatusSincronizacaoSAPEv = statusSincronizacaoSap.GetHashCode();
                 }
                 else
                 {
-                    notaIntegracao.Retorno = messageError;
+                    notaIntegracao.Retorno = messageError ?? strRetorno;
                     notaIntegracao.StatusSincronizacaoSAP = statusSincronizacaoSap.GetHashCode();
                 }
 

@@ -10,7 +10,7 @@ namespace Client.Tests.Jobs;
 /// of the stand-in's inactive issuer; behind it, the queries counting and listing what the
 /// stand-in kept of a sale and a voided range (series 7, apart from the NFC-e job tests); the
 /// certificate, key, PDV and connectivity services; the status routes Client answers itself; the
-/// SAP integration records; the API's error reply.
+/// SAP integration through the SAP stand-in (stubs/MidCloud, sap/); the API's error reply.
 /// </summary>
 [Collection(JobsCollection.Name)]
 public sealed class MidJobsTests(ClientComNuvem client)
@@ -129,21 +129,24 @@ public sealed class MidJobsTests(ClientComNuvem client)
     }
 
     [Fact]
-    public async Task Behind_the_check_a_note_authorized_before_the_sap_address_is_integrated_on_request()
+    public async Task Behind_the_check_a_note_authorized_before_the_sap_address_is_integrated_on_request_by_the_sap_stand_in()
     {
         await client.AtivaEmissorAsync();
-        await AutorizaAsync(720);
-        await client.AtivaEmissorAsync(dados => (dados.Endereco_API_SAP, dados.Usuario_API_SAP) = ("http://127.0.0.1:1/sap/", "sap|senha"));
+        var chave = await AutorizaAsync(720);
+        var sap = client.UrlNuvem + "sap";
+        await client.AtivaEmissorAsync(dados => (dados.Endereco_API_SAP, dados.Usuario_API_SAP) = (sap, "sap|senha"));
         var cupom = $$"""{"Cnpj":"{{Cnpj}}","Serie":7,"NNF":720}""";
         Assert.Equal("Cupom não existe para Integração", (string)(await client.PostJsonAsync("/Mid/StatusCupom", cupom))["ListaRetornoSap"][0]["Mensagem"]);
 
         var integracao = await client.PostJsonAsync("/Mid/IntegrarCupom", cupom);
         var status = await client.PostJsonAsync("/Mid/StatusCupom", cupom);
+        var linha = await client.NaBaseAsync(u => u.IntegracaoSapRepository.FirstOrDefaultAsync(i => i.CNPJ == Cnpj && i.Serie == 7 && i.NumeroNota == 720));
         var novaIntegracao = await client.PostJsonAsync("/Mid/IntegrarCupom", cupom);
         var pendentes = await client.PostJsonAsync("/Mid/CuponsNaoIntegrados", $$"""{"Cnpj":"{{Cnpj}}"}""");
 
-        Assert.Equal(("http://127.0.0.1:1/sap/", "720"), ((string)integracao["EnderecoSap"], (string)integracao["RetornoSap"]["CupomFiscal"]));
-        Assert.NotEqual("Cupom não existe para Integração", (string)status["ListaRetornoSap"][0]["Mensagem"]);
+        Assert.Equal((sap, "720"), ((string)integracao["EnderecoSap"], (string)integracao["RetornoSap"]["CupomFiscal"]));
+        Assert.Equal((int)Client.Common.Models.StatusSincronizacaoSap.Sincronizado, linha.StatusSincronizacaoSAP);
+        Assert.Equal(("S", $"Cupom integrado: {chave}"), ((string)status["ListaRetornoSap"][0]["StatusProcessamento"], (string)status["ListaRetornoSap"][0]["Mensagem"]));
         Assert.Equal("Nova integração aconteceré em até 3 minutos", (string)novaIntegracao["RetornoSap"]["Mensagem"]);
         Assert.Contains(pendentes["ListaRetornoSap"].AsArray(), p => (string)p["CupomFiscal"] == "720");
     }
