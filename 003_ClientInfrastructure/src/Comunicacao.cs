@@ -533,7 +533,7 @@ namespace Client.Infrastructure
                     }
                     else
                     {
-                        result = webClient.UploadString(API + Complemento, conteudo);
+                        result = webClient.UploadString(API + Complemento, t == TipoHttp.Put ? "PUT" : "POST", conteudo);
                     }
                 }
             }

@@ -1094,6 +1094,7 @@ namespace Client.Infrastructure.Services
 
                 foreach (var dadosIntegracao in listaIntegracao)
                 {
+                    oRetorno = new RetornoSap();
 
                     if (!string.IsNullOrEmpty(dadosIntegracao.Retorno))
                     {
@@ -1120,6 +1121,7 @@ namespace Client.Infrastructure.Services
                     // Verificar se o Cupom é de cancelamento 
                     if (!string.IsNullOrEmpty(dadosIntegracao.xmlEvento))
                     {
+                        oRetorno = new RetornoSap();
                         if (!string.IsNullOrEmpty(dadosIntegracao.RetornoEvento))
                         {
                             try
@@ -1606,7 +1608,7 @@ namespace Client.Infrastructure.Services
                         // Se for cancelamento processa o evento também
                         if (!string.IsNullOrEmpty(retornoPadrao.XmlEventoCompactado))
                         {
-                            DataNota.Xml = retornoPadrao.XmlEventoCompactado;
+                            DataNota.XmlEvento = retornoPadrao.XmlEventoCompactado;
                             DataNota.TipoProcessamento = (int)TipoProcessamento.Cancelamento;
                             DataNota.CodStatusSefaz = retornoPadrao.cStat;
                             await transfer.TryTransferXmlToSAPRepositoryAsync(DataNota);
@@ -1817,6 +1819,7 @@ namespace Client.Infrastructure.Services
                 // Verificar se o Cupom é de cancelamento 
                 if (!string.IsNullOrEmpty(Dados.xmlEvento))
                 {
+                    oRetorno = new RetornoSap();
                     if (!string.IsNullOrEmpty(Dados.RetornoEvento))
                     {
                         try

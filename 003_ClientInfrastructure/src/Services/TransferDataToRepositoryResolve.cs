@@ -143,7 +143,7 @@ public class TransferDataToRepositoryResolve
 
     /// <summary>
     /// The two Qv modes send the whole list as JSON with nulls left out; every other mode sends
-    /// only the first receipt's Base64 XML, so it needs a non-empty receipt list.
+    /// only the Base64 XML: the first receipt's, or the cancellation's or voiding's.
     /// </summary>
     private static string StrIntegracao(ListaIntegracaoSap clsIntegracao, int tipoIntegracao)
     {
@@ -157,7 +157,7 @@ public class TransferDataToRepositoryResolve
             return JsonSerializer.Serialize(clsIntegracao, options);
         }
 
-        return clsIntegracao.cuponsfiscais[0].xmlNfe;
+        return clsIntegracao.cuponsfiscais?[0].xmlNfe ?? clsIntegracao.cupomfiscal.xmlProc;
     }
 
     private static string UnpackXmlProcessing(DataNotaClient dataNota, bool indicaCancelamento)
@@ -556,7 +556,7 @@ public class TransferDataToRepositoryResolve
             _logger.LogAsError(ex, "Erro inesperado");
         }
         
-        if (string.IsNullOrEmpty(messageError))
+        if (!string.IsNullOrEmpty(messageError))
         {
             return JsonSerializerHelper.Serialize(new RetornoPadrao
             {

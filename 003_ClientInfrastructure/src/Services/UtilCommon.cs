@@ -176,13 +176,13 @@ namespace Client.Infrastructure.Services
         public static bool DefineXML(RetornoPadrao retorno, ref string xmlDistribuicao, ref string xmlEvento)
         {
             if (!string.IsNullOrEmpty(retorno?.XmlEventoCompactado))
-                xmlEvento = retorno.XmlEventoCompactado.DecodeToZIP();
+                xmlEvento = retorno.XmlEventoCompactado;
 
             if (string.IsNullOrEmpty(retorno?.XmlCompactado))
                 return false;
 
-            xmlDistribuicao = retorno.XmlCompactado.DecodeToZIP();
-            return !string.IsNullOrEmpty(xmlDistribuicao);
+            xmlDistribuicao = retorno.XmlCompactado;
+            return true;
         }
 
         /// <summary>

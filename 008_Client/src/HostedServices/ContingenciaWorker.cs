@@ -673,7 +673,7 @@ public class ContingenciaWorker : BackgroundRecurrentWorker
 
                         if (!string.IsNullOrEmpty(xmlEvento))
                         {
-                            DataNota.Xml = xmlEvento;
+                            DataNota.XmlEvento = xmlEvento;
 
                             DataNota.TipoProcessamento = (int)TipoProcessamento.Evento;
 

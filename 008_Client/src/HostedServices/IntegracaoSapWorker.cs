@@ -226,7 +226,8 @@ public class IntegracaoSapWorker : BackgroundRecurrentWorker
                     DataNota = new DataNotaClient
                     {
                         GravarNovoRegistro = false,
-                        Xml = oNotas.xmlEvento,
+                        Xml = oNotas.xml,
+                        XmlEvento = oNotas.xmlEvento,
                         TipoIntegracao = config.TipoIntegracao,
                         TipoProcessamento = TipoProcessamento.Evento.GetHashCode(),
                         EnderecoApiSap = dadosEmissor.Endereco_API_SAP,

@@ -175,6 +175,8 @@ public abstract class WorkerBase<TRequest, TResponse>
             Serie = payload.GetSerieInteger(),
             Tipo_Processamento = GetTipoProcessamentoSap(),
             data_inicio = DateTime.Now,
+            // IntegracaoSapWorker takes rows whose data_fim has passed.
+            data_fim = DateTime.Now,
             Cod_Status_Sefaz = response.cStat,
             // Zipped, as TransferDataToRepositoryResolve stores and reads integracaoSAP.xml.
             xml = response.XmlCompactado,
@@ -672,7 +674,7 @@ public abstract class WorkerBase<TRequest, TResponse>
 
         integracao.Cod_Status_Sefaz = response.cStat;
         integracao.Tipo_Processamento = GetTipoProcessamentoSap();
-        integracao.xmlEvento = response.XmlEventoCompactado?.DecodeToZIP();
+        integracao.xmlEvento = response.XmlEventoCompactado;
         integracao.StatusSincronizacaoSAPEv = StatusSincronizacaoSap.Gravada.GetHashCode();
         await _unitOfWork.IntegracaoSapRepository.AtualizarIntegracaoSapAsync(integracao);
     }

@@ -1,3 +1,9 @@
+using Client.Common.Interfaces;
+using Client.HostedServices;
+using Client.Infrastructure.Interfaces.Repositories;
+using Client.Infrastructure.Services;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Logging;
 using System.Net;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
@@ -10,7 +16,8 @@ namespace Client.Tests.Jobs;
 /// of the stand-in's inactive issuer; behind it, the queries counting and listing what the
 /// stand-in kept of a sale and a voided range (series 7, apart from the NFC-e job tests); the
 /// certificate, key, PDV and connectivity services; the status routes Client answers itself; the
-/// SAP integration through the SAP stand-in (stubs/MidCloud, sap/); the API's error reply.
+/// SAP integration through the SAP stand-in (stubs/MidCloud, sap/), on request and (J12) by the
+/// SAP worker; the API's error reply.
 /// </summary>
 [Collection(JobsCollection.Name)]
 public sealed class MidJobsTests(ClientComNuvem client)
@@ -149,6 +156,40 @@ public sealed class MidJobsTests(ClientComNuvem client)
         Assert.Equal(("S", $"Cupom integrado: {chave}"), ((string)status["ListaRetornoSap"][0]["StatusProcessamento"], (string)status["ListaRetornoSap"][0]["Mensagem"]));
         Assert.Equal("Nova integração aconteceré em até 3 minutos", (string)novaIntegracao["RetornoSap"]["Mensagem"]);
         Assert.Contains(pendentes["ListaRetornoSap"].AsArray(), p => (string)p["CupomFiscal"] == "720");
+    }
+
+    [Fact]
+    public async Task Behind_the_check_the_sap_worker_exports_a_note_and_then_its_cancellation_keeping_each_answer()
+    {
+        await client.AtivaEmissorAsync(dados => (dados.Endereco_API_SAP, dados.Usuario_API_SAP) = (client.UrlNuvem + "sap", "sap|senha"));
+        var chave = await AutorizaAsync(730);
+        var cancelamento = await client.PostJsonAsync("/NFCe/Cancela", $$"""
+            {"ChNFe":"{{chave}}","TpAmb":2,"TpEvento":110111,"DhEvento":"{{DateTimeOffset.Now:yyyy-MM-ddTHH:mm:sszzz}}","XJust":"Venda cancelada a pedido do cliente"}
+            """);
+        Assert.Equal("135", (string)cancelamento["cStat"]);
+        var worker = new IntegracaoSapDoTeste(client.Services);
+        // The worker waits while an authorization is under a minute old.
+        UtilCommon.DtInicioAutorizacao = default;
+
+        // The first run sends the note; the second, its cancellation.
+        await worker.RodaAsync();
+        await worker.RodaAsync();
+        var status = (await client.PostJsonAsync("/Mid/StatusCupom", $$"""{"Cnpj":"{{Cnpj}}","Serie":7,"NNF":730}"""))["ListaRetornoSap"].AsArray();
+
+        Assert.Equal([("S", $"Cupom integrado: {chave}"), ("S", $"Cancelamento do cupom 730 integrado: {chave}")],
+            status.Select(r => ((string)r["StatusProcessamento"], (string)r["Mensagem"])));
+    }
+
+    /// <summary>One run of Client's own SAP worker, in a scope of its own as its recurrence runs it.</summary>
+    private sealed class IntegracaoSapDoTeste(IServiceProvider servicos) : IntegracaoSapWorker(servicos.GetRequiredService<ILogger<IntegracaoSapWorker>>(),
+        servicos.GetRequiredService<IServiceScopeFactory>(), servicos.GetRequiredService<IHttpClientEvo>())
+    {
+        public async Task RodaAsync()
+        {
+            using var escopo = servicos.CreateScope();
+            _unitOfWork = escopo.ServiceProvider.GetRequiredService<IUnitOfWork>();
+            await ExecuteRecurrenceAsync(CancellationToken.None);
+        }
     }
 
     [Fact]
