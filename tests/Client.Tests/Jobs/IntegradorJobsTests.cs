@@ -120,19 +120,27 @@ public sealed class IntegradorJobsTests(ClientComNuvem client)
     }
 
     [Fact]
-    public async Task An_issuer_on_the_integrador_without_its_mfe_library_is_told_the_sat_is_not_activated()
+    public async Task With_the_sat_in_use_an_issuer_on_the_integrador_is_served_by_the_mfe_library()
     {
-        await client.AjustaEmissorAsync((emit, dados) => (emit.Utiliza_Integrador_Sefaz, dados.Utiliza_Integrador_Sefaz) = (1, 1));
-        SatDeviceDriver.Unload();
+        var configuracao = await client.GetJsonAsync("/Client/GetConfig");
+        var estadoMfe = Path.Combine(AppContext.BaseDirectory, "LIBMFE", "sat-estado.txt");
+        File.WriteAllText(estadoMfe, "codigo=ativa1234\n");
+        await client.AjustaEmissorAsync((emit, dados) => (emit.Utiliza_Integrador_Sefaz, dados.Utiliza_Integrador_Sefaz, dados.Permite_CFe_SAT) = (1, 1, 1));
         try
         {
-            var retorno = await client.GetJsonAsync("/Integrador/ConsultaIntegrador");
+            var status = await client.ConfiguraAsync(c => (c["utilizaSAT"], c["fabricante"], c["modeloSAT"], c["codigoAtivacaoSAT"]) = (1, 0, 1, "ativa1234"));
+            var consulta = await client.PostJsonAsync("/ConcentradorSat/Consultar", "{}");
 
-            Assert.Equal("MC134", (string)retorno["cStat"]);
+            Assert.Equal(("10000", "08000"), ((string)status["EEEEE"], (string)consulta["Ret_Sat"]["EEEEE"]));
+            Assert.EndsWith("libmfe.so", SatDeviceDriver.LibraryPath);
         }
         finally
         {
+            await client.PostJsonAsync("/Client/UpdateConfig", configuracao.ToJsonString());
             await client.EmissorDaNuvemAsync();
+            // The next test loads the library its own settings name.
+            SatDeviceDriver.Unload();
+            File.Delete(estadoMfe);
         }
     }
 
