@@ -3,8 +3,9 @@
 // this server. A call without HTTP Basic credentials is refused. Each answer is read from the
 // request as SAP's RetornoSap: the note sent (its number and key, from the XML in base64 that the
 // body holds, alone or in the middleware's cuponsfiscais/cupomfiscal JSON) gets a sales order of
-// its CNPJ, kept in memory, so a note sent again gets its order back; a body without a note is
-// answered "E" (Client keeps the row pending).
+// its CNPJ, kept in memory, so a note sent again gets its order back; a voided range (its CNPJ,
+// series and first number) is taken without an order; a body with neither is answered "E" (Client
+// keeps the row pending).
 using System.Collections.Concurrent;
 using System.Net.Http.Headers;
 using System.Text;
@@ -47,6 +48,9 @@ static class Sap
     {
         var nota = Nota(texto);
         var chave = Valor(nota, "chNFe") ?? Elemento(nota, "infNFe")?.Attribute("Id")?.Value[3..];
+        var inicio = Valor(nota, "nNFIni");
+        if (string.IsNullOrEmpty(chave) && !string.IsNullOrEmpty(inicio))
+            return new { CupomFiscal = inicio, Mensagem = $"{mensagem}: {Valor(nota, "CNPJ")} série {Valor(nota, "serie")}", StatusProcessamento = "S" };
         if (string.IsNullOrEmpty(chave))
             return new { CupomFiscal = "", Mensagem = "Nenhum cupom fiscal no corpo da requisição", StatusProcessamento = "E" };
 

@@ -9,9 +9,9 @@ namespace Client.Common.Models
         Cancelamento = 2,
         Inutilizacao = 3,
         Consulta = 5,
-        GravarAutorizada = 6,
-        GravarAutorizadaEInutilizada = 7,
-        GravarEvento = 8,
+        GravarAutorizada = Autorizacao,
+        GravarAutorizadaEInutilizada = Inutilizacao,
+        GravarEvento = Cancelamento,
         Padrao = Autorizacao,
         Normal = Autorizacao,
         Venda = Autorizacao,
@@ -19,7 +19,7 @@ namespace Client.Common.Models
         NFe = Autorizacao,
         Nfe = Autorizacao,
         Evento = Cancelamento,
-        Cancelado = Cancelamento,
+        Cancelado = Inutilizacao,
         DFe = Inutilizacao
     }
 }

@@ -470,7 +470,7 @@ public class ContingenciaWorker : BackgroundRecurrentWorker
         if (idEmit == item.Id_emit.Value)
             return dadosEmissor;
 
-        var dados = await _unitOfWork.EmitRepository.GetEmissorByIdAsync(idEmit);
+        var dados = await _unitOfWork.EmitRepository.GetEmissorByIdAsync(item.Id_emit.Value);
 
         // A missing issuer gives null, and ExecuteIntegration treats null as nothing to integrate.
         if (dados == null)
@@ -620,7 +620,8 @@ public class ContingenciaWorker : BackgroundRecurrentWorker
 
                     _logger.LogAsInformation("Autoriza SAP", item, memberName: nameof(IntegracaoSAPProcessAutorization));
 
-                    // emissor is never assigned here, so Cnpj is always null in this method.
+                    emissor = await _unitOfWork.EmitRepository.GetEmissorByIdAsync(idEmit);
+
                     // numeroNota and serie must parse as integers. Otherwise the exception ends
                     // the whole pass, and the failing item's next lookup is pushed 60 minutes.
                     var dadosConsulta = new DadosConsulta { Cnpj = emissor?.CNPJ, NNF = long.Parse(item.numeroNota), Serie = int.Parse(item.serie), DevolveXml = true, };

@@ -436,7 +436,7 @@ public class ProcessoIncompletoWorker : BackgroundRecurrentWorker
 
                         if (!string.IsNullOrEmpty(XML_Evento))
                         {
-                            DataNota.Xml = XML_Evento;
+                            DataNota.XmlEvento = XML_Evento;
 
                             DataNota.TipoProcessamento = TipoProcessamento.GravarEvento.GetHashCode();
 

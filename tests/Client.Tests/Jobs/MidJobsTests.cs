@@ -1,10 +1,12 @@
 using Client.Common.Interfaces;
+using Client.Common.Models;
 using Client.HostedServices;
 using Client.Infrastructure.Interfaces.Repositories;
 using Client.Infrastructure.Services;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
 using System.Net;
+using System.Reflection;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using System.Text.Json.Nodes;
@@ -17,7 +19,7 @@ namespace Client.Tests.Jobs;
 /// stand-in kept of a sale and a voided range (series 7, apart from the NFC-e job tests); the
 /// certificate, key, PDV and connectivity services; the status routes Client answers itself; the
 /// SAP integration through the SAP stand-in (stubs/MidCloud, sap/), on request and (J12) by the
-/// SAP worker; the API's error reply.
+/// SAP, contingency and incomplete-process workers; the API's error reply.
 /// </summary>
 [Collection(JobsCollection.Name)]
 public sealed class MidJobsTests(ClientComNuvem client)
@@ -39,6 +41,14 @@ public sealed class MidJobsTests(ClientComNuvem client)
         var autorizacao = await client.PostJsonAsync("/NFCe/Autoriza", Venda(numero));
         Assert.Equal("100", (string)autorizacao["cStat"]);
         return (string)autorizacao["chNFe"];
+    }
+
+    private async Task CancelaAsync(string chave)
+    {
+        var cancelamento = await client.PostJsonAsync("/NFCe/Cancela", $$"""
+            {"ChNFe":"{{chave}}","TpAmb":2,"TpEvento":110111,"DhEvento":"{{DateTimeOffset.Now:yyyy-MM-ddTHH:mm:sszzz}}","XJust":"Venda cancelada a pedido do cliente"}
+            """);
+        Assert.Equal("135", (string)cancelamento["cStat"]);
     }
 
     [Fact]
@@ -163,33 +173,64 @@ public sealed class MidJobsTests(ClientComNuvem client)
     {
         await client.AtivaEmissorAsync(dados => (dados.Endereco_API_SAP, dados.Usuario_API_SAP) = (client.UrlNuvem + "sap", "sap|senha"));
         var chave = await AutorizaAsync(730);
-        var cancelamento = await client.PostJsonAsync("/NFCe/Cancela", $$"""
-            {"ChNFe":"{{chave}}","TpAmb":2,"TpEvento":110111,"DhEvento":"{{DateTimeOffset.Now:yyyy-MM-ddTHH:mm:sszzz}}","XJust":"Venda cancelada a pedido do cliente"}
-            """);
-        Assert.Equal("135", (string)cancelamento["cStat"]);
-        var worker = new IntegracaoSapDoTeste(client.Services);
+        await CancelaAsync(chave);
         // The worker waits while an authorization is under a minute old.
         UtilCommon.DtInicioAutorizacao = default;
 
         // The first run sends the note; the second, its cancellation.
-        await worker.RodaAsync();
-        await worker.RodaAsync();
+        await RodaAsync<IntegracaoSapWorker>();
+        await RodaAsync<IntegracaoSapWorker>();
         var status = (await client.PostJsonAsync("/Mid/StatusCupom", $$"""{"Cnpj":"{{Cnpj}}","Serie":7,"NNF":730}"""))["ListaRetornoSap"].AsArray();
 
         Assert.Equal([("S", $"Cupom integrado: {chave}"), ("S", $"Cancelamento do cupom 730 integrado: {chave}")],
             status.Select(r => ((string)r["StatusProcessamento"], (string)r["Mensagem"])));
     }
 
-    /// <summary>One run of Client's own SAP worker, in a scope of its own as its recurrence runs it.</summary>
-    private sealed class IntegracaoSapDoTeste(IServiceProvider servicos) : IntegracaoSapWorker(servicos.GetRequiredService<ILogger<IntegracaoSapWorker>>(),
-        servicos.GetRequiredService<IServiceScopeFactory>(), servicos.GetRequiredService<IHttpClientEvo>())
+    [Fact]
+    public async Task Behind_the_check_the_workers_export_a_voided_range_contingency_notes_and_an_incomplete_process_cancellation()
     {
-        public async Task RodaAsync()
+        await client.AtivaEmissorAsync();
+        var chaves = new[] { await AutorizaAsync(740), await AutorizaAsync(741), await AutorizaAsync(742) };
+        await CancelaAsync(chaves[1]);
+        await CancelaAsync(chaves[2]);
+        await client.AtivaEmissorAsync(dados => (dados.Endereco_API_SAP, dados.Usuario_API_SAP) = (client.UrlNuvem + "sap", "sap|senha"));
+        var inutilizacao = await client.PostJsonAsync("/NFCe/Inutiliza", $$"""
+            {"Cnpj":"{{Cnpj}}","TpAmb":2,"Serie":7,"NNfIni":750,"NNfFin":751,"Ano":{{DateTime.Now:yy}},"XJust":"Numeracao pulada pelo PDV"}
+            """);
+        Assert.Equal("102", (string)inutilizacao["cStat"]);
+        // A released contingency row of 740 and of 741, and an incomplete process of 742, all due.
+        await client.NaBaseAsync(async u =>
         {
-            using var escopo = servicos.CreateScope();
-            _unitOfWork = escopo.ServiceProvider.GetRequiredService<IUnitOfWork>();
-            await ExecuteRecurrenceAsync(CancellationToken.None);
-        }
+            var idEmit = (await u.EmitRepository.GetEmitByCNPJAsync(Cnpj)).Id_emit;
+            foreach (var numero in new[] { "740", "741" })
+                await u.AutorizacoesPendentesRepository.AddAsync(new() { Id_produto = 2, xml = "", data = DateTime.Now, dataLimite = DateTime.Now, numeroNota = numero, serie = "7",
+                    Lx_status = (int)StatusContingencia.VendaLiberadaRecebimento, Id_emit = idEmit, DataProximaConsulta = DateTime.Now.AddMinutes(-10) });
+            return await u.NotaProcessoIncompletoRepository.AddAsync(new() { id_produto = 2, data = DateTime.Now, numeroNota = "742", serie = "7",
+                lx_status_nota = (int)StatusNotaProcessoIncompleto.Enviada, id_emit = idEmit, DataProximaConsulta = DateTime.Today.AddDays(-2) });
+        });
+        UtilCommon.DtInicioAutorizacao = default;
+
+        await RodaAsync<IntegracaoSapWorker>();
+        await RodaAsync<ContingenciaWorker>();
+        await RodaAsync<ProcessoIncompletoWorker>();
+        var status = new List<(string, string)>();
+        foreach (var numero in new[] { 750, 740, 741, 742 })
+            status.AddRange((await client.PostJsonAsync("/Mid/StatusCupom", $$"""{"Cnpj":"{{Cnpj}}","Serie":7,"NNF":{{numero}}}"""))["ListaRetornoSap"].AsArray()
+                .Select(r => ((string)r["StatusProcessamento"], (string)r["Mensagem"])));
+
+        Assert.Equal([("S", $"Inutilização do cupom 750 integrada: {Cnpj} série 7"), ("S", $"Cupom integrado: {chaves[0]}"),
+            ("S", $"Cupom integrado: {chaves[1]}"), ("S", $"Cancelamento do cupom 741 integrado: {chaves[1]}"),
+            ("S", $"Cupom integrado: {chaves[2]}"), ("S", $"Cancelamento do cupom 742 integrado: {chaves[2]}")], status);
+    }
+
+    /// <summary>One run of one of Client's own workers, in a scope of its own as its recurrence runs it.</summary>
+    private async Task RodaAsync<T>() where T : BackgroundRecurrentWorker
+    {
+        using var escopo = client.Services.CreateScope();
+        var worker = ActivatorUtilities.CreateInstance<T>(escopo.ServiceProvider);
+        typeof(BackgroundRecurrentWorker).GetField("_unitOfWork", BindingFlags.NonPublic | BindingFlags.Instance)!
+            .SetValue(worker, escopo.ServiceProvider.GetRequiredService<IUnitOfWork>());
+        await (Task)typeof(T).GetMethod("ExecuteRecurrenceAsync", BindingFlags.NonPublic | BindingFlags.Instance)!.Invoke(worker, [CancellationToken.None])!;
     }
 
     [Fact]
