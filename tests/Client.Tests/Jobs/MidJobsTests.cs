@@ -1,10 +1,8 @@
-using Client.Common.Interfaces;
 using Client.Common.Models;
 using Client.HostedServices;
 using Client.Infrastructure.Interfaces.Repositories;
 using Client.Infrastructure.Services;
 using Microsoft.Extensions.DependencyInjection;
-using Microsoft.Extensions.Logging;
 using System.Net;
 using System.Reflection;
 using System.Security.Cryptography;
