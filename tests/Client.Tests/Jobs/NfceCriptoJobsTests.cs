@@ -83,11 +83,7 @@ public sealed class NfceCriptoJobsTests(ClientComNuvem client)
         Assert.Equal("100", (string)(await client.PostJsonAsync($"/NFCeCripto/AutorizaContingencia?idContingencia={pdv}", ""))["cStat"]);
         Assert.Equal("100", (string)(await client.PostJsonAsync($"/NFCeCripto/AutorizaContingenciaTela?idContingencia={tela}", ""))["cStat"]);
 
-        Assert.Equal((int)StatusContingencia.Enviado, await StatusContingenciaAsync(client, pdv));
-        Assert.Equal((int)StatusContingencia.Enviado, await StatusContingenciaAsync(client, tela));
-        using var escopo = client.Escopo();
-        var hist = await escopo.ServiceProvider.GetRequiredService<IUnitOfWork>().ComunicacoesHistRepository.GetUltimaComunicacaoHistDTOAsync();
-        Assert.Equal(("Contingência NFC-e", 1), (hist.tipoComunicacao, (int)hist.sucesso));
+        await EnviadasAsync(client, pdv, tela);
     }
 
     /// <summary>

@@ -56,6 +56,19 @@ public sealed class NfceLegadoJobsTests(ClientComNuvem client)
         return (await escopo.ServiceProvider.GetRequiredService<IUnitOfWork>().AutorizacoesPendentesRepository.GetAutorizacoesByIdAsync(id)).Lx_status;
     }
 
+    /// <summary>
+    /// The contingency notes were sent, and the last history entry counts one success of the
+    /// NFC-e contingency.
+    /// </summary>
+    internal static async Task EnviadasAsync(ClientComNuvem client, params int[] ids)
+    {
+        foreach (var id in ids)
+            Assert.Equal((int)StatusContingencia.Enviado, await StatusContingenciaAsync(client, id));
+        using var escopo = client.Escopo();
+        var hist = await escopo.ServiceProvider.GetRequiredService<IUnitOfWork>().ComunicacoesHistRepository.GetUltimaComunicacaoHistDTOAsync();
+        Assert.Equal(("Contingência NFC-e", 1), (hist.tipoComunicacao, (int)hist.sucesso));
+    }
+
     [Fact]
     public async Task Behind_the_check_a_compacted_sale_is_authorized()
     {
@@ -81,11 +94,7 @@ public sealed class NfceLegadoJobsTests(ClientComNuvem client)
             new FormUrlEncodedContent([new("__RequestVerificationToken", token)]));
         Assert.Equal("100", (string)JsonNode.Parse(await resposta.Content.ReadAsStringAsync())!["cStat"]);
 
-        Assert.Equal((int)StatusContingencia.Enviado, await StatusContingenciaAsync(client, pdv));
-        Assert.Equal((int)StatusContingencia.Enviado, await StatusContingenciaAsync(client, tela));
-        using var escopo = client.Escopo();
-        var hist = await escopo.ServiceProvider.GetRequiredService<IUnitOfWork>().ComunicacoesHistRepository.GetUltimaComunicacaoHistDTOAsync();
-        Assert.Equal(("Contingência NFC-e", 1), (hist.tipoComunicacao, (int)hist.sucesso));
+        await EnviadasAsync(client, pdv, tela);
     }
 
     [Fact]
