@@ -46,8 +46,8 @@ namespace Client.Common.Extensions
             }
             catch (Exception e)
             {
-                // The whole response is appended, including any token it carries.
-                throw new InvalidOperationException($"{e.Message} {response}");
+                // Only the cause is reported; the response is not appended.
+                throw new InvalidOperationException(e.Message, e);
             }
         }
     }
