@@ -164,7 +164,10 @@ namespace Client.Infrastructure.Classes
                 oRetorno.oJSON.retornoSAT = oRetorno.oJSON.retornoSAT.DecodeToZIP();
                 oRetorno.oJSON.xmlSAT = oRetorno.oJSON.xmlSAT.DecodeToZIP();
             }
-            oRetorno.ret_padrao.Arquivo_XML = oRetorno.ret_padrao.Arquivo_XML.DecodeToZIP();
+            if (oRetorno.ret_padrao is not null)
+            {
+                oRetorno.ret_padrao.Arquivo_XML = oRetorno.ret_padrao.Arquivo_XML.DecodeToZIP();
+            }
 
             return oRetorno;
         }
@@ -431,10 +434,12 @@ namespace Client.Infrastructure.Classes
             }
             else
             {
-                // The exclusion list is always empty here, so moving on to another host depends on
-                // RegistraErro changing what GetSATDisponivel returns.
-                while ((oHostSAT = GetSATDisponivel([], true)) != null)
+                // Hosts already tried are put on the exclusion list, so each host is asked at most
+                // once here.
+                List<long> listIdUtilizado = [];
+                while ((oHostSAT = GetSATDisponivel(listIdUtilizado, true)) != null)
                 {
+                    listIdUtilizado.Add(oHostSAT.Id);
                     ret_concentrador_json = RequisitaRetornoJSONExec(oHostSAT, metodoSAT, sConteudo);
 
                     if (ret_concentrador_json is not null)
