@@ -223,6 +223,7 @@ namespace Client.Infrastructure
                     }
                     catch (ExpiredTokenException)
                     {
+                        Run_Again = false;
                         _dadosautorizacao.TokenAutorizacao = null;
                         continue;
                     }
@@ -435,9 +436,9 @@ namespace Client.Infrastructure
                 string Inform_Error = webex.InnerException?.Message;
 
                 if (!string.IsNullOrEmpty(Inform_Error))
-                    EnsureUserIsValidAsync(Inform_Error, databaseIsReady);
+                    await EnsureUserIsValidAsync(Inform_Error, databaseIsReady);
 
-                EnsureUserIsValidAsync(webex.ToString(), databaseIsReady);
+                await EnsureUserIsValidAsync(webex.ToString(), databaseIsReady);
                 throw;
             }
             catch (Exception ex)
