@@ -31,6 +31,8 @@ namespace Client.Infrastructure.Repositories
         {
             // The id is narrowed to int, so values above int.MaxValue wrap instead of failing.
             await DeleteAsync((int)id);
+
+            _cacheHelper.SetEntityInCache(ConstsCommon.ComunicacaoClientCachekEY, null);
         }
 
         public async Task<Comunicacoes> GetLastComunicacaoAsync()
