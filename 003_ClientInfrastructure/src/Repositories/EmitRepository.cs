@@ -154,11 +154,11 @@ namespace Client.Infrastructure.Repositories
         }
 
         /// <summary>
-        /// Despite the name, no filter is applied; this returns the first issuer row.
+        /// Returns the first issuer flagged for user authentication.
         /// </summary>
         public async Task<Emit?> GetEmitByIndicaAutorizacaoAsync()
         {
-            return await FirstOrDefaultAsync();
+            return await FirstOrDefaultAsync(w => w.Indica_Usuario_Autenticacao == 1);
         }
         public IQueryable<Emit> GetQuery()
         {
