@@ -107,9 +107,9 @@ namespace Client.Infrastructure.Services
                 var numeroNotaAnterior = (long.Parse(informacoesNfceCancelamentoSubs.NumeroNotaSubs) - 1).ToString();
                 query = query.Where(x => x.serie == informacoesNfceCancelamentoSubs.SerieSubs && x.numeroNota == numeroNotaAnterior);
             }
-            // Ordered so the loop can stop at the first number past the limit; this relies on the
-            // numbers being ordered numerically, since numeroNota is a string.
-            var notasProcessoIncompleto = query.OrderBy(x => x.numeroNota).ToList();
+            // Ordered by number so the loop can stop at the first number past the limit; numeroNota
+            // is a string, so it is parsed for the order.
+            var notasProcessoIncompleto = query.ToList().OrderBy(x => long.Parse(x.numeroNota)).ToList();
             // Only notes numbered before the substitute qualify, e.g. below 1235 for substitute
             // 1235.
             var numeroNotaAnteriorAoFim = long.Parse(informacoesNfceCancelamentoSubs.NumeroNotaSubs) - 1;
