@@ -310,6 +310,8 @@ public abstract class AbstractIntegradorFiscal : AbstractProduto
                     sConteudoErro = "";
                     break; // Sai do loop se atingiu o limite de tentativas
                 }
+
+                Thread.Sleep(1000); // Espera 1 segundo antes de tentar novamente
             }
 
             iTentativa++;
