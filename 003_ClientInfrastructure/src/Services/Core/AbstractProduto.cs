@@ -263,8 +263,8 @@ public class AbstractProduto
         }
 
         // Reached only when no CNPJ or chNFe is found. If there is no xml property either, the
-        // null value throws here.
-        var xml = GetPropertyValue(objeto, "xml").ToString();
+        // null value is rejected with X002 below.
+        var xml = GetPropertyValue(objeto, "xml")?.ToString();
 
         if (string.IsNullOrWhiteSpace(xml))
         {
