@@ -13,7 +13,7 @@ namespace Client.Infrastructure.Services
     /// </summary>
     public static class FilaRequisicaoSat
     {
-        private static List<string> listOfThreadsToRemove;
+        private static List<string> listOfThreadsToRemove = new List<string>();
         /// <summary>
         /// Lista de threads que estão na fila
         /// </summary>
@@ -61,7 +61,10 @@ namespace Client.Infrastructure.Services
 
             // A caller that gives up stays in the queue; its id is only recorded here for removal
             // by other code.
-            ListOfThreadsToRemove.Add(threadId);
+            lock (ListOfThreadsToRemove)
+            {
+                ListOfThreadsToRemove.Add(threadId);
+            }
             logger?.LogAsInformation(
                 $"Desistindo por TimeOut",
                 $"Transação atual {threadId} Transação anterior {queueThreadId}");
@@ -103,7 +106,10 @@ namespace Client.Infrastructure.Services
                 }
             }
 
-            ListOfThreadsToRemove.Add(threadId);
+            lock (ListOfThreadsToRemove)
+            {
+                ListOfThreadsToRemove.Add(threadId);
+            }
             logger.LogInformation("Desistindo por TimeOut", new object[] { $"Transação atual {threadId} Transação anterior {queueThreadId}" });
             return false;
         }
