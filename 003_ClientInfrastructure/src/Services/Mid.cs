@@ -94,7 +94,7 @@ namespace Client.Infrastructure.Services
                 return true;
             }
 
-            return !(config.fabricante == (byte)Fabricante.Unknown);
+            return config.fabricante == (byte)Fabricante.Unknown;
         }
 
         private static long ValidateUltimoCfe(string keyCfe, int increment = 0)
