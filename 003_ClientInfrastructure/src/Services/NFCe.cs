@@ -302,8 +302,8 @@ namespace Client.Infrastructure.Services
                 }
 
                 // The service is called when online, on a forced send, or when the issuer can't
-                // use contingency. Otherwise the invoice is only marked as forced offline, and
-                // retorno keeps the value left by the earlier checks.
+                // use contingency. Otherwise the invoice is marked as forced offline and answered
+                // without being sent.
                 if (!info.ModoOffLine || blnForcaEnvio || emissor.Permite_Contingencia == 0)
                 {
                     comunicacao = new Comunicacao(_unitOfWork, _dadosAutorizacao, _logger);
@@ -438,7 +438,19 @@ namespace Client.Infrastructure.Services
                     sURLAutorizacao = _dadosAutorizacao.UrlAutorizacao;
                 }
                 else if (blnForcaEnvio == false)
+                {
                     info.ForcadoOffLine = true;
+                    if (this.config.Indica_Boticario == 1)
+                        retorno = msgErros.RetornaErro(CodigosErro.USUARIOMIGRADOVERSAO);
+                    else
+                    {
+                        retorno = await Simula_M0020Async(UtilTransformadores.GetConteudoTag(dadosXml.Xml, "dhEmi"),
+                            iNF, iSerie, itpEmis, itpAmb, "", "");
+                        retorno.chNFe = UtilTransformadores.GetConteudoAtributo(UtilTransformadores.GetConteudoTag(dadosXml.Xml,
+                            "infNFe"), "Id").Replace("NFe", "");
+                        retorno.cStat = retorno.cStat.Replace("Simula", "");
+                    }
+                }
 
                 if (bProximas_Contingencia)
                 {
