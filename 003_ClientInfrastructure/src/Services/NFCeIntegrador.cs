@@ -357,7 +357,7 @@ namespace Client.Infrastructure.Services
                                 continue;
                             }
 
-                            xmlAutorizacao = notasParaGuarda.xml_enviado.EncodeToZIP();
+                            xmlAutorizacao = notasParaGuarda.xml_enviado.DecodeToZIP();
                             sStatus = UtilTransformadores.GetConteudoTagToList(xmlAutorizacao, "cStat").LastOrDefault();
                             if (!string.IsNullOrEmpty(sStatus))
                             {
@@ -420,12 +420,12 @@ namespace Client.Infrastructure.Services
                             // later.
                             if (retConsulta.cStat != "100" && retConsulta.cStat != "150") { continue; }
                             if (string.IsNullOrEmpty(retConsulta.XmlCompactado)) { continue; }
-                            xmlAutorizacao = retConsulta.XmlCompactado.EncodeToZIP();
+                            xmlAutorizacao = retConsulta.XmlCompactado.DecodeToZIP();
                         }
 
                         string xmlAjustadoAutorizado = XmlSefaz.TransformarXmlDistribuicaoAutorizacaoECancelamento(xmlAutorizacao, XMLRetornoIntegrador, UtilTransformadores.GetConteudoTag(xmlAutorizacao, "versao"), null);
 
-                        string xmlAjustadoCancelada = XmlSefaz.TransformarXmlDistribuicaoEvento(notaCancelada.xmlEnvio.EncodeToZIP(), XMLRetornoIntegrador);
+                        string xmlAjustadoCancelada = XmlSefaz.TransformarXmlDistribuicaoEvento(notaCancelada.xmlEnvio.DecodeToZIP(), XMLRetornoIntegrador);
 
                         // A missing record is created here, flagged as integrator-authorized so
                         // the upload sweep will pick it up.
