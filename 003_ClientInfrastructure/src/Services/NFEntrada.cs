@@ -219,11 +219,17 @@ namespace Client.Infrastructure.Services
         public async Task<RetornoPadrao> ManifestaSemNFeAsync(DadosCancelamento dadosManifestacao)
         {
             // Any non-empty value makes ManifestaAsync pick the "SemNFe" endpoint. This field
-            // lives on the instance and nothing shown clears it, so it affects later calls on the
-            // same object.
+            // lives on the instance, so it is cleared once the call returns.
             enderecoManifestaNFeEntrada = "EnviaManifestacaoNFeEntradaSemNFe";
 
-            return await ManifestaAsync(dadosManifestacao);
+            try
+            {
+                return await ManifestaAsync(dadosManifestacao);
+            }
+            finally
+            {
+                enderecoManifestaNFeEntrada = "";
+            }
         }
 
         public async Task<RetornoPadrao> ManifestaXmlAsync(DadosXml dadosXml)
@@ -308,7 +314,14 @@ namespace Client.Infrastructure.Services
             // itself is not sent.
             enderecoManifestaNFeEntrada = "EnviaManifestacaoNFeEntradaXmlSemNFe";
 
-            return await ManifestaXmlAsync(dadosXml);
+            try
+            {
+                return await ManifestaXmlAsync(dadosXml);
+            }
+            finally
+            {
+                enderecoManifestaNFeEntrada = "";
+            }
         }
 
         /// <summary>
