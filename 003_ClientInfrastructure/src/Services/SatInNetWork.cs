@@ -110,11 +110,11 @@ public class SatInNetWork
             hostAvailable.RegistraErro();
         }
 
-        // When no host answered "08000", error marks are cleared and an unprobed host is returned
-        // anyway, so the caller can still get a host that failed the check.
+        // When no host answered "08000", error marks are cleared so later lookups retry every host,
+        // and null is returned so the caller reports that none is available.
         GerenciadorSat.RemoveErrorFromSatList();
 
-        return CheckAvailableHost(new List<long>());
+        return null;
     }
 
     /// <summary>
