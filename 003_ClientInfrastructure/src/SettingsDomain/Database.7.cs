@@ -138,7 +138,7 @@ public abstract partial class Database : IDatabaseClient
 
         #region versão 1.0.3
 
-        if (VersionInfo.DatabaseVersionIsLessThan("1.0.3"))
+        if (VersionInfo.DatabaseVersionIsLessThan("1.0.3") && !lScripts.Any(s => s.Contains("pathBackup")))
         {
             //Apaga a tabela vars caso ela exista e cria uma nova temporária
             await ExecNonQueryAsync("drop table vars;");
@@ -147,8 +147,8 @@ public abstract partial class Database : IDatabaseClient
             //Verifica a existência do campo versao da tabela configuracoes.
             await ExecNonQueryAsync("insert into vars (name, value) values ('criar', 'false');");
 
-            // Same probe as in 1.0.2, this time for pathBackup. A database that got pathBackup and
-            // tempoBackup from the 1.0.2 block returns 'false', so both columns are not added a
+            // Same probe as in 1.0.2, this time for pathBackup. This block is skipped when the 1.0.2
+            // block already queued pathBackup and tempoBackup, so both columns are not added a
             // second time.
             await ExecNonQueryAsync(@"update vars set value =
                                         (
