@@ -129,7 +129,8 @@ namespace Client.Infrastructure.SettingsDomain
             // The name is a constant and goes straight into the statement text.
             var sqlCreateDBQuery = $"CREATE DATABASE {DATABASE_NAME}";
 
-            var cmdCreateDatabase = (DbCommand)await CreateCommandAsync(sqlCreateDBQuery, false);
+            using var cmdCreateDatabase = (DbCommand)await CreateCommandAsync(sqlCreateDBQuery, false);
+            using var connCreateDatabase = cmdCreateDatabase.Connection;
             cmdCreateDatabase.CommandTimeout = commandTimeout;
 
             await cmdCreateDatabase.ExecuteNonQueryAsync();
@@ -272,7 +273,8 @@ namespace Client.Infrastructure.SettingsDomain
                 var sqlCreateDBQuery = "SELECT database_id FROM sys.databases WHERE Name = '" + DATABASE_NAME + "'";
                 // Opened without a catalog because the database being looked for may not exist
                 // yet.
-                var cmdCreateDatabase = await CreateCommandAsync(sqlCreateDBQuery, false);
+                using var cmdCreateDatabase = await CreateCommandAsync(sqlCreateDBQuery, false);
+                using var connCreateDatabase = cmdCreateDatabase.Connection;
                 LogHelper.GravaLog("XXXX", "DatabaseSqlServer.VerificaSeExisteBancoDeDados", " SQL=" + sqlCreateDBQuery);
                 var databaseId = await cmdCreateDatabase.ExecuteScalarAsync();
 
