@@ -232,14 +232,15 @@ namespace Client.Infrastructure.SettingsDomain
 
             ClientCoreDBContext context = await _unitOfWork.GetContextAsync();
 
+            try
+            {
             foreach (string oTab in oTabelas)
             {
                 // The connection is reopened on each pass because CloseDbConnectionAsync at the
                 // end of the loop closes it.
                 await OpenDbConnectionAsync(context);
                 // sTabela is updated before the query runs, so on an exception it still holds the
-                // failing entry. Because it is a by-value parameter, the caller only sees it
-                // through the return value.
+                // failing entry, which the catch below logs before the error goes on to the caller.
                 sTabela = oTab;
                 string query = "SELECT COUNT(*) FROM " + oTab;
                 using var command = context.Database.GetDbConnection().CreateCommand();
@@ -253,6 +254,12 @@ namespace Client.Infrastructure.SettingsDomain
                 }
 
                 await CloseDbConnectionAsync(context);
+            }
+            }
+            catch (Exception ex)
+            {
+                LogHelper.GravaLog(sThread == "" ? "XXXX" : sThread, "DatabaseSqlite.ExecGetQuery", $" Tabela=" + sTabela + $" Erro={ex}", true);
+                throw;
             }
 
             return sTabela;
