@@ -128,13 +128,15 @@ public static class VersionInfo
     }
 
     /// <summary>
-    /// Same rules as RefreshAppVersionNumber, applied to the database version.
+    /// Same rules as RefreshAppVersionNumber, applied to the database version, except that the
+    /// legacy flag is reset when the database version is not legacy.
     /// </summary>
     private static void RefreshDbVersionNumber()
     {
         if (!IsLegacy(_clientInDatabaseVersion))
         {
             _legacyVersionNumberDb = FormatVersionNumber(_clientInDatabaseVersion);
+            _isLegacyDbVersion = false;
             
             return;
         }
