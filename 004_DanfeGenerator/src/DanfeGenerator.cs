@@ -1583,7 +1583,7 @@ namespace DanfeGenerator
 
             foreach (var fat in ds1.fat)
             {
-                ds2.fat.AddfatRow(ds2.NFe[0], fat.nFat, StringExtensions.ToString(fat.vOrig.Replace(".", ","), "Dec"), StringExtensions.ToString(fat.vDesc.Replace(".", ","), "Dec"),
+                ds2.fat.AddfatRow(ds2.NFe[0], fat.nFat, StringExtensions.ToString(fat.vOrig.Replace(".", ","), "Dec"), fat.IsvDescNull() ? "0,00" : StringExtensions.ToString(fat.vDesc.Replace(".", ","), "Dec"),
                                   StringExtensions.ToString(fat.vLiq.Replace(".", ","), "Dec"));
             }
 
