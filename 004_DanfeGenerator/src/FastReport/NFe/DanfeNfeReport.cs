@@ -479,10 +479,13 @@ public class DanfeNfeReport : DanfeNfe
         if (informacaoAdicional.ToString().Length < 841)
         {
             _p_InfCompl.Value = informacaoAdicional.ToString();
-            DivisaoVII.Visible = false;
             // When the notes fit, DivisaoVII is hidden and its height is given to DivisaoVI, so
             // the page layout keeps its total height.
-            DivisaoVI.Height += DivisaoVII.Height;
+            if (DivisaoVII.Visible)
+            {
+                DivisaoVII.Visible = false;
+                DivisaoVI.Height += DivisaoVII.Height;
+            }
         }
         else
         {
@@ -674,6 +677,7 @@ public class DanfeNfeReport : DanfeNfe
             if (!string.IsNullOrEmpty(_danfeDataSet.prod[i].infAdProd))
             {
                 _p_infAdProd.Value = _danfeDataSet.prod[i].infAdProd;
+                Row3.Visible = true;
                 Table1.PrintRow(2);
                 Table1.PrintColumns();
             }
