@@ -136,15 +136,15 @@ public class DanfeNfeEtiquetaReport : global::FastReport.DanfeNfeEtiqueta
         _p_UFDest.Value = _danfeDataSet.dest[0].UF;
         _p_CidadeDest.Value = _danfeDataSet.dest[0].xMun.ToUpper();
 
-        // An empty or null recipient IE hides its label and title; otherwise the issuer IE
-        // parameter is also overwritten with the recipient IE.
+        // An empty or null recipient IE hides its label and title; otherwise the recipient IE
+        // parameter is set with the recipient IE.
         if (string.IsNullOrEmpty(_danfeDataSet.dest[0].IE))
         {
             lblIEDest.Visible = false;
             lblIEDestTitle.Visible = false;
         }
         else
-            _p_IEDest.Value = _p_IEEmit.Value = _danfeDataSet.dest[0].IE;
+            _p_IEDest.Value = _danfeDataSet.dest[0].IE;
     }
 
     private void DivisaoIV_BeforePrint(object sender, EventArgs e)
