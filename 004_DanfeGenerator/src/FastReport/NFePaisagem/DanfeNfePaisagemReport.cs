@@ -302,7 +302,7 @@ namespace DanfeGenerator.FastReport.NFePaisagem
             // printed since the last part was written. Each write consumes one part and clears
             // cabecalho_impresso, so a footer without a new header in between never advances to
             // the next part.
-            if (_infoComplementares.Count != 0 && QUANTIDADE_METODOS_INICIALIZADOS_ANTES_DO_RODAPE == metodos_inicializados ||
+            if (_infoComplementares.Count != 0 && index_informacao_complementar < _infoComplementares.Count && QUANTIDADE_METODOS_INICIALIZADOS_ANTES_DO_RODAPE == metodos_inicializados ||
                 (_infoComplementares.Count != 0 && index_informacao_complementar < _infoComplementares.Count && cabecalho_impresso))
             {
                 _p_InfoCompl!.Value = _infoComplementares[index_informacao_complementar];
