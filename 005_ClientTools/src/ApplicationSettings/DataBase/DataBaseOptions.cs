@@ -17,7 +17,10 @@ namespace Client.Tools.ApplicationSettings.DataBase
         {
             // The provider must already be assigned, or the value is stored as given.
             if (string.Equals(ProviderName, "Microsoft.EntityFrameworkCore.Sqlite", 
-                StringComparison.InvariantCultureIgnoreCase))
+                StringComparison.InvariantCultureIgnoreCase)
+                && connectionString != null
+                && (connectionString.StartsWith("DataSource=.", StringComparison.Ordinal)
+                    || connectionString.StartsWith("DataSource =.", StringComparison.Ordinal)))
             {
                 var removedDataSource = connectionString?.Replace("DataSource=.", string.Empty)
                                                          .Replace("DataSource =.", string.Empty);
