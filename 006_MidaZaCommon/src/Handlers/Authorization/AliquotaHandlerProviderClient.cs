@@ -22,9 +22,9 @@ namespace MidaZa.Common.Handlers.Authorization
             }
             var type = typeof(T);
             var isSimpleType = IsSimpleType(type);
-            // Primitives, enums, string, decimal, DateTime and Guid go through Convert.ChangeType;
-            // anything else is parsed as JSON. A text that does not convert throws.
-            var entryAsT = isSimpleType ? (T)Convert.ChangeType(entry.ToString(), type) : JsonConvertHelper.Deserialize<T>(entry.ToString());
+            // Enums and Guid are parsed from text; primitives, string, decimal and DateTime go through
+            // Convert.ChangeType; anything else is parsed as JSON. A text that does not convert throws.
+            var entryAsT = isSimpleType ? ConvertSimple<T>(entry.ToString(), type) : JsonConvertHelper.Deserialize<T>(entry.ToString());
             return Task.FromResult(entryAsT);
         }
 
@@ -38,7 +38,7 @@ namespace MidaZa.Common.Handlers.Authorization
                 var type = typeof(T);
                 var isSimpleType = IsSimpleType(type);
                 // Same conversion rule as GetAsAsync, applied to the hash field's string value.
-                var entryAsT = isSimpleType ? (T)Convert.ChangeType(keyValue, type) : JsonConvertHelper.Deserialize<T>(keyValue);
+                var entryAsT = isSimpleType ? ConvertSimple<T>(keyValue, type) : JsonConvertHelper.Deserialize<T>(keyValue);
                 return Task.FromResult(entryAsT);
             }
 
@@ -51,6 +51,19 @@ namespace MidaZa.Common.Handlers.Authorization
             var decodedData = compactedData.DecodeToZIP();
             var data = JsonConvertHelper.Deserialize<AliquotaResponse>(decodedData);
             return data;
+        }
+
+        private static T ConvertSimple<T>(string text, Type type)
+        {
+            if (type.IsEnum)
+            {
+                return (T)Enum.Parse(type, text);
+            }
+            if (type == typeof(Guid))
+            {
+                return (T)(object)Guid.Parse(text);
+            }
+            return (T)Convert.ChangeType(text, type);
         }
 
         private static bool IsSimpleType(Type type)
