@@ -67,8 +67,8 @@ namespace MidaZa.Common.Infrastructure.HttpClientEvo
             using var timeoutCts = new CancellationTokenSource(TimeSpan.FromSeconds(configuration.TimeoutHttpClientInSeconds));
             using var linkedCts = CancellationTokenSource.CreateLinkedTokenSource(cancellationToken, timeoutCts.Token);
 
-            // Auth data is set once, before the retry loop, so retried attempts resend the same
-            // headers.
+            // Auth data is set before the retry loop and set again after a fresh sign-in, so
+            // retried attempts carry the current token.
             return await _retryPolicies.ExecuteAsync(async () =>
             {
                 try
@@ -80,8 +80,9 @@ namespace MidaZa.Common.Infrastructure.HttpClientEvo
                     // Drops the stale token and signs in again, which refills the cache;
                     // rethrowing lets the retry policy decide whether to try again.
                     _authenticationTokenStore.RemoveAuthenticateToken(key);
-                    await authStrategy
+                    data = await authStrategy
                         .AuthenticateAsync(configuration);
+                    handler.SetAuthenticationData(request, data);
 
                     throw;
                 }
