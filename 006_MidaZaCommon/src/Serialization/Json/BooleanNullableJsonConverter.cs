@@ -52,7 +52,7 @@ namespace MidaZa.Common.Serialization.Json
         }
 
         /// <summary>
-        /// O valor '0' representa 'verdadeiro'.
+        /// O valor '1' representa 'verdadeiro'.
         /// </summary>
         protected override bool? ReadNumber(ref Utf8JsonReader reader)
         {
@@ -78,6 +78,6 @@ namespace MidaZa.Common.Serialization.Json
             
         }
 
-        private const int TrueNumberValue = 0;
+        private const int TrueNumberValue = 1;
     }
 }
