@@ -10,11 +10,11 @@ namespace MidaZa.Common.Serialization.Json
     {
         private static readonly TimeSpan RegexTimeout = TimeSpan.FromMilliseconds(100);
 
-        private readonly Regex _regexEnUs = new Regex(@"(^[0-9]+$)|(^[0-9]+\.[0-9]+$)",
+        private readonly Regex _regexEnUs = new Regex(@"(^-?[0-9]+$)|(^-?[0-9]+\.[0-9]+$)",
             RegexOptions.None,
             RegexTimeout);
 
-        private readonly Regex _regexPtBr = new Regex(@"(^[0-9]+\,[0-9]+$)|(((^[0-9]+(\.([0-9]+))+))\,[0-9]+$)",
+        private readonly Regex _regexPtBr = new Regex(@"(^-?[0-9]+\,[0-9]+$)|(((^-?[0-9]+(\.([0-9]+))+))\,[0-9]+$)",
             RegexOptions.None,
             RegexTimeout);
 
@@ -30,7 +30,7 @@ namespace MidaZa.Common.Serialization.Json
             //regra para converter En-Us
             if (_regexEnUs.IsMatch(stringValue))
             {
-                double.TryParse(stringValue, NumberStyles.AllowDecimalPoint, FormatProviders.GetDoubleNumberFormatInfoEnUs(), out double numberStringReturn);
+                double.TryParse(stringValue, NumberStyles.AllowDecimalPoint | NumberStyles.AllowLeadingSign, FormatProviders.GetDoubleNumberFormatInfoEnUs(), out double numberStringReturn);
                 return numberStringReturn;
             }
 
