@@ -587,7 +587,7 @@ public class ClientController : ControllerBase
         }
 
         var ep = await _unitOfWork.EmissorPrincipalRepository.GetEmissorPrincipalAsync();
-        var emissor = await _unitOfWork.EmitRepository.GetEmitByCNPJAsync(ep.CNPJ);
+        var emissor = ep is null ? null : await _unitOfWork.EmitRepository.GetEmitByCNPJAsync(ep.CNPJ);
 
         if (UtilizaIntegradorFiscal(config, emissor))
         {
