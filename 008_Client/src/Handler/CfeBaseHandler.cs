@@ -24,6 +24,11 @@ using RetornoPadraoClient = Client.Common.Models.RetornoPadraoClient;
 
 namespace Client.Handler;
 
+file static class CfeSessionLock
+{
+    internal static readonly SemaphoreSlim Instance = new(1, 1);
+}
+
 public abstract partial class CfeBaseHandler<TPayload>(
     IUnitOfWork unitOfWork,
     IScoppedLoggerClient logger,
@@ -43,7 +48,7 @@ public abstract partial class CfeBaseHandler<TPayload>(
     /// Shared by every handler instance and payload type, so only one session number is drawn and
     /// stored at a time across the process.
     /// </summary>
-    private static readonly SemaphoreSlim _asyncLock = new(1, 1);
+    private static readonly SemaphoreSlim _asyncLock = CfeSessionLock.Instance;
 
     /// <summary>
     /// Per-instance state for a single send; EnviarDadosCfeAsync fills it step by step, so an
@@ -574,7 +579,7 @@ public abstract partial class CfeBaseHandler<TPayload>(
             mensagemCfe = default;
         }
 
-        mensagemCfe = await DescricaoEEEEAsync(mensagemCfe, retornoSat.EEEEE);
+        mensagemCfe = await DescricaoEEEEAsync(mensagemCfe, retornoSat.EEEEE) ?? string.Empty;
         var mensagemCodigo = await DescrisaoCodigoAsync(retornoSat.cod);
         string codigoRetorno;
 
