@@ -645,7 +645,16 @@ public class DefaultAdapter : IAdapter
             return;
         }
 
-        ClientParameters.Emissores.LstCNPJsForUpdate.Add(cnpj);
+        _emissoresSemaphore.Wait();
+        try
+        {
+            ClientParameters.Emissores.LstCNPJsForUpdate.Add(cnpj);
+        }
+        finally
+        {
+            _emissoresSemaphore.Release();
+        }
+
         ClientParameters.Emissores.IsEmissoresUpdate = true;
     }
 
@@ -897,7 +906,7 @@ public class DefaultAdapter : IAdapter
 
         try
         {
-            return comun.AuthenticateAsync(null, comunicacao.URL, true) != null;
+            return await comun.AuthenticateAsync(null, comunicacao.URL, true) != null;
         }
         catch (Exception ex)
         {
