@@ -633,7 +633,7 @@ namespace Client.Handlers
         }
 
         /// <summary>
-        /// The list is appended to without taking ClientParameters.Emissores.Lock, unlike the merge
+        /// The list is appended to under ClientParameters.Emissores.Lock, like the merge
         /// in Atualizacao_Emissor. Empty or null CNPJs are ignored.
         /// </summary>
         public static void UpdateIssuerData(string cnpj)
@@ -642,7 +642,10 @@ namespace Client.Handlers
             {
                 return;
             }
-            ClientParameters.Emissores.LstCNPJsForUpdate.Add(cnpj);
+            lock (ClientParameters.Emissores.Lock)
+            {
+                ClientParameters.Emissores.LstCNPJsForUpdate.Add(cnpj);
+            }
             ClientParameters.Emissores.IsEmissoresUpdate = true;
         }
 
