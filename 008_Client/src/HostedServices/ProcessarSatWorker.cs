@@ -33,6 +33,7 @@ namespace Client.HostedServices
         private readonly Client.Interfaces.IAdapter _defaultAdapter;
         private readonly Client.Common.Interfaces.ILoggerAdapter _loggerAdapter;
         private DateTime lastDateProcessar = DateTime.Now;
+        private CancellationToken _stoppingToken;
 
         /// <summary>
         /// A missing error date counts as one day ago, so the stabilization wait is treated as
@@ -48,7 +49,7 @@ namespace Client.HostedServices
 
             var difEm = DateTime.Now - dataUltimoErro.Value;
 
-            if (difEm.Minutes < tempoEstabilizacao)
+            if (difEm.TotalMinutes < tempoEstabilizacao)
             {
                 return;
             }
@@ -135,7 +136,7 @@ namespace Client.HostedServices
 
                 // A host whose error is stored in the database and whose stabilization time has
                 // elapsed is not treated as failing, so the device gets checked again.
-                if (difEm.Minutes >= hostSat.TempoEstabilizacao)
+                if (difEm.TotalMinutes >= hostSat.TempoEstabilizacao)
                 {
                     return false;
                 }
@@ -554,11 +555,17 @@ namespace Client.HostedServices
             RetornoSat? retornoObject = null;
             Sat? sat = null;
 
-            // This loop only ends when the device reports the same session number that was saved
-            // for the manufacturer. Failures set Repetir, which reloads the driver on the next
-            // pass. A mismatched number or a "98" code just polls again one second later.
+            // This loop ends when the device reports the same session number that was saved
+            // for the manufacturer, or when the worker is stopping. Failures set Repetir, which
+            // reloads the driver on the next pass. A mismatched number or a "98" code just polls
+            // again one second later.
             while (true)
             {
+                if (_stoppingToken.IsCancellationRequested)
+                {
+                    return;
+                }
+
                 WaitCustomPeriod(1000);
 
                 try
@@ -727,6 +734,7 @@ namespace Client.HostedServices
 
         protected override async Task ExecuteRecurrenceAsync(ClientCoreDBContext db, CancellationToken stoppingToken)
         {
+            _stoppingToken = stoppingToken;
             _logger.LogAsInformation("Processar SAT (START)");
             // When ProcessarSat sets TerminateThread because the issuer does not allow CF-e SAT,
             // network hosts are skipped too.
