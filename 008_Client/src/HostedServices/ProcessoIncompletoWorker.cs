@@ -151,8 +151,8 @@ public class ProcessoIncompletoWorker : BackgroundRecurrentWorker
                     autorizaNfce.GeraDanfe = false;
                     autorizaNfce.GeraDanfe56mm = false;
                     autorizaNfce.DevolveXml = false;
-                    // ProcessaContingenciaAsync always returns false as shown, so the code below
-                    // runs even for offline-contingency notes whose file it has already deleted.
+                    // ProcessaContingenciaAsync returns true after it resubmits an offline-contingency
+                    // note and deletes its file, so the code below is skipped for that note.
                     bool continua = await this.ProcessaContingenciaAsync(autorizaNfce, sDiretorio + fi[iFor].Name);
                     if (continua)
                         continue;
@@ -497,7 +497,7 @@ public class ProcessoIncompletoWorker : BackgroundRecurrentWorker
         autorizaNfce.CheckSchema = false;
 
         await this._autorizacaoNfceWorker.ExecuteAsync(autorizaNfce);
-        return false;
+        return true;
     }
 
     private async Task CheckPendingContingencyAsync(NotaProcessoIncompleto item)
