@@ -57,7 +57,7 @@ public class RemoveThreadsQueueSatWorker : BackgroundService
 
             DateTime dt = DateTime.Parse(parameters[0]);
 
-            if (!int.TryParse(parameters[1], out int timeOut))
+            if (parameters.Length < 2 || !int.TryParse(parameters[1], out int timeOut))
             {
                 timeOut = 60;
             }
