@@ -164,9 +164,8 @@ namespace Client.Services
             var authentication = await _unitOfWork.AutenticacaoRepository.GetAutenticacaoWithoutDecryptAsync();
             var emissorPrincipal = await _unitOfWork.EmissorPrincipalRepository.GetEmissorPrincipalAsync();
 
-            // A null authentication record or main issuer from the repositories would throw here
-            // rather than return false.
-            var isAuthenticated = !string.IsNullOrEmpty(authentication.UserName) && !string.IsNullOrEmpty(authentication.Password) && !string.IsNullOrEmpty(emissorPrincipal.CNPJ);
+            // A null authentication record or main issuer from the repositories returns false.
+            var isAuthenticated = !string.IsNullOrEmpty(authentication?.UserName) && !string.IsNullOrEmpty(authentication?.Password) && !string.IsNullOrEmpty(emissorPrincipal?.CNPJ);
             return isAuthenticated;
         }
 
@@ -242,7 +241,8 @@ namespace Client.Services
                 EmissorPrincipal emissorPrincipal = await _unitOfWork.EmissorPrincipalRepository.GetEmissorPrincipalAsync();
                 await LoginAsync(loginViewModel, emissorPrincipal);
                 await ConfigureIdentityAsync(httpContext);
-                await EmissoresManagementAsync();
+                if (!HasErrors())
+                    await EmissoresManagementAsync();
             }
             else
             {
@@ -425,7 +425,7 @@ namespace Client.Services
 
         /// <summary>
         /// Uses the environment URL when no communication is stored. It returns the stored URL when
-        /// one is present, and null when a record exists with an empty URL.
+        /// one is present, and the environment URL when a record exists with an empty URL.
         /// </summary>
         private string DefineConnectionUrl(Comunicacoes comunicacoes)
         {
@@ -433,7 +433,7 @@ namespace Client.Services
                 return _communicationEnvUrl;
             if (!string.IsNullOrEmpty(comunicacoes.URL))
                 return comunicacoes.URL;
-            return null;
+            return _communicationEnvUrl;
         }
 
         private async Task EmissoresManagementAsync()
