@@ -50,7 +50,7 @@ public class ChaveValidator : AbstractValidator<AutorizaNf> {
             .Length(44)
             .WithErrorByResponseMessage(CodigosErro.ERRO_TAMANHO_INVALIDO, "Chave")
             .Must((data, key) => {
-                var cnf = _regexChaveAcesso.IsMatch(key);
+                var cnf = key != null && _regexChaveAcesso.IsMatch(key);
                 if (!cnf) { return false; }
                 var cUF = key.Substring(0, 2);
                 // The state code is compared as text, so a code below 10 would give a single
