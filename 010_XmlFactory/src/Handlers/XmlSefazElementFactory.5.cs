@@ -379,12 +379,11 @@ namespace XmlFactory.Handlers
         {
             if (dets.GetFirstElementByName("ISSQN") == null)
             {
-                // emit becomes the root of a new XDocument, so Element("IM") and Element("CNAE")
-                // look for top-level elements, not children of emit, and the unqualified names do
-                // not match namespaced elements.
-                var xDocument = new XDocument(emit);
-                xDocument.Element("IM")?.Remove();
-                xDocument.Element("CNAE")?.Remove();
+                // IM and CNAE children of emit are matched by local name, whatever their namespace.
+                foreach (XElement child in emit.Elements().Where(e => e.Name.LocalName == "IM" || e.Name.LocalName == "CNAE").ToList())
+                {
+                    child.Remove();
+                }
             }
         }
     }
