@@ -177,7 +177,7 @@ namespace XmlFactory.Handlers
                     vCBSMonoRet = _transform.FormataValor(((ImpostoIbsCbs)item.IBSCBS).GIBSCBSMono.gMonoRet?.vCBSMonoRet, 2),
                     pDifIBS = _transform.FormataValor(((ImpostoIbsCbs)item.IBSCBS).GIBSCBSMono.gMonoDif?.pDifIBS, 4),
                     vIBSMonoDif = _transform.FormataValor(((ImpostoIbsCbs)item.IBSCBS).GIBSCBSMono.gMonoDif?.vIBSMonoDif, 2),
-                    pDifCBS = _transform.FormataValor(((ImpostoIbsCbs)item.IBSCBS).GIBSCBSMono.gMonoDif?.PDifCBS, 2),
+                    pDifCBS = _transform.FormataValor(((ImpostoIbsCbs)item.IBSCBS).GIBSCBSMono.gMonoDif?.PDifCBS, 4),
                     vCBSMonoDif = _transform.FormataValor(((ImpostoIbsCbs)item.IBSCBS).GIBSCBSMono.gMonoDif?.vCBSMonoDif, 2),
                     vTotIBSMonoItem = _transform.FormataValor(((ImpostoIbsCbs)item.IBSCBS).GIBSCBSMono.vTotIBSMonoItem, 2),
                     vTotCBSMonoItem = _transform.FormataValor(((ImpostoIbsCbs)item.IBSCBS).GIBSCBSMono.vTotCBSMonoItem, 2),
@@ -198,7 +198,7 @@ namespace XmlFactory.Handlers
             {
                 pDifIBS = _transform.FormataValor(((ImpostoIbsCbs)item.IBSCBS).GIBSCBSMono.gMonoDif.pDifIBS, 4),
                 vIBSMonoDif = _transform.FormataValor(((ImpostoIbsCbs)item.IBSCBS).GIBSCBSMono.gMonoDif.vIBSMonoDif, 2),
-                pDifCBS = _transform.FormataValor(((ImpostoIbsCbs)item.IBSCBS).GIBSCBSMono.gMonoDif.PDifCBS, 2),
+                pDifCBS = _transform.FormataValor(((ImpostoIbsCbs)item.IBSCBS).GIBSCBSMono.gMonoDif.PDifCBS, 4),
                 vCBSMonoDif = _transform.FormataValor(((ImpostoIbsCbs)item.IBSCBS).GIBSCBSMono.gMonoDif.vCBSMonoDif, 2)
             };
         }
