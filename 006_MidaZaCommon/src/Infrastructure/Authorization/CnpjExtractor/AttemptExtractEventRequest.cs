@@ -8,6 +8,7 @@ namespace MidaZa.Common.Infrastructure.Authorization.CnpjExtractor
     {
         public string? GetCnpj(object? payload)
         {
+            if (payload is null) return null;
             var jobject = JsonConvertHelper.Deserialize<EventRequestBase>(payload.ToString());
             // Takes the 14 characters starting at index 6 of the access key. Gives null when there
             // is no key.
