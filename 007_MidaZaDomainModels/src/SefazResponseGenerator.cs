@@ -1,6 +1,7 @@
 using MidaZa.Domain.Extensions;
 using MidaZa.Domain.Helpers;
 using System;
+using System.Security;
 using System.Xml.Linq;
 
 namespace MidaZa.Domain.Models
@@ -68,7 +69,7 @@ namespace MidaZa.Domain.Models
 	                <xMotivo>{4}</xMotivo>
 	                <cUF>{5}</cUF>
 	                <dhRecbto>{6}</dhRecbto>
-                </retEnviNFe>", schemaVersion, (int)environment, verAplic, codStatus, descrStatus, (int)uf, standardTimeForUf.ToStandardFormat());
+                </retEnviNFe>", schemaVersion, (int)environment, verAplic, codStatus, SecurityElement.Escape(descrStatus), (int)uf, standardTimeForUf.ToStandardFormat());
 
 			var xmlResponseDocument = XDocumentHelper.Parse(xmlResponse);
 			return xmlResponseDocument;
@@ -155,7 +156,7 @@ namespace MidaZa.Domain.Models
 					(int)environment,
 					verAplic,
 					codStatus,
-					descrStatus,
+					SecurityElement.Escape(descrStatus),
 					(int)uf,
 					cnpj,
 					standardTimeForUf.ToStandardFormat());
