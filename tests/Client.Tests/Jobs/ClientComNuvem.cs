@@ -1,6 +1,7 @@
 extern alias nuvem;
 using Client.Common.Helpers;
 using Client.Common.Interfaces;
+using Client.HostedServices;
 using Client.Infrastructure.Interfaces.Repositories;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Mvc.Testing;
@@ -8,6 +9,7 @@ using Microsoft.Data.Sqlite;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Hosting;
 using MidaZa.Domain.Models.Config;
+using System.Reflection;
 using System.Text;
 using System.Text.Json.Nodes;
 
@@ -145,6 +147,16 @@ public sealed class ClientComNuvem : IAsyncLifetime
     {
         using var escopo = _client.Services.CreateScope();
         return await passo(escopo.ServiceProvider.GetRequiredService<IUnitOfWork>());
+    }
+
+    /// <summary>One run of one of Client's own workers, in a scope of its own as its recurrence runs it.</summary>
+    public async Task RodaAsync<T>() where T : BackgroundRecurrentWorker
+    {
+        using var escopo = _client.Services.CreateScope();
+        var worker = ActivatorUtilities.CreateInstance<T>(escopo.ServiceProvider);
+        typeof(BackgroundRecurrentWorker).GetField("_unitOfWork", BindingFlags.NonPublic | BindingFlags.Instance)!
+            .SetValue(worker, escopo.ServiceProvider.GetRequiredService<IUnitOfWork>());
+        await (Task)typeof(T).GetMethod("ExecuteRecurrenceAsync", BindingFlags.NonPublic | BindingFlags.Instance)!.Invoke(worker, [CancellationToken.None])!;
     }
 
     public async Task DisposeAsync()

@@ -1,10 +1,8 @@
 using Client.Common.Models;
 using Client.HostedServices;
-using Client.Infrastructure.Interfaces.Repositories;
 using Client.Infrastructure.Services;
-using Microsoft.Extensions.DependencyInjection;
+using Client.Tools.IO;
 using System.Net;
-using System.Reflection;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using System.Text.Json.Nodes;
@@ -176,8 +174,8 @@ public sealed class MidJobsTests(ClientComNuvem client)
         UtilCommon.DtInicioAutorizacao = default;
 
         // The first run sends the note; the second, its cancellation.
-        await RodaAsync<IntegracaoSapWorker>();
-        await RodaAsync<IntegracaoSapWorker>();
+        await client.RodaAsync<IntegracaoSapWorker>();
+        await client.RodaAsync<IntegracaoSapWorker>();
         var status = (await client.PostJsonAsync("/Mid/StatusCupom", $$"""{"Cnpj":"{{Cnpj}}","Serie":7,"NNF":730}"""))["ListaRetornoSap"].AsArray();
 
         Assert.Equal([("S", $"Cupom integrado: {chave}"), ("S", $"Cancelamento do cupom 730 integrado: {chave}")],
@@ -208,9 +206,9 @@ public sealed class MidJobsTests(ClientComNuvem client)
         });
         UtilCommon.DtInicioAutorizacao = default;
 
-        await RodaAsync<IntegracaoSapWorker>();
-        await RodaAsync<ContingenciaWorker>();
-        await RodaAsync<ProcessoIncompletoWorker>();
+        await client.RodaAsync<IntegracaoSapWorker>();
+        await client.RodaAsync<ContingenciaWorker>();
+        await client.RodaAsync<ProcessoIncompletoWorker>();
         var status = new List<(string, string)>();
         foreach (var numero in new[] { 750, 740, 741, 742 })
             status.AddRange((await client.PostJsonAsync("/Mid/StatusCupom", $$"""{"Cnpj":"{{Cnpj}}","Serie":7,"NNF":{{numero}}}"""))["ListaRetornoSap"].AsArray()
@@ -221,14 +219,21 @@ public sealed class MidJobsTests(ClientComNuvem client)
             ("S", $"Cupom integrado: {chaves[2]}"), ("S", $"Cancelamento do cupom 742 integrado: {chaves[2]}")], status);
     }
 
-    /// <summary>One run of one of Client's own workers, in a scope of its own as its recurrence runs it.</summary>
-    private async Task RodaAsync<T>() where T : BackgroundRecurrentWorker
+    [Fact]
+    public async Task A_contingency_sale_left_in_a_crash_file_is_sent_again_once_and_not_kept_as_an_incomplete_process()
     {
-        using var escopo = client.Services.CreateScope();
-        var worker = ActivatorUtilities.CreateInstance<T>(escopo.ServiceProvider);
-        typeof(BackgroundRecurrentWorker).GetField("_unitOfWork", BindingFlags.NonPublic | BindingFlags.Instance)!
-            .SetValue(worker, escopo.ServiceProvider.GetRequiredService<IUnitOfWork>());
-        await (Task)typeof(T).GetMethod("ExecuteRecurrenceAsync", BindingFlags.NonPublic | BindingFlags.Instance)!.Invoke(worker, [CancellationToken.None])!;
+        await client.AtivaEmissorAsync();
+        var arquivo = Path.Combine(AppDirectories.Crash, $"{Cnpj}_760_8.txt");
+        Directory.CreateDirectory(AppDirectories.Crash);
+        await File.WriteAllLinesAsync(arquivo, ["{}", Venda(760).Replace("\"serie\":7", "\"serie\":8").Replace("\"tpEmis\":1", "\"tpEmis\":9").ReplaceLineEndings(" ")]);
+        File.SetLastWriteTime(arquivo, DateTime.Now.AddMinutes(-5));
+        UtilCommon.DtInicioAutorizacao = default;
+
+        await client.RodaAsync<ProcessoIncompletoWorker>();
+
+        Assert.False(File.Exists(arquivo));
+        Assert.NotNull(await client.NaBaseAsync(u => u.RetornoAutorizacoesRepository.FirstOrDefaultAsync(r => r.cnpj == Cnpj && r.serie == 8 && r.numeroNota == 760)));
+        Assert.Null(await client.NaBaseAsync(u => u.NotaProcessoIncompletoRepository.FirstOrDefaultAsync(n => n.serie == "8" && n.numeroNota == "760")));
     }
 
     [Fact]

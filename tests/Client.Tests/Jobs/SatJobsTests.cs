@@ -1,4 +1,5 @@
 using Client.Common.Helpers;
+using Client.HostedServices;
 using Client.Infrastructure.Interfaces.Repositories;
 using Client.Infrastructure.Services;
 using Client.VALNENEX;
@@ -27,7 +28,8 @@ public sealed class SatJobsTests(ClientComNuvem client)
 
 /// <summary>
 /// J7, the SAT concentrator (/ConcentradorSat): this PC serves its SAT device, the stand-in
-/// library (stubs/sat), to peer PDVs. The test's own data goes behind the checks: the issuer may
+/// library (stubs/sat), to peer PDVs, and its check-in worker reports the device's status to the
+/// cloud. The test's own data goes behind the checks: the issuer may
 /// issue CF-e, the settings name the stand-in's maker and model and the activation code the
 /// device was activated with, and a queue of one.
 /// </summary>
@@ -104,6 +106,18 @@ public sealed class ConcentradorSatJobsTests(ClientComNuvem client) : IAsyncLife
 
         var teste = await PostAsync("TesteFimAFim", new { dadosVenda = VendaSat });
         Assert.Equal("09000", (string)teste["ret_padrao"]["cStat"]);
+    }
+
+    [Fact]
+    public async Task After_a_sale_the_check_in_worker_reports_the_device_s_status_to_the_cloud()
+    {
+        await PostAsync("EnviarDadosVenda", new { DadosVenda = new { CNPJ = ClientComNuvem.Cnpj }, Json = new { xmlSAT = VendaSat } });
+        UtilCommon.DtInicioAutorizacao = default;
+
+        await client.RodaAsync<NotasEnviadasSefazWorker>();
+
+        var historico = await client.GetJsonAsync("/Client/GetUltimaComunicacaoHist");
+        Assert.StartsWith("Status do SAT", (string)historico["erro"]);
     }
 
     [Fact]
