@@ -71,16 +71,16 @@ namespace MidaZa.Common.Handlers.Authorization
 
                 var authToken = await ParseToAuthTokenAsync(authTokenValue);
 
-                var tokenIsValid = ValidateExpirationDate(authToken.ExpirationDateTime);
+                var tokenIsExpired = ValidateExpirationDate(authToken.ExpirationDateTime);
 
-                if (tokenIsValid is true)
+                if (tokenIsExpired is true)
                 {
                     return AuthorizationResponse.AsAuthTokenWithExpiredDate();
                 }
 
-                var hasPermission = await HasPermissionToAccessDenied(cnpj, authToken.UserName);
+                var isAccessDenied = await IsAccessDeniedAsync(cnpj, authToken.UserName);
 
-                if (hasPermission is true)
+                if (isAccessDenied is true)
                 {
                     return await Task.FromResult(AuthorizationResponse.AsPermissionToAccessDenied());
                 }
@@ -127,7 +127,7 @@ namespace MidaZa.Common.Handlers.Authorization
             return (false, usuario);
         }
 
-        private async Task<bool> HasPermissionToAccessDenied(string cnpj, string userName)
+        private async Task<bool> IsAccessDeniedAsync(string cnpj, string userName)
         {
             if (string.IsNullOrWhiteSpace(cnpj))
             {

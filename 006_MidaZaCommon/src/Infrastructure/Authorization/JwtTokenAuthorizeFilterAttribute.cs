@@ -26,10 +26,10 @@ namespace MidaZa.Common.Infrastructure.Authorization
             // A new handler per request, built from the settings loaded at construction.
             var handler = new JwtAuthorizationHandler(_logger, _cache, _webHostEnvironment, _authenticationConfig);
 
-            var (authorization, methodFunctionality, originSystem) = GetContext(context);
+            var (authorization, remoteIp, cnpj) = GetContext(context);
 
             var authenticationResponse = await handler
-                .AuthorizeAsync(authorization, originSystem, methodFunctionality);
+                .AuthorizeAsync(authorization, cnpj, remoteIp);
 
             await ValidateContextAsync(context, next, authenticationResponse);
         }

@@ -33,10 +33,10 @@ namespace MidaZa.Common.Infrastructure.Authorization
         {
             var handler = new MideAuthorizationHandler(_configuration,_logger, _cache, _webHostEnvironment);
 
-            var (authorization, methodFunctionality, originSystem) = GetContext(context);
+            var (authorization, remoteIp, cnpj) = GetContext(context);
 
             var authenticationResponse = await handler
-                .AuthorizeAsync(authorization, originSystem, methodFunctionality);
+                .AuthorizeAsync(authorization, cnpj, remoteIp);
 
             await ValidateContextAsync(context, next, authenticationResponse);
         }
