@@ -29,7 +29,7 @@ namespace MidaZa.Common.Infrastructure.Authorization
             var (authorization, remoteIp, cnpj) = GetContext(context);
 
             var authenticationResponse = await handler
-                .AuthorizeAsync(authorization, cnpj, remoteIp);
+                .AuthorizeAsync(authorization, remoteIp, cnpj);
 
             await ValidateContextAsync(context, next, authenticationResponse);
         }
