@@ -21,7 +21,7 @@ namespace MidaZa.Common.Handlers
 
             // Product Id 2 is the NFC-e configuration. StatusServico 2 means contingency was
             // switched on by hand, and it takes precedence over the circuit breaker.
-            var produtoConfiguracaoNfce = dataEmissor.Produtos.FirstOrDefault(e => e.Id == 2);
+            var produtoConfiguracaoNfce = dataEmissor.Produtos.FirstOrDefault(e => e.Id == (int)TipoProduto.NFCe);
             // EmContingenciaFS
             var isContingenciaOn = produtoConfiguracaoNfce?.StatusServico == 2;
             if (isContingenciaOn)
@@ -36,7 +36,7 @@ namespace MidaZa.Common.Handlers
         public async Task<TipoContingencia> CheckContingenciaAsync(Config.DataEmissor dataEmissor)
         {
             // Unlike CheckClientIsUnderContingenciaAsync, First throws when product 2 is missing.
-            var produtoConfiguracaoNfce = dataEmissor.Produtos.First(e => e.Id == 2);
+            var produtoConfiguracaoNfce = dataEmissor.Produtos.First(e => e.Id == (int)TipoProduto.NFCe);
 
             // EmContingenciaFS
             var isContingenciaOn = produtoConfiguracaoNfce.StatusServico == 2;
@@ -60,7 +60,7 @@ namespace MidaZa.Common.Handlers
             if (dataEmissor is null)
                 return ContingenciaResponse.AsDataEmissorNotFoundFailure(cnpj);
 
-            var produtoConfiguracaoNfce = dataEmissor.Produtos?.FirstOrDefault(p => p.Id == 2);
+            var produtoConfiguracaoNfce = dataEmissor.Produtos?.FirstOrDefault(p => p.Id == (int)TipoProduto.NFCe);
 
             if (produtoConfiguracaoNfce is null)
                 return ContingenciaResponse.AsProductNFCeNotExistsFailure(cnpj);

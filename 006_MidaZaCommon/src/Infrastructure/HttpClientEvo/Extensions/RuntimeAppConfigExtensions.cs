@@ -12,9 +12,9 @@ namespace MidaZa.Common.Infrastructure.HttpClientEvo.Extensions
     public static class RuntimeAppConfigExtensions
     {
         /// <summary>
-        /// Despite its name, this id holds the Mide user and password.
+        /// The id under which the Mide user and password are kept.
         /// </summary>
-        private const string DocumentsStorageConfigId = "mide-credential";
+        private const string MideCredentialConfigId = "mide-credential";
         private const string MideCredentialPassword = "mide-credential-password";
         private const string MideCredentialUser = "mide-credential-user";
         private const string PortalCredential = "portal-credential";
@@ -26,10 +26,10 @@ namespace MidaZa.Common.Infrastructure.HttpClientEvo.Extensions
         /// </summary>
         private const string UrlBase = "url-base";
         public static async Task<string> GetMideCredentialPasswordAsync(this IRuntimeAppConfig runtimeAppConfig)
-            => await runtimeAppConfig.GetStringValueAsync(DocumentsStorageConfigId, MideCredentialPassword, string.Empty);
+            => await runtimeAppConfig.GetStringValueAsync(MideCredentialConfigId, MideCredentialPassword, string.Empty);
 
         public static async Task<string> GetMideCredentialUserAsync(this IRuntimeAppConfig runtimeAppConfig)
-            => await runtimeAppConfig.GetStringValueAsync(DocumentsStorageConfigId, MideCredentialUser, string.Empty);
+            => await runtimeAppConfig.GetStringValueAsync(MideCredentialConfigId, MideCredentialUser, string.Empty);
 
         public static async Task<string> GetMideUrlBaseAsync(this IRuntimeAppConfig runtimeAppConfig)
             => await runtimeAppConfig.GetStringValueAsync(UrlConfigId, UrlBase, string.Empty);
