@@ -19,8 +19,8 @@ namespace Client.VALNENEX
         public Emit()
         {
             Indica_Usuario_Autenticacao = 1;
-            // Starts as Retaguarda (1) so Tipo_Filial_Descricao has a name for new rows.
-            Lx_Tipo_Filial = 1;
+            // Starts as Retaguarda so Tipo_Filial_Descricao has a name for new rows.
+            Lx_Tipo_Filial = (byte)TipoFilialEmissor.Retaguarda;
             Indica_Emissor = 0;
             Central_Contingencia = 0;
         }

@@ -43,10 +43,9 @@ namespace MidaZa.Domain.Models
 											<dhRegEvento>{11}</dhRegEvento>
 										</infEvento>
 									</retEvento>
-								</retEnvEvento>", schemaVersion, (int)environment, verAplic, (int)uf, schemaVersion, (int)environment, verAplic, (int)uf, "999", "Erro não catalogado", chNfe, standardTimeForUf.ToStandardFormat());
+								</retEnvEvento>", schemaVersion, (int)environment, verAplic, (int)uf, schemaVersion, (int)environment, verAplic, (int)uf, CommonConsts.UnknowErrorStatusCode, CommonConsts.UnknowErrorDescrStatus, chNfe, standardTimeForUf.ToStandardFormat());
 
-			var xmlResponseDocument = XDocumentHelper.Parse(xmlResponse);
-			return xmlResponseDocument;
+			return XDocumentHelper.Parse(xmlResponse);
 		}
 
 		/// <summary>
@@ -71,8 +70,7 @@ namespace MidaZa.Domain.Models
 	                <dhRecbto>{6}</dhRecbto>
                 </retEnviNFe>", schemaVersion, (int)environment, verAplic, codStatus, SecurityElement.Escape(descrStatus), (int)uf, standardTimeForUf.ToStandardFormat());
 
-			var xmlResponseDocument = XDocumentHelper.Parse(xmlResponse);
-			return xmlResponseDocument;
+			return XDocumentHelper.Parse(xmlResponse);
 		}
 
 		/// <summary>
@@ -89,7 +87,7 @@ namespace MidaZa.Domain.Models
 		{
 			if (sefazAction == SefazAction.Inutilizacao)
 			{
-				return GetXmlResponseInutilizacao(cnpj, "999", "Erro não catalogado", environment, uf, schemaVersion);
+				return GetXmlResponseInutilizacao(cnpj, CommonConsts.UnknowErrorStatusCode, CommonConsts.UnknowErrorDescrStatus, environment, uf, schemaVersion);
 			}
 			else
 			{
@@ -116,10 +114,9 @@ namespace MidaZa.Domain.Models
 	                <xMotivo>{4}</xMotivo>
 	                <cUF>{5}</cUF>
 	                <dhRecbto>{6}</dhRecbto>
-                </retEnviNFe>", schemaVersion, (int)environment, verAplic, "999", "Erro não catalogado", (int)uf, standardTimeForUf.ToStandardFormat());
+                </retEnviNFe>", schemaVersion, (int)environment, verAplic, CommonConsts.UnknowErrorStatusCode, CommonConsts.UnknowErrorDescrStatus, (int)uf, standardTimeForUf.ToStandardFormat());
 
-			var xmlResponseDocument = XDocumentHelper.Parse(xmlResponse);
-			return xmlResponseDocument;
+			return XDocumentHelper.Parse(xmlResponse);
 		}
 
 		public static XDocument GetXmlResponseInutilizacao(
@@ -135,8 +132,8 @@ namespace MidaZa.Domain.Models
 			// discarding any description passed.
 			if (string.IsNullOrWhiteSpace(codStatus))
 			{
-				codStatus = "999";
-				descrStatus = "Erro não catalogado";
+				codStatus = CommonConsts.UnknowErrorStatusCode;
+				descrStatus = CommonConsts.UnknowErrorDescrStatus;
 			}
 			var standardTimeForUf = DateTimeExtensions.ToBrasilStateStandardTime(DateTimeOffset.UtcNow, uf);
 			// mod is fixed at 65 whatever the caller sends.
@@ -161,8 +158,7 @@ namespace MidaZa.Domain.Models
 					cnpj,
 					standardTimeForUf.ToStandardFormat());
 
-			var xmlResponseDocument = XDocumentHelper.Parse(xmlResponse);
-			return xmlResponseDocument;
+			return XDocumentHelper.Parse(xmlResponse);
 		}
 	}
 }

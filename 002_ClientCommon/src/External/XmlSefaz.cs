@@ -155,11 +155,11 @@ namespace Client.Common.External
             try
             {
                 // Model 65 is NFC-e, 55 is NF-e, 59 is used for NFCOM.
-                string Modelo = "65";
+                string Modelo = CommonConsts.ModeloNFCe;
 
                 if (_produto == TipoProduto.NFE)
                 {
-                    Modelo = "55";
+                    Modelo = CommonConsts.ModeloNFe;
                 }
 
                 if (_produto == TipoProduto.NFCOM)

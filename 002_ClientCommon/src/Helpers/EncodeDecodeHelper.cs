@@ -15,16 +15,12 @@ namespace Client.Common.Helpers
         /// </summary>
         public static string DecodeToZIP(string binario)
         {
-            var result = string.Empty;
-
             using (MemoryStream memoryStream = new(Convert.FromBase64String(binario)))
             {
                 using var gzipStream = new GZipStream(memoryStream, CompressionMode.Decompress);
                 using var outBuffer = new StreamReader(gzipStream);
-                result = outBuffer.ReadToEnd();
+                return outBuffer.ReadToEnd();
             }
-
-            return result;
         }
 
         public static string EncodeToZIP(string toEncode)

@@ -17,14 +17,12 @@ namespace Client.Common.Helpers
         /// </summary>
         public static RetornoPadraoClient DefaultResponse(CodigosErro codigo, UfCode? ufCode = default, string descricao = "")
         {
-            var retorno = new RetornoPadraoClient
+            return new RetornoPadraoClient
             {
                 xMotivo = string.Format(codigo.GetDescription(), descricao) ?? "",
                 dhRetorno = DateTimeOffset.UtcNow.ToBrasilStateStandardTime(ufCode ?? UfCode.AN).ToStandardFormat(),
                 cStat = DefineCodStatus(codigo)
             };
-
-            return retorno;
         }
         /// <summary>
         /// Maps the enum value to a status code: 2150 gives "150", 1023 gives "M0023", 7 gives

@@ -11,12 +11,12 @@ namespace Client.Common.Helpers
         {
             try
             {
-                var system = Environment.MachineName ?? "UNKNOWN";
+                var machineName = Environment.MachineName ?? "UNKNOWN";
                 var ip = ipAddress ?? "0.0.0.0";
                 var ver = version ?? "0.0.0.0";
                 var data = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
 
-                return $"Máquina: {system} | IP: {ip} | Versão: {ver} | Data: {data}";
+                return $"Máquina: {machineName} | IP: {ip} | Versão: {ver} | Data: {data}";
             }
             catch (Exception ex)
             {

@@ -19,8 +19,8 @@ namespace Client.Common.Helpers
             {
                 // Writes a daily marker BD_CORROMPIDOYYYYMMDD.TXT; repeated hits on the same day
                 // overwrite it.
-                var monthYearDay = $"{DateTime.Today.Year}{DateTime.Today.Month.ToString().PadLeft(2, '0')}{DateTime.Today.Day.ToString().PadLeft(2, '0')}";
-                var fileName = $"BD_CORROMPIDO{monthYearDay}.TXT";
+                var yearMonthDay = $"{DateTime.Today.Year}{DateTime.Today.Month.ToString().PadLeft(2, '0')}{DateTime.Today.Day.ToString().PadLeft(2, '0')}";
+                var fileName = $"BD_CORROMPIDO{yearMonthDay}.TXT";
 
                 File.WriteAllText(PathExtensions.CombineOSPlatform(AppDirectories.Log, Environment.MachineName, $"\\{fileName}"), "Banco");
             }

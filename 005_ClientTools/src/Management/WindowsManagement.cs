@@ -28,7 +28,7 @@ public class WindowsManagement : IManagementOSPlataform
     /// Parts are joined with single spaces, so missing values leave empty slots instead of shifting
     /// the others.
     /// </summary>
-    private static string BaseId() => @$"{Identificador("Win32_BaseBoard", "Model")} {Identificador("Win32_BaseBoard", "Manufacturer")} {Identificador("Win32_BaseBoard", "Name")} {Identificador("Win32_BaseBoard", "SerialNumber")}";
+    private static string BoardId() => @$"{Identificador("Win32_BaseBoard", "Model")} {Identificador("Win32_BaseBoard", "Manufacturer")} {Identificador("Win32_BaseBoard", "Name")} {Identificador("Win32_BaseBoard", "SerialNumber")}";
     
     private static string BiosId() => @$"{Identificador("Win32_BIOS", "Manufacturer")} {Identificador("Win32_BIOS", "SMBIOSBIOSVersion")} {Identificador("Win32_BIOS", "IdentificationCode")} {Identificador("Win32_BIOS", "SerialNumber")} {Identificador("Win32_BIOS", "ReleaseDate")} {Identificador("Win32_BIOS", "Version")}";
 
@@ -125,6 +125,6 @@ public class WindowsManagement : IManagementOSPlataform
         _videoAdapterId = VideoId();
         _diskIdentifier = DiskId();
         _macAdress = MacId();
-        _boardId = BaseId();
+        _boardId = BoardId();
     }
 }

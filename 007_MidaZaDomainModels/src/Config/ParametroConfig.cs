@@ -14,7 +14,7 @@ namespace MidaZa.Domain.Models.Config
         {
             return new ParametroConfig
             {
-                CodigoParametro = 143,
+                CodigoParametro = CommonConsts.ParameterCode.ContingenciaPosInutilizacao,
                 UF = uf
             };
         }
@@ -23,7 +23,7 @@ namespace MidaZa.Domain.Models.Config
         {
             return new ParametroConfig
             {
-                CodigoParametro = 12
+                CodigoParametro = CommonConsts.ParameterCode.CaracteresInvalidos
             };
         }
 
@@ -34,8 +34,8 @@ namespace MidaZa.Domain.Models.Config
         {
             return new ParametroConfig
             {
-                CodigoParametro = 23,
-                IdProduto = 2
+                CodigoParametro = CommonConsts.ParameterCode.CodigosDuplicidadeAutorizacao,
+                IdProduto = (int)TipoProduto.NFCe
             };
         }
 
@@ -43,7 +43,7 @@ namespace MidaZa.Domain.Models.Config
         {
             return new ParametroConfig
             {
-                CodigoParametro = 151
+                CodigoParametro = CommonConsts.ParameterCode.CodigosPermiteInutilizarNotaContingencia
             };
         }
 
@@ -51,7 +51,7 @@ namespace MidaZa.Domain.Models.Config
         {
             return new ParametroConfig
             {
-                CodigoParametro = 10,
+                CodigoParametro = CommonConsts.ParameterCode.DiasEmissaoNota,
                 UF = uf
             };
         }
@@ -60,7 +60,7 @@ namespace MidaZa.Domain.Models.Config
         {
             return new ParametroConfig
             {
-                CodigoParametro = 5,
+                CodigoParametro = CommonConsts.ParameterCode.EstadoPermiteNotaServico,
                 UF = uf
             };
         }
@@ -72,7 +72,7 @@ namespace MidaZa.Domain.Models.Config
         {
             return new ParametroConfig
             {
-                CodigoParametro = 112,
+                CodigoParametro = CommonConsts.ParameterCode.ImprimeDescontosDanfe,
                 CNPJ = cnpj,
                 GrupoEconomico = grupoEconomico,
                 IdSolucao = idSolucao,
@@ -84,7 +84,7 @@ namespace MidaZa.Domain.Models.Config
         {
             return new ParametroConfig
             {
-                CodigoParametro = 117,
+                CodigoParametro = CommonConsts.ParameterCode.ImprimeInformacoesAdicionaisProduto,
                 UF = uf
             };
         }
@@ -93,7 +93,7 @@ namespace MidaZa.Domain.Models.Config
         {
             return new ParametroConfig
             {
-                CodigoParametro = 125
+                CodigoParametro = CommonConsts.ParameterCode.MensagemRodapeDanfe
             };
         }
 
@@ -104,8 +104,8 @@ namespace MidaZa.Domain.Models.Config
         {
             return new ParametroConfig
             {
-                CodigoParametro = 68,
-                IdProduto = 2,
+                CodigoParametro = CommonConsts.ParameterCode.EstadoMinimaVersaoSchema,
+                IdProduto = (int)TipoProduto.NFCe,
                 UF = uf
             };
         }
@@ -114,8 +114,8 @@ namespace MidaZa.Domain.Models.Config
         {
             return new ParametroConfig
             {
-                CodigoParametro = 26,
-                IdProduto = 2
+                CodigoParametro = CommonConsts.ParameterCode.NaoGerarNovoLote,
+                IdProduto = (int)TipoProduto.NFCe
             };
         }
 
@@ -126,7 +126,7 @@ namespace MidaZa.Domain.Models.Config
         {
             return new ParametroConfig
             {
-                CodigoParametro = 127,
+                CodigoParametro = CommonConsts.ParameterCode.NaoPermiteRodapeDanfe,
                 CNPJ = cnpj,
                 GrupoEconomico = grupoEconomico,
                 IdSolucao = idSolucao
@@ -137,7 +137,7 @@ namespace MidaZa.Domain.Models.Config
         {
             return new ParametroConfig
             {
-                CodigoParametro = 33,
+                CodigoParametro = CommonConsts.ParameterCode.NomeAppMobile,
                 UF = uf
             };
         }
@@ -146,7 +146,7 @@ namespace MidaZa.Domain.Models.Config
         {
             return new ParametroConfig
             {
-                CodigoParametro = 134,
+                CodigoParametro = CommonConsts.ParameterCode.OcultarCodigoDeBarrasCfeSat,
                 CNPJ = cnpj,
                 GrupoEconomico = grupoEconomico,
                 IdSolucao = idSolucao
@@ -160,7 +160,7 @@ namespace MidaZa.Domain.Models.Config
         {
             return new ParametroConfig
             {
-                CodigoParametro = 111,
+                CodigoParametro = CommonConsts.ParameterCode.RemoveAssinaturaXmlRespostaSefaz,
                 IdSolucao = idSolucao
             };
         }
@@ -172,7 +172,7 @@ namespace MidaZa.Domain.Models.Config
         {
             return new ParametroConfig
             {
-                CodigoParametro = 2
+                CodigoParametro = CommonConsts.ParameterCode.StatusSefazParaAdicionarEstadoEmContingencia
             };
         }
 
@@ -183,7 +183,7 @@ namespace MidaZa.Domain.Models.Config
         {
             return new ParametroConfig
             {
-                CodigoParametro = 74,
+                CodigoParametro = CommonConsts.ParameterCode.UtilizaDanfeEcologica,
                 CNPJ = cnpj,
                 GrupoEconomico = grupoEconomico
             };
@@ -193,8 +193,8 @@ namespace MidaZa.Domain.Models.Config
         {
             return new ParametroConfig
             {
-                CodigoParametro = 56,
-                IdProduto = 2,
+                CodigoParametro = CommonConsts.ParameterCode.EstadoVersaoSchema,
+                IdProduto = (int)TipoProduto.NFCe,
                 UF = uf
             };
         }
@@ -206,7 +206,7 @@ namespace MidaZa.Domain.Models.Config
         {
             return new ParametroConfig
             {
-                CodigoParametro = 75,
+                CodigoParametro = CommonConsts.ParameterCode.GrupoEconomicoMultiCnpj,
                 GrupoEconomico = grupoEconomico
             };
         }
@@ -215,7 +215,7 @@ namespace MidaZa.Domain.Models.Config
         {
             return new ParametroConfig
             {
-                CodigoParametro = 126
+                CodigoParametro = CommonConsts.ParameterCode.LogoBeltaroRodapeDanfe
             };
         }
 
@@ -223,7 +223,7 @@ namespace MidaZa.Domain.Models.Config
         {
             return new ParametroConfig
             {
-                CodigoParametro = 135,
+                CodigoParametro = CommonConsts.ParameterCode.ServidorEmail,
                 GrupoEconomico = grupoEconomico
             };
         }
@@ -232,7 +232,7 @@ namespace MidaZa.Domain.Models.Config
         {
             return new ParametroConfig
             {
-                CodigoParametro = 81,
+                CodigoParametro = CommonConsts.ParameterCode.SolucaoMultiCnpj,
                 IdSolucao = idSolucao
             };
         }
@@ -241,7 +241,7 @@ namespace MidaZa.Domain.Models.Config
         {
             return new ParametroConfig
             {
-                CodigoParametro = 136,
+                CodigoParametro = CommonConsts.ParameterCode.UtilizaNT2019_001,
                 UF = uf
             };
         }
@@ -250,7 +250,7 @@ namespace MidaZa.Domain.Models.Config
         {
             return new ParametroConfig
             {
-                CodigoParametro = 121,
+                CodigoParametro = CommonConsts.ParameterCode.UtilizaNT2021_004,
                 UF = uf
             };
         }
@@ -259,7 +259,7 @@ namespace MidaZa.Domain.Models.Config
         {
             return new ParametroConfig
             {
-                CodigoParametro = 150,
+                CodigoParametro = CommonConsts.ParameterCode.UtilizaNT2022_002_v1_30,
                 UF = uf
             };
         }
@@ -268,7 +268,7 @@ namespace MidaZa.Domain.Models.Config
         {
             return new ParametroConfig
             {
-                CodigoParametro = 137,
+                CodigoParametro = CommonConsts.ParameterCode.UtilizaNT2023_004,
                 UF = uf
             };
         }
@@ -277,7 +277,7 @@ namespace MidaZa.Domain.Models.Config
         {
             return new ParametroConfig
             {
-                CodigoParametro = 142,
+                CodigoParametro = CommonConsts.ParameterCode.UtilizaNT2024_003,
                 UF = uf
             };
         }
@@ -289,8 +289,8 @@ namespace MidaZa.Domain.Models.Config
         {
             return new ParametroConfig
             {
-                CodigoParametro = 147,
-                IdProduto = 2,
+                CodigoParametro = CommonConsts.ParameterCode.UtilizaNT2025_001,
+                IdProduto = (int)TipoProduto.NFCe,
                 UF = uf,
                 CNPJ = cnpj
             };
@@ -303,8 +303,8 @@ namespace MidaZa.Domain.Models.Config
         {
             return new ParametroConfig
             {
-                CodigoParametro = 147,
-                IdProduto = 2,
+                CodigoParametro = CommonConsts.ParameterCode.UtilizaNT2025_001,
+                IdProduto = (int)TipoProduto.NFCe,
                 CNPJ = cnpj
             };
         }
@@ -313,7 +313,7 @@ namespace MidaZa.Domain.Models.Config
         {
             return new ParametroConfig
             {
-                CodigoParametro = 146,
+                CodigoParametro = CommonConsts.ParameterCode.UtilizaNT2025_002,
                 UF = uf
             };
         }
@@ -322,7 +322,7 @@ namespace MidaZa.Domain.Models.Config
         {
             return new ParametroConfig
             {
-                CodigoParametro = 148,
+                CodigoParametro = CommonConsts.ParameterCode.UtilizaNT2025_002_v1_20,
                 UF = uf
             };
         }
@@ -331,7 +331,7 @@ namespace MidaZa.Domain.Models.Config
         {
             return new ParametroConfig
             {
-                CodigoParametro = 149,
+                CodigoParametro = CommonConsts.ParameterCode.UtilizaNT2025_002_v1_30,
                 UF = uf
             };
         }

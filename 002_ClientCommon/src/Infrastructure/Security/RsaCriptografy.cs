@@ -80,9 +80,7 @@ namespace Client.Common.Infrastructure.Security
             byte[] hashedBytes = SHA256.HashData(System.Text.Encoding.UTF8.GetBytes(rawData));
 
             // Gives 64 lowercase hex characters, e.g. bytes 0xAB,0x01 become "ab01".
-            string formattedHash = BitConverter.ToString(hashedBytes).Replace("-", "").ToLowerInvariant();
-
-            return formattedHash;
+            return BitConverter.ToString(hashedBytes).Replace("-", "").ToLowerInvariant();
         }
     }
 }

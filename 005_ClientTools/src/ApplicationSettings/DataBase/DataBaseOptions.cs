@@ -22,7 +22,7 @@ namespace Client.Tools.ApplicationSettings.DataBase
                 && (connectionString.StartsWith("DataSource=.", StringComparison.Ordinal)
                     || connectionString.StartsWith("DataSource =.", StringComparison.Ordinal)))
             {
-                var removedDataSource = connectionString?.Replace("DataSource=.", string.Empty)
+                var removedDataSource = connectionString.Replace("DataSource=.", string.Empty)
                                                          .Replace("DataSource =.", string.Empty);
                 var fullFilePath = PathExtensions.CombineOSPlatform(
                     AppDirectories.WorkingDirectory,

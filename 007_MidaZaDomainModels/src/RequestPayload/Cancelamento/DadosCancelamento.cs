@@ -52,7 +52,7 @@ public class DadosCancelamento : DadosBase, ICustomData
     /// </summary>
     private string RetrieveSeriesFromKey(string modelo)
     {
-        if (modelo == "65") // se for nota de consumidor
+        if (modelo == CommonConsts.ModeloNFCe) // se for nota de consumidor
             return ChaveDataExtractorHelper.GetSerieFromChave(ChNFe, StatusNota.Autorizado);
         else if (ChNFe?.Length < 31) // chave passada incorretamente
             return string.Empty;

@@ -107,9 +107,9 @@ namespace MidaZa.Domain.Helpers
             if (string.IsNullOrWhiteSpace(parametro.Titulo)) return null;
 
             var titulo = parametro.Titulo.Trim().RemoveAccents();
-            var regex = NotAllowedCharsRegex.Replace(titulo, string.Empty);
+            var tituloNormalizado = NotAllowedCharsRegex.Replace(titulo, string.Empty);
 
-            return (_prefixParametro + regex).ToLower();
+            return (_prefixParametro + tituloNormalizado).ToLower();
         }
 
         public static string GenerateProcessoIncompletoProcessingKey(string notaKey)

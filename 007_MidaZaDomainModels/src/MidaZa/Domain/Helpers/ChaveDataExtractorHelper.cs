@@ -138,7 +138,7 @@ namespace MidaZa.Domain.Helpers
         public static string GetNumeroFromChave(string chave, StatusNota statusNota = StatusNota.Autorizado)
         {
             var modelo = GetModeloFromChave(chave);
-            if (modelo == "59")
+            if (modelo == CommonConsts.ModeloCfe)
                 return GetValueFromStartIndex(chave, NumeroFromChaveNotaStartIndexCfe, NumeroFromChaveNotaCfeLength, true);
 
             var startIndex = GetStartIndex(TypeDocument.Numero, statusNota);
@@ -150,7 +150,7 @@ namespace MidaZa.Domain.Helpers
         {
             var modelo = GetModeloFromChave(chave);
 
-            if (modelo == "59")
+            if (modelo == CommonConsts.ModeloCfe)
                 return GetValueFromStartIndex(chave, SerieFromChaveNotaStartIndexDefault, SerieFromChaveNotaCfeLength, true);
 
             var startIndex = GetStartIndex(TypeDocument.Serie, statusNota);

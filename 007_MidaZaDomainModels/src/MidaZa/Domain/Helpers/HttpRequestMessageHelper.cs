@@ -13,12 +13,10 @@ namespace MidaZa.Domain.Helpers
             var json = JsonConvertHelper.Serialize(payload);
             var httpContent = new StringContent(json, Encoding.UTF8, MediaType);
 
-            var httpRequest = new HttpRequestMessage(httpMethod, uri)
+            return new HttpRequestMessage(httpMethod, uri)
             {
                 Content = httpContent
             };
-
-            return httpRequest;
         }
     }
 }

@@ -15,9 +15,7 @@ namespace MidaZa.Domain.Helpers
         public override ICollection<IItemNFCe> Read(ref Utf8JsonReader reader, Type typeToConvert, JsonSerializerOptions options)
         {
             var list = JsonSerializer.Deserialize<List<ItemNFCe>>(ref reader, options);
-            var value = list?.Cast<IItemNFCe>()?.ToList() ?? new List<IItemNFCe>();
-
-            return value;
+            return list?.Cast<IItemNFCe>().ToList() ?? new List<IItemNFCe>();
         }
 
         public override void Write(Utf8JsonWriter writer, ICollection<IItemNFCe> value, JsonSerializerOptions options)

@@ -17,7 +17,7 @@ namespace MidaZa.Domain.Helpers
         public static string GetSefazUf(string uf)
         {
             if (customSefazEndpointsUFCodes.Contains(uf.ToLower()))
-                return uf.ToString().ToLower();
+                return uf.ToLower();
 
             return "svrs";
         }
