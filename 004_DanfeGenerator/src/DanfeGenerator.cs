@@ -180,16 +180,16 @@ namespace DanfeGenerator
                         strValoresDescAcr.Append($"- {vDeducISSQN}");
                     }
 
-                    // The variable is reused for the ISSQN base, which is always appended whenever
-                    // this item has an ISSQN row, even when it is zero.
-                    vDeducISSQN = StringExtensions.ToString(ds1.ISSQN[i].vBC.Replace(".", ","), "Dec");
+                    // The ISSQN base is always appended whenever this item has an ISSQN row, even
+                    // when it is zero.
+                    var vBCISSQN = StringExtensions.ToString(ds1.ISSQN[i].vBC.Replace(".", ","), "Dec");
                     if (strInfoDescAcr.ToString() != "")
                     {
                         strInfoDescAcr.Append(Environment.NewLine);
                         strValoresDescAcr.Append(Environment.NewLine);
                     }
                     strInfoDescAcr.Append("base de cálculo ISSQN");
-                    strValoresDescAcr.Append($"{vDeducISSQN}");
+                    strValoresDescAcr.Append($"{vBCISSQN}");
                 }
 
                 totalItens++;
@@ -197,10 +197,10 @@ namespace DanfeGenerator
                 // vUnCom must contain a dot, or index [1] throws. A unit price is shown with three
                 // decimals only when its third decimal digit is not zero: "12.3450" gives "3450",
                 // whose third char is '5', so Dec3; "12.3400" gives Dec.
-                var vUnTribSplitted = prodRow.vUnCom.Split('.');
-                if (vUnTribSplitted[1].Length > 2)
+                var vUnComSplitted = prodRow.vUnCom.Split('.');
+                if (vUnComSplitted[1].Length > 2)
                 {
-                    if (vUnTribSplitted[1][2] != '0')
+                    if (vUnComSplitted[1][2] != '0')
                     {
                         moreThenTwoDigits = true;
                     }
@@ -426,13 +426,13 @@ namespace DanfeGenerator
             // Two NFe rows are added. Every child row below attaches to NFe[0], which holds the
             // cancelled sale's key (chCanc) and date. The environment flag becomes "2" only for
             // that exact signAC text, otherwise "1".
-            ds2.NFe.AddNFeRow("1", string.Empty, string.Empty, string.Empty, string.Empty, ds1.ide[0].nCFe, string.Empty, "1", ds1.ide[0].signAC == "SGR-SAT SISTEMA DE GESTAO E RETAGUARDA DO SAT" ? "2" : "1",
+            ds2.NFe.AddNFeRow("1", string.Empty, string.Empty, string.Empty, string.Empty, ds1.ide[0].nCFe, string.Empty, "1", ds1.ide[0].signAC == "SGR-SAT SISTEMA DE GESTAO E RETAGUARDA DO SAT" ? Consts.HomologationEnvironment : Consts.ProductionEnvironment,
                               UtilDanfeGenerator.FormataChave(ds1.ide[0].nserieSAT), "1", ds1.ide[0].cUF, UtilDanfeGenerator.GetChaveMasked(ds1.infCFe[0].chCanc.Replace("CFe", "")), null, emissaoInfCFe, string.Empty,
                               string.Empty);
 
             // This second row carries the cancellation's own Id and emission time. No other table
             // links to it.
-            ds2.NFe.AddNFeRow("1", string.Empty, string.Empty, string.Empty, string.Empty, ds1.ide[0].nCFe, string.Empty, "1", ds1.ide[0].signAC == "SGR-SAT SISTEMA DE GESTAO E RETAGUARDA DO SAT" ? "2" : "1",
+            ds2.NFe.AddNFeRow("1", string.Empty, string.Empty, string.Empty, string.Empty, ds1.ide[0].nCFe, string.Empty, "1", ds1.ide[0].signAC == "SGR-SAT SISTEMA DE GESTAO E RETAGUARDA DO SAT" ? Consts.HomologationEnvironment : Consts.ProductionEnvironment,
                               UtilDanfeGenerator.FormataChave(ds1.ide[0].nserieSAT), "1", ds1.ide[0].cUF, UtilDanfeGenerator.GetChaveMasked(ds1.infCFe[0].Id.Replace("CFe", "")), null, emissao, string.Empty,
                               string.Empty);
 
@@ -870,8 +870,8 @@ namespace DanfeGenerator
                 }
                 else if (ds1.ICMSST.Any(p => p.ICMSRow.impostoRow.det_Id == prodRow.det_Id))
                 {
-                    var icms61 = ds1.ICMSST.FirstOrDefault(p => p.ICMSRow.impostoRow.det_Id == prodRow.det_Id);
-                    cst = icms61.orig + icms61.CST;
+                    var icmsSt = ds1.ICMSST.FirstOrDefault(p => p.ICMSRow.impostoRow.det_Id == prodRow.det_Id);
+                    cst = icmsSt.orig + icmsSt.CST;
                 }
                 else if (ds1.ICMS70.Any(p => p.ICMSRow.impostoRow.det_Id == prodRow.det_Id))
                 {
@@ -1148,7 +1148,7 @@ namespace DanfeGenerator
             tipoEmissao = tipoEmissao.Substring(34, 1);
             switch (tipoEmissao)
             {
-                case "4":
+                case Consts.ContingenciaEpec:
                     strInfoAdFisco.Append("DANFE IMPRESSO EM CONTINGÊNCIA - DPEC REGULARMENTE RECEBIDA PELA RECEITA FEDERAL DO BRASIL. ");
                     break;
                 case "5":
@@ -1667,7 +1667,7 @@ namespace DanfeGenerator
             tipoEmissao = tipoEmissao.Substring(34, 1);
             switch (tipoEmissao)
             {
-                case "4":
+                case Consts.ContingenciaEpec:
                     strInfoAdFisco.Append("DANFE IMPRESSO EM CONTINGÊNCIA - DPEC REGULARMENTE RECEBIDA PELA RECEITA FEDERAL DO BRASIL. ");
                     break;
                 case "5":
@@ -1683,11 +1683,11 @@ namespace DanfeGenerator
             //Endereço de entrega
             if (ds1.entrega.Count > 0)
             {
-                var ender = "";
+                var infocpl = "";
                 // The complement gets a trailing space only when present. The CNPJ is appended
                 // unformatted and only when it exists.
-                ender = ds1.entrega[0].IsxCplNull() ? string.Empty : ds1.entrega[0].xCpl + " ";
-                strInfoCpl.Append($"{Environment.NewLine}Entrega: {ds1.entrega[0].xLgr}, {ds1.entrega[0].nro} {ender}{ds1.entrega[0].xBairro} {ds1.entrega[0].cMun} {ds1.entrega[0].xMun} - {ds1.entrega[0].UF}");
+                infocpl = ds1.entrega[0].IsxCplNull() ? string.Empty : ds1.entrega[0].xCpl + " ";
+                strInfoCpl.Append($"{Environment.NewLine}Entrega: {ds1.entrega[0].xLgr}, {ds1.entrega[0].nro} {infocpl}{ds1.entrega[0].xBairro} {ds1.entrega[0].cMun} {ds1.entrega[0].xMun} - {ds1.entrega[0].UF}");
                 if (!ds1.entrega[0].IsCNPJNull())
                 {
                     strInfoCpl.Append($" CNPJ: {ds1.entrega[0].CNPJ}");
@@ -1822,8 +1822,8 @@ namespace DanfeGenerator
                 // The string returned here is the one parsed, and it is also the one placed in the
                 // error message. If VerficarXml itself throws, the message carries an empty XML.
                 xmlCompartilhamentoLog = _util.VerficarXml(xmlCompartilhamento, ref nfcom);
-                var cfeSelecionado = GetSourceDataSetVersao3(xmlCompartilhamentoLog);
-                return GetDanfeDataSetVersao3(cfeSelecionado, logoBinary);
+                var nfeDataSet = GetSourceDataSetVersao3(xmlCompartilhamentoLog);
+                return GetDanfeDataSetVersao3(nfeDataSet, logoBinary);
             }
             catch (Exception ex)
             {

@@ -12,9 +12,9 @@ namespace TaxesCalculator.Strategy
             // 0.12) × 100 / 100 = 60.
             context.Item.vICMSUFDest = NumericValueHelper
                 .ToDouble(context.Item.vBCUFDest *
-                    ((context.Item.pICMSUFDest / 100) -
-                    (context.Item.pICMSInter / 100)) *
-                    context.Item.pICMSInterPart / 100);
+                    ((context.Item.pICMSUFDest / Consts.Hundred) -
+                    (context.Item.pICMSInter / Consts.Hundred)) *
+                    context.Item.pICMSInterPart / Consts.Hundred);
         }
 
         public override double GetTaxValue(PaymentContext context) =>

@@ -11,9 +11,9 @@ namespace TaxesCalculator.Strategy
     public class TaxIsStrategy : TaxStrategy
     {
         /// <summary>
-        /// The cast throws if IS holds some other type.
+        /// IS is already typed as ImpostoSeletivo, so vIS is read directly.
         /// </summary>
         public override double GetTaxValue(PaymentContext context) =>
-            NumericValueHelper.ToDouble(((ImpostoSeletivo)context.Item.IS)?.vIS);
+            NumericValueHelper.ToDouble(context.Item.IS?.vIS);
     }
 }

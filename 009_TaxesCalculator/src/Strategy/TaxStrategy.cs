@@ -31,7 +31,7 @@ namespace TaxesCalculator.Strategy
         /// aliquota is a percentage; result rounded to two decimals, e.g. 123.456 × 10% = 12.35.
         /// </summary>
         protected static double? CalculateTax(double vBc, double aliquota) =>
-            Math.Round(vBc * (aliquota / 100), 2);
+            Math.Round(vBc * (aliquota / Consts.Hundred), Consts.DigitsRound);
 
         protected static async Task CalculateTaxBaseAsync(PaymentContext context)
         {
@@ -68,7 +68,7 @@ namespace TaxesCalculator.Strategy
             }
 
             // The base is rounded to two decimals before any rate is applied.
-            var value = Math.Round(Convert.ToDouble(await expression.EvaluateAsync()), 2);
+            var value = Math.Round(Convert.ToDouble(await expression.EvaluateAsync()), Consts.DigitsRound);
             context.Expression.SetBcValue(value);
         }
 

@@ -90,18 +90,18 @@ namespace DanfeGenerator.FastReport.CFe56mm
         /// </summary>
         private void DivisaoI_BeforePrint(object sender, EventArgs e)
         {
-            var anextrato = string.Empty;
+            var numExtrato = string.Empty;
             switch (_danfeDataSet.NFe[0].tpAmb)
             {
-                case "2":
-                    anextrato = "000000";
+                case Consts.HomologationEnvironment:
+                    numExtrato = "000000";
                     break;
-                case "1":
-                    anextrato = _danfeDataSet.NFe[0].nNF;
+                case Consts.ProductionEnvironment:
+                    numExtrato = _danfeDataSet.NFe[0].nNF;
                     break;
             }
 
-            p_NumNF.Value = "Extrato " + anextrato;
+            p_NumNF.Value = "Extrato " + numExtrato;
         }
 
         /// <summary>
@@ -113,10 +113,10 @@ namespace DanfeGenerator.FastReport.CFe56mm
             var tipoAmbiente = _danfeDataSet.NFe[0].tpAmb;
             switch (tipoAmbiente)
             {
-                case "2":
+                case Consts.HomologationEnvironment:
                     DivisaoII.Visible = true;
                     return;
-                case "1":
+                case Consts.ProductionEnvironment:
                     DivisaoII.Visible = false;
                     return;
             }

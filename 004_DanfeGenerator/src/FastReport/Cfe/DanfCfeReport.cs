@@ -137,10 +137,10 @@ public class DanfCfeReport : global::FastReport.DanfeCfe
         {
             // A tpAmb of "2" prints an extract number of zeros and "1" prints nNF; any other value
             // leaves the number empty.
-            case "2":
+            case Consts.HomologationEnvironment:
                 numExtrato = "000000";
                 break;
-            case "1":
+            case Consts.ProductionEnvironment:
                 numExtrato = _danfeDataSet.NFe[0].nNF;
                 break;
         }
@@ -154,10 +154,10 @@ public class DanfCfeReport : global::FastReport.DanfeCfe
         // designed visibility unchanged.
         switch (_danfeDataSet.NFe[0].tpAmb)
         {
-            case "2":
+            case Consts.HomologationEnvironment:
                 DivisaoIIpartII.Visible = true;
                 return;
-            case "1":
+            case Consts.ProductionEnvironment:
                 DivisaoIIpartII.Visible = false;
                 return;
         }
@@ -261,11 +261,11 @@ public class DanfCfeReport : global::FastReport.DanfeCfe
     private void DivisaoVII_BeforePrint(object sender, EventArgs e)
     {
         // A non-empty delivery field shows the section together with the first recipient's name.
-        var idDest = _danfeDataSet.infAd[0].entrega;
+        var entregaString = _danfeDataSet.infAd[0].entrega;
 
-        if (!string.IsNullOrEmpty(idDest))
+        if (!string.IsNullOrEmpty(entregaString))
         {
-            _p_entregaDesc.Value = idDest;
+            _p_entregaDesc.Value = entregaString;
             _p_NomeDest.Value = _danfeDataSet.dest[0].xNome;
         }
         else DivisaoVII.Visible = false;

@@ -573,7 +573,7 @@ public class DanfeNfeReport : DanfeNfe
 
         // This combination of tpEmis and cStat relabels the protocol field as a DPEC registration
         // number and hides the site title.
-        if (_danfeDataSet.NFe[0].tpEmis.Equals("4") && _danfeDataSet.NFe[0].cStat.Equals("124"))
+        if (_danfeDataSet.NFe[0].tpEmis.Equals(Consts.ContingenciaEpec) && _danfeDataSet.NFe[0].cStat.Equals("124"))
         {
             lblProtAutTitle.Text = "NÚMERO DE REGISTRO DPEC";
             lblSiteTitle.Visible = false;

@@ -16,10 +16,8 @@ public class NfeEtiquetaDanfe : DanfeBase
 {
     private static void OcultarValorTotal(DanfeNfeEtiquetaReport danfe)
     {
-        var reportObject = danfe;
-
-        reportObject.lblVlrNFTitle.Visible = false;
-        reportObject.lblVlrTotNF.Visible = false;
+        danfe.lblVlrNFTitle.Visible = false;
+        danfe.lblVlrTotNF.Visible = false;
     }
 
     private byte[] GerarDanfeNF(DadosDanfe dadosDanfe)

@@ -281,7 +281,7 @@ namespace DanfeGenerator.FastReport.NFeVarejo
 
             // Emission types "9" and "4" show the contingency block; the pending-authorisation
             // part appears only while no protocol number is present.
-            if (tpEmis == "9" || tpEmis == "4")
+            if (tpEmis == Consts.Contingencia || tpEmis == Consts.ContingenciaEpec)
             {
                 this.DivisaoVIIIpartI.Visible = true;
 
@@ -306,7 +306,7 @@ namespace DanfeGenerator.FastReport.NFeVarejo
         private void DivisaoVIIIpartII_BeforePrint(object sender, EventArgs e)
         {
             // Environment "2" shows the extra block; any other value hides it.
-            if (this._danfeDataSet.NFe[0].tpAmb.Equals("2"))
+            if (this._danfeDataSet.NFe[0].tpAmb.Equals(Consts.HomologationEnvironment))
             {
                 this.DivisaoVIIIpartII.Visible = true;
             }
@@ -394,7 +394,7 @@ namespace DanfeGenerator.FastReport.NFeVarejo
 
         private void CopyTypeRowData_BeforePrint(object sender, EventArgs e)
         {
-            if (this._danfeDataSet.NFe[0].tpEmis.Equals("9"))
+            if (this._danfeDataSet.NFe[0].tpEmis.Equals(Consts.Contingencia))
             {
                 // If the copy type has no entry in DocumentCopyTypes, FirstOrDefault yields a
                 // default pair and the parameter becomes null.
@@ -517,15 +517,15 @@ namespace DanfeGenerator.FastReport.NFeVarejo
 
         private Parameter GetParameterByName(string parameterName)
         {
-            return this.Report.Parameters.FindByName(parameterName) as Parameter ??
+            return this.Report.Parameters.FindByName(parameterName) ??
                    throw new InvalidOperationException($"Parâmetro ({parameterName}) não encontrado no relatório!");
         }
 
         private string GetValueStringFrom(string table, string column)
         {
-            var pname = table + "." + column;
-            var expandoValue = this.Report.GetColumnValue(pname);
-            return expandoValue?.ToString();
+            var columnPath = table + "." + column;
+            var value = this.Report.GetColumnValue(columnPath);
+            return value?.ToString();
         }
     }
 }
