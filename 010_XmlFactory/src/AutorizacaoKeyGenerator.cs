@@ -16,7 +16,7 @@ namespace XmlFactory
         /// Weights for the 43 digits of the key, read left to right: they cycle 2..9 starting from
         /// the rightmost digit, so the first digit gets 4.
         /// </summary>
-        private static readonly int[] LoadList =
+        private static readonly int[] Weights =
         {
             4, 3, 2, 9, 8, 7, 6, 5, 4, 3, 2, 9, 8, 7, 6, 5, 4, 3, 2, 9, 8, 7,
              6, 5, 4, 3, 2, 9, 8, 7, 6, 5, 4, 3, 2, 9, 8, 7, 6, 5, 4, 3, 2
@@ -69,7 +69,7 @@ namespace XmlFactory
                 partialKey.Append(payload.dhEmi.Substring(5, 2));
                 partialKey.Append(payload.CNPJ.PadLeft(14, '0'));
                 // NFC-e is model 65; any other product id yields NF-e model "55".
-                partialKey.Append((payload.IdProduto == (TipoProduto.NFCe).ToIntValue()) ? "65" : "55");
+                partialKey.Append((payload.IdProduto == (TipoProduto.NFCe).ToIntValue()) ? CommonConsts.ModeloNFCe : CommonConsts.ModeloNFe);
                 partialKey.Append(payload.serie.ToString().PadLeft(3, '0'));
                 partialKey.Append(payload.nNF.ToString().PadLeft(9, '0'));
                 partialKey.Append(payload.tpEmis);
@@ -91,7 +91,7 @@ namespace XmlFactory
         {
             // Only longer inputs are rejected; a shorter key is weighted from the first position
             // without error.
-            if (partialKey.Length > LoadList.Length)
+            if (partialKey.Length > Weights.Length)
             {
                 throw new InvalidOperationException("Chave NFe inválida: deve ter exatamente 43 dígitos");
             }
@@ -103,16 +103,16 @@ namespace XmlFactory
 
                 // Assumes every character is a digit; other characters add out-of-range values
                 // without raising.
-                int temp = (int)(numberChar - '0');
-                int temp2 = LoadList[i];
+                int digit = numberChar - '0';
+                int weight = Weights[i];
 
-                total += temp * temp2;
+                total += digit * weight;
             }
-            int temp3 = total % 11;
+            int remainder = total % 11;
 
-            if (temp3 > 1)
+            if (remainder > 1)
             {
-                return 11 - temp3;
+                return 11 - remainder;
             }
 
             return 0;

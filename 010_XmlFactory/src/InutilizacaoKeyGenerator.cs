@@ -17,7 +17,7 @@ namespace XmlFactory
         {
             try
             {
-                string modNF = "65";
+                string modNF = CommonConsts.ModeloNFCe;
                 int Uf = (int)Enum.Parse(typeof(UfCode), dataEmissor.Pessoa.Endereco.UF);
 
                 // Padding to 4 first keeps Substring(2,2) valid for short years: year 5 becomes

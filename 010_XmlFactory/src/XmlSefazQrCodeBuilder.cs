@@ -59,7 +59,7 @@ namespace XmlFactory
 
         private static bool DefineDecision(Func<bool> decision)
         {
-            return (decision() == true ? true : false);
+            return decision();
         }
 
         /// <summary>
@@ -78,9 +78,9 @@ namespace XmlFactory
 
             var config = new WsSefazConfig
             {
-                Produto = product == "55" ? TipoProduto.NFE : TipoProduto.NFCE,
+                Produto = product == CommonConsts.ModeloNFe ? TipoProduto.NFE : TipoProduto.NFCE,
                 // The DANFE URLs are cached with the authorization entry of each product.
-                SefazActionType = product == "55" ? SefazAction.NfeAutorizacao : SefazAction.Autorizacao,
+                SefazActionType = product == CommonConsts.ModeloNFe ? SefazAction.NfeAutorizacao : SefazAction.Autorizacao,
                 UF = dataEmissor.Pessoa.Endereco.UF,
                 Version = version,
                 Enviroment = sefazEnvironment
@@ -105,10 +105,10 @@ namespace XmlFactory
             // Wraps xmlLote in a document so the URL generator can read the whole invoice.
             var nfeDocument = new XDocument(xmlLote);
 
-            var urlBase64 = _urlDanfeGenerator.GetUrlDanfe(nfeDocument, token, sefazCache, sefazEnvironment, certificado, isQrCodeV3, "infNFe");
+            var urlQrCode = _urlDanfeGenerator.GetUrlDanfe(nfeDocument, token, sefazCache, sefazEnvironment, certificado, isQrCodeV3, "infNFe");
 
             // urlChave is added only when the cache holds a non-empty lookup URL.
-            GenerateInfNFeSuplTag(xmlLote, urlBase64, isQrCodeV3, sefazCache.UrlDanfeConsulta);
+            GenerateInfNFeSuplTag(xmlLote, urlQrCode, isQrCodeV3, sefazCache.UrlDanfeConsulta);
 
             return true;
         }

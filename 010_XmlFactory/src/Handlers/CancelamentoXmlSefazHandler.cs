@@ -75,7 +75,7 @@ namespace XmlFactory.Handlers
 
             // Event 110112 is cancellation by substitution; it needs the referenced key, author
             // data and application version.
-            if (payload.TpEvento == 110112)
+            if (payload.TpEvento == (int)TipoEvento.Substituicao)
             {
                 var releaseId = Environment.GetEnvironmentVariable("ReleaseId") ?? "DEV";
                 var appBuildVersion = releaseId.Replace("Release-", "R");

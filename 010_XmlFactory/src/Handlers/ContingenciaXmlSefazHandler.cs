@@ -26,16 +26,16 @@ namespace XmlFactory.Handlers
 
         private static string ConfigureQrCodeRecaulculation(XElement xml)
         {
-            // Despite the variable name, this holds the text of the qrCode element. A missing
-            // element or an empty value means there is no QR code to rebuild.
-            string xmlWithoutTagQrCode = xml.GetFirstElementByName("qrCode")?.Value;
+            // Text of the qrCode element. A missing element or an empty value means there is no QR
+            // code to rebuild.
+            string qrCodeValue = xml.GetFirstElementByName("qrCode")?.Value;
 
             // caso não tenha QR CODE na nota
-            if (string.IsNullOrEmpty(xmlWithoutTagQrCode))
+            if (string.IsNullOrEmpty(qrCodeValue))
                 return string.Empty;
 
             // Pega versão do QR CODE
-            string qrCodeVersion = GetQrCodeVersionFromString(xmlWithoutTagQrCode);
+            string qrCodeVersion = GetQrCodeVersionFromString(qrCodeValue);
             // caso seja versão 3 não realiza recalculo
 
             if (version3.Equals(qrCodeVersion))

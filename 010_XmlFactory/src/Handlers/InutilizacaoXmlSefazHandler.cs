@@ -59,11 +59,11 @@ namespace XmlFactory.Handlers
             XElement infInut = Transform.SerializeEntity(inutilizar);
             string version = await GetDefaultSchemaVersionAsync(payload.Versao, dataEmissor);
 
-            // The element is named inutNFe even though the variable name mentions cancelamento.
-            XElement xEnvioXmlCancelamento = new(CommonConsts.NameSpaceSchemaNFCe + "inutNFe", new XAttribute("versao", version));
-            xEnvioXmlCancelamento.Add(infInut);
+            // Wraps infInut in the inutNFe root element, tagged with the schema version.
+            XElement xEnvioXmlInutilizacao = new(CommonConsts.NameSpaceSchemaNFCe + "inutNFe", new XAttribute("versao", version));
+            xEnvioXmlInutilizacao.Add(infInut);
 
-            return CleanupXmlContentInvalidChars(xEnvioXmlCancelamento);
+            return CleanupXmlContentInvalidChars(xEnvioXmlInutilizacao);
         }
 
         #endregion [ TRANSFORM ]

@@ -42,12 +42,6 @@ namespace XmlFactory.Handlers
             };
         }
 
-        private IDictionary<string, StatusNota> GetSpecificStatus()
-        {
-            var statusNotaHandler = GetSpecificStatusDefinitions();
-            return statusNotaHandler;
-        }
-
         protected virtual StatusNota GetStatusRejeicaoDefault()
         {
             return StatusNota.Rejeitada;
@@ -79,7 +73,7 @@ namespace XmlFactory.Handlers
         {
             _sefazStatusCodeConverter = InitializeSefazStatusCode();
 
-            var otherStatusCodes = GetSpecificStatus();
+            var otherStatusCodes = GetSpecificStatusDefinitions();
 
             if (otherStatusCodes != null)
                 foreach (var item in otherStatusCodes)

@@ -64,7 +64,7 @@ namespace XmlFactory.Handlers
                 // Items that have fiscal observations or an ANP product code get three decimals in
                 // the unit value, and all others get two. For example, 1.2345 gives "1.235" rather
                 // than "1.23".
-                bool useNineCasas = (item.ObsFiscoDetList != null && item.ObsFiscoDetList.Any() || !string.IsNullOrWhiteSpace(item.cProdANP));
+                bool useTresCasas = (item.ObsFiscoDetList != null && item.ObsFiscoDetList.Any() || !string.IsNullOrWhiteSpace(item.cProdANP));
 
                 ProdCfe prod = new ProdCfe()
                 {
@@ -75,7 +75,7 @@ namespace XmlFactory.Handlers
                     CFOP = item.CFOP,
                     UnidadeComercial = item.uCom,
                     QuantidadeComercial = _transform.FormataValor(item.qCom, 4),
-                    ValorUnidadeComercial = _transform.FormataValor(item.vUnCom, useNineCasas ? 3 : 2),
+                    ValorUnidadeComercial = _transform.FormataValor(item.vUnCom, useTresCasas ? 3 : 2),
                     ValorDesconto = _transform.FormataValor(item.vDesc),
                     ValorOutro = _transform.FormataValor(item.vOutro),
                     IndicadorRegra = item.indRegra,
@@ -469,10 +469,10 @@ namespace XmlFactory.Handlers
             if (String.IsNullOrEmpty(_payload.infCpl))
                 return null;
 
-            string m = _payload.infCpl.Trim();
+            string infCpl = _payload.infCpl.Trim();
             // The trimmed, accent-free note is written back into the payload, so later readers see
             // the changed text.
-            _payload.infCpl = m.RemoveAccents();
+            _payload.infCpl = infCpl.RemoveAccents();
 
             XElement eInfAdic = new XElement("infAdic");
 
@@ -518,10 +518,10 @@ namespace XmlFactory.Handlers
                 {
                     // From layout 9 on, only the first card that has a non-null authorization code
                     // is used, and a blank code is ignored.
-                    var card = pag.CardNFCeList?.FirstOrDefault(x => x.CAut != null)?.CAut;
-                    if (!string.IsNullOrWhiteSpace(card))
+                    var cAut = pag.CardNFCeList?.FirstOrDefault(x => x.CAut != null)?.CAut;
+                    if (!string.IsNullOrWhiteSpace(cAut))
                     {
-                        pagamento.CodigoAut = card;
+                        pagamento.CodigoAut = cAut;
                     }
                 }
 

@@ -418,10 +418,10 @@ namespace XmlFactory.Handlers
                             icmsValueAux.vBCFCP = _transform.FormataValorGreaterThanZero(dados.vBCFCP);
                             icmsValueAux.pFCP = _transform.FormataValorGreaterThanZero(dados.pFCP, 4);
                             icmsValueAux.vFCP = _transform.FormataValorGreaterThanZero(dados.vFCP);
-                            var fcpValueBelow0011 = CalculateFcpValueBelow001(dados.vBCFCP, dados.pFCP, dados.vFCP);
-                            if (fcpValueBelow0011.HasValue)
+                            var fcpValue51 = CalculateFcpValueBelow001(dados.vBCFCP, dados.pFCP, dados.vFCP);
+                            if (fcpValue51.HasValue)
                             {
-                                icmsValueAux.vFCP = _transform.FormataValor(fcpValueBelow0011.Value);
+                                icmsValueAux.vFCP = _transform.FormataValor(fcpValue51.Value);
                             }
                             icmsValueAux.pFCPDif = _transform.FormataValorGreaterThanZero(dados.pFCPDif, 4);
                             icmsValueAux.vFCPDif = _transform.FormataValorGreaterThanZero(dados.vFCPDif);
@@ -541,10 +541,10 @@ namespace XmlFactory.Handlers
                             icms90Value.vBCFCPST = _transform.FormataValorGreaterThanZero(dados.vBCFCPST);
                             icms90Value.pFCPST = _transform.FormataValorGreaterThanZero(dados.pFCPST, 4);
                             icms90Value.vFCPST = _transform.FormataValorGreaterThanZero(dados.vFCPST);
-                            var fcpValueBelow00111 = CalculateFcpValueBelow001(dados.vBCFCP, dados.pFCP, dados.vFCP);
-                            if (fcpValueBelow00111.HasValue)
+                            var fcpValue90 = CalculateFcpValueBelow001(dados.vBCFCP, dados.pFCP, dados.vFCP);
+                            if (fcpValue90.HasValue)
                             {
-                                icms90Value.vFCP = _transform.FormataValor(fcpValueBelow00111.Value);
+                                icms90Value.vFCP = _transform.FormataValor(fcpValue90.Value);
                             }
 
                             icms90Value.vICMSSTDeson = _transform.FormataValorGreaterThanZero(dados.vICMSSTDeson);
@@ -630,10 +630,10 @@ namespace XmlFactory.Handlers
                             icmsSNValue.vBCFCPST = _transform.FormataValorGreaterThanZero(dados.vBCFCPST);
                             icmsSNValue.pFCPST = _transform.FormataValorGreaterThanZero(dados.pFCPST, 4);
                             icmsSNValue.vFCPST = _transform.FormataValorGreaterThanZero(dados.vFCPST);
-                            var fcpValueBelow002 = CalculateFcpValueBelow001(dados.vBCFCPST, dados.pFCPST, dados.vFCPST);
-                            if (fcpValueBelow002.HasValue)
+                            var fcpValue202 = CalculateFcpValueBelow001(dados.vBCFCPST, dados.pFCPST, dados.vFCPST);
+                            if (fcpValue202.HasValue)
                             {
-                                icmsSNValue.vFCPST = _transform.FormataValor(fcpValueBelow002.Value);
+                                icmsSNValue.vFCPST = _transform.FormataValor(fcpValue202.Value);
                             }
                             break;
 
@@ -691,10 +691,10 @@ namespace XmlFactory.Handlers
                             icmsSNValue.vBCFCPST = _transform.FormataValorGreaterThanZero(dados.vBCFCPST);
                             icmsSNValue.pFCPST = _transform.FormataValorGreaterThanZero(dados.pFCPST, 4);
                             icmsSNValue.vFCPST = _transform.FormataValorGreaterThanZero(dados.vFCPST);
-                            var fcpValueBelow003 = CalculateFcpValueBelow001(dados.vBCFCPST, dados.pFCPST, dados.vFCPST);
-                            if (fcpValueBelow003.HasValue)
+                            var fcpValue900 = CalculateFcpValueBelow001(dados.vBCFCPST, dados.pFCPST, dados.vFCPST);
+                            if (fcpValue900.HasValue)
                             {
-                                icmsSNValue.vFCPST = _transform.FormataValor(fcpValueBelow003.Value);
+                                icmsSNValue.vFCPST = _transform.FormataValor(fcpValue900.Value);
                             }
                             break;
                     }
@@ -801,7 +801,7 @@ namespace XmlFactory.Handlers
                 // into CSTPIS.
                 if (!string.IsNullOrWhiteSpace(dados.CST_PIS))
                 {
-                    var pisAliq = (CSTPIS)Enum.Parse(typeof(CSTPIS), dados.CST_PIS.PadLeft(2, '0'));
+                    var cstPis = (CSTPIS)Enum.Parse(typeof(CSTPIS), dados.CST_PIS.PadLeft(2, '0'));
 
                     var PIS = new PIS();
                     var PISAliq = new PISAliq();
@@ -811,7 +811,7 @@ namespace XmlFactory.Handlers
 
                     // A CST with no matching case leaves PIS with no subgroup, and an empty PIS is
                     // then serialized.
-                    switch (pisAliq)
+                    switch (cstPis)
                     {
                         case CSTPIS.Pis01:
                         case CSTPIS.Pis02:
@@ -916,14 +916,14 @@ namespace XmlFactory.Handlers
                 // codes.
                 if (!string.IsNullOrWhiteSpace(dados.CST_COF))
                 {
-                    var cofinsAliq = (CSTCOFINS)Enum.Parse(typeof(CSTCOFINS), dados.CST_COF.PadLeft(2, '0'));
+                    var cstCofins = (CSTCOFINS)Enum.Parse(typeof(CSTCOFINS), dados.CST_COF.PadLeft(2, '0'));
                     var COFINS = new COFINS();
                     var COFINSAliq = new COFINSAliq();
                     var COFINSQtde = new COFINSQtde();
                     var COFINSNT = new COFINSNT();
                     var COFINSOutr = new COFINSOutr();
 
-                    switch (cofinsAliq)
+                    switch (cstCofins)
                     {
                         case CSTCOFINS.Cofins01:
                         case CSTCOFINS.Cofins02:
@@ -1099,7 +1099,7 @@ namespace XmlFactory.Handlers
 
                 var serializerDetIs = GetDetIs(dados);
                 var serializeDetIbsCbs = GetDetIbsCbs(dados);
-                var d1serializer = GetDetDFeReferenciado(dados);
+                var serializeDetDFeReferenciado = GetDetDFeReferenciado(dados);
 
                 XElement vItem = null;
                 // vItem is sent only under NT2025_002 and only when formatting yields a value.
@@ -1147,7 +1147,7 @@ namespace XmlFactory.Handlers
                     infProdValue.InfAdProd is not null ? infProdSerialize : null,
                     obsItemValue,
                     vItem,
-                    d1serializer);
+                    serializeDetDFeReferenciado);
 
                 detValue.Add(detValue1);
                 // nItem starts at 1 and increases by one per item, with no gaps.

@@ -25,8 +25,8 @@ namespace XmlFactory.Handlers
             };
             // Null area code or phone become empty, so fone is the plain concatenation, e.g. "11"
             // + "" gives "11".
-            string text = _dataEmissor.Pessoa.Contato.CodigoArea ?? "";
-            string text2 = _dataEmissor.Pessoa.Contato.Telefone ?? "";
+            string codigoArea = _dataEmissor.Pessoa.Contato.CodigoArea ?? "";
+            string telefone = _dataEmissor.Pessoa.Contato.Telefone ?? "";
             emit.enderEmit = new enderEmit
             {
                 xLgr = _dataEmissor.Pessoa.Endereco.Logradouro.Trim(),
@@ -39,7 +39,7 @@ namespace XmlFactory.Handlers
                 CEP = _dataEmissor.Pessoa.Endereco.Cep,
                 cPais = 1058,
                 xPais = "BRASIL",
-                fone = text + text2
+                fone = codigoArea + telefone
             };
             emit.IE = _dataEmissor.Pessoa.InscricaoEstadual;
             // IM and CNAE are written only when at least one item carries a service code other
@@ -74,15 +74,12 @@ namespace XmlFactory.Handlers
         /// </summary>
         public XElement GenerateEntregaTag()
         {
-            string text = _dataEmissor.Pessoa.Endereco.Logradouro.ToLower();
-            if (string.IsNullOrWhiteSpace(_payload.xLgrEntrega) || text.Equals(_payload.xLgrEntrega.ToLower()))
+            string logradouroEmissor = _dataEmissor.Pessoa.Endereco.Logradouro.ToLower();
+            if (string.IsNullOrWhiteSpace(_payload.xLgrEntrega) || logradouroEmissor.Equals(_payload.xLgrEntrega.ToLower()))
             {
                 return null;
             }
-            Entrega entrega;
-            int? cMunEntrega;
-            int num;
-            Entrega entrega2 = (entrega = new Entrega
+            Entrega entrega = new Entrega
             {
                 Cnpj = _payload.CNPJEntrega,
                 Cpf = _payload.CPFEntrega,
@@ -92,20 +89,17 @@ namespace XmlFactory.Handlers
                 Complemento = _transform.FormataValor(_payload.xCplEntrega),
                 Bairro = _transform.FormataValor(_payload.xBairroEntrega),
                 Municipio = _transform.FormataValor(_payload.xMunEntrega)
-            });
-            cMunEntrega = _payload.cMunEntrega;
-            num = 0;
+            };
             // A missing or non-positive municipality code is written as "0".
-            entrega.CodigoMunicipio = ((cMunEntrega.GetValueOrDefault() > num) & cMunEntrega.HasValue) ? cMunEntrega.Value.ToString() : "0";
-            Entrega entrega3 = entrega2;
-            entrega3.Uf = _payload.xUFEntrega;
-            entrega3.Cep = _payload.CEPEntrega;
-            entrega3.CodigoPais = _payload.cPaisEntrega;
-            entrega3.Pais = _payload.xPaisEntrega;
-            entrega3.Fone = _payload.foneEntrega;
-            entrega3.Email = _payload.EmailEntrega;
-            entrega3.IE = _payload.IEEntrega;
-            return _transform.SerializeEntity(entrega3);
+            entrega.CodigoMunicipio = _payload.cMunEntrega > 0 ? _payload.cMunEntrega.Value.ToString() : "0";
+            entrega.Uf = _payload.xUFEntrega;
+            entrega.Cep = _payload.CEPEntrega;
+            entrega.CodigoPais = _payload.cPaisEntrega;
+            entrega.Pais = _payload.xPaisEntrega;
+            entrega.Fone = _payload.foneEntrega;
+            entrega.Email = _payload.EmailEntrega;
+            entrega.IE = _payload.IEEntrega;
+            return _transform.SerializeEntity(entrega);
         }
 
         /// <summary>
@@ -137,13 +131,13 @@ namespace XmlFactory.Handlers
         /// </summary>
         public XElement GenerateIdeTag(string keyNF, SefazEnvironment enviromentType)
         {
-            string text = keyNF.Substring(35, 8);
+            string cNF = keyNF.Substring(35, 8);
             // cDV is taken from the key rather than recomputed, so it always matches the key
             // passed in; Convert.ToByte throws if that character is not a digit.
-            string s = keyNF.Substring(43, 1);
+            string cDV = keyNF.Substring(43, 1);
             int? cMunFGIBS = null;
-            string value = null;
-            string value2 = null;
+            string tpNFDebito = null;
+            string tpNFCredito = null;
             GCompraGov gCompraGov = null;
             gPagAntecipado gPagAntecipado = null;
             // The NT2025_002 fields stay null unless the flag is on, so with it off they are left
@@ -151,39 +145,39 @@ namespace XmlFactory.Handlers
             if (_configurationXml.UtilizaNT2025_002)
             {
                 cMunFGIBS = _payload.cMunFGIBS;
-                value = _payload.TpNFDebito?.PadLeft(2, '0');
-                value2 = _payload.TpNFCredito?.PadLeft(2, '0');
+                tpNFDebito = _payload.TpNFDebito?.PadLeft(2, '0');
+                tpNFCredito = _payload.TpNFCredito?.PadLeft(2, '0');
                 gCompraGov = GetDetgCompraGov();
                 gPagAntecipado = GetDetgPagAntecipado();
             }
-            string arg = ((_payload.IdProduto == TipoProduto.NFe.ToIntValue()) ? "NF-e" : "NFC-e");
+            string tipoDocumento = ((_payload.IdProduto == TipoProduto.NFe.ToIntValue()) ? "NF-e" : "NFC-e");
             ide ide = new ide
             {
                 cUF = (byte)(UfCode)Enum.Parse(typeof(UfCode), _dataEmissor.Pessoa.Endereco.UF),
-                cNF = text,
-                mod = Convert.ToByte((_payload.IdProduto == TipoProduto.NFe.ToIntValue()) ? "55" : "65"),
+                cNF = cNF,
+                mod = Convert.ToByte((_payload.IdProduto == TipoProduto.NFe.ToIntValue()) ? CommonConsts.ModeloNFe : CommonConsts.ModeloNFCe),
                 natOp = _payload.natOp.Trim(),
                 nNF = _payload.nNF,
                 serie = _payload.serie,
                 dhEmi = _payload.dhEmi,
                 dhSaiEnt = (((_payload.IdProduto == TipoProduto.NFe.ToIntValue()) && !string.IsNullOrWhiteSpace(_payload.dhSaiEnt)) ? _payload.dhSaiEnt : null),
-                tpNF = (_payload.tpNF ?? 1),
+                tpNF = (_payload.tpNF ?? TpNFSaida),
                 idDest = ((_payload.IdProduto == TipoProduto.NFe.ToIntValue() && _payload.idDest != 0) ? Convert.ToByte(_payload.idDest) : Convert.ToByte(1)),
                 cMunFG = _dataEmissor.Pessoa.Endereco.CodigoIBGEMunicipio,
                 cMunFGIBS = cMunFGIBS,
                 tpImp = _payload.tpImp,
                 tpEmis = _payload.tpEmis,
-                cDV = Convert.ToByte(s),
+                cDV = Convert.ToByte(cDV),
                 tpAmb = Convert.ToByte(enviromentType),
-                TpNFCredito = value2,
-                TpNFDebito = value,
+                TpNFCredito = tpNFCredito,
+                TpNFDebito = tpNFDebito,
                 GCompraGov = gCompraGov,
                 gPagAntecipado = gPagAntecipado,
                 finNFe = _payload.finNFe,
                 indFinal = 1,
                 indPres = _payload.IndPres,
                 procEmi = 0,
-                verProc = $"{arg} {_appBuildVersion}"
+                verProc = $"{tipoDocumento} {_appBuildVersion}"
             };
             // dPrevEntrega needs both the NF-e product and the v1_30 flag; the base NT2025_002
             // flag alone does not enable it.
@@ -193,9 +187,7 @@ namespace XmlFactory.Handlers
             }
             if (_payload.indIntermed.HasValue)
             {
-                ide ide2 = ide;
-                int? indIntermed = _payload.indIntermed;
-                ide2.indIntermed = indIntermed.Value.ToString();
+                ide.indIntermed = _payload.indIntermed.Value.ToString();
             }
             // verProc is cut to 20 characters, e.g. "NFC-e " plus a 16-character build version
             // already fills it, and anything longer loses its tail.
@@ -215,62 +207,62 @@ namespace XmlFactory.Handlers
             {
                 return null;
             }
-            string value = _payload.infCpl.Trim();
+            string infCpl = _payload.infCpl.Trim();
             // The accent-stripped text is written back into the payload, so later readers of
             // infCpl see the changed value.
-            _payload.infCpl = value.RemoveAccents();
-            XElement xElement = new XElement(CommonConsts.NameSpaceSchemaNFCe + "infAdic");
+            _payload.infCpl = infCpl.RemoveAccents();
+            XElement infAdic = new XElement(CommonConsts.NameSpaceSchemaNFCe + "infAdic");
             if (!string.IsNullOrWhiteSpace(_payload.infAdFisco))
             {
-                xElement.Add(new XElement(CommonConsts.NameSpaceSchemaNFCe + "infAdFisco", _payload.infAdFisco.Trim()));
+                infAdic.Add(new XElement(CommonConsts.NameSpaceSchemaNFCe + "infAdFisco", _payload.infAdFisco.Trim()));
             }
-            xElement.Add(new XElement(CommonConsts.NameSpaceSchemaNFCe + "infCpl", _payload.infCpl.Trim()));
+            infAdic.Add(new XElement(CommonConsts.NameSpaceSchemaNFCe + "infCpl", _payload.infCpl.Trim()));
             // obsCont and obsFisco keep at most 10 entries each and procRef at most 100; extra
             // entries are dropped silently.
-            int num = 0;
+            int contador = 0;
             foreach (ObsContPayload item in _payload.ObsContList.EmptyIfNull())
             {
-                num++;
-                if (num > 10)
+                contador++;
+                if (contador > 10)
                 {
                     break;
                 }
                 XElement content = new XElement(CommonConsts.NameSpaceSchemaNFCe + "obsCont", new XAttribute("xCampo", item.XCampo), new XElement(CommonConsts.NameSpaceSchemaNFCe + "xTexto", item.XTexto));
-                xElement.Add(content);
+                infAdic.Add(content);
             }
-            num = 0;
-            foreach (ObsFiscoPayload item2 in _payload.ObsFiscoList.EmptyIfNull())
+            contador = 0;
+            foreach (ObsFiscoPayload obsFisco in _payload.ObsFiscoList.EmptyIfNull())
             {
-                num++;
-                if (num > 10)
+                contador++;
+                if (contador > 10)
                 {
                     break;
                 }
-                XElement content2 = new XElement(CommonConsts.NameSpaceSchemaNFCe + "obsFisco", new XAttribute("xCampo", item2.XCampo), new XElement(CommonConsts.NameSpaceSchemaNFCe + "xTexto", item2.XTexto));
-                xElement.Add(content2);
+                XElement obsFiscoElement = new XElement(CommonConsts.NameSpaceSchemaNFCe + "obsFisco", new XAttribute("xCampo", obsFisco.XCampo), new XElement(CommonConsts.NameSpaceSchemaNFCe + "xTexto", obsFisco.XTexto));
+                infAdic.Add(obsFiscoElement);
             }
-            num = 0;
-            foreach (ProcRefPayload item3 in _payload.ProcRefList.EmptyIfNull())
+            contador = 0;
+            foreach (ProcRefPayload procRefPayload in _payload.ProcRefList.EmptyIfNull())
             {
-                num++;
-                if (num > 100)
+                contador++;
+                if (contador > 100)
                 {
                     break;
                 }
                 ProcRef procRef = new ProcRef
                 {
-                    nProc = item3.NProc,
-                    indProc = item3.IndProc
+                    nProc = procRefPayload.NProc,
+                    indProc = procRefPayload.IndProc
                 };
                 // tpAto is sent only under NT2021_004, padded to 2 digits.
                 if (_configurationXml.UtilizaNT2021_004)
                 {
-                    procRef.tpAto = item3.TpAto?.PadLeft(2, '0');
+                    procRef.tpAto = procRefPayload.TpAto?.PadLeft(2, '0');
                 }
-                XElement xElement2 = _transform.SerializeEntity(procRef);
-                xElement.Add(xElement2);
+                XElement procRefElement = _transform.SerializeEntity(procRef);
+                infAdic.Add(procRefElement);
             }
-            return xElement;
+            return infAdic;
         }
 
         public XElement GenerateinfIntermedTag()
@@ -375,8 +367,6 @@ namespace XmlFactory.Handlers
             {
                 return null;
             }
-            int? cMunRetirada;
-            int num;
             Retirada retirada = new Retirada
             {
                 Cnpj = _payload.CNPJRetirada,
@@ -388,10 +378,8 @@ namespace XmlFactory.Handlers
                 Bairro = _transform.FormataValor(_payload.xBairroRetirada),
                 Municipio = _transform.FormataValor(_payload.xMunRetirada)
             };
-            cMunRetirada = _payload.cMunRetirada;
-            num = 0;
             // A missing or non-positive municipality code becomes 0.
-            retirada.CodigoMunicipio = ((cMunRetirada.GetValueOrDefault() > num) & cMunRetirada.HasValue) ? Convert.ToInt32(_payload.cMunRetirada) : 0;
+            retirada.CodigoMunicipio = _payload.cMunRetirada > 0 ? Convert.ToInt32(_payload.cMunRetirada) : 0;
             retirada.Uf = _payload.xUFRetirada;
             retirada.Cep = _payload.CEPRetirada;
             retirada.CodigoPais = _payload.cPaisRetirada;
@@ -399,8 +387,7 @@ namespace XmlFactory.Handlers
             retirada.Fone = _payload.foneRetirada;
             retirada.Email = _payload.EmailRetirada;
             retirada.IE = _payload.IERetirada;
-            Retirada entity = retirada;
-            return _transform.SerializeEntity(entity);
+            return _transform.SerializeEntity(retirada);
         }
 
         /// <summary>
@@ -428,10 +415,9 @@ namespace XmlFactory.Handlers
             avulsa.DataEmissao = dEmi?.ToString("yyyy-MM-dd");
             avulsa.ValorDocumentoArreecadacaoReceita = _transform.FormataValor(_payload.avulsa.vDAR, 2);
             avulsa.ReparticaoFiscalEmitente = _payload.avulsa.repEmi;
-            dEmi = _payload.avulsa.dPag;
-            avulsa.DataPagamento = dEmi?.ToString("yyyy-MM-dd");
-            avulsa entity = avulsa;
-            return _transform.SerializeEntity(entity);
+            DateTime? dPag = _payload.avulsa.dPag;
+            avulsa.DataPagamento = dPag?.ToString("yyyy-MM-dd");
+            return _transform.SerializeEntity(avulsa);
         }
     }
 }

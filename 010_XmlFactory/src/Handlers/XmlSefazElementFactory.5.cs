@@ -22,24 +22,24 @@ namespace XmlFactory.Handlers
         /// </summary>
         public XElement GenerateTotalTag()
         {
-            bool bHasServico = false;
+            bool bHasProduto = false;
             bool bPISCOFINSServico = false;
 
             // ItemNFCeList is passed through Select and ToList before EmptyIfNull, so a null list
             // would throw here rather than yield an empty loop.
-            foreach (IItemNFCe nItem in _payload.ItemNFCeList.Select(i => i).ToList().EmptyIfNull())
+            foreach (IItemNFCe itemNFCe in _payload.ItemNFCeList.Select(i => i).ToList().EmptyIfNull())
             {
                 // Any item with an ISSQN base makes ISSQNTot appear in the output.
-                if (nItem.vBC_ISSQN.HasValue)
+                if (itemNFCe.vBC_ISSQN.HasValue)
                 {
                     bPISCOFINSServico = true;
                 }
 
-                // bHasServico is set when an item has no service code (empty or "0"); if no item
+                // bHasProduto is set when an item has no service code (empty or "0"); if no item
                 // qualifies, vBC and vICMS are written as zero.
-                if (string.IsNullOrEmpty(nItem.cListServ) || nItem.cListServ == "0")
+                if (string.IsNullOrEmpty(itemNFCe.cListServ) || itemNFCe.cListServ == "0")
                 {
-                    bHasServico = true;
+                    bHasProduto = true;
                 }
             }
 
@@ -48,8 +48,8 @@ namespace XmlFactory.Handlers
             // null so they drop out.
             var icmsTot = new ICMSTot
             {
-                vBC = !bHasServico ? _transform.FormataValor(0) : _transform.FormataValor(_payload.vBC),
-                vICMS = !bHasServico ? _transform.FormataValor(0) : _transform.FormataValor(_payload.vICMS),
+                vBC = !bHasProduto ? _transform.FormataValor(0) : _transform.FormataValor(_payload.vBC),
+                vICMS = !bHasProduto ? _transform.FormataValor(0) : _transform.FormataValor(_payload.vICMS),
                 vBCST = _transform.FormataValor(_payload.vBCST), 
                 vST = _transform.FormataValor(_payload.vST), 
                 vProd = _transform.FormataValor(_payload.vProd),
@@ -101,18 +101,18 @@ namespace XmlFactory.Handlers
             // always goes through FormataValor; cRegTrib is left out when it parses to zero.
             var entityIssqnTot = new ISSQNTot
             {
-                vServ = _transform.FormataValor(_payload.vServ), // 37579c93-e127-4d17-8bee-036b1317ce41
-                vBC = _transform.FormataValorGreaterThanZero(_payload.vBCServ), // 37579c93-e127-4d17-8bee-036b1317ce41
-                vISS = _transform.FormataValorGreaterThanZero(_payload.vISS), // 37579c93-e127-4d17-8bee-036b1317ce41
-                vPIS = _transform.FormataValorGreaterThanZero(_payload.vPISServ), // 37579c93-e127-4d17-8bee-036b1317ce41
-                vCOFINS = _transform.FormataValorGreaterThanZero(_payload.vCOFINSServ), // 37579c93-e127-4d17-8bee-036b1317ce41
+                vServ = _transform.FormataValor(_payload.vServ),
+                vBC = _transform.FormataValorGreaterThanZero(_payload.vBCServ),
+                vISS = _transform.FormataValorGreaterThanZero(_payload.vISS),
+                vPIS = _transform.FormataValorGreaterThanZero(_payload.vPISServ),
+                vCOFINS = _transform.FormataValorGreaterThanZero(_payload.vCOFINSServ),
                 //OBS: Data no formato AAAA-MM-DD
-                dCompet = _payload.dCompet, // 37579c93-e127-4d17-8bee-036b1317ce41
-                vDeducao = _transform.FormataValorGreaterThanZero(_payload.vDeducao), // 37579c93-e127-4d17-8bee-036b1317ce41
-                vOutro = _transform.FormataValorGreaterThanZero(_payload.vOutroRet), // 37579c93-e127-4d17-8bee-036b1317ce41
-                vDescIncond = _transform.FormataValorGreaterThanZero(_payload.vDescIncond), // 37579c93-e127-4d17-8bee-036b1317ce41
-                vDescCond = _transform.FormataValorGreaterThanZero(_payload.vDescCond), // 37579c93-e127-4d17-8bee-036b1317ce41
-                vISSRet = _transform.FormataValorGreaterThanZero(_payload.vISSRet), // 37579c93-e127-4d17-8bee-036b1317ce41
+                dCompet = _payload.dCompet,
+                vDeducao = _transform.FormataValorGreaterThanZero(_payload.vDeducao),
+                vOutro = _transform.FormataValorGreaterThanZero(_payload.vOutroRet),
+                vDescIncond = _transform.FormataValorGreaterThanZero(_payload.vDescIncond),
+                vDescCond = _transform.FormataValorGreaterThanZero(_payload.vDescCond),
+                vISSRet = _transform.FormataValorGreaterThanZero(_payload.vISSRet),
                 cRegTrib = _transform.StrToDouble(_payload.cRegTrib) == 0 ? null : _payload.cRegTrib,
             };
 
@@ -145,7 +145,7 @@ namespace XmlFactory.Handlers
             // ICMSTot is always the first child of <total>.
             var listElementTotal = new List<XElement> { elementIcmsTot };
 
-            //T987 - ELEMENTO DA ENTIDADE ISSQNTOT
+            // ISSQNtot is added only when some item has an ISSQN base (vBC_ISSQN).
             if (bPISCOFINSServico)
             {
                 listElementTotal.Add(elementIssqnTot);
@@ -355,13 +355,12 @@ namespace XmlFactory.Handlers
             }
 
             List<IItemNFCe> listaProdutoCarrega = new List<IItemNFCe>();
-            foreach (IItemNFCe nItem in payload.ItemNFCeList)
+            foreach (IItemNFCe itemNFCe in payload.ItemNFCeList)
             {
-                IItemNFCe classificaProdutosItemNFCe = nItem;
                 // Padding to 3 digits keeps the string order equal to the number order up to 999;
                 // at 1000 and above "1000" sorts before "999".
-                classificaProdutosItemNFCe.nItem_Classifica = nItem.nItem.ToString("000");
-                listaProdutoCarrega.Add(nItem);
+                itemNFCe.nItem_Classifica = itemNFCe.nItem.ToString("000");
+                listaProdutoCarrega.Add(itemNFCe);
             }
 
             listaProdutoCarrega.Sort(delegate (IItemNFCe x, IItemNFCe y)

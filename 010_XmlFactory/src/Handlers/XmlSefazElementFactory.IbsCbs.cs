@@ -34,7 +34,7 @@ namespace XmlFactory.Handlers
         {
             // GIBSCBS is dereferenced without a null check, so this must run only when
             // GetDetGIBSCBS has already found a non-null group.
-            var grupoCBS = ((ImpostoIbsCbs)item.IBSCBS).GIBSCBS.GCBS;
+            var grupoCBS = item.IBSCBS.GIBSCBS.GCBS;
 
             if (grupoCBS == null)
                 return null;
@@ -107,9 +107,7 @@ namespace XmlFactory.Handlers
         }
         private gIBSCBS GetDetGIBSCBS(IItemNFCe item)
         {
-            // The cast assumes item.IBSCBS is an ImpostoIbsCbs; any other implementation throws
-            // InvalidCastException.
-            var grupoIBSCBS = ((ImpostoIbsCbs)item.IBSCBS).GIBSCBS;
+            var grupoIBSCBS = item.IBSCBS.GIBSCBS;
 
             if (grupoIBSCBS == null)
                 return null;
@@ -136,7 +134,7 @@ namespace XmlFactory.Handlers
         }
         private gIBSCBSMono GetDetGIBSCBSMono(IItemNFCe item)
         {
-            if (((ImpostoIbsCbs)item.IBSCBS).GIBSCBSMono == null)
+            if (item.IBSCBS.GIBSCBSMono == null)
                 return null;
 
             // From v1.20 the monophasic data is nested in gMonoPadrao, gMonoReten, gMonoRet and
@@ -150,8 +148,8 @@ namespace XmlFactory.Handlers
                     gMonoReten = GetDetGIBSCBSMonoReten(item),
                     gMonoRet = GetDetGIBSCBSMonoRet(item),
                     gMonoDif = GetDetGIBSCBSMonoDif(item),
-                    vTotIBSMonoItem = _transform.FormataValor(((ImpostoIbsCbs)item.IBSCBS).GIBSCBSMono.vTotIBSMonoItem, 2),
-                    vTotCBSMonoItem = _transform.FormataValor(((ImpostoIbsCbs)item.IBSCBS).GIBSCBSMono.vTotCBSMonoItem, 2),
+                    vTotIBSMonoItem = _transform.FormataValor(item.IBSCBS.GIBSCBSMono.vTotIBSMonoItem, 2),
+                    vTotCBSMonoItem = _transform.FormataValor(item.IBSCBS.GIBSCBSMono.vTotCBSMonoItem, 2),
                 };
             }
             else
@@ -160,27 +158,27 @@ namespace XmlFactory.Handlers
                 // FormataValor instead of throwing.
                 return new gIBSCBSMono
                 {
-                    qBCMono = _transform.FormataValor(((ImpostoIbsCbs)item.IBSCBS).GIBSCBSMono.gMonoPadrao?.qBCMono, 4),
-                    adRemIBS = _transform.FormataValor(((ImpostoIbsCbs)item.IBSCBS).GIBSCBSMono.gMonoPadrao?.AdRemIBS, 4),
-                    adRemCBS = _transform.FormataValor(((ImpostoIbsCbs)item.IBSCBS).GIBSCBSMono.gMonoPadrao?.AdRemCBS, 4),
-                    vIBSMono = _transform.FormataValor(((ImpostoIbsCbs)item.IBSCBS).GIBSCBSMono.gMonoPadrao?.vIBSMono, 2),
-                    vCBSMono = _transform.FormataValor(((ImpostoIbsCbs)item.IBSCBS).GIBSCBSMono.gMonoPadrao?.vCBSMono, 2),
-                    qBCMonoReten = _transform.FormataValor(((ImpostoIbsCbs)item.IBSCBS).GIBSCBSMono.gMonoReten?.qBCMonoReten, 4),
-                    adRemIBSReten = _transform.FormataValor(((ImpostoIbsCbs)item.IBSCBS).GIBSCBSMono.gMonoReten?.AdRemIBSReten, 4),
-                    vIBSMonoReten = _transform.FormataValor(((ImpostoIbsCbs)item.IBSCBS).GIBSCBSMono.gMonoReten?.vIBSMonoReten, 2),
-                    adRemCBSReten = _transform.FormataValor(((ImpostoIbsCbs)item.IBSCBS).GIBSCBSMono.gMonoReten?.AdRemCBSReten, 4),
-                    vCBSMonoReten = _transform.FormataValor(((ImpostoIbsCbs)item.IBSCBS).GIBSCBSMono.gMonoReten?.vCBSMonoReten, 2),
-                    qBCMonoRet = _transform.FormataValor(((ImpostoIbsCbs)item.IBSCBS).GIBSCBSMono.gMonoRet?.QBCMonoRet, 4),
-                    adRemIBSRet = _transform.FormataValor(((ImpostoIbsCbs)item.IBSCBS).GIBSCBSMono.gMonoRet?.AdRemIBSRet, 4),
-                    vIBSMonoRet = _transform.FormataValor(((ImpostoIbsCbs)item.IBSCBS).GIBSCBSMono.gMonoRet?.vIBSMonoRet, 2),
-                    adRemCBSRet = _transform.FormataValor(((ImpostoIbsCbs)item.IBSCBS).GIBSCBSMono.gMonoRet?.AdRemCBSRet, 4),
-                    vCBSMonoRet = _transform.FormataValor(((ImpostoIbsCbs)item.IBSCBS).GIBSCBSMono.gMonoRet?.vCBSMonoRet, 2),
-                    pDifIBS = _transform.FormataValor(((ImpostoIbsCbs)item.IBSCBS).GIBSCBSMono.gMonoDif?.pDifIBS, 4),
-                    vIBSMonoDif = _transform.FormataValor(((ImpostoIbsCbs)item.IBSCBS).GIBSCBSMono.gMonoDif?.vIBSMonoDif, 2),
-                    pDifCBS = _transform.FormataValor(((ImpostoIbsCbs)item.IBSCBS).GIBSCBSMono.gMonoDif?.PDifCBS, 4),
-                    vCBSMonoDif = _transform.FormataValor(((ImpostoIbsCbs)item.IBSCBS).GIBSCBSMono.gMonoDif?.vCBSMonoDif, 2),
-                    vTotIBSMonoItem = _transform.FormataValor(((ImpostoIbsCbs)item.IBSCBS).GIBSCBSMono.vTotIBSMonoItem, 2),
-                    vTotCBSMonoItem = _transform.FormataValor(((ImpostoIbsCbs)item.IBSCBS).GIBSCBSMono.vTotCBSMonoItem, 2),
+                    qBCMono = _transform.FormataValor(item.IBSCBS.GIBSCBSMono.gMonoPadrao?.qBCMono, 4),
+                    adRemIBS = _transform.FormataValor(item.IBSCBS.GIBSCBSMono.gMonoPadrao?.AdRemIBS, 4),
+                    adRemCBS = _transform.FormataValor(item.IBSCBS.GIBSCBSMono.gMonoPadrao?.AdRemCBS, 4),
+                    vIBSMono = _transform.FormataValor(item.IBSCBS.GIBSCBSMono.gMonoPadrao?.vIBSMono, 2),
+                    vCBSMono = _transform.FormataValor(item.IBSCBS.GIBSCBSMono.gMonoPadrao?.vCBSMono, 2),
+                    qBCMonoReten = _transform.FormataValor(item.IBSCBS.GIBSCBSMono.gMonoReten?.qBCMonoReten, 4),
+                    adRemIBSReten = _transform.FormataValor(item.IBSCBS.GIBSCBSMono.gMonoReten?.AdRemIBSReten, 4),
+                    vIBSMonoReten = _transform.FormataValor(item.IBSCBS.GIBSCBSMono.gMonoReten?.vIBSMonoReten, 2),
+                    adRemCBSReten = _transform.FormataValor(item.IBSCBS.GIBSCBSMono.gMonoReten?.AdRemCBSReten, 4),
+                    vCBSMonoReten = _transform.FormataValor(item.IBSCBS.GIBSCBSMono.gMonoReten?.vCBSMonoReten, 2),
+                    qBCMonoRet = _transform.FormataValor(item.IBSCBS.GIBSCBSMono.gMonoRet?.QBCMonoRet, 4),
+                    adRemIBSRet = _transform.FormataValor(item.IBSCBS.GIBSCBSMono.gMonoRet?.AdRemIBSRet, 4),
+                    vIBSMonoRet = _transform.FormataValor(item.IBSCBS.GIBSCBSMono.gMonoRet?.vIBSMonoRet, 2),
+                    adRemCBSRet = _transform.FormataValor(item.IBSCBS.GIBSCBSMono.gMonoRet?.AdRemCBSRet, 4),
+                    vCBSMonoRet = _transform.FormataValor(item.IBSCBS.GIBSCBSMono.gMonoRet?.vCBSMonoRet, 2),
+                    pDifIBS = _transform.FormataValor(item.IBSCBS.GIBSCBSMono.gMonoDif?.pDifIBS, 4),
+                    vIBSMonoDif = _transform.FormataValor(item.IBSCBS.GIBSCBSMono.gMonoDif?.vIBSMonoDif, 2),
+                    pDifCBS = _transform.FormataValor(item.IBSCBS.GIBSCBSMono.gMonoDif?.PDifCBS, 4),
+                    vCBSMonoDif = _transform.FormataValor(item.IBSCBS.GIBSCBSMono.gMonoDif?.vCBSMonoDif, 2),
+                    vTotIBSMonoItem = _transform.FormataValor(item.IBSCBS.GIBSCBSMono.vTotIBSMonoItem, 2),
+                    vTotCBSMonoItem = _transform.FormataValor(item.IBSCBS.GIBSCBSMono.vTotCBSMonoItem, 2),
                 };
             }
 
@@ -191,15 +189,15 @@ namespace XmlFactory.Handlers
         {
             // GIBSCBSMono must be non-null; only GetDetGIBSCBSMono calls this, after making that
             // check.
-            if (((ImpostoIbsCbs)item.IBSCBS).GIBSCBSMono.gMonoDif == null)
+            if (item.IBSCBS.GIBSCBSMono.gMonoDif == null)
                 return null;
 
             return new gMonoDif
             {
-                pDifIBS = _transform.FormataValor(((ImpostoIbsCbs)item.IBSCBS).GIBSCBSMono.gMonoDif.pDifIBS, 4),
-                vIBSMonoDif = _transform.FormataValor(((ImpostoIbsCbs)item.IBSCBS).GIBSCBSMono.gMonoDif.vIBSMonoDif, 2),
-                pDifCBS = _transform.FormataValor(((ImpostoIbsCbs)item.IBSCBS).GIBSCBSMono.gMonoDif.PDifCBS, 4),
-                vCBSMonoDif = _transform.FormataValor(((ImpostoIbsCbs)item.IBSCBS).GIBSCBSMono.gMonoDif.vCBSMonoDif, 2)
+                pDifIBS = _transform.FormataValor(item.IBSCBS.GIBSCBSMono.gMonoDif.pDifIBS, 4),
+                vIBSMonoDif = _transform.FormataValor(item.IBSCBS.GIBSCBSMono.gMonoDif.vIBSMonoDif, 2),
+                pDifCBS = _transform.FormataValor(item.IBSCBS.GIBSCBSMono.gMonoDif.PDifCBS, 4),
+                vCBSMonoDif = _transform.FormataValor(item.IBSCBS.GIBSCBSMono.gMonoDif.vCBSMonoDif, 2)
             };
         }
 
@@ -207,16 +205,16 @@ namespace XmlFactory.Handlers
         {
             // GIBSCBSMono must be non-null; only GetDetGIBSCBSMono calls this, after making that
             // check.
-            if (((ImpostoIbsCbs)item.IBSCBS).GIBSCBSMono.gMonoPadrao == null)
+            if (item.IBSCBS.GIBSCBSMono.gMonoPadrao == null)
                 return null;
 
             return new gMonoPadrao
             {
-                qBCMono = _transform.FormataValor(((ImpostoIbsCbs)item.IBSCBS).GIBSCBSMono.gMonoPadrao.qBCMono, 4),
-                adRemIBS = _transform.FormataValor(((ImpostoIbsCbs)item.IBSCBS).GIBSCBSMono.gMonoPadrao.AdRemIBS, 4),
-                adRemCBS = _transform.FormataValor(((ImpostoIbsCbs)item.IBSCBS).GIBSCBSMono.gMonoPadrao.AdRemCBS, 4),
-                vIBSMono = _transform.FormataValor(((ImpostoIbsCbs)item.IBSCBS).GIBSCBSMono.gMonoPadrao.vIBSMono, 2),
-                vCBSMono = _transform.FormataValor(((ImpostoIbsCbs)item.IBSCBS).GIBSCBSMono.gMonoPadrao.vCBSMono, 2)
+                qBCMono = _transform.FormataValor(item.IBSCBS.GIBSCBSMono.gMonoPadrao.qBCMono, 4),
+                adRemIBS = _transform.FormataValor(item.IBSCBS.GIBSCBSMono.gMonoPadrao.AdRemIBS, 4),
+                adRemCBS = _transform.FormataValor(item.IBSCBS.GIBSCBSMono.gMonoPadrao.AdRemCBS, 4),
+                vIBSMono = _transform.FormataValor(item.IBSCBS.GIBSCBSMono.gMonoPadrao.vIBSMono, 2),
+                vCBSMono = _transform.FormataValor(item.IBSCBS.GIBSCBSMono.gMonoPadrao.vCBSMono, 2)
             };
         }
 
@@ -224,16 +222,16 @@ namespace XmlFactory.Handlers
         {
             // GIBSCBSMono must be non-null; only GetDetGIBSCBSMono calls this, after making that
             // check.
-            if (((ImpostoIbsCbs)item.IBSCBS).GIBSCBSMono.gMonoRet == null)
+            if (item.IBSCBS.GIBSCBSMono.gMonoRet == null)
                 return null;
 
             return new gMonoRet
             {
-                qBCMonoRet = _transform.FormataValor(((ImpostoIbsCbs)item.IBSCBS).GIBSCBSMono.gMonoRet.QBCMonoRet, 4),
-                adRemIBSRet = _transform.FormataValor(((ImpostoIbsCbs)item.IBSCBS).GIBSCBSMono.gMonoRet.AdRemIBSRet, 4),
-                vIBSMonoRet = _transform.FormataValor(((ImpostoIbsCbs)item.IBSCBS).GIBSCBSMono.gMonoRet.vIBSMonoRet, 2),
-                adRemCBSRet = _transform.FormataValor(((ImpostoIbsCbs)item.IBSCBS).GIBSCBSMono.gMonoRet.AdRemCBSRet, 4),
-                vCBSMonoRet = _transform.FormataValor(((ImpostoIbsCbs)item.IBSCBS).GIBSCBSMono.gMonoRet.vCBSMonoRet, 2)
+                qBCMonoRet = _transform.FormataValor(item.IBSCBS.GIBSCBSMono.gMonoRet.QBCMonoRet, 4),
+                adRemIBSRet = _transform.FormataValor(item.IBSCBS.GIBSCBSMono.gMonoRet.AdRemIBSRet, 4),
+                vIBSMonoRet = _transform.FormataValor(item.IBSCBS.GIBSCBSMono.gMonoRet.vIBSMonoRet, 2),
+                adRemCBSRet = _transform.FormataValor(item.IBSCBS.GIBSCBSMono.gMonoRet.AdRemCBSRet, 4),
+                vCBSMonoRet = _transform.FormataValor(item.IBSCBS.GIBSCBSMono.gMonoRet.vCBSMonoRet, 2)
             };
         }
 
@@ -241,16 +239,16 @@ namespace XmlFactory.Handlers
         {
             // GIBSCBSMono must be non-null; only GetDetGIBSCBSMono calls this, after making that
             // check.
-            if (((ImpostoIbsCbs)item.IBSCBS).GIBSCBSMono.gMonoReten == null)
+            if (item.IBSCBS.GIBSCBSMono.gMonoReten == null)
                 return null;
 
             return new gMonoReten
             {
-                qBCMonoReten = _transform.FormataValor(((ImpostoIbsCbs)item.IBSCBS).GIBSCBSMono.gMonoReten.qBCMonoReten, 4),
-                adRemIBSReten = _transform.FormataValor(((ImpostoIbsCbs)item.IBSCBS).GIBSCBSMono.gMonoReten.AdRemIBSReten, 4),
-                vIBSMonoReten = _transform.FormataValor(((ImpostoIbsCbs)item.IBSCBS).GIBSCBSMono.gMonoReten.vIBSMonoReten, 2),
-                adRemCBSReten = _transform.FormataValor(((ImpostoIbsCbs)item.IBSCBS).GIBSCBSMono.gMonoReten.AdRemCBSReten, 4),
-                vCBSMonoReten = _transform.FormataValor(((ImpostoIbsCbs)item.IBSCBS).GIBSCBSMono.gMonoReten.vCBSMonoReten, 2)
+                qBCMonoReten = _transform.FormataValor(item.IBSCBS.GIBSCBSMono.gMonoReten.qBCMonoReten, 4),
+                adRemIBSReten = _transform.FormataValor(item.IBSCBS.GIBSCBSMono.gMonoReten.AdRemIBSReten, 4),
+                vIBSMonoReten = _transform.FormataValor(item.IBSCBS.GIBSCBSMono.gMonoReten.vIBSMonoReten, 2),
+                adRemCBSReten = _transform.FormataValor(item.IBSCBS.GIBSCBSMono.gMonoReten.AdRemCBSReten, 4),
+                vCBSMonoReten = _transform.FormataValor(item.IBSCBS.GIBSCBSMono.gMonoReten.vCBSMonoReten, 2)
             };
         }
 
@@ -277,7 +275,7 @@ namespace XmlFactory.Handlers
         private gIBSMun GetDetGIBSMun(IItemNFCe item)
         {
             // Same precondition as the CBS group: GIBSCBS must be non-null before this is called.
-            var grupoIBSMun = ((ImpostoIbsCbs)item.IBSCBS).GIBSCBS.GIBSMun;
+            var grupoIBSMun = item.IBSCBS.GIBSCBS.GIBSMun;
 
             if (grupoIBSMun == null)
                 return null;
@@ -294,7 +292,7 @@ namespace XmlFactory.Handlers
         private gIBSUF GetDetGIBSUF(IItemNFCe item)
         {
             // Same precondition as the CBS group: GIBSCBS must be non-null before this is called.
-            var grupoIBSUF = ((ImpostoIbsCbs)item.IBSCBS).GIBSCBS.GIBSUF;
+            var grupoIBSUF = item.IBSCBS.GIBSCBS.GIBSUF;
 
             if (grupoIBSUF == null)
                 return null;
@@ -338,36 +336,36 @@ namespace XmlFactory.Handlers
 
         private gTransfCred GetDetgTransfCred(IItemNFCe item)
         {
-            if (((ImpostoIbsCbs)item.IBSCBS).gTransfCred == null)
+            if (item.IBSCBS.gTransfCred == null)
                 return null;
 
             return new gTransfCred
             {
-                vIBS = _transform.FormataValor(((ImpostoIbsCbs)item.IBSCBS).gTransfCred.vIBS, 2),
-                vCBS = _transform.FormataValor(((ImpostoIbsCbs)item.IBSCBS).gTransfCred.vCBS, 2)
+                vIBS = _transform.FormataValor(item.IBSCBS.gTransfCred.vIBS, 2),
+                vCBS = _transform.FormataValor(item.IBSCBS.gTransfCred.vCBS, 2)
             };
         }
 
         private gTribCompraGov GetDetgTribCompraGov(IItemNFCe item)
         {
             // Reached only from GetDetGIBSCBS, which has already checked GIBSCBS for null.
-            if (((ImpostoIbsCbs)item.IBSCBS).GIBSCBS.gTribCompraGov == null)
+            if (item.IBSCBS.GIBSCBS.gTribCompraGov == null)
                 return null;
 
             return new gTribCompraGov
             {
-                pAliqIBSUF = _transform.FormataValor(((ImpostoIbsCbs)item.IBSCBS).GIBSCBS.gTribCompraGov.pAliqIBSUF, 4),
-                vTribIBSUF = _transform.FormataValor(((ImpostoIbsCbs)item.IBSCBS).GIBSCBS.gTribCompraGov.vTribIBSUF, 2),
-                pAliqIBSMun = _transform.FormataValor(((ImpostoIbsCbs)item.IBSCBS).GIBSCBS.gTribCompraGov.pAliqIBSMun, 4),
-                vTribIBSMun = _transform.FormataValor(((ImpostoIbsCbs)item.IBSCBS).GIBSCBS.gTribCompraGov.vTribIBSMun, 2),
-                pAliqCBS = _transform.FormataValor(((ImpostoIbsCbs)item.IBSCBS).GIBSCBS.gTribCompraGov.pAliqCBS, 4),
-                vTribCBS = _transform.FormataValor(((ImpostoIbsCbs)item.IBSCBS).GIBSCBS.gTribCompraGov.vTribCBS, 2)
+                pAliqIBSUF = _transform.FormataValor(item.IBSCBS.GIBSCBS.gTribCompraGov.pAliqIBSUF, 4),
+                vTribIBSUF = _transform.FormataValor(item.IBSCBS.GIBSCBS.gTribCompraGov.vTribIBSUF, 2),
+                pAliqIBSMun = _transform.FormataValor(item.IBSCBS.GIBSCBS.gTribCompraGov.pAliqIBSMun, 4),
+                vTribIBSMun = _transform.FormataValor(item.IBSCBS.GIBSCBS.gTribCompraGov.vTribIBSMun, 2),
+                pAliqCBS = _transform.FormataValor(item.IBSCBS.GIBSCBS.gTribCompraGov.pAliqCBS, 4),
+                vTribCBS = _transform.FormataValor(item.IBSCBS.GIBSCBS.gTribCompraGov.vTribCBS, 2)
             };
         }
         private gTribRegular GetDetGTribRegular(IItemNFCe item)
         {
             // Reached only from GetDetGIBSCBS, which has already checked GIBSCBS for null.
-            var grupoTribRegular = ((ImpostoIbsCbs)item.IBSCBS).GIBSCBS.GTribRegular;
+            var grupoTribRegular = item.IBSCBS.GIBSCBS.GTribRegular;
 
             if (grupoTribRegular == null)
                 return null;
@@ -407,8 +405,8 @@ namespace XmlFactory.Handlers
 
             var model = new IBSCBS
             {
-                Cst = ((ImpostoIbsCbs)item.IBSCBS).Cst?.PadLeft(3, '0'),
-                cClassTrib = ((ImpostoIbsCbs)item.IBSCBS).cClassTrib,
+                Cst = item.IBSCBS.Cst?.PadLeft(3, '0'),
+                cClassTrib = item.IBSCBS.cClassTrib,
                 GIBSCBS = GetDetGIBSCBS(item)
             };
 
@@ -426,7 +424,7 @@ namespace XmlFactory.Handlers
             // always true here and the ZFM presumed-credit group is always considered.
             if (!_configurationXml.UtilizaNT2025_002_v1_30)
             {
-                model.gCredPresIBSZFM = GetgCredPresIBSZFM(((ImpostoIbsCbs)item.IBSCBS).gCredPresIBSZFM);
+                model.gCredPresIBSZFM = GetgCredPresIBSZFM(item.IBSCBS.gCredPresIBSZFM);
             }
 
             return _transform.SerializeEntity(model);

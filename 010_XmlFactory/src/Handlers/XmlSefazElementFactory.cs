@@ -440,9 +440,7 @@ namespace XmlFactory.Handlers
             value = _transform.StrToDouble(_payload.RetencaoTributos.vRetPrev);
             retTrib.vRetPrev = value.CompareTo(0.00) == 0 ? null : _transform.FormataValor(_payload.RetencaoTributos.vRetPrev, 2);
 
-            var result = retTrib;
-
-            return _transform.SerializeEntity(result);
+            return _transform.SerializeEntity(retTrib);
         }
 
         private void GenerateTagCombustivel(IItemNFCe p, Prod prod)

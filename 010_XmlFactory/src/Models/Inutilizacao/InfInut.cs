@@ -1,3 +1,4 @@
+using MidaZa.Domain.Models;
 using System.Xml.Serialization;
 
 namespace XmlFactory.Models.Inutilizacao
@@ -11,7 +12,7 @@ namespace XmlFactory.Models.Inutilizacao
         public InfInut()
         {
             // Defaults to model 65 and the fixed service text; callers may override.
-            this.Mod = "65";
+            this.Mod = CommonConsts.ModeloNFCe;
             this.XServ = "INUTILIZAR";
         }
 
