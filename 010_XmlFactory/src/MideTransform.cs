@@ -77,12 +77,12 @@ namespace XmlFactory
         public string EncodeToSHA1(string str)
         {
             SHA1 cryptoTransformSHA1 = SHA1.Create();
-            ASCIIEncoding barEncoder = new ASCIIEncoding();
+            ASCIIEncoding asciiEncoding = new ASCIIEncoding();
             StringBuilder sb = new StringBuilder();
-            Byte[] bTest = cryptoTransformSHA1.ComputeHash(barEncoder.GetBytes(str));
-            for (int i = 0; i < bTest.Length; i++)
+            Byte[] hash = cryptoTransformSHA1.ComputeHash(asciiEncoding.GetBytes(str));
+            for (int i = 0; i < hash.Length; i++)
             {
-                sb.AppendFormat("{0:x2}", bTest[i]);
+                sb.AppendFormat("{0:x2}", hash[i]);
             }
             return sb.ToString();
         }
