@@ -23,10 +23,10 @@ namespace Client.Helpers
         private static partial Regex RegexForValidationEmail();
 
         /// <summary>
-        /// Returns the valid addresses joined by ';' and a flag that is true when any entry was
-        /// invalid, so isValid actually signals that invalid entries exist.
+        /// Returns the valid addresses joined by ';' and a flag, containsInvalids, that is true
+        /// when any entry was invalid.
         /// </summary>
-        public static ( string emails , bool isValid ) ValidateEmailList(string email )
+        public static ( string emails , bool containsInvalids ) ValidateEmailList(string email )
         {
             if (string.IsNullOrWhiteSpace(email)) return (email, false);
             var emailsValid = new StringBuilder();

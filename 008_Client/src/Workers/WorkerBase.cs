@@ -402,8 +402,8 @@ public abstract class WorkerBase<TRequest, TResponse>
         if (string.IsNullOrWhiteSpace(email))
             return;
 
-        var (emails, isValid) = ValidateEmailHelper.ValidateEmailList(email);
-        context.Payload.SetEmail(isValid ? emails : null);
+        var (emails, _) = ValidateEmailHelper.ValidateEmailList(email);
+        context.Payload.SetEmail(emails);
     }
 
     #endregion
