@@ -21,9 +21,8 @@ namespace Client.Handler
 
         protected override async Task<XDocument> GenerateXmlAsync(DadosCfe payload)
         {
-            // The payload is cast to DadosNFCe only to read the CNPJ; a DadosCfe that is not a
-            // DadosNFCe throws InvalidCastException.
-            var dataEmissor = await GetDataEmissorAsync(((DadosNFCe)payload).GetCnpj());
+            // DadosCfe derives from DadosNFCe, so the CNPJ is read through the inherited GetCnpj.
+            var dataEmissor = await GetDataEmissorAsync(payload.GetCnpj());
 
             // No certificate is loaded or passed, unlike the signed NFC-e handler.
             var xml = await _xmlSefazHandler.TransformAsync(payload, dataEmissor, null);

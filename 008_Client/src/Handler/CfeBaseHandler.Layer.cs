@@ -32,9 +32,9 @@ public partial class CfeBaseHandler<TPayload>
             return null;
         }
         var sessao = await GetSessionAsync();
-        var retencao = SatDeviceDriver.ConsultarNumeroSessao(sessao, codigoAtivacaoCfe, session);
-        logger.LoggerTrace("Retorno Consulta Session", retencao);
-        var retornoCfe = ExecuteParse(retencao);
+        var retornoConsultaSessao = SatDeviceDriver.ConsultarNumeroSessao(sessao, codigoAtivacaoCfe, session);
+        logger.LoggerTrace("Retorno Consulta Session", retornoConsultaSessao);
+        var retornoCfe = ExecuteParse(retornoConsultaSessao);
 
         if (retornoCfe.numeroSessao != session.ToString())
         {

@@ -234,7 +234,7 @@ public class DefaultAdapter : IAdapter
                         {
                             if (DadosEmissorMid.Ambiente_Homologacao == 0)
                             {
-                                bUtilizaDllMFe_aux = DadosEmissorMid.Utiliza_Integrador_Sefaz == 1;
+                                bUtilizaDllMFe_aux = DadosEmissorMid.Utiliza_Integrador_Sefaz == (int)UtilizaIntegradorSefaz.Sim;
                             }
 
                             emitprincipal.Indica_Acesso_Servidor = (byte)(DadosEmissorMid.Usuario_Servidor ? 1 : 0);
@@ -293,15 +293,15 @@ public class DefaultAdapter : IAdapter
                             foreach (EmissorSituacaoProdutos dto in DadosEmissorMid
                                          .Emissor_Situacao_ProdutosList)
                             {
-                                if (dto.Produto == 1)
+                                if (dto.Produto == (int)TipoProduto.NFe)
                                 {
                                     emit.NFe = dto.Ativo;
                                 }
-                                else if (dto.Produto == 2)
+                                else if (dto.Produto == (int)TipoProduto.NFCe)
                                 {
                                     emit.NFCe = dto.Ativo;
                                 }
-                                else if (dto.Produto == 7)
+                                else if (dto.Produto == (int)TipoProduto.CFe)
                                 {
                                     emit.CFe = dto.Ativo;
                                     // The CF-e signature flag is only ever set to 1 here, never
@@ -804,8 +804,8 @@ public class DefaultAdapter : IAdapter
             // CNPJ for the configured model instead of the main issuer's CNPJ.
             if (Dadosemissor.Ambiente_Homologacao == 1)
             {
-                var modeloSatTask = await _unitOfWork.ModeloSatRepository.GetByIdModeloSatAsync(config.modeloSAT);
-                cnpjBase = modeloSatTask.CNPJ_Fabricante_Homol;
+                var modeloSat = await _unitOfWork.ModeloSatRepository.GetByIdModeloSatAsync(config.modeloSAT);
+                cnpjBase = modeloSat.CNPJ_Fabricante_Homol;
             }
 
             if (string.IsNullOrEmpty(cnpjBase))
@@ -826,7 +826,7 @@ public class DefaultAdapter : IAdapter
             DadosAssinaturaSat oretorno = new();
             // An inactive issuer gets its deactivation reason in place of a signature, so no
             // request is sent and that reason is saved below as the signature.
-            if (Dadosemissor.Inativo == 1)
+            if (Dadosemissor.Inativo == (int)SituacaoEmissor.INATIVO)
             {
                 oretorno.Assinatura = Dadosemissor.MotivoInativacao;
             }
@@ -1128,11 +1128,11 @@ public class DefaultAdapter : IAdapter
                 {
                     if (itemLista.LxSituacaoServico == (int)SituacaoServico.OFFLINE)
                     {
-                        config.modoOffline = 1;
+                        config.modoOffline = (byte)ModoOffline.Sim;
                     }
                     else
                     {
-                        config.modoOffline = 0;
+                        config.modoOffline = (byte)ModoOffline.Nao;
                     }
 
                     await _unitOfWork.ConfiguracaoRepository.UpdateConfiguracoesInDatabaseAndCacheAsync(config);

@@ -63,7 +63,7 @@ namespace Client.HostedServices
         /// Returns true only when an authorization started within the last minute and the last
         /// processing ran within the last 5 minutes; callers treat true as a reason to postpone.
         /// </summary>
-        protected bool AvailableToRun(DateTime dtUltimoProcessamento)
+        protected bool MustPostponeRun(DateTime dtUltimoProcessamento)
         {
             // Any database other than Sqlite always returns false.
             if (!_unitOfWork.IsSqlite)
@@ -86,7 +86,7 @@ namespace Client.HostedServices
 
             if (!processamentoDoCicloFinalizar)
             {
-                _logger.LogAsInformation(message: $"Autorização em andamento {UtilCommon.DtInicioAutorizacao} último Processamento {dtUltimoProcessamento}", memberName: nameof(AvailableToRun));
+                _logger.LogAsInformation(message: $"Autorização em andamento {UtilCommon.DtInicioAutorizacao} último Processamento {dtUltimoProcessamento}", memberName: nameof(MustPostponeRun));
             }
 
             return !processamentoDoCicloFinalizar;
@@ -151,7 +151,7 @@ namespace Client.HostedServices
             if (isFirstExecution)
                 return false;
 
-            return AvailableToRun(DateTime.Now);
+            return MustPostponeRun(DateTime.Now);
         }
 
 

@@ -40,7 +40,7 @@ namespace Client.HostedServices
                 return;
             }
 
-            if (AvailableToRun(LastExecutionDate))
+            if (MustPostponeRun(LastExecutionDate))
             {
                 // While an authorization is running, the next check is moved to one minute instead
                 // of 30.

@@ -54,7 +54,7 @@ namespace Client.HostedServices
 
             // During the initial load or a running authorization, retry in 1 minute instead of
             // competing with it.
-            if (initialLoad || AvailableToRun(DateTime.Now))
+            if (initialLoad || MustPostponeRun(DateTime.Now))
             {
                 Cycles.RecurrencePeriod = TimeSpan.FromMinutes(1);
                 return;

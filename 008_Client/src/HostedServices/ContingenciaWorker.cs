@@ -52,10 +52,10 @@ public class ContingenciaWorker : BackgroundRecurrentWorker
     }
 
     /// <summary>
-    /// Despite its name, true means skip: there is no issuer data, or no SAP API address, so the
-    /// SAP step is postponed.
+    /// True means skip: there is no issuer data, or no SAP API address, so the SAP step is
+    /// postponed.
     /// </summary>
-    private static bool ExecuteIntegration(DadosEmissor dadosEmissor)
+    private static bool IgnoraIntegracaoSap(DadosEmissor dadosEmissor)
     {
         if (dadosEmissor == null)
             return true;
@@ -93,7 +93,7 @@ public class ContingenciaWorker : BackgroundRecurrentWorker
                 {
                     itemAtual = db;
 
-                    if (AvailableToRun(DateTime.Now))
+                    if (MustPostponeRun(DateTime.Now))
                         return true;
 
                     idAutorizacao = db.Id_autorizacao;
@@ -152,7 +152,7 @@ public class ContingenciaWorker : BackgroundRecurrentWorker
 
                     idAutorizacao = item.Id_autorizacao;
 
-                    if (AvailableToRun(DateTime.Now))
+                    if (MustPostponeRun(DateTime.Now))
                         return (false, qtdnotassucesso);
 
                     // Items created within the last minute are left for the next pass, presumably
@@ -173,9 +173,9 @@ public class ContingenciaWorker : BackgroundRecurrentWorker
 
                     var nFCe = new NFCe(_unitOfWork, _loggerAdapter);
 
-                    var db = await nFCe.AutorizaContingenciaSATAsync(item.Id_autorizacao);
+                    var ret = await nFCe.AutorizaContingenciaSATAsync(item.Id_autorizacao);
 
-                    if (await CheckIntegrationFailureAsync(db, urlAutorizacaoNotaOriginal, item.Id_autorizacao))
+                    if (await CheckIntegrationFailureAsync(ret, urlAutorizacaoNotaOriginal, item.Id_autorizacao))
                         continue;
 
                     qtdnotassucesso++;
@@ -360,7 +360,7 @@ public class ContingenciaWorker : BackgroundRecurrentWorker
                 {
                     itemAtual = db;
 
-                    if (AvailableToRun(DateTime.Now))
+                    if (MustPostponeRun(DateTime.Now))
                         return true;
 
                     idAutorizacao = db.Id_autorizacao;
@@ -472,7 +472,7 @@ public class ContingenciaWorker : BackgroundRecurrentWorker
 
         var dados = await _unitOfWork.EmitRepository.GetEmissorByIdAsync(item.Id_emit.Value);
 
-        // A missing issuer gives null, and ExecuteIntegration treats null as nothing to integrate.
+        // A missing issuer gives null, and IgnoraIntegracaoSap treats null as nothing to integrate.
         if (dados == null)
             return null;
 
@@ -494,7 +494,7 @@ public class ContingenciaWorker : BackgroundRecurrentWorker
 
             while (true)
             {
-                if (AvailableToRun(DateTime.Now))
+                if (MustPostponeRun(DateTime.Now))
                     return true;
 
                 // JSON requests for NFC-e authorization or cancellation still null or "P" and
@@ -506,14 +506,12 @@ public class ContingenciaWorker : BackgroundRecurrentWorker
                                                                                x.API == "Cancela_NFCe") &&
                                                                                x.data < dtBase).OrderBy(x => x.Id_json).Take(qtde).ToListAsync();
 
-                var listaJson = queryJson;
+                if (queryJson.Count == 0) return false;
 
-                if (listaJson.Count == 0) return false;
-
-                foreach (var item in listaJson)
+                foreach (var item in queryJson)
                 {
 
-                    if (AvailableToRun(DateTime.Now))
+                    if (MustPostponeRun(DateTime.Now))
                         return true;
 
                     idJson = item.Id_json;
@@ -568,7 +566,7 @@ public class ContingenciaWorker : BackgroundRecurrentWorker
             // signal comes, or an exception is raised.
             idAutorizacao = 0;
 
-            if (AvailableToRun(DateTime.Now))
+            if (MustPostponeRun(DateTime.Now))
                 return (true, qtdnotassucesso);
 
             try
@@ -597,7 +595,7 @@ public class ContingenciaWorker : BackgroundRecurrentWorker
                 {
                     itemAtual = item;
 
-                    if (AvailableToRun(DateTime.Now))
+                    if (MustPostponeRun(DateTime.Now))
                         return (true, qtdnotassucesso);
 
                     idAutorizacao = item.Id_autorizacao;
@@ -608,7 +606,7 @@ public class ContingenciaWorker : BackgroundRecurrentWorker
 
                     newDadosEmissor = dadosEmissor;
 
-                    if (ExecuteIntegration(dadosEmissor))
+                    if (IgnoraIntegracaoSap(dadosEmissor))
                     {
                         await UpdateDateNextConsultationAsync(item);
 
@@ -747,7 +745,7 @@ public class ContingenciaWorker : BackgroundRecurrentWorker
                 {
                     itemAtual = item;
 
-                    if (AvailableToRun(DateTime.Now))
+                    if (MustPostponeRun(DateTime.Now))
                         return (true, qtdnotassucesso);
 
                     idAutorizacao = item.Id_autorizacao;
@@ -805,7 +803,7 @@ public class ContingenciaWorker : BackgroundRecurrentWorker
 
             while (true)
             {
-                if (AvailableToRun(DateTime.Now))
+                if (MustPostponeRun(DateTime.Now))
                     return true;
 
                 // Same release as the JSON table, applied to the JSON history table.
@@ -815,14 +813,12 @@ public class ContingenciaWorker : BackgroundRecurrentWorker
                                                                                x.API == "Cancela_NFCe") &&
                                                                                x.data < dtBase).OrderBy(x => x.ID_historicoJson).Take(qtde).ToListAsync();
 
-                var listaHistorico = queryHistorico;
+                if (queryHistorico.Count == 0) return false;
 
-                if (listaHistorico.Count == 0) return false;
-
-                foreach (var item in listaHistorico)
+                foreach (var item in queryHistorico)
                 {
 
-                    if (AvailableToRun(DateTime.Now))
+                    if (MustPostponeRun(DateTime.Now))
                         return true;
 
                     idHistoricoJson = item.ID_historicoJson;
@@ -870,7 +866,7 @@ public class ContingenciaWorker : BackgroundRecurrentWorker
                 {
                     itemAtual = db;
 
-                    if (AvailableToRun(DateTime.Now))
+                    if (MustPostponeRun(DateTime.Now))
                         return true;
 
                     idAutorizacao = db.Id_autorizacao;
@@ -918,7 +914,7 @@ public class ContingenciaWorker : BackgroundRecurrentWorker
                 {
                     itemAtual = db;
 
-                    if (AvailableToRun(DateTime.Now))
+                    if (MustPostponeRun(DateTime.Now))
                         return true;
 
                     idAutorizacao = db.Id_autorizacao;
@@ -948,7 +944,7 @@ public class ContingenciaWorker : BackgroundRecurrentWorker
     /// </summary>
     private async ValueTask<(bool, List<AutorizacoesPendentes>)> SelectPendingDocuments(int idProduto, bool BDCorrompido, int idAutorizacao, DateTime dtLimite, List<int> lxStatus)
     {
-        if (AvailableToRun(DateTime.Now))
+        if (MustPostponeRun(DateTime.Now))
             return (true, null);
 
         var qtde = BDCorrompido ? 1 : 100;
@@ -1001,7 +997,7 @@ public class ContingenciaWorker : BackgroundRecurrentWorker
 
                 foreach (var db in autorizacoesPendentes)
                 {
-                    if (AvailableToRun(DateTime.Now))
+                    if (MustPostponeRun(DateTime.Now))
                         return true;
 
                     idAutorizacao = db.Id_autorizacao;
@@ -1077,9 +1073,9 @@ public class ContingenciaWorker : BackgroundRecurrentWorker
 
         try
         {
-            // AvailableToRun is given the last full pass time. A true result stops the pass right
+            // MustPostponeRun is given the last full pass time. A true result stops the pass right
             // away and asks for the longer wait.
-            var stopExecution = AvailableToRun(LastExecutionDate);
+            var stopExecution = MustPostponeRun(LastExecutionDate);
 
             if (stopExecution)
             {
@@ -1250,7 +1246,7 @@ public class ContingenciaWorker : BackgroundRecurrentWorker
         {
             if (changeCustomPeriod)
             {
-                // When any step stops early because AvailableToRun said so, the base worker is
+                // When any step stops early because MustPostponeRun said so, the base worker is
                 // asked to wait 65000 ms (65 s) instead of the 60000 ms interval from
                 // IntervalConfiguration. A normal or failed full pass keeps the regular interval.
                 WaitCustomPeriod(65000);

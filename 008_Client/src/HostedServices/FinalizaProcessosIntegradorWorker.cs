@@ -19,10 +19,10 @@ public class FinalizaProcessosIntegradorWorker : BackgroundRecurrentWorker
 
     private async Task FinalizaProcessosIntegradorAsync()
     {
-        // When AvailableToRun is true this cycle does nothing and the next run is brought forward
+        // When MustPostponeRun is true this cycle does nothing and the next run is brought forward
         // to one minute.
-        var bAvailableToRun = AvailableToRun(DateTime.Now);
-        if (bAvailableToRun)
+        var bMustPostponeRun = MustPostponeRun(DateTime.Now);
+        if (bMustPostponeRun)
         {
             Cycles.RecurrencePeriod = TimeSpan.FromMinutes(1);
             return;

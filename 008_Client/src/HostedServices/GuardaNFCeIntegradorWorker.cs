@@ -18,8 +18,8 @@ public class GuardaNFCeIntegradorWorker : BackgroundRecurrentWorker
 
     private async Task GuardaNFCeIntegradorAsync()
     {
-        var bAvailableToRun = AvailableToRun(DateTime.Now);
-        if (bAvailableToRun)
+        var bMustPostponeRun = MustPostponeRun(DateTime.Now);
+        if (bMustPostponeRun)
         {
             Cycles.RecurrencePeriod = TimeSpan.FromHours(3);
             return;

@@ -31,15 +31,15 @@ public class IntegracaoSapWorker : BackgroundRecurrentWorker
     private async Task IntegracaoSAPAsync()
     {
         // Starts true so the finally block does not log "no SAP integration" when the run stops
-        // early at the AvailableToRun check.
+        // early at the MustPostponeRun check.
         bool thereIsIntegration = true;
 
         try
         {
-            var bAvailableToRun = AvailableToRun(DateTime.Now);
+            var bMustPostponeRun = MustPostponeRun(DateTime.Now);
             var bExisteRegistrosIntegracao = false;
 
-            if (bAvailableToRun)
+            if (bMustPostponeRun)
             {
                 Cycles.RecurrencePeriod = TimeSpan.FromHours(3);
 
@@ -76,7 +76,7 @@ public class IntegracaoSapWorker : BackgroundRecurrentWorker
             int iQTDE = BDCorrompido ? 1 : 100;
 
             DateTime Dt_Base = DateTime.Now;
-            var integracoes = await _unitOfWork.IntegracaoSapRepository.SearchListAsync(o => o.StatusSincronizacaoSAP == 1);
+            var integracoes = await _unitOfWork.IntegracaoSapRepository.SearchListAsync(o => o.StatusSincronizacaoSAP == (int)StatusSincronizacaoSap.AguardandoSincronizacao);
             var _IntegracaoSap = integracoes;
             if (!BDCorrompido)
             {
@@ -96,8 +96,8 @@ public class IntegracaoSapWorker : BackgroundRecurrentWorker
             foreach (var oNotas in notasParaIntegracaoSap)
             {
                 // Checked before each row so a long batch stops as soon as the run window closes.
-                bAvailableToRun = AvailableToRun(DateTime.Now);
-                if (bAvailableToRun)
+                bMustPostponeRun = MustPostponeRun(DateTime.Now);
+                if (bMustPostponeRun)
                 {
                     bEncerrar = true;
                     break;
@@ -179,7 +179,7 @@ public class IntegracaoSapWorker : BackgroundRecurrentWorker
 
             // The event pass takes only rows whose invoice is no longer in processing (status 1)
             // and whose event is.
-            integracoes = await _unitOfWork.IntegracaoSapRepository.SearchListAsync(o => o.StatusSincronizacaoSAP != 1 && o.StatusSincronizacaoSAPEv == 1);
+            integracoes = await _unitOfWork.IntegracaoSapRepository.SearchListAsync(o => o.StatusSincronizacaoSAP != (int)StatusSincronizacaoSap.AguardandoSincronizacao && o.StatusSincronizacaoSAPEv == (int)StatusSincronizacaoSap.AguardandoSincronizacao);
 
             _IntegracaoSap = integracoes;
             if (!BDCorrompido)
@@ -192,8 +192,8 @@ public class IntegracaoSapWorker : BackgroundRecurrentWorker
 
             foreach (var oNotas in notasParaIntegracaoSap)
             {
-                bAvailableToRun = AvailableToRun(DateTime.Now);
-                if (bAvailableToRun)
+                bMustPostponeRun = MustPostponeRun(DateTime.Now);
+                if (bMustPostponeRun)
                 {
                     // Cleared so that a stop here also sets the three-hour wait below.
                     bExisteRegistrosIntegracao = false;

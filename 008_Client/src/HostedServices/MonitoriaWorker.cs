@@ -1,5 +1,6 @@
 using Client.VALNENEX;
 using Client.Common.Interfaces;
+using Client.Common.Models;
 using Client.Common.Util;
 using Client.Extensions;
 using Client.Handler;
@@ -40,7 +41,7 @@ public class MonitoriaWorker : BackgroundRecurrentWorker
     {
         // Only LxSituacaoServico 2 switches the client offline; every other value, including
         // unknown ones, means online.
-        if (lxSituacaoServico == 2) return _clientOffline;
+        if (lxSituacaoServico == (int)SituacaoServico.OFFLINE) return _clientOffline;
 
         return _clientOnline;
     }

@@ -30,10 +30,10 @@ namespace Client.HostedServices
         {
             var config = new Configuracoes();
 
-            // When the initial load is running or AvailableToRun reports true, the check-in is
+            // When the initial load is running or MustPostponeRun reports true, the check-in is
             // skipped and the recurrence period is set to 60 * 1000 ms = one minute, so the next
             // attempt comes soon.
-            if (ClientParameters.Emissores.InitialLoad || AvailableToRun(DateTime.Now))
+            if (ClientParameters.Emissores.InitialLoad || MustPostponeRun(DateTime.Now))
             {
                 Cycles.RecurrencePeriod = TimeSpan.FromMilliseconds(60 * 1000);
                 return;

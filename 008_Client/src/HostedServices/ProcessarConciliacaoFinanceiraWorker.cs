@@ -109,7 +109,7 @@ namespace Client.HostedServices
             // When the last incomplete process allows a run, the worker blocks first. It waits one
             // hour (3,600,000 ms) if no recurrence period is set, otherwise for the current
             // period.
-            if (AvailableToRun(ClientParameters.ProcessoIncompleto.LastExecutionDate))
+            if (MustPostponeRun(ClientParameters.ProcessoIncompleto.LastExecutionDate))
             {
                 if (Cycles.RecurrencePeriod == TimeSpan.Zero)
                 {

@@ -35,7 +35,7 @@ namespace Client.HostedServices
 
 
 
-            if (AvailableToRun(DateTime.Now))
+            if (MustPostponeRun(DateTime.Now))
             {
                 return;
             }

@@ -61,7 +61,7 @@ public class ProcessoIncompletoWorker : BackgroundRecurrentWorker
 
         // A true result here means this pass is skipped and the worker waits 60000 ms (one minute)
         // before the next check.
-        if (this.AvailableToRun(ClientParameters.ProcessoIncompleto.LastExecutionDate))
+        if (this.MustPostponeRun(ClientParameters.ProcessoIncompleto.LastExecutionDate))
         {
             this.WaitCustomPeriod(60000);
             return;
@@ -246,7 +246,7 @@ public class ProcessoIncompletoWorker : BackgroundRecurrentWorker
         {
             // This check runs again on every batch, so a long backlog can stop partway;
             // ultimoIdNota is local, so the next run starts from the first id again.
-            if (this.AvailableToRun(DateTime.Now))
+            if (this.MustPostponeRun(DateTime.Now))
             {
                 return;
             }
@@ -305,7 +305,7 @@ public class ProcessoIncompletoWorker : BackgroundRecurrentWorker
         _logger.LogAsInformation("Selecionando Sincronização SAP");
         while (true)
         {
-            if (this.AvailableToRun(DateTime.Now))
+            if (this.MustPostponeRun(DateTime.Now))
             {
                 return;
             }

@@ -5,6 +5,7 @@ using Client.Common.Models;
 using Client.Common.Util;
 using Client.Extensions;
 using Client.Helpers.DataBase;
+using Client.Helpers.Login;
 using Client.Infrastructure;
 using Client.Infrastructure.Interfaces.Repositories;
 using Client.Infrastructure.Security;
@@ -139,7 +140,7 @@ public class DataBaseService : IDataBaseService
         autenticacao.Password = dataBaseViewModel.LoginModelDB.Password;
         autenticacao.applicationId = ConfigurationAppSettings.CommunicationOptions.ApplicationId;
         // The byte flag is stored as 1 when the proxy is enabled and 0 otherwise.
-        autenticacao.Proxy_Utiliza = (byte)(dataBaseViewModel.LoginModelDB.ProxyEnabled ? 1 : 0);
+        autenticacao.Proxy_Utiliza = dataBaseViewModel.LoginModelDB.ProxyEnabled ? LoginConstants.ProxyEnabled : LoginConstants.ProxyDisabled;
         autenticacao.Proxy_Porta = dataBaseViewModel.LoginModelDB.ProxyPort;
         autenticacao.Proxy_Dominio_Usuario = dataBaseViewModel.LoginModelDB.ProxyUserDomain;
         autenticacao.Proxy_Senha_Usuario = dataBaseViewModel.LoginModelDB.ProxyPassword;
@@ -254,8 +255,8 @@ public class DataBaseService : IDataBaseService
     /// </summary>
     public async Task<bool> CheckIfDataBaseExistsAsync()
     {
-        var dataBaseTools = DatabaseFactory.Create(_unitOfWork);
-        var exists = await dataBaseTools.VerificaSeExisteBancoDeDadosAsync();
+        var databaseFactory = DatabaseFactory.Create(_unitOfWork);
+        var exists = await databaseFactory.VerificaSeExisteBancoDeDadosAsync();
 
         if (exists)
         {
@@ -289,8 +290,8 @@ public class DataBaseService : IDataBaseService
             {
                 _loggerDatabaseService.LogAsInformation("Atualizando ChavePublica", nameof(ConfigureActivationPDVAsync));
                 // Built with an empty second argument solely to fetch the public key.
-                var midAdptaer = new Mid(_unitOfWork, string.Empty, new LoggerDelegate(_loggerDatabaseService));
-                configCA.ChavePublica = await midAdptaer.GetChavePublicaAsync();
+                var mid = new Mid(_unitOfWork, string.Empty, new LoggerDelegate(_loggerDatabaseService));
+                configCA.ChavePublica = await mid.GetChavePublicaAsync();
             }
 
             // Save all

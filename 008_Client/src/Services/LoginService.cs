@@ -96,7 +96,7 @@ namespace Client.Services
                 loginViewModel.Password = UtilCommon.DecriptyPassword(credentials.Password);
             // The proxy fields are filled only when the proxy flag is non-zero. Otherwise the view
             // keeps its incoming values.
-            if (credentials.Proxy_Utiliza == 0)
+            if (credentials.Proxy_Utiliza == LoginConstants.ProxyDisabled)
                 return loginViewModel;
             loginViewModel.EnableProxy = Convert.ToBoolean(credentials.Proxy_Utiliza);
             loginViewModel.PortaProxy = credentials.Proxy_Porta;
@@ -231,12 +231,12 @@ namespace Client.Services
 
             // Passing usingConfiguration true forces the first-login path even when stored
             // credentials exist. The AuthConfig overload of StartAsync always takes that path.
-            bool isTryingConfiguration = usingConfiguration == false;
+            bool isUsingStoredCredentials = usingConfiguration == false;
 
             // The stored-credential path needs a ready database, a saved user name and password,
             // and a main issuer CNPJ. Any other case goes through environment setup and first
             // login.
-            if (isTryingConfiguration && await HasAuthenticationAsync())
+            if (isUsingStoredCredentials && await HasAuthenticationAsync())
             {
                 EmissorPrincipal emissorPrincipal = await _unitOfWork.EmissorPrincipalRepository.GetEmissorPrincipalAsync();
                 await LoginAsync(loginViewModel, emissorPrincipal);
@@ -520,7 +520,7 @@ namespace Client.Services
             bool hasBeenChanged = UsernameOrPasswordHasBeenChanged(authentication.UserName, authentication.Password, loginViewModel);
             await RemoveEmissoresAsync(hasBeenChanged);
 
-            authentication.Proxy_Utiliza = (byte)(loginViewModel.EnableProxy == true ? 1 : 0);
+            authentication.Proxy_Utiliza = loginViewModel.EnableProxy == true ? LoginConstants.ProxyEnabled : LoginConstants.ProxyDisabled;
             authentication.Proxy_Dominio_Usuario = loginViewModel.DominioProxy;
             authentication.Proxy_Porta = loginViewModel.PortaProxy;
             authentication.Proxy_Senha_Usuario = loginViewModel.SenhaProxy;

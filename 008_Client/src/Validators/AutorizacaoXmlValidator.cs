@@ -89,16 +89,16 @@ public class AutorizacaoXmlValidator : AbstractValidator<AutorizacaoXmlValidatio
             .WithErrorByResponseMessage(CodigosErro.XPropInvalid, MensagemErroDataEmissao)
             .Must((data, dataEmissao) =>
             {
-                var prazoCancelamento = data.DadosEmissor.Dias_Retroacao_Emissao_NFCe;
+                var diasRetroacao = data.DadosEmissor.Dias_Retroacao_Emissao_NFCe;
 
                 // Zero or a negative setting falls back to a 365-day window. A setting of 30
                 // instead accepts emissions up to 30 days before now.
-                if (prazoCancelamento <= 0)
+                if (diasRetroacao <= 0)
                 {
-                    prazoCancelamento = 365;
+                    diasRetroacao = 365;
                 }
 
-                return checkDataEmissao >= DateTimeOffset.UtcNow.AddDays(-prazoCancelamento)
+                return checkDataEmissao >= DateTimeOffset.UtcNow.AddDays(-diasRetroacao)
                     .ToBrasilStateStandardTime(data.UfCodeEmissor);
             })
             .WithErrorByResponseMessage(CodigosErro.XmlNFZOutDated)

@@ -54,8 +54,8 @@ public class ChaveNfeValidator : AbstractValidator<AutorizaNfe> {
             .Must((data, key) => {
                 // The regex runs before the substrings so that only a 44-character key of the
                 // expected shape gets sliced.
-                var cnf = _regexChaveAcesso.IsMatch(key ?? string.Empty);
-                if (!cnf) { return false; }
+                var formatoValido = _regexChaveAcesso.IsMatch(key ?? string.Empty);
+                if (!formatoValido) { return false; }
                 var cUF = key.Substring(0, 2);
                 // The state code is compared as text, so a code below 10 would become one
                 // character and never equal a two-character slice.

@@ -50,8 +50,8 @@ public class ChaveValidator : AbstractValidator<AutorizaNf> {
             .Length(44)
             .WithErrorByResponseMessage(CodigosErro.ERRO_TAMANHO_INVALIDO, "Chave")
             .Must((data, key) => {
-                var cnf = key != null && _regexChaveAcesso.IsMatch(key);
-                if (!cnf) { return false; }
+                var formatoValido = key != null && _regexChaveAcesso.IsMatch(key);
+                if (!formatoValido) { return false; }
                 var cUF = key.Substring(0, 2);
                 // The state code is compared as text, so a code below 10 would give a single
                 // character and never match.

@@ -83,9 +83,7 @@ public class AutorizacaoCfeWorker : WorkerBase<AutorizaNf, RetornoPadraoClient>,
     }
     protected override async Task<RetornoPadraoClient> FinishProcessExceptionAsync(IWorkerContext<AutorizaNf> context, string message)
     {
-        // Task.FromResult only wraps a synchronous result to fit the async signature.
-        var retorno = await Task.FromResult(GenerateRetornoPadraoHelper.DefaultResponse(CodigosErro.ERRO_INTERNO, context.UfCodeEmissor, message));
-        return retorno;
+        return GenerateRetornoPadraoHelper.DefaultResponse(CodigosErro.ERRO_INTERNO, context.UfCodeEmissor, message);
     }
 
     protected override async Task GenerateDadosEmissorAsync(IWorkerContext<AutorizaNf> context)
@@ -155,10 +153,10 @@ public class AutorizacaoCfeWorker : WorkerBase<AutorizaNf, RetornoPadraoClient>,
             // UseSatNetwork check can see it came from another host.
             context.Payload.UsingIntegracao = true;
             context.BaseAdress = host.url;
-            var w = new Stopwatch();
-            w.Start();
+            var broadcastTime = new Stopwatch();
+            broadcastTime.Start();
 
-            retornoPadraoClient = await SendApiAsync(context, w);
+            retornoPadraoClient = await SendApiAsync(context, broadcastTime);
 
             //Retorno ao status original de geração Danfe
             context.Payload.GeraDanfe = generateDanfe;

@@ -145,7 +145,7 @@ public class AutorizacaoNfceWorker : WorkerBase<AutorizaNf, RetornoPadraoClient>
     {
         ValidateInformedEmail(context);
 
-        if (context.Payload.TpAmb == 0) context.Payload.TpAmb = context.DadosEmissor.Ambiente;
+        if (context.Payload.TpAmb == (byte)SefazEnvironment.None) context.Payload.TpAmb = context.DadosEmissor.Ambiente;
 
         var hasIncompleteProcess = await CheckNotaProcessoIncompletoAsync(context.Payload, context.IdEmit, true);
         GenerateRetornoProcessoIncompleto(context, hasIncompleteProcess);

@@ -46,7 +46,6 @@ public class AutorizacaoNfeWorker : WorkerBase<AutorizaNfe, RetornoPadraoClient>
 
     #region Fields
 
-    private const int danfePadrao = 0;
     private readonly IKeyGenerator<AutorizaNfe> _keyGenerator = new AutorizacaoKeyGenerator();
     private readonly AbstractValidator<AutorizacaoNfeValidationContext> _payloadValidator;
 
@@ -87,14 +86,14 @@ public class AutorizacaoNfeWorker : WorkerBase<AutorizaNfe, RetornoPadraoClient>
         if (parametros is null || classe is null)
             return;
 
-        var propriedadesOrigem = typeof(T).GetProperties();
-        var propriedadesDestino = typeof(DanfeParams).GetProperties();
+        var propriedadesDestino = typeof(T).GetProperties();
+        var propriedadesOrigem = typeof(DanfeParams).GetProperties();
 
-        foreach (var propriedade in propriedadesDestino)
+        foreach (var propriedade in propriedadesOrigem)
         {
             // Linear search per property, so the cost grows with both property counts; properties
             // absent on T are skipped.
-            var propriedadeClasse = Array.Find(propriedadesOrigem, p => p.Name == propriedade.Name);
+            var propriedadeClasse = Array.Find(propriedadesDestino, p => p.Name == propriedade.Name);
             if (propriedadeClasse is { CanWrite: true })
             {
                 var valor = propriedade.GetValue(parametros);
@@ -177,11 +176,11 @@ public class AutorizacaoNfeWorker : WorkerBase<AutorizaNfe, RetornoPadraoClient>
         
         dadosDanfe.ImprimeVlrNfe = true;
 
-        // A Canhoto of zero, negative or absent falls back to danfePadrao (0); only positive
+        // A Canhoto of zero, negative or absent falls back to CustomizacaoCanhoto.Nenhum (0); only positive
         // values are passed through.
         dadosDanfe.Customizacao = new CustomizacaoDanfe
         {
-            Canhoto = (personalizacao?.Canhoto ?? 0) > 0 ? personalizacao.Canhoto : danfePadrao,
+            Canhoto = (personalizacao?.Canhoto ?? 0) > 0 ? personalizacao.Canhoto : (int)CustomizacaoCanhoto.Nenhum,
             OcultarValorTotal = personalizacao?.OcultarValorTotal ?? false
         };
     }
@@ -412,7 +411,7 @@ public class AutorizacaoNfeWorker : WorkerBase<AutorizaNfe, RetornoPadraoClient>
 
         // A TpAmb of 0 means not informed; the environment configured for the issuer is used
         // instead.
-        if (context.Payload.TpAmb == 0) context.Payload.TpAmb = context.DadosEmissor.Ambiente;
+        if (context.Payload.TpAmb == (byte)SefazEnvironment.None) context.Payload.TpAmb = context.DadosEmissor.Ambiente;
 
         // Runs after the TpAmb default, so a TpAmb value in DanfeParams, if present and not null,
         // overrides it.

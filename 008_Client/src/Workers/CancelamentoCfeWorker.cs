@@ -191,10 +191,10 @@ namespace Client.Workers
                 context.Payload.UsingIntegracao = true;
                 context.BaseAdress = url;
 
-                var timerGlobal = new Stopwatch();
-                timerGlobal.Start();
+                var broadcastTime = new Stopwatch();
+                broadcastTime.Start();
 
-                retornoPadraoClient = await SendApiAsync(context, timerGlobal);
+                retornoPadraoClient = await SendApiAsync(context, broadcastTime);
 
                 // The flags are restored only when SendApiAsync returns. If it throws, the payload
                 // keeps GeraDanfe and GeraDanfe56mm as false.

@@ -294,8 +294,8 @@ public class CancelamentoNfceWorker : WorkerBase<CancelaNf, RetornoPadraoClient>
     {
         // An existing incomplete process for this note is reported first, before any contingency
         // checks.
-        var generateRetornoProcessoIncompleto = await CheckNotaProcessoIncompletoAsync(context.Payload, context.IdEmit, true);
-        GenerateRetornoProcessoIncompleto(context, generateRetornoProcessoIncompleto);
+        var hasIncompleteProcess = await CheckNotaProcessoIncompletoAsync(context.Payload, context.IdEmit, true);
+        GenerateRetornoProcessoIncompleto(context, hasIncompleteProcess);
 
         // Only ECF emission loads pending notes; for every other type the empty array makes the
         // contingency check return at once.

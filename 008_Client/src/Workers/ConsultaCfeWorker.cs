@@ -59,8 +59,7 @@ public class ConsultaCfeWorker : WorkerBase<ConsultaNf, RetornoPadraoClient>, IC
     {
         // Any failure while querying is returned as Erro042 with the given message; nothing is
         // persisted.
-        var retorno = await Task.FromResult(GenerateRetornoPadraoHelper.DefaultResponse(CodigosErro.Erro042, context.UfCodeEmissor, message));
-        return retorno;
+        return GenerateRetornoPadraoHelper.DefaultResponse(CodigosErro.Erro042, context.UfCodeEmissor, message);
     }
 
     /// <inheritdoc cref="WorkerBase{CancelaNf, RetornoPadraoClient}.GenerateExceptionResponsePadrao(RetornoPadraoClient)"/>

@@ -54,9 +54,9 @@ public class ConsultaNfceWorker : WorkerBase<ConsultaNf, RetornoPadraoClient>, I
     {
         var payloadValidation = ContextValidation<ConsultaNf>.Create(context.Payload);
 
-        var validator = await _payloadValidator.ValidateAsync(payloadValidation);
+        var validationResult = await _payloadValidator.ValidateAsync(payloadValidation);
 
-        ValidationResult(context, validator);
+        ValidationResult(context, validationResult);
     }
 
 
@@ -132,11 +132,9 @@ public class ConsultaNfceWorker : WorkerBase<ConsultaNf, RetornoPadraoClient>, I
     protected override Task<RetornoPadraoClient> FinishProcessExceptionAsync(
         IWorkerContext<ConsultaNf> context, string message)
     {
-        var retorno = Task.FromResult(GenerateRetornoPadraoHelper
+        return Task.FromResult(GenerateRetornoPadraoHelper
             .DefaultResponse(CodigosErro.ProcessoIncompleto, context.UfCodeEmissor, message)
         );
-
-        return retorno;
     }
 
 
@@ -233,15 +231,15 @@ public class ConsultaNfceWorker : WorkerBase<ConsultaNf, RetornoPadraoClient>, I
 
     protected override async Task NfceCrashValidateAsync(ConsultaNf payload)
     {
-        var fileToDelete = await NfceCrashValidateFileExistsAsync(payload);
+        var retornoCrash = await NfceCrashValidateFileExistsAsync(payload);
         // A null or empty result means there is no crash file left to replay.
-        if (string.IsNullOrEmpty(fileToDelete)) return;
+        if (string.IsNullOrEmpty(retornoCrash)) return;
 
-        _logger.LogInformation("Arquivo de Crash ainda não processado", fileToDelete);
+        _logger.LogInformation("Arquivo de Crash ainda não processado", retornoCrash);
 
         // The stored crash response goes back to the caller as an exception, so the normal query
         // does not run.
-        var retornoP = JsonSerializerHelper.Deserialize<RetornoPadraoClient>(fileToDelete);
+        var retornoP = JsonSerializerHelper.Deserialize<RetornoPadraoClient>(retornoCrash);
 
         throw new RetornoPadraoClientException(retornoP);
     }

@@ -60,9 +60,9 @@ public class GeraXmlCfeAutorizacaoWorker : WorkerBase<AutorizaNf, EnvioSat>, IGe
         // the worker is declared with.
         var payloadValidation = ContextValidation<DadosCfe>.Create(context.Payload);
 
-        var validator = await _payloadValidator.ValidateAsync(payloadValidation);
+        var validationResult = await _payloadValidator.ValidateAsync(payloadValidation);
 
-        ValidationResult(context, validator);
+        ValidationResult(context, validationResult);
     }
 
     #endregion
@@ -196,9 +196,7 @@ public class GeraXmlCfeAutorizacaoWorker : WorkerBase<AutorizaNf, EnvioSat>, IGe
             Retorno = GenerateRetornoPadraoHelper.DefaultResponse(CodigosErro.Exception, context.UfCodeEmissor, message)
         };
 
-        var retorno = await Task.FromResult(envioSat);
-
-        return retorno;
+        return envioSat;
     }
 
     protected override EnvioSat ConvertStandardReturnExceptionToTResponse(RetornoPadraoClient retornoPadraoClient) =>

@@ -28,13 +28,13 @@ using System.Xml.Linq;
 public class GeraXmlCfeCancelamentoWorker : WorkerBase<CancelaNf, EnvioSat>
 	, IGeraXmlCfeCancelamento
 {
-	readonly ICfeHandler<DadosCfeCancelamento> _cfeAutorizacaoHandler;
+	readonly ICfeHandler<DadosCfeCancelamento> _cfeCancelamentoHandler;
 	readonly AbstractValidator<ContextValidation<DadosCfeCancelamento>> _payloadValidator;
 
 	public GeraXmlCfeCancelamentoWorker(IUnitOfWork unitOfWork, IScoppedLoggerClient<GeraXmlCfeCancelamentoWorker> logger, IWorkerCommunicationServices communication, IWorkerCacheServices cache, IWorkerSecurityServices security, IWorkerDanfeServices danfe, IWorkerTributarioServices tributario, AbstractValidator<ContextValidation<DadosCfeCancelamento>> payloadValidator, ICfeHandler<DadosCfeCancelamento> cfeAutorizacaoHandler) : base(unitOfWork, logger, communication, cache, security, danfe, tributario)
 	{
 		_payloadValidator = payloadValidator;
-		_cfeAutorizacaoHandler = cfeAutorizacaoHandler;
+		_cfeCancelamentoHandler = cfeAutorizacaoHandler;
 		_payloadName = "CancelaNf";
 		_responseName = nameof(EnvioSat);
 		_workerName = nameof(GeraXmlCfeCancelamentoWorker).ToLower();
@@ -86,8 +86,7 @@ public class GeraXmlCfeCancelamentoWorker : WorkerBase<CancelaNf, EnvioSat>
 		{
 			Retorno = GenerateRetornoPadraoHelper.DefaultResponse(CodigosErro.ErroInternoApi, context.UfCodeEmissor, message)
 		};
-		EnvioSat response = await Task.FromResult(envioSat);
-		return response;
+		return envioSat;
 	}
 
 	protected override async Task GenerateDadosEmissorAsync(IWorkerContext<CancelaNf> context)
@@ -145,7 +144,7 @@ public class GeraXmlCfeCancelamentoWorker : WorkerBase<CancelaNf, EnvioSat>
 		context.Payload.SetCnpjSoftwareHouse(context.DadosEmissor.CNPJ_Software_House);
 		context.Payload.SetSignAC(assinaturaSat);
 
-		var (response, xml, timeXml) = await _cfeAutorizacaoHandler.GenerateAndValidateXmlSchemaAsync(context.Payload, SefazActionSchema.Autorizacao);
+		var (response, xml, timeXml) = await _cfeCancelamentoHandler.GenerateAndValidateXmlSchemaAsync(context.Payload, SefazActionSchema.Autorizacao);
 
 		_logger.LoggerInformation("Xml Gerado", xml?.ToString(SaveOptions.DisableFormatting));
 
@@ -163,7 +162,7 @@ public class GeraXmlCfeCancelamentoWorker : WorkerBase<CancelaNf, EnvioSat>
 		}
 
 		// Reached only when validation passed, so xml is expected to be non-null from here on.
-		var numeroSessao = await _cfeAutorizacaoHandler.GetSessionAsync();
+		var numeroSessao = await _cfeCancelamentoHandler.GetSessionAsync();
 
 		envioSat.NumeroSessao = numeroSessao;
 		envioSat.Xml = xml.ToString(SaveOptions.DisableFormatting);
@@ -202,6 +201,6 @@ public class GeraXmlCfeCancelamentoWorker : WorkerBase<CancelaNf, EnvioSat>
 	/// </summary>
 	protected override async Task ValidationDocumentAsync(IWorkerContext<CancelaNf> context)
 	{
-		await _cfeAutorizacaoHandler.ConsultaProtocoloAsync(context.Payload.Protocolo);
+		await _cfeCancelamentoHandler.ConsultaProtocoloAsync(context.Payload.Protocolo);
 	}
 }

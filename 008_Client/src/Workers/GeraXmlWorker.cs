@@ -42,9 +42,7 @@ public class GeraXmlWorker : WorkerBase<AutorizaNf, RetornoPadraoClient>
 
     protected override async Task<RetornoPadraoClient> FinishProcessExceptionAsync(IWorkerContext<AutorizaNf> context, string message)
     {
-        RetornoPadraoClient response = await Task.FromResult(GenerateRetornoPadraoHelper.DefaultResponse(CodigosErro.ErroInternoApi, context.UfCodeEmissor, message));
-
-        return response;
+        return GenerateRetornoPadraoHelper.DefaultResponse(CodigosErro.ErroInternoApi, context.UfCodeEmissor, message);
     }
 
     protected override async Task GenerateDadosEmissorAsync(IWorkerContext<AutorizaNf> context)

@@ -191,17 +191,17 @@ public class InutilizacaoNfceWorker : WorkerBase<InutilizaNf, RetornoPadraoClien
 
 		var generateIncompleteProcess = await GenerateIncompleteProcessAsync(context, retornoPadraoClient.cStat);
 
-		var notMustBroadcast = false;
+		var permiteAgendar = false;
 
 		if (generateIncompleteProcess)
 		{
 			// M0020 marks the record as an incomplete process. It may then be replaced by the
 			// AgendamentoInut status when scheduling is allowed.
 			retornoPadraoClient.cStat = "M0020";
-			notMustBroadcast = AllowsSchedulingProcessoIncompleto(context.Payload);
+			permiteAgendar = AllowsSchedulingProcessoIncompleto(context.Payload);
 		}
 
-		if (notMustBroadcast)
+		if (permiteAgendar)
 		{
 			retornoPadraoClient.cStat = GenerateRetornoPadraoHelper.DefineCodStatus(CodigosErro.AgendamentoInut);
 		}

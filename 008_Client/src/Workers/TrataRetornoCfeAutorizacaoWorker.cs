@@ -105,9 +105,9 @@ public class TrataRetornoCfeAutorizacaoWorker :
         RetornoSat retornoSat = _cfeAutorizacaoHandler.ExecuteParse(context.Payload.Retorno);
 
         // May be null when no stored record has this protocol; the handler receives it as is.
-        var jsonable = await _unitOfWork.JsonRepository.FirstOrDefaultAsync(x => x.protocolo == context.Payload.ProtocoloSat);
+        var jsonTable = await _unitOfWork.JsonRepository.FirstOrDefaultAsync(x => x.protocolo == context.Payload.ProtocoloSat);
 
-        _cfeAutorizacaoHandler.SetJsonTableIntegracao(jsonable);
+        _cfeAutorizacaoHandler.SetJsonTableIntegracao(jsonTable);
 
         // The CFe file passed on is the base64 one parsed from the device reply, not read from the
         // stored record.

@@ -100,9 +100,9 @@ public class TrataRetornoCfeCancelamentoWorker : WorkerBase<RetornoSatIntegracao
 
         // Stored record matched by the device protocol; may be null, which leaves the default URL
         // text below.
-        var jsonable = await _unitOfWork.JsonRepository.FirstOrDefaultAsync(x => x.protocolo == context.Payload.ProtocoloSat);
+        var jsonTable = await _unitOfWork.JsonRepository.FirstOrDefaultAsync(x => x.protocolo == context.Payload.ProtocoloSat);
 
-        _cfeCancelamentoHandler.SetJsonTableIntegracao(jsonable);
+        _cfeCancelamentoHandler.SetJsonTableIntegracao(jsonTable);
 
         RetornoPadraoClient retornoPadraoClient = await _cfeCancelamentoHandler.TreatsCfeReturnAsync(retornoSat.arquivoCFeBase64, retornoSat, context.Payload.Retorno, context.Payload.Cnpj, context.Payload.Email);
 
@@ -110,7 +110,7 @@ public class TrataRetornoCfeCancelamentoWorker : WorkerBase<RetornoSatIntegracao
         // matches.
         string urlAutorizacaoCfe = "Url de autorização não encontrada.";
 
-        if (XDocumentHelper.TryParse(jsonable?.xmlSAT, out var xDocumentCfe))
+        if (XDocumentHelper.TryParse(jsonTable?.xmlSAT, out var xDocumentCfe))
         {
             // The chCanc attribute holds the key of the cancelled sale with a "CFe" prefix;
             // removing it gives the bare key used by the authorization records, e.g. "CFe123"

@@ -77,11 +77,11 @@ namespace Client.Workers
                                                                                                && f.serie == int.Parse(serie));
 
             // numeroNota is already numeric in this table, so it is used without parsing.
-            var s = sol.Select(f => f.numeroNota).DefaultIfEmpty(0).Max();
+            var maxSol = sol.Select(f => f.numeroNota).DefaultIfEmpty(0).Max();
 
             // The three sources are compared together, so a number reserved in any of them is
             // never reported lower than it.
-            long[] values = [maxAut, maxProc, s];
+            long[] values = [maxAut, maxProc, maxSol];
 
             return values.Max();
         }

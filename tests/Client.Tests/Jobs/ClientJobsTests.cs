@@ -3,7 +3,7 @@ using System.Text.Json.Nodes;
 namespace Client.Tests.Jobs;
 
 /// <summary>
-/// J10, Client's administration: the first-time setup the fixture ran (POST /Client/Configuracoes)
+/// Client's administration: the first-time setup the fixture ran (POST /Client/Configuracoes)
 /// signed in to the cloud stand-in and left Client on the URL of its own settings; the settings
 /// screen's round trip, with the SAT stand-in library; the PDV's makers; offline mode and the
 /// cloud's registration check; the cloud URLs and SAT hosts; the lookups and local helpers.

@@ -6,7 +6,7 @@ using System.Text.RegularExpressions;
 namespace Client.Tests.Jobs;
 
 /// <summary>
-/// J8, the Integrador Fiscal and its payment validator (/Integrador). Client writes each request
+/// The Integrador Fiscal and its payment validator (/Integrador). Client writes each request
 /// to the Integrador's Input folder and waits for its answer in the Output folder; nothing else
 /// answers there, so the test plays the Integrador, answering each request from its content.
 /// </summary>

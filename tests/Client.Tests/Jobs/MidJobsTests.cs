@@ -2,6 +2,7 @@ using Client.Common.Models;
 using Client.HostedServices;
 using Client.Infrastructure.Services;
 using Client.Tools.IO;
+using MidaZa.Domain.Models;
 using System.Net;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
@@ -10,11 +11,11 @@ using System.Text.Json.Nodes;
 namespace Client.Tests.Jobs;
 
 /// <summary>
-/// J9, the cloud utilities and queries (/Mid/...), through the cloud stand-in: the licence check
+/// The cloud utilities and queries (/Mid/...), through the cloud stand-in: the licence check
 /// of the stand-in's inactive issuer; behind it, the queries counting and listing what the
 /// stand-in kept of a sale and a voided range (series 7, apart from the NFC-e job tests); the
 /// certificate, key, PDV and connectivity services; the status routes Client answers itself; the
-/// SAP integration through the SAP stand-in (stubs/MidCloud, sap/), on request and (J12) by the
+/// SAP integration through the SAP stand-in (stubs/MidCloud, sap/), on request and by the
 /// SAP, contingency and incomplete-process workers; the API's error reply.
 /// </summary>
 [Collection(JobsCollection.Name)]
@@ -199,9 +200,9 @@ public sealed class MidJobsTests(ClientComNuvem client)
         {
             var idEmit = (await u.EmitRepository.GetEmitByCNPJAsync(Cnpj)).Id_emit;
             foreach (var numero in new[] { "740", "741" })
-                await u.AutorizacoesPendentesRepository.AddAsync(new() { Id_produto = 2, xml = "", data = DateTime.Now, dataLimite = DateTime.Now, numeroNota = numero, serie = "7",
+                await u.AutorizacoesPendentesRepository.AddAsync(new() { Id_produto = (int)TipoProduto.NFCe, xml = "", data = DateTime.Now, dataLimite = DateTime.Now, numeroNota = numero, serie = "7",
                     Lx_status = (int)StatusContingencia.VendaLiberadaRecebimento, Id_emit = idEmit, DataProximaConsulta = DateTime.Now.AddMinutes(-10) });
-            return await u.NotaProcessoIncompletoRepository.AddAsync(new() { id_produto = 2, data = DateTime.Now, numeroNota = "742", serie = "7",
+            return await u.NotaProcessoIncompletoRepository.AddAsync(new() { id_produto = (int)TipoProduto.NFCe, data = DateTime.Now, numeroNota = "742", serie = "7",
                 lx_status_nota = (int)StatusNotaProcessoIncompleto.Enviada, id_emit = idEmit, DataProximaConsulta = DateTime.Today.AddDays(-2) });
         });
         UtilCommon.DtInicioAutorizacao = default;

@@ -3,7 +3,7 @@ using System.Text.Json;
 namespace Client.Tests.Jobs;
 
 /// <summary>
-/// J5, the incoming NF-e and the recipient's manifest (/NFEntrada/...), through the cloud
+/// The incoming NF-e and the recipient's manifest (/NFEntrada/...), through the cloud
 /// stand-in, for the test's own active issuer as the recipient of a supplier's note.
 /// </summary>
 [Collection(JobsCollection.Name)]

@@ -3,13 +3,14 @@ using Client.Infrastructure.Interfaces.Repositories;
 using Client.VALNENEX;
 using Microsoft.Extensions.DependencyInjection;
 using MidaZa.Domain.Extensions;
+using MidaZa.Domain.Models;
 using System.Text.Json.Nodes;
 using static Client.Tests.Jobs.NfceLegadoJobsTests;
 
 namespace Client.Tests.Jobs;
 
 /// <summary>
-/// J3, the encrypted NFC-e envelope (/NFCeCripto/...): texts encrypted with this PC's key
+/// The encrypted NFC-e envelope (/NFCeCripto/...): texts encrypted with this PC's key
 /// material (its activation code and the cloud's public key) and a key index, and the NFC-e calls
 /// inside it, through the cloud stand-in behind the licence check with the test's own active
 /// issuer data.
@@ -102,7 +103,7 @@ public sealed class NfceCriptoJobsTests(ClientComNuvem client)
             foreach (var numero in new[] { 240, 241 })
                 ids.Add((await unitOfWork.AutorizacoesPendentesRepository.AddAsync(new AutorizacoesPendentes
                 {
-                    Id_produto = 7, Id_emit = emit.Id_emit, numeroNota = numero.ToString(), serie = "900004019", xml = $"<CFe><infCFe><ide><nCFe>{numero}</nCFe></ide></infCFe></CFe>",
+                    Id_produto = (int)TipoProduto.CFe, Id_emit = emit.Id_emit, numeroNota = numero.ToString(), serie = "900004019", xml = $"<CFe><infCFe><ide><nCFe>{numero}</nCFe></ide></infCFe></CFe>",
                     retorno_SAT = $"0000{numero}|06000|0000|Emitido com sucesso + conteúdo notas.|||PENGZT4=|20261214103000|CFe3526121122233300018159900004019000{numero}1234567|12.34||".EncodeToZIP(),
                     Lx_status = (int)StatusContingencia.Sat, data = DateTime.Now, dataLimite = DateTime.Now.AddHours(-2)
                 })).Id_autorizacao);

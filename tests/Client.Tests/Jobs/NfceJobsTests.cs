@@ -4,7 +4,7 @@ using UglyToad.PdfPig;
 namespace Client.Tests.Jobs;
 
 /// <summary>
-/// J1, the NFC-e worker pipeline (/NFCe/...), through the cloud stand-in: the stand-in's issuer is
+/// The NFC-e worker pipeline (/NFCe/...), through the cloud stand-in: the stand-in's issuer is
 /// inactive, so a sale stops at the licence check; behind it, with the test's own active issuer
 /// data, a sale is authorized, consulted, cancelled and printed, a range voided, the last number
 /// read and a note built locally.

@@ -3,6 +3,7 @@ using Client.Infrastructure.Interfaces.Repositories;
 using Client.VALNENEX;
 using Microsoft.Extensions.DependencyInjection;
 using MidaZa.Domain.Extensions;
+using MidaZa.Domain.Models;
 using System.Net;
 using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
@@ -10,7 +11,7 @@ using System.Text.RegularExpressions;
 namespace Client.Tests.Jobs;
 
 /// <summary>
-/// J2, the NFC-e legacy service endpoints (/NFCe/... of NFCeController), through the cloud
+/// The NFC-e legacy service endpoints (/NFCe/... of NFCeController), through the cloud
 /// stand-in and behind the licence check with the test's own active issuer data: the compacted
 /// sale, the contingency and incomplete-process resends, the e-Conf events, the stored notes, and
 /// the CF-e date gate.
@@ -20,7 +21,7 @@ public sealed class NfceLegadoJobsTests(ClientComNuvem client)
 {
     private const string Cnpj = ClientComNuvem.Cnpj;
 
-    /// <summary>The series of these notes and of the envelope's (J3), apart from the other jobs' notes.</summary>
+    /// <summary>The series of these notes and of the encrypted envelope's, apart from the other jobs' notes.</summary>
     internal const int Serie = 23;
 
     internal static string Venda(long numero, int tpEmis = 1) => $$"""
@@ -44,7 +45,7 @@ public sealed class NfceLegadoJobsTests(ClientComNuvem client)
         var emit = await unitOfWork.EmitRepository.GetEmitByCNPJAsync(Cnpj);
         var pendente = await unitOfWork.AutorizacoesPendentesRepository.AddAsync(new AutorizacoesPendentes
         {
-            Id_produto = 2, Id_emit = emit.Id_emit, numeroNota = numero.ToString(), serie = Serie.ToString(), xml = xml,
+            Id_produto = (int)TipoProduto.NFCe, Id_emit = emit.Id_emit, numeroNota = numero.ToString(), serie = Serie.ToString(), xml = xml,
             Lx_status = (int)StatusContingencia.Pendente, data = DateTime.Now, dataLimite = DateTime.Now
         });
         return pendente.Id_autorizacao;
@@ -197,7 +198,7 @@ public sealed class NfceLegadoJobsTests(ClientComNuvem client)
     {
         await client.NaBaseAsync(async unitOfWork => await unitOfWork.NotaProcessoIncompletoRepository.AddAsync(new NotaProcessoIncompleto
         {
-            id_produto = 2, id_emit = (await unitOfWork.EmitRepository.GetEmitByCNPJAsync(Cnpj)).Id_emit, serie = Serie.ToString(), numeroNota = "160",
+            id_produto = (int)TipoProduto.NFCe, id_emit = (await unitOfWork.EmitRepository.GetEmitByCNPJAsync(Cnpj)).Id_emit, serie = Serie.ToString(), numeroNota = "160",
             serieSubs = "24", numeroNotaSubs = "161", data = DateTime.Now
         }));
 

@@ -7,7 +7,7 @@ using System.Xml;
 namespace Client.Tests.Jobs;
 
 /// <summary>
-/// J4, the NF-e (/NFe/...), through the cloud stand-in: the stand-in's issuer is inactive, so a
+/// The NF-e (/NFe/...), through the cloud stand-in: the stand-in's issuer is inactive, so a
 /// note stops at the licence check; behind it, with the test's own active issuer data, a note is
 /// signed, authorized with its DANFE, consulted, corrected and cancelled, a sale authorized from
 /// JSON, a range voided, events and queries answered.

@@ -11,7 +11,7 @@ using System.Text.Json.Nodes;
 namespace Client.Tests.Jobs;
 
 /// <summary>
-/// J6, CF-e SAT issuing and device admin (/Sat, /CFe): every action answers the CF-e start-date
+/// CF-e SAT issuing and device admin (/Sat, /CFe): every action answers the CF-e start-date
 /// gate, as the code has it.
 /// </summary>
 [Collection(JobsCollection.Name)]
@@ -27,7 +27,7 @@ public sealed class SatJobsTests(ClientComNuvem client)
 }
 
 /// <summary>
-/// J7, the SAT concentrator (/ConcentradorSat): this PC serves its SAT device, the stand-in
+/// The SAT concentrator (/ConcentradorSat): this PC serves its SAT device, the stand-in
 /// library (stubs/sat), to peer PDVs, and its check-in worker reports the device's status to the
 /// cloud. The test's own data goes behind the checks: the issuer may
 /// issue CF-e, the settings name the stand-in's maker and model and the activation code the

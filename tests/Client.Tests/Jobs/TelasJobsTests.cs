@@ -5,8 +5,8 @@ using Microsoft.AspNetCore.SignalR.Client;
 namespace Client.Tests.Jobs;
 
 /// <summary>
-/// The screens and their hubs: the login screen signs in to the cloud stand-in (A1), its progress
-/// reaches the browser through /loginProgress, and the session cookie (A2) opens the [Authorize]
+/// The screens and their hubs: the login screen signs in to the cloud stand-in, its progress
+/// reaches the browser through /loginProgress, and the session cookie opens the [Authorize]
 /// settings and database screens.
 /// </summary>
 [Collection(JobsCollection.Name)]

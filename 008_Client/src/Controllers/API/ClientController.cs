@@ -18,6 +18,7 @@ using System.Threading;
 using Client.Infrastructure.Services;
 using System.Linq;
 using MidaZa.Domain.Models.Config;
+using MidaZa.Domain.Models;
 using Client.Common.Helpers;
 using System.Linq.Expressions;
 using Client.Tools.Extensions;
@@ -140,7 +141,7 @@ public class ClientController : ControllerBase
         var oLista = await _unitOfWork.FabricantesAutorizadosRepository.GetFabricantesDTOAsync();
         foreach (VALNENEX.FabricantesAutorizados item in oLista)
         {
-            if (item.Id_fabricante != 90) // exclui tratativa do 90
+            if (item.Id_fabricante != (byte)Fabricante.DESABILITADO) // exclui tratativa do 90
             {
                 item.Inativo = 1;
                 await _unitOfWork.FabricantesAutorizadosRepository.UpdateFabricantesAutorizadosAsync(item);
@@ -324,8 +325,8 @@ public class ClientController : ControllerBase
     [Route("GetConfig")]
     public async Task<Configuracoes?> GetConfigAsync()
     {
-        var footPrint = ClientParameters.ApplicationIsReady && ClientParameters.DataBaseIsReady;
-        if (!footPrint)
+        var aplicacaoPronta = ClientParameters.ApplicationIsReady && ClientParameters.DataBaseIsReady;
+        if (!aplicacaoPronta)
         {
             return null;
         }
@@ -360,7 +361,7 @@ public class ClientController : ControllerBase
     [Route("GetContingenciaOff")]
     public async Task<IList<AutorizacoesPendentes>> GetContingenciaOffAsync()
     {
-        var autorizacoesPendentes = await _unitOfWork.AutorizacoesPendentesRepository.GetContingenciaOffAsync(2);
+        var autorizacoesPendentes = await _unitOfWork.AutorizacoesPendentesRepository.GetContingenciaOffAsync((int)TipoProduto.NFCe);
         var oLista = autorizacoesPendentes.Take(50).ToList();
         return oLista;
     }
@@ -369,7 +370,7 @@ public class ClientController : ControllerBase
     [Route("GetContingenciaOffFiltros")]
     public async Task<IList<AutorizacoesPendentes>> GetContingenciaOffFiltrosAsync(Filtros filtros)
     {
-        var autorizacoesPendentes = await _unitOfWork.AutorizacoesPendentesRepository.GetContigenciaOffFiltrosAsync(filtros, 2);
+        var autorizacoesPendentes = await _unitOfWork.AutorizacoesPendentesRepository.GetContigenciaOffFiltrosAsync(filtros, (int)TipoProduto.NFCe);
         return autorizacoesPendentes;
     }
 
@@ -378,7 +379,7 @@ public class ClientController : ControllerBase
     public async Task<IList<AutorizacoesPendentes>> GetContingenciaOffSatAsync()
     {
         var filtros = new Filtros();
-        var autorizacoesPendentes = await _unitOfWork.AutorizacoesPendentesRepository.GetContigenciaOffFiltrosAsync(filtros, 7);
+        var autorizacoesPendentes = await _unitOfWork.AutorizacoesPendentesRepository.GetContigenciaOffFiltrosAsync(filtros, (int)TipoProduto.CFe);
         return autorizacoesPendentes;
     }
 
@@ -517,7 +518,7 @@ public class ClientController : ControllerBase
             var message = await _unitOfWork.HostComunicacaoSatRepository.SalvarAsync(oListHostComunicacaoSATs);
             try
             {
-                var g = new GerenciadorSat(_unitOfWork, _loggerAdapter);
+                _ = new GerenciadorSat(_unitOfWork, _loggerAdapter);
             }
             catch (Exception ex)
             {
@@ -542,7 +543,7 @@ public class ClientController : ControllerBase
             _logger.LogAsInformation($"modooffline={modooffline}");
             var config = await _unitOfWork.ConfiguracaoRepository.GetConfiguracoesInDataBaseAndUpdateCacheAsync();
 
-            config.modoOffline = (byte)(modooffline ? 1 : 0);
+            config.modoOffline = (byte)(modooffline ? ModoOffline.Sim : ModoOffline.Nao);
 
             await _unitOfWork.ConfiguracaoRepository.UpdateConfiguracoesInDatabaseAndCacheAsync(config);
 
@@ -596,7 +597,7 @@ public class ClientController : ControllerBase
 
         if (config.utilizaSAT == TipoSolicitacaoVenda.NFCe.GetHashCode())
         {
-            config.fabricante = Convert.ToByte(Fabricante.Emulador); //90
+            config.fabricante = Convert.ToByte(Fabricante.Emulador); //99
         }
 
         if (UtilizaIntegradorFiscal(config, emissor))

@@ -8,6 +8,7 @@ using Client.Common.Models;
 using Client.Extensions;
 using Client.Handler;
 using Client.Helpers;
+using Client.Helpers.Login;
 using Client.Infrastructure;
 using Client.Infrastructure.Interfaces.Repositories;
 using Client.Infrastructure.Interfaces.Services;
@@ -183,7 +184,7 @@ namespace Client.Controllers.API
 
             var dadosAutenticacao = new DadosAutenticacao()
             {
-                ProxyUtiliza = proxyUtiliza == 1 ? true : false,
+                ProxyUtiliza = proxyUtiliza == LoginConstants.ProxyEnabled,
                 ProxyPorta = proxyPorta,
                 ProxyDominioUsuario = proxyDominioUsuario,
                 ProxySenhaUsuario = proxySenhaUsuario,

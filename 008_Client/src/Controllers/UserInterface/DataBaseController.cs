@@ -65,18 +65,18 @@ public class DataBaseController : Controller
 
             await _dataBaseService.ConfigureDataBaseConnectionSettingsAsync(dataBaseViewModel);
             var dbExists = await _dataBaseService.CheckIfDataBaseExistsAsync();
-            // Despite its name, true means login data already exists for the database.
-            var isfirstlogin = await _loginService.HasLoginDataAsync(dbExists);
+            // True means login data already exists for the database.
+            var hasLoginData = await _loginService.HasLoginDataAsync(dbExists);
 
             // An existing SQL Server database without login data is refused, not replaced; only
             // SQLite is renamed below.
-            if (dbExists && !isfirstlogin && dataBaseViewModel.DBType == DataBaseType.SqlServer)
+            if (dbExists && !hasLoginData && dataBaseViewModel.DBType == DataBaseType.SqlServer)
             {
                 await _dataBaseService.SendErrorMessageToClientAsync("O banco de dados SQL Server encontrado, possui dados inconsistentes. Favor realizar a remoção do mesmo. Após, tente novamente.");
                 return RedirectToAction(nameof(Configuration), "DataBase");
             }
             
-            if (dbExists && !isfirstlogin)
+            if (dbExists && !hasLoginData)
             {
                 // An existing SQLite file without login data is renamed so a new database is
                 // created in its place.

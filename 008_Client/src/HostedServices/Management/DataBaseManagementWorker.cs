@@ -35,9 +35,9 @@ public partial class DataBaseManagementWorker : BackgroundService
     {
         if (dbExists is false) return false;
 
-        var connectionString = PathExtensions.CombineOSPlatform(AppDirectories.DataBase, "ClientDB.sqlite");
+        var caminhoBanco = PathExtensions.CombineOSPlatform(AppDirectories.DataBase, "ClientDB.sqlite");
 
-        var fileInfo = new FileInfo(connectionString);
+        var fileInfo = new FileInfo(caminhoBanco);
 
         // Reading Length throws if the file is missing, so callers must pass dbExists only after
         // checking the file.
@@ -46,7 +46,7 @@ public partial class DataBaseManagementWorker : BackgroundService
             return true;
         }
 
-        File.Delete(connectionString);
+        File.Delete(caminhoBanco);
         return false;
     }
 

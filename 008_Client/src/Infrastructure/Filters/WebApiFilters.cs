@@ -36,18 +36,18 @@ public class WebApiFilters(IUnitOfWork unitOfWork, ILogger<WebApiFilters> logger
             var typeName = apiResponse.Value.GetType();
             if (!typeName.Equals(typeof(RetornoPadrao))) return;
 
-            var dictionary = (RetornoPadrao)apiResponse.Value;
-            if (string.IsNullOrEmpty(dictionary?.cStat)) return;
+            var retornoPadrao = (RetornoPadrao)apiResponse.Value;
+            if (string.IsNullOrEmpty(retornoPadrao?.cStat)) return;
 
             var statusSefazRepository = unitOfWork.StatusSefazRepository;
-            var statusSefaz = await statusSefazRepository.GetStatusSefazAsync(dictionary.cStat);
+            var statusSefaz = await statusSefazRepository.GetStatusSefazAsync(retornoPadrao.cStat);
 
             if (statusSefaz is null)
                 return;
 
-            dictionary.IndicaPDVAutorizacao = statusSefaz.autorizacao;
-            dictionary.IndicaPDVCancInut = statusSefaz.canc_inut;
-            dictionary.IndicaPDVConsulta = statusSefaz.consulta;
+            retornoPadrao.IndicaPDVAutorizacao = statusSefaz.autorizacao;
+            retornoPadrao.IndicaPDVCancInut = statusSefaz.canc_inut;
+            retornoPadrao.IndicaPDVConsulta = statusSefaz.consulta;
         }
         catch (Exception ex)
         {

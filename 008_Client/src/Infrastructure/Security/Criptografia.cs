@@ -32,7 +32,7 @@ namespace Client.Infrastructure.Security
 
         private readonly IUnitOfWork _unitOfWork;
         private string sBeltaroSistemas = "<SALT_PLACEHOLDER>";
-        private string sParse = "<IV_PLACEHOLDER>";
+        private string sIV = "<IV_PLACEHOLDER>";
         private string sPasswordHash = "<PASSWORD_PLACEHOLDER>";
 
         public Criptografia() { }
@@ -84,7 +84,7 @@ namespace Client.Infrastructure.Security
                 sPasswordHash = config.CodigoAtivacao.Descriptografa();
 
                 if (!string.IsNullOrEmpty(config.ChavePublica))
-                    sParse = config.ChavePublica[..16];
+                    sIV = config.ChavePublica[..16];
             }
 
             byte[] inputByteArray = Convert.FromBase64String(encryptedText);
@@ -96,7 +96,7 @@ namespace Client.Infrastructure.Security
                 Padding = PaddingMode.None
             };
 
-            var decryptor = rijndael.CreateDecryptor(key, Encoding.ASCII.GetBytes(sParse));
+            var decryptor = rijndael.CreateDecryptor(key, Encoding.ASCII.GetBytes(sIV));
             await using var memoryStream = new MemoryStream(inputByteArray);
             await using var cryptoStream = new CryptoStream(memoryStream, decryptor, CryptoStreamMode.Read);
             byte[] plainTextBytes = new byte[inputByteArray.Length];
@@ -117,7 +117,7 @@ namespace Client.Infrastructure.Security
                 sPasswordHash = config.CodigoAtivacao.Descriptografa();
 
                 if (!string.IsNullOrEmpty(config.ChavePublica))
-                    sParse = config.ChavePublica[..16];
+                    sIV = config.ChavePublica[..16];
             }
 
             byte[] inputByteArray = Encoding.UTF8.GetBytes(plainText);
@@ -129,7 +129,7 @@ namespace Client.Infrastructure.Security
                 Padding = PaddingMode.Zeros
             };
 
-            var encryptor = rijndael.CreateEncryptor(key, Encoding.ASCII.GetBytes(sParse));
+            var encryptor = rijndael.CreateEncryptor(key, Encoding.ASCII.GetBytes(sIV));
             await using var memoryStream = new MemoryStream();
             await using var cryptoStream = new CryptoStream(memoryStream, encryptor, CryptoStreamMode.Write);
             await cryptoStream.WriteAsync(inputByteArray.AsMemory(0, inputByteArray.Length));
