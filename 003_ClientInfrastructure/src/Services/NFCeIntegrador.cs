@@ -453,11 +453,11 @@ namespace Client.Infrastructure.Services
                         notasParaGuarda.data_alteracao = DateTime.Now;
                         if (bInserir)
                         {
-                            await _unitOfWork.RetornoAutorizacoesRepository.AtualizarRetornoAutorizacoesAsync(notasParaGuarda);
+                            await _unitOfWork.RetornoAutorizacoesRepository.SalvarAsync(notasParaGuarda);
                         }
                         else
                         {
-                            await _unitOfWork.RetornoAutorizacoesRepository.SalvarAsync(notasParaGuarda);
+                            await _unitOfWork.RetornoAutorizacoesRepository.AtualizarRetornoAutorizacoesAsync(notasParaGuarda);
                         }
 
                         // The flag is cleared only after the authorization record is saved, so a
