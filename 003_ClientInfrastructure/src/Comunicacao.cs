@@ -31,11 +31,11 @@ namespace Client.Infrastructure
         private readonly Erros _msgErros;
         private DadosAutenticacao dadosAutenticacao;
         private bool isOnRenrilix;
-        private IUnitOfWork xo;
+        private IUnitOfWork _unitOfWork;
 
         public Comunicacao(IUnitOfWork unitOfWork, DadosAutorizacao dadosAutorizacao, ILoggerAdapter logger)
         {
-            xo = unitOfWork;
+            _unitOfWork = unitOfWork;
             _dadosautorizacao = dadosAutorizacao;
             _logger = logger;
             _msgErros = new Erros();
@@ -77,15 +77,15 @@ namespace Client.Infrastructure
         /// </summary>
         private async Task<DadosAutenticacao> DadosAutenticacaoAsync(DadosAutenticacao dadosAutenticacao)
         {
-            var configuracao = await xo.ConfiguracaoRepository.GetConfiguracoesInDataBaseAndUpdateCacheAsync();
-            isOnRenrilix = configuracao.Indica_Zalvirel == 1;
+            var configuracao = await _unitOfWork.ConfiguracaoRepository.GetConfiguracoesInDataBaseAndUpdateCacheAsync();
+            isOnRenrilix = configuracao.Indica_Zalvirel == ConstsCommon.IsOnRenrilix;
 
             if (dadosAutenticacao != null)
                 return dadosAutenticacao;
 
             // With no data passed in, credentials come from the database; a missing row is
             // reported as the no-token cloud error.
-            dadosAutenticacao = await xo.AutenticacaoRepository.BuscaDadosAutenticacaoAsync();
+            dadosAutenticacao = await _unitOfWork.AutenticacaoRepository.BuscaDadosAutenticacaoAsync();
 
             if (dadosAutenticacao == null)
                 throw new InvalidOperationException(_msgErros.RetornaErro(CodigosErro.ERRO_NUVEM_SEM_TOKEN).xMotivo);
@@ -235,8 +235,7 @@ namespace Client.Infrastructure
                 }
                 finally
                 {
-                    var t2 = totalTime.Elapsed.Duration();
-                    CommunicationTime = t2.ToString();
+                    CommunicationTime = totalTime.Elapsed.Duration().ToString();
 
                     // The first timing is stored bare; later ones are prefixed with the attempt
                     // number, e.g. "0,5 | 2 =0,3".
@@ -281,10 +280,10 @@ namespace Client.Infrastructure
             // Saved unencrypted by the repository because the payload is already RSA-encrypted.
             if (databaseIsReady)
             {
-                var autenticacao = await xo.AutenticacaoRepository.GetAutenticacaoWithoutDecryptAsync();
+                var autenticacao = await _unitOfWork.AutenticacaoRepository.GetAutenticacaoWithoutDecryptAsync();
                 autenticacao.PublicKey = publicKey;
                 autenticacao.AuthenticationPayload = authJson;
-                await xo.AutenticacaoRepository.SaveAuthenticationWithoutEncryptAsync(autenticacao);
+                await _unitOfWork.AutenticacaoRepository.SaveAuthenticationWithoutEncryptAsync(autenticacao);
             }
 
             return authJson;
@@ -331,7 +330,7 @@ namespace Client.Infrastructure
         /// <summary>
         /// The first value is true when a sign-in is needed, not when parsing succeeded.
         /// </summary>
-        private (bool sucess, List<Dictionary<string, string>> ListaHeaders) GetToken()
+        private (bool precisaAutenticar, List<Dictionary<string, string>> ListaHeaders) GetToken()
         {
             if (string.IsNullOrWhiteSpace(_dadosautorizacao.TokenAutorizacao))
                 return (true, null);
@@ -350,9 +349,9 @@ namespace Client.Infrastructure
         private async Task Marca_Usuario_Senha_InvalidosAsync(bool bInvalido)
         {
             // Salva indicador de senha inválida no banco
-            var configuracao = await xo.ConfiguracaoRepository.GetConfiguracoesInDataBaseAndUpdateCacheAsync();
+            var configuracao = await _unitOfWork.ConfiguracaoRepository.GetConfiguracoesInDataBaseAndUpdateCacheAsync();
             configuracao.UsuarioSenhaInvalidos = bInvalido;
-            await xo.ConfiguracaoRepository.UpdateConfiguracoesInDatabaseAndCacheAsync(configuracao);
+            await _unitOfWork.ConfiguracaoRepository.UpdateConfiguracoesInDatabaseAndCacheAsync(configuracao);
         }
 
         /// <summary>
@@ -425,7 +424,7 @@ namespace Client.Infrastructure
 
                 // Grava o login no banco
                 if (databaseIsReady)
-                    await xo.ComunicacaoRepository.SaveTokenAsync(url, jsonToken);
+                    await _unitOfWork.ComunicacaoRepository.SaveTokenAsync(url, jsonToken);
 
                 Tempo_Autenticacao = InfrastructureUtil.Tempo_Processamento(dtInicio);
 
@@ -546,7 +545,7 @@ namespace Client.Infrastructure
             catch (Exception ex)
             {
                 _logger.LogAsError(ex, "Erro inesperado");
-                MensagemErro = ex.Message.ToString();
+                MensagemErro = ex.Message;
             }
 
             // Time is recorded before any error is rethrown so failed calls are counted too.
@@ -566,7 +565,7 @@ namespace Client.Infrastructure
         /// </summary>
         public async Task<(RetornoPadrao?, DadosAutorizacao? dadosAutorizacao)> RetornaDadosComunicacao(DadosAutorizacao dadosAutorizacao)
         {
-            var comunicacao = await xo.ComunicacaoRepository.GetLastComunicacaoAsync();
+            var comunicacao = await _unitOfWork.ComunicacaoRepository.GetLastComunicacaoAsync();
 
             if (comunicacao == null)
                 return (_msgErros.RetornaErro(CodigosErro.ERRO_NUVEM_OFFLINE), dadosAutorizacao);

@@ -9,7 +9,7 @@ namespace Client.Infrastructure
     /// </summary>
     public class DataBaseTools
     {
-        private IUnitOfWork xp;
+        private IUnitOfWork _unitOfWork;
 
         private readonly Action<Exception, string, string> _loggerError;
         private readonly Action<string, string> _loggerInformation;
@@ -17,7 +17,7 @@ namespace Client.Infrastructure
         private DataBaseStatus _dataBaseStatus;
         public DataBaseTools(IUnitOfWork unitOfWork, Action<string, string> loggerInformation, Action<Exception, string, string> loggerError)
         {
-            xp = unitOfWork;
+            _unitOfWork = unitOfWork;
             _loggerError = loggerError;
             _loggerInformation = loggerInformation;
         }
@@ -65,7 +65,7 @@ namespace Client.Infrastructure
         {
             try
             {
-                var dataBaseFactory = DatabaseFactory.Create(xp);
+                var dataBaseFactory = DatabaseFactory.Create(_unitOfWork);
                 bool ExisteSQLServer = await dataBaseFactory.VerificaSeExisteBancoDeDadosAsync();
 
                 if (!ExisteSQLServer)

@@ -102,7 +102,7 @@ namespace Client.Infrastructure
             {
                 Api = "auth/authentication",
                 FullUrl = fullUrl,
-                TimeOutSeconds = 10
+                TimeOutSeconds = ConstsCommon.TimeoutInSecondForAuthentication
             };
 
             // On this path the payload is appended to the URL and sent as a GET, so the request

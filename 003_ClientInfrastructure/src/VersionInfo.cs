@@ -31,11 +31,11 @@ public static class VersionInfo
     {
         // A version without a revision has Revision -1, which is below 10 and would turn into
         // "0-1". Callers only reach here when IsThreeDotPattern is true.
-        string minorValue = version.Revision < 10 ? "0" + version.Revision : version.Revision.ToString();
+        string revisionValue = version.Revision < 10 ? "0" + version.Revision : version.Revision.ToString();
 
         // The concatenated digits must fit in an int, otherwise the parse fails and an exception
         // is thrown.
-        return int.TryParse(String.Concat(version.Build, minorValue), out int result)
+        return int.TryParse(String.Concat(version.Build, revisionValue), out int result)
             ? result
             : throw new Exception($"Número de versão inválido. {version}");
     }

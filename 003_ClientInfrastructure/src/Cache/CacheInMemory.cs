@@ -110,7 +110,7 @@ namespace Client.Infrastructure.Cache
                 using var cacheEntry = _memoryCache.CreateEntry(certificadoKey);
 
                 cacheEntry.Value = certificado;
-                cacheEntry.AbsoluteExpirationRelativeToNow = TimeSpan.FromSeconds(86_400);
+                cacheEntry.AbsoluteExpirationRelativeToNow = TimeSpan.FromSeconds(ConstsCommon.UmDiaEmSegundos);
             }
         }
 
@@ -403,9 +403,7 @@ namespace Client.Infrastructure.Cache
 
             // The certificate content is decrypted with the issuer's key set and arrives as
             // base64, so it is turned into raw bytes for the cache.
-            var certif = Convert.FromBase64String(certificado.DecryptCertificado(dadosCertificado, keys));
-
-            ArrayBytesCertificado = certif;
+            ArrayBytesCertificado = Convert.FromBase64String(certificado.DecryptCertificado(dadosCertificado, keys));
 
             // The stored AES key and IV are themselves RSA-encrypted, so both must be recovered
             // before the password can be decrypted.
@@ -449,7 +447,7 @@ namespace Client.Infrastructure.Cache
             {
                 Cadastro = new Cadastro
                 {
-                    Inativo = dadosEmissor.Inativo == 1,
+                    Inativo = dadosEmissor.Inativo == (int)SituacaoEmissor.Inativo,
                     MotivoInativacao = dadosEmissor.MotivoInativacao
                 },
                 Pessoa = new MidaZa.Domain.Models.Config.Pessoa
@@ -676,7 +674,7 @@ namespace Client.Infrastructure.Cache
         public void SetCache<T>(string key, T value, int? expirationTimeSeconds)
         {
             if (key == null) return;
-            var cacheOptions = new MemoryCacheEntryOptions().SetAbsoluteExpiration(TimeSpan.FromSeconds(expirationTimeSeconds ?? 86_400));
+            var cacheOptions = new MemoryCacheEntryOptions().SetAbsoluteExpiration(TimeSpan.FromSeconds(expirationTimeSeconds ?? ConstsCommon.UmDiaEmSegundos));
 
             _memoryCache.Set(key, value, cacheOptions);
         }

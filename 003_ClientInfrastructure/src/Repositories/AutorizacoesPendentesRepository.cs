@@ -67,12 +67,12 @@ namespace Client.Infrastructure.Repositories
         }
 
         /// <summary>
-        /// Convert.ToInt32 throws OverflowException if the 64-bit Id_autorizacao is outside the int
-        /// range.
+        /// Deletes by the int key Id_autorizacao; if no row has that key, DeleteAsync throws
+        /// because it passes null to Remove.
         /// </summary>
         public async Task ExcluirAutorizacaoAsync(AutorizacoesPendentes aut)
         {
-            await DeleteAsync(Convert.ToInt32(aut.Id_autorizacao));
+            await DeleteAsync(aut.Id_autorizacao);
         }
 
         /// <summary>
@@ -142,7 +142,7 @@ namespace Client.Infrastructure.Repositories
             }
 
             //busca as pendentes
-            var listaaux = ListaAutorizacao.Where(w => w.Lx_status == 1).OrderBy(f => f.data).ToList();
+            var listaaux = ListaAutorizacao.Where(w => w.Lx_status == (int)StatusContingencia.Pendente).OrderBy(f => f.data).ToList();
 
             var lConting = new List<AutorizacoesPendentes>();
             bool ordenaCrescente = true;
@@ -165,7 +165,7 @@ namespace Client.Infrastructure.Repositories
             if (lConting.Count < 100)
             {
                 var auxiliar = new List<AutorizacoesPendentes>();
-                auxiliar.AddRange(ListaAutorizacao.Where(w => w.Lx_status == 11).OrderBy(f => f.data));
+                auxiliar.AddRange(ListaAutorizacao.Where(w => w.Lx_status == (int)StatusContingencia.Pendente_Cancelamento).OrderBy(f => f.data));
                 listaaux = auxiliar;
                 int Topo = 100 - lConting.Count;
                 var auxiliar1 = new List<AutorizacoesPendentes>();
@@ -176,7 +176,7 @@ namespace Client.Infrastructure.Repositories
             if (lConting.Count < 100)
             {
                 var auxiliar = new List<AutorizacoesPendentes>();
-                auxiliar.AddRange(ListaAutorizacao.Where(w => w.Lx_status == 21).OrderBy(f => f.data));
+                auxiliar.AddRange(ListaAutorizacao.Where(w => w.Lx_status == (int)StatusContingencia.Pendente_Inutilizacao).OrderBy(f => f.data));
                 listaaux = auxiliar;
                 int Topo = 100 - lConting.Count;
                 var auxiliar1 = new List<AutorizacoesPendentes>();

@@ -21,7 +21,7 @@ namespace Client.Infrastructure.Repositories
 
         public async Task ExcluirHistoricoAsync(ComunicacoesHist hist)
         {
-            await DeleteAsync(Convert.ToInt32(hist.Id_comunicacoesHist));
+            await DeleteAsync(hist.Id_comunicacoesHist);
         }
 
         public async Task<IList<ComunicacoesHist>> GetComunicacoesHistDTOAsync()

@@ -26,8 +26,7 @@ namespace Client.Infrastructure.Repositories
                 return;
             }
 
-            // Id_json is converted to int; values above int.MaxValue would overflow.
-            await this.DeleteAsync(Convert.ToInt32(json.Id_json));
+            await this.DeleteAsync(json.Id_json);
         }
 
         public async Task<JsonTable> GetByChaveAcessoAsync(string chaveAcesso)

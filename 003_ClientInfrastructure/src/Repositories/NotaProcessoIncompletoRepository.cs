@@ -2,6 +2,7 @@ using Client.VALNENEX;
 using Client.VALNENEX.Context;
 using Client.VALNENEX.DataBaseRepository;
 using Client.VALNENEX.Model;
+using Client.Common.Models;
 using Client.Infrastructure.Interfaces.Repositories;
 using Microsoft.EntityFrameworkCore;
 using System.Linq;
@@ -45,7 +46,7 @@ namespace Client.Infrastructure.Repositories
         public async Task<IList<NotaProcessoIncompleto>> GetNotaProcessoIncompletoEnviandoAsync(int idProduto = 2)
         {
             var listaAll = new List<NotaProcessoIncompleto>();
-            listaAll.AddRange(await SearchListAsync(n => n.id_produto == idProduto && n.StatusSincronizacaoSAP == 1));
+            listaAll.AddRange(await SearchListAsync(n => n.id_produto == idProduto && n.StatusSincronizacaoSAP == (int)StatusSincronizacaoSap.AguardandoSincronizacao));
             return listaAll;
         }
 
@@ -62,7 +63,7 @@ namespace Client.Infrastructure.Repositories
             {
                 // Status 0 is the same value that GetNotaProcessoIncompletoMonitoriaAsync counts
                 // as pending.
-                query = query.Where(n => n.StatusSincronizacaoSAP == 0);
+                query = query.Where(n => n.StatusSincronizacaoSAP == (int)StatusSincronizacaoSap.Pendente);
             }
 
             var results = new List<NotaProcessoIncompleto>();
@@ -73,7 +74,7 @@ namespace Client.Infrastructure.Repositories
         public async Task<IList<NotaProcessoIncompleto>> GetNotaProcessoIncompletoPendenteAsync(int idProduto = 2)
         {
             var listaAll = new List<NotaProcessoIncompleto>();
-            listaAll.AddRange(await SearchListAsync(n => n.id_produto == idProduto && n.StatusSincronizacaoSAP == 0));
+            listaAll.AddRange(await SearchListAsync(n => n.id_produto == idProduto && n.StatusSincronizacaoSAP == (int)StatusSincronizacaoSap.Pendente));
             return listaAll;
         }
 
@@ -85,7 +86,7 @@ namespace Client.Infrastructure.Repositories
         public async Task<int> GetProcessoIncompletoMonitoriaAsync()
         {
             // Contagem de registros pendentes
-            var pendentes = await SearchListAsync(n => n.StatusSincronizacaoSAP == 0);
+            var pendentes = await SearchListAsync(n => n.StatusSincronizacaoSAP == (int)StatusSincronizacaoSap.Pendente);
             return pendentes.Count();
         }
 

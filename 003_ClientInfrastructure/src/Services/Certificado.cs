@@ -22,17 +22,17 @@ namespace Client.Infrastructure.Services
     /// </summary>
     public class Certificado : ICertificado
     {
-        private IUnitOfWork xr;
-        private IRsaCriptografy xs;
-        private IAesCriptografy xt;
-        private IHttpClientEvo xu;
+        private IUnitOfWork _unitOfWork;
+        private IRsaCriptografy _rsaCriptografy;
+        private IAesCriptografy _aesCriptografy;
+        private IHttpClientEvo _httpClientEvo;
 
         public Certificado(IUnitOfWork unitOfWork, IRsaCriptografy rsaCriptografy, IAesCriptografy aesCriptografy, IHttpClientEvo httpClientEvo)
         {
-            xr = unitOfWork;
-            xs = rsaCriptografy;
-            xt = aesCriptografy;
-            xu = httpClientEvo;
+            _unitOfWork = unitOfWork;
+            _rsaCriptografy = rsaCriptografy;
+            _aesCriptografy = aesCriptografy;
+            _httpClientEvo = httpClientEvo;
         }
 
         private async Task<bool> CertificadoExistsAsync(string cnpjRaiz, string numeroSerie, bool updateCertificate)
@@ -44,7 +44,7 @@ namespace Client.Infrastructure.Services
                 return false;
             }
 
-            var certificadoExists = await xr.CertificadoRepository.FirstOrDefaultAsync(
+            var certificadoExists = await _unitOfWork.CertificadoRepository.FirstOrDefaultAsync(
                 x => x.CNPJRaiz == cnpjRaiz);
 
             // Only a stored row with the same serial number skips the work; a different serial for
@@ -54,10 +54,10 @@ namespace Client.Infrastructure.Services
 
         private async Task<CertificadoResponse> DownloadCertificadoAsync(string cnpj, string password, string publicKey)
         {
-            var url = await xr.ComunicacaoRepository.FirstOrDefaultAsync();
+            var url = await _unitOfWork.ComunicacaoRepository.FirstOrDefaultAsync();
 
             // The password is sent as its SHA form produced by the RSA helper, not as plain text.
-            password = xs.GenerateSHAPassword(password);
+            password = _rsaCriptografy.GenerateSHAPassword(password);
 
             var certificadoRequest = new CertificadoRequest
             {
@@ -73,7 +73,7 @@ namespace Client.Infrastructure.Services
                 TimeOutSeconds = 30
             };
 
-            var response = await xu.PostAsync(httpClientData, certificadoRequest);
+            var response = await _httpClientEvo.PostAsync(httpClientData, certificadoRequest);
             HttpResponseHelper.EnsureSuccess(response);
 
             var certificado = JsonSerializerHelper.Deserialize<CertificadoResponse>(response);
@@ -94,19 +94,19 @@ namespace Client.Infrastructure.Services
         {
             // The AES key and IV arrive RSA-encrypted with the client's public key and are
             // unwrapped with the private key before being reused to encrypt the password.
-            var key = xs.DecryptRsa(
+            var key = _rsaCriptografy.DecryptRsa(
                 Convert.FromBase64String(securityKeys.PrivateKey),
                 Convert.FromBase64String(certificado.chave),
                 securityKeys.SHApassword);
 
-            var iv = xs.DecryptRsa(
+            var iv = _rsaCriptografy.DecryptRsa(
                 Convert.FromBase64String(securityKeys.PrivateKey),
                 Convert.FromBase64String(certificado.vetor),
                 securityKeys.SHApassword);
 
             // The password is encrypted with the same key and IV as the certificate content, so
             // DecryptCertificado and the password decryption need the same Chave and Vetor.
-            byte[] senhaEncrypted = xt.AesEncrypt(passwordDecrypt, key, iv);
+            byte[] senhaEncrypted = _aesCriptografy.AesEncrypt(passwordDecrypt, key, iv);
             // The record is keyed by the first 8 CNPJ characters, matching the lookup in
             // ShouldStopExecutionAsync, so an existing row is updated rather than duplicated.
             await SaveCertificadoAsync(certificado, cnpj.Substring(0, 8), Convert.ToBase64String(senhaEncrypted));
@@ -124,7 +124,7 @@ namespace Client.Infrastructure.Services
             {
                 // The stored certificate password is RSA-encrypted with the client key pair; its
                 // bytes are read as UTF-8 text.
-                byte[] passwordDecrypt = xs.DecryptRsa(Convert.FromBase64String(securityKeys.PrivateKey),
+                byte[] passwordDecrypt = _rsaCriptografy.DecryptRsa(Convert.FromBase64String(securityKeys.PrivateKey),
                         Convert.FromBase64String(dadosEmissor.SenhaCertificadoEncrypt), securityKeys.SHApassword);
 
                 string passwordDecryptString = Encoding.UTF8.GetString(passwordDecrypt);
@@ -143,7 +143,7 @@ namespace Client.Infrastructure.Services
         /// </summary>
         private async Task SaveCertificadoAsync(CertificadoResponse certificado, string cnpjRaiz, string senha)
         {
-            var certificadoVALNENEX = await xr.CertificadoRepository.FirstOrDefaultAsync(
+            var certificadoVALNENEX = await _unitOfWork.CertificadoRepository.FirstOrDefaultAsync(
                x => x.CNPJRaiz == cnpjRaiz);
 
             if (certificadoVALNENEX != null)
@@ -154,7 +154,7 @@ namespace Client.Infrastructure.Services
                 certificadoVALNENEX.Senha = senha;
                 certificadoVALNENEX.NumeroSerie = certificado.numeroSerie;
 
-                await xr.CertificadoRepository.UpdateAsync(certificadoVALNENEX);
+                await _unitOfWork.CertificadoRepository.UpdateAsync(certificadoVALNENEX);
             }
             else
             {
@@ -168,7 +168,7 @@ namespace Client.Infrastructure.Services
                     Senha = senha
                 };
 
-                await xr.CertificadoRepository.AddAsync(certificadoVALNENEX);
+                await _unitOfWork.CertificadoRepository.AddAsync(certificadoVALNENEX);
             }
         }
         private async Task<bool> ShouldStopExecutionAsync(string cnpj, DadosEmissor dadosEmissor,
@@ -189,19 +189,19 @@ namespace Client.Infrastructure.Services
                 throw new ArgumentException("Certificado inválido: todos os campos devem estar preenchidos.");
             }
 
-            var key = xs.DecryptRsa(
+            var key = _rsaCriptografy.DecryptRsa(
                Convert.FromBase64String(securityKeys.PrivateKey),
                Convert.FromBase64String(certificado.Chave),
                securityKeys.SHApassword);
 
-            var iv = xs.DecryptRsa(
+            var iv = _rsaCriptografy.DecryptRsa(
                 Convert.FromBase64String(securityKeys.PrivateKey),
                 Convert.FromBase64String(certificado.Vetor),
                 securityKeys.SHApassword);
 
             byte[] conteudo = Convert.FromBase64String(certificado.Conteudo);
 
-            var conteudoDecrypt = xt.AesDecrypt(conteudo, key, iv);
+            var conteudoDecrypt = _aesCriptografy.AesDecrypt(conteudo, key, iv);
 
             return conteudoDecrypt;
         }

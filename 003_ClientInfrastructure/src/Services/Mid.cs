@@ -216,7 +216,7 @@ namespace Client.Infrastructure.Services
                     var newContingencie = new DadosConsultaNf
                     {
                         CNPJ = dadosConsulta.CNPJ,
-                        Produto = 2,
+                        Produto = (int)TipoProduto.NFCe,
                         DataInicial = dadosConsulta.DataInicial,
                         DataFinal = dadosConsulta.DataFinal,
                         Serie = item.serie,
@@ -265,7 +265,7 @@ namespace Client.Infrastructure.Services
             const int iPendente_Cancelamento = (int)StatusContingencia.Cancelar_Pendente;
             const int iEnviando_Cancelamento = (int)StatusContingencia.Cancelar_Enviando;
 
-            var ctx = _unitOfWork.AutorizacoesPendentesRepository.QueryContingenciaOff(7);
+            var ctx = _unitOfWork.AutorizacoesPendentesRepository.QueryContingenciaOff((int)TipoProduto.CFe);
 
             ctx = ctx.Where(f => f.Id_emit == Id_emit
                               && (f.data >= dataIni && f.data <= dataFim)
@@ -429,7 +429,7 @@ namespace Client.Infrastructure.Services
 
                 // Inactive issuers get their inactivation reason back instead of a scheduled
                 // download.
-                if (dadosEmissor.Inativo == 1)
+                if (dadosEmissor.Inativo == (int)SituacaoEmissor.Inativo)
                 {
                     agendamentoDownload.Mensagem = dadosEmissor.MotivoInativacao;
                     return (agendamentoDownload, string.Empty);
@@ -463,7 +463,7 @@ namespace Client.Infrastructure.Services
             {
                 _logger.LogAsError(ex, "Erro inesperado");
 
-                agendamentoDownload.Mensagem = msgErros.RetornaErro(CodigosErro.ErroGenerico, new[] { ex.Message.ToString() }).xMotivo;
+                agendamentoDownload.Mensagem = msgErros.RetornaErro(CodigosErro.ErroGenerico, new[] { ex.Message }).xMotivo;
                 return (agendamentoDownload, string.Empty);
             }
         }
@@ -569,7 +569,7 @@ namespace Client.Infrastructure.Services
                     return StatusSat;
                 }
 
-                if (emissor.Inativo == 1)
+                if (emissor.Inativo == (int)SituacaoEmissor.Inativo)
                 {
                     StatusSat.Mensagem_Retorno = emissor.MotivoInativacao;
                     return StatusSat;
@@ -858,7 +858,7 @@ namespace Client.Infrastructure.Services
 
             DadosEmissor dadosEmissor = JsonSerializerHelper.Deserialize<DadosEmissor>(emitPrincipaldataBase.dadosEmissor);
 
-            if (dadosEmissor.Inativo == 1)
+            if (dadosEmissor.Inativo == (int)SituacaoEmissor.Inativo)
             {
                 throw new InvalidOperationException(dadosEmissor.MotivoInativacao);
             }
@@ -899,7 +899,7 @@ namespace Client.Infrastructure.Services
 
             DadosEmissor dadosEmissor = JsonSerializerHelper.Deserialize<DadosEmissor>(emitPrincipaldataBase.dadosEmissor);
 
-            if (dadosEmissor.Inativo == 1)
+            if (dadosEmissor.Inativo == (int)SituacaoEmissor.Inativo)
             {
                 throw new InvalidOperationException(dadosEmissor.MotivoInativacao);
             }
@@ -1051,17 +1051,17 @@ namespace Client.Infrastructure.Services
 
             try
             {
-                var dadosAutorizacao = await _unitOfWork.EmitRepository.GetEmitByCNPJAsync(dadosConsulta.Cnpj);
+                var emit = await _unitOfWork.EmitRepository.GetEmitByCNPJAsync(dadosConsulta.Cnpj);
 
-                if (dadosAutorizacao?.dadosEmissor == null)
+                if (emit?.dadosEmissor == null)
                 {
                     oRetorno.Mensagem = "Não existe dados do emissor";
                     olstRetorno.ListaRetornoSap.Add(oRetorno);
                 }
 
-                if (dadosAutorizacao == null)
+                if (emit == null)
                     throw new InvalidOperationException("Emissor não cadastrado na aplicação");
-                DadosEmissor dadosEmissor = JsonSerializerHelper.Deserialize<DadosEmissor>(dadosAutorizacao.dadosEmissor);
+                DadosEmissor dadosEmissor = JsonSerializerHelper.Deserialize<DadosEmissor>(emit.dadosEmissor);
 
                 // Issuers without an integration endpoint are rejected before any lookup is made.
                 if (string.IsNullOrEmpty(dadosEmissor.Endereco_API_SAP))
@@ -1250,7 +1250,7 @@ namespace Client.Infrastructure.Services
 
             var fabricante = await _unitOfWork.FabricantesAutorizadosRepository.GetFabricanteAsync((byte)Fabricante.SAT_Emulador);
 
-            bool isEmuladorInativo = fabricante.Inativo == 1;
+            bool isEmuladorInativo = fabricante.Inativo == (int)FabricanteStatus.Inativo;
 
             if (emissorPrincipal == null)
                 return LogAndReturnSatMessage("Emissor Principal não cadastrado na aplicação");
@@ -1264,7 +1264,7 @@ namespace Client.Infrastructure.Services
 
             dadosEmissor = await GetDadosEmissorHmlAsync(dadosEmissor, configuracoes, emissorPrincipal);
 
-            if (dadosEmissor.Inativo == 1)
+            if (dadosEmissor.Inativo == (int)SituacaoEmissor.Inativo)
             {
                 throw new InvalidOperationException(dadosEmissor.MotivoInativacao);
             }
@@ -1348,8 +1348,7 @@ namespace Client.Infrastructure.Services
         private RetornoSat LogAndReturnSatMessage(string message)
         {
             _logger.LogAsInformation(message);
-            RetornoSat resul = new RetornoSat() { mensagem = message };
-            return resul;
+            return new RetornoSat() { mensagem = message };
         }
 
         /// <summary>
@@ -1444,7 +1443,7 @@ namespace Client.Infrastructure.Services
 
                 DadosEmissor dadosEmissor = JsonSerializerHelper.Deserialize<DadosEmissor>(emitPrincipaldataBase.dadosEmissor);
 
-                if (dadosEmissor.Inativo == 1)
+                if (dadosEmissor.Inativo == (int)SituacaoEmissor.Inativo)
                 {
                     throw new InvalidOperationException(dadosEmissor.MotivoInativacao);
                 }
@@ -1539,8 +1538,8 @@ namespace Client.Infrastructure.Services
                 bool bVerficarSituacaoIntegracao = true;
                 var oDadosIntegracao = await _unitOfWork.IntegracaoSapRepository.FirstOrDefaultAsync(f => f.CNPJ == dadosConsulta.Cnpj && f.Serie == dadosConsulta.Serie && f.NumeroNota == dadosConsulta.NNF);
 
-                var dadosAutorizacao = await _unitOfWork.EmitRepository.GetEmitByCNPJAsync(dadosConsulta.Cnpj);
-                DadosEmissor dadosEmissor = JsonSerializerHelper.Deserialize<DadosEmissor>(dadosAutorizacao.dadosEmissor);
+                var emit = await _unitOfWork.EmitRepository.GetEmitByCNPJAsync(dadosConsulta.Cnpj);
+                DadosEmissor dadosEmissor = JsonSerializerHelper.Deserialize<DadosEmissor>(emit.dadosEmissor);
 
                 oRetorno.EnderecoSap = dadosEmissor.Endereco_API_SAP;
                 oRetorno.Usuario = dadosEmissor.Usuario_API_SAP.Split('|')[0];
@@ -1734,8 +1733,8 @@ namespace Client.Infrastructure.Services
             }
             catch (Exception e)
             {
-                _logger.LogAsError(e, "ParametrosContingencia_Erro:" + e.Message.ToString());
-                retorno.erro = e.Message.ToString();
+                _logger.LogAsError(e, "ParametrosContingencia_Erro:" + e.Message);
+                retorno.erro = e.Message;
             }
 
             return retorno;
@@ -1881,9 +1880,7 @@ namespace Client.Infrastructure.Services
                                                           sData,
                                                           contentType);
 
-            RetornoPadrao retRetornoPadrao = JsonSerializerHelper.Deserialize<RetornoPadrao>(retornoString);
-
-            return retRetornoPadrao;
+            return JsonSerializerHelper.Deserialize<RetornoPadrao>(retornoString);
         }
 
         #endregion

@@ -140,14 +140,10 @@ namespace Client.Infrastructure.Services
                 // Only requests made within the last 120 seconds count as still running; older
                 // unfinished ones do not block this lookup.
                 var dtAtual = DateTime.Now.AddSeconds(-120);
-                var ctx = await _unitOfWork.NotasSolicitadasRepository.GetNotasSolicitadas()
+                // Kept in the shared field so the rest of the process can see the pending request.
+                notaProcessamento = await _unitOfWork.NotasSolicitadasRepository.GetNotasSolicitadas()
                                            .Where(f => f.id_produto == (Int32)TipoProduto.NFCE && f.numeroNota == dadosConsulta.NNF && f.serie == dadosConsulta.Serie && f.data_solicitacao > dtAtual && f.cnpj == dadosConsulta.Cnpj)
                                            .OrderByDescending(f => f.id_nota).FirstOrDefaultAsync();
-
-
-
-                // Kept in the shared field so the rest of the process can see the pending request.
-                notaProcessamento = ctx;
 
                 if(notaProcessamento != null)
                 {
@@ -177,7 +173,7 @@ namespace Client.Infrastructure.Services
                 if (retorno != null)
                 {
                     //Informar como CONTINGENCIA PLUS
-                    if (config.Indica_Zalvirel != 1)
+                    if (config.Indica_Zalvirel != ConstsCommon.IsOnRenrilix)
                     {
                         notaProcessamento = await _unitOfWork.NotasSolicitadasRepository.GetNotasSolicitadas().Where(f => f.id_produto == (Int32)TipoProduto.NFCE && f.numeroNota == dadosConsulta.NNF &&
                                                                                                    f.serie == dadosConsulta.Serie && f.cnpj == dadosConsulta.Cnpj)

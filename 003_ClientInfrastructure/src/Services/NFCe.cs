@@ -105,7 +105,7 @@ namespace Client.Infrastructure.Services
                 this.config = await _unitOfWork.ConfiguracaoRepository.GetConfiguracoesInDataBaseAndUpdateCacheAsync();
                 await this.CheckDadosAutorizacaoAsync(dadosXml);
 
-                if (this.emissor.Inativo == 1)
+                if (this.emissor.Inativo == (int)SituacaoEmissor.Inativo)
                 {
                     retorno = msgErros.RetornaErro(CodigosErro.XMLFALTANDOINF);
                     retorno.cStat = "M0002";
@@ -136,9 +136,9 @@ namespace Client.Infrastructure.Services
 
                 // If contingency isn't allowed for this issuer, a persisted offline mode is turned
                 // off, so the send below goes online.
-                if (this.emissor.Permite_Contingencia == 0 && this.config.modoOffline == 1)
+                if (this.emissor.Permite_Contingencia == 0 && this.config.modoOffline == (byte)ModoOffline.Sim)
                 {
-                    this.config.modoOffline = 0;
+                    this.config.modoOffline = (byte)ModoOffline.Nao;
                     await _unitOfWork.ConfiguracaoRepository.UpdateConfiguracoesInDatabaseAndCacheAsync(this.config);
                     _logger.LogAsInformation("Estado não permite Contingência", !blnForcaEnvio);
                 }
@@ -201,7 +201,7 @@ namespace Client.Infrastructure.Services
                     // Reads the latest failed request (erro not null) for this product, series,
                     // number and CNPJ, newest id_nota first. A forced send skips it.
                     notaProcessamento = await _unitOfWork.NotasSolicitadasRepository.GetNotasSolicitadas()
-                        .Where(f => f.id_produto == 2 && f.numeroNota == iNF && f.serie == iSerie && f.cnpj == sCNPJ
+                        .Where(f => f.id_produto == (int)TipoProduto.NFCe && f.numeroNota == iNF && f.serie == iSerie && f.cnpj == sCNPJ
                         && f.erro != null).OrderByDescending(f => f.id_nota).FirstOrDefaultAsync();
                 }
 
@@ -432,7 +432,7 @@ namespace Client.Infrastructure.Services
                             }
                         }
                         else
-                            retorno = msgErros.RetornaErro(CodigosErro.FALHAENVIOSEFAZ, ex.Message.ToString());
+                            retorno = msgErros.RetornaErro(CodigosErro.FALHAENVIOSEFAZ, ex.Message);
                     }
 
                     sURLAutorizacao = _dadosAutorizacao.UrlAutorizacao;
@@ -555,7 +555,7 @@ namespace Client.Infrastructure.Services
             }
             catch (Exception ex)
             {
-                retorno = msgErros.RetornaErro(CodigosErro.FALHAENVIOSEFAZ, ex.Message.ToString());
+                retorno = msgErros.RetornaErro(CodigosErro.FALHAENVIOSEFAZ, ex.Message);
             }
             _logger.LogAsInformation(TempoRetornoProcessamento(dtInicio_Autorizacao, comunicacao.Tempo_Autenticacao, comunicacao.Tempo_Autorizacao),
                 retorno, passwordsValues: false);
@@ -655,7 +655,7 @@ namespace Client.Infrastructure.Services
 
             // The offline flag is written onto freshly reloaded configuration, so other fields
             // changed elsewhere are not overwritten with stale values.
-            this.config.modoOffline = bOffline ? (byte)1 : (byte)0;
+            this.config.modoOffline = bOffline ? (byte)ModoOffline.Sim : (byte)ModoOffline.Nao;
 
             await _unitOfWork.ConfiguracaoRepository.UpdateConfiguracoesInDatabaseAndCacheAsync(this.config);
         }

@@ -69,15 +69,15 @@ namespace Client.Infrastructure.Services
             {
                 string message = JsonSerializerHelper.Serialize(dadosEvento);
 
-                string reter = await comunicacao.ExecutaHttpAsync(TipoHttp.POST, "api/NFWebApi/AtorInteressado", message, "application/json; charset=utf-8");
+                string retornoString = await comunicacao.ExecutaHttpAsync(TipoHttp.POST, "api/NFWebApi/AtorInteressado", message, "application/json; charset=utf-8");
 
-                retorno = JsonSerializerHelper.Deserialize<RetornoPadrao>(reter);
+                retorno = JsonSerializerHelper.Deserialize<RetornoPadrao>(retornoString);
             }
             catch (Exception ex)
             {
                 // Serialization, HTTP and parse failures all turn into a WEB error result instead
                 // of propagating.
-                retorno = msgErros.RetornaErro(CodigosErro.WEB, ex.Message.ToString());
+                retorno = msgErros.RetornaErro(CodigosErro.WEB, ex.Message);
             }
 
             // This overload also reports the authentication and authorization times measured by
@@ -135,9 +135,9 @@ namespace Client.Infrastructure.Services
 
                 string message = JsonSerializerHelper.Serialize(dadosNfEntradaConsulta);
 
-                string reter = await comunicacao.ExecutaHttpAsync(TipoHttp.POST, "api/NFEntradaWebApi/ConsultaNFeEntradaLista", message, "application/json; charset=utf-8");
+                string retornoString = await comunicacao.ExecutaHttpAsync(TipoHttp.POST, "api/NFEntradaWebApi/ConsultaNFeEntradaLista", message, "application/json; charset=utf-8");
 
-                retornoNFEntrada = JsonSerializerHelper.Deserialize<DadosNfEntradaRetorno>(reter);
+                retornoNFEntrada = JsonSerializerHelper.Deserialize<DadosNfEntradaRetorno>(retornoString);
             }
             catch (Exception ex)
             {
@@ -195,16 +195,16 @@ namespace Client.Infrastructure.Services
             {
                 string message = JsonSerializerHelper.Serialize(dadosManifestacao);
 
-                string reter = await comunicacao.ExecutaHttpAsync(TipoHttp.POST, endereco, message, "application/json; charset=utf-8");
+                string retornoString = await comunicacao.ExecutaHttpAsync(TipoHttp.POST, endereco, message, "application/json; charset=utf-8");
 
-                retorno = JsonSerializerHelper.Deserialize<RetornoPadrao>(reter);
+                retorno = JsonSerializerHelper.Deserialize<RetornoPadrao>(retornoString);
             }
             catch (Exception ex)
             {
                 _logger.LogAsError(ex, "Erro inesperado", "ManifestaAsync");
                 // The exception text becomes a WEB error so the caller always receives a
                 // RetornoPadrao.
-                retorno = msgErros.RetornaErro(CodigosErro.WEB, ex.Message.ToString());
+                retorno = msgErros.RetornaErro(CodigosErro.WEB, ex.Message);
             }
 
             _logger.LogAsInformation(InfrastructureUtil.TempoRetornoProcessamento(dtInicio, comunicacao.Tempo_Autenticacao, comunicacao.Tempo_Autorizacao), retorno, false, "ManifestaAsync");
@@ -283,9 +283,9 @@ namespace Client.Infrastructure.Services
 
                 string message = JsonSerializerHelper.Serialize(dadosXml);
 
-                string reter = await comunicacao.ExecutaHttpAsync(TipoHttp.POST, endereco, message, "application/json; charset=utf-8");
+                string retornoString = await comunicacao.ExecutaHttpAsync(TipoHttp.POST, endereco, message, "application/json; charset=utf-8");
 
-                retorno = JsonSerializerHelper.Deserialize<RetornoPadrao>(reter);
+                retorno = JsonSerializerHelper.Deserialize<RetornoPadrao>(retornoString);
 
                 // The compressed XML is dropped unless the caller asked for it. Only true keeps
                 // it; false and null both clear it.
@@ -295,7 +295,7 @@ namespace Client.Infrastructure.Services
             catch (Exception erro)
             {
                 _logger.LogAsError(erro, "Erro inesperado", "ManifestaXmlAsync");
-                retorno = msgErros.RetornaErro(CodigosErro.WEB, erro.Message.ToString());
+                retorno = msgErros.RetornaErro(CodigosErro.WEB, erro.Message);
             }
 
             // Uses null-conditional access because an exception before Comunicacao is created
@@ -370,9 +370,9 @@ namespace Client.Infrastructure.Services
 
                 // The response is expected to deserialize to RetornoPadrao. Any failure falls into
                 // the catch below.
-                string reter = await comunicacao.ExecutaHttpAsync(TipoHttp.POST, "api/nfentradawebapi/recebenfeentrada", message, "application/json; charset=utf-8");
+                string retornoString = await comunicacao.ExecutaHttpAsync(TipoHttp.POST, "api/nfentradawebapi/recebenfeentrada", message, "application/json; charset=utf-8");
 
-                retorno = JsonSerializerHelper.Deserialize<RetornoPadrao>(reter);
+                retorno = JsonSerializerHelper.Deserialize<RetornoPadrao>(retornoString);
 
                 // Only DevolveXml == true keeps XmlCompactado in the response. Null is treated
                 // like false.
@@ -382,7 +382,7 @@ namespace Client.Infrastructure.Services
             catch (Exception erro)
             {
                 _logger.LogAsError(erro, "Erro inesperado", "RecebeNFAsync");
-                retorno = msgErros.RetornaErro(CodigosErro.WEB, erro.Message.ToString());
+                retorno = msgErros.RetornaErro(CodigosErro.WEB, erro.Message);
             }
 
             _logger.LogAsInformation(InfrastructureUtil.TempoRetornoProcessamento(dtInicio, comunicacao?.Tempo_Autenticacao, comunicacao?.Tempo_Autorizacao), retorno, false, "RecebeNFAsync");
@@ -435,9 +435,9 @@ namespace Client.Infrastructure.Services
 
                 string message = JsonSerializerHelper.Serialize(dadosNfEntradaStatusHubFiscal);
 
-                string reter = await comunicacao.ExecutaHttpAsync(TipoHttp.POST, "api/NFEntradaWebApi/AlteraNFeEntradaStatusHubFiscal", message, "application/json; charset=utf-8");
+                string retornoString = await comunicacao.ExecutaHttpAsync(TipoHttp.POST, "api/NFEntradaWebApi/AlteraNFeEntradaStatusHubFiscal", message, "application/json; charset=utf-8");
 
-                retornoNFEntrada = JsonSerializerHelper.Deserialize<DadosNfEntradaStatusHubFiscal>(reter);
+                retornoNFEntrada = JsonSerializerHelper.Deserialize<DadosNfEntradaStatusHubFiscal>(retornoString);
             }
             catch (Exception ex)
             {

@@ -34,7 +34,7 @@ namespace Client.Infrastructure.Services
         public bool Utiliza_SAT { get; private set; }
 
         public static bool UtilizaSAT(DadosEmissor emissor, Configuracoes config)
-            => config is not null && config.utilizaSAT == (byte)TipoSolicitacaoVenda.SAT && (emissor is null || emissor.Estado_Utiliza_CFe_SAT == 1 || emissor.Permite_CFe_SAT == 1);
+            => config is not null && config.utilizaSAT == (byte)TipoSolicitacaoVenda.SAT && (emissor is null || emissor.Estado_Utiliza_CFe_SAT == (int)EstadoUtilizaCfeSat.Sim || emissor.Permite_CFe_SAT == 1);
 
         public static bool UtilizaSAT(Emit emit, Configuracoes config)
             => UtilizaSAT(string.IsNullOrEmpty(emit?.dadosEmissor) ? null : JsonSerializerHelper.Deserialize<DadosEmissor>(emit.dadosEmissor), config);
@@ -47,7 +47,7 @@ namespace Client.Infrastructure.Services
         {
             _config = await unitOfWork.ConfiguracaoRepository.GetConfiguracoesInDataBaseAndUpdateCacheAsync();
             var emissor = await EmissorPrincipalAsync();
-            var usaMFe = emissor?.Utiliza_Integrador_Sefaz == 1;
+            var usaMFe = emissor?.Utiliza_Integrador_Sefaz == (int)UtilizaIntegradorSefaz.Sim;
             Utiliza_SAT = UtilizaSAT(emissor, _config) || usaMFe;
 
             if (!Utiliza_SAT || SatDeviceDriver.Initialized)

@@ -129,7 +129,7 @@ namespace Client.Infrastructure.SettingsDomain
             // The name is a constant and goes straight into the statement text.
             var sqlCreateDBQuery = $"CREATE DATABASE {DATABASE_NAME}";
 
-            using var cmdCreateDatabase = (DbCommand)await CreateCommandAsync(sqlCreateDBQuery, false);
+            using var cmdCreateDatabase = await CreateCommandAsync(sqlCreateDBQuery, false);
             using var connCreateDatabase = cmdCreateDatabase.Connection;
             cmdCreateDatabase.CommandTimeout = commandTimeout;
 
@@ -270,13 +270,13 @@ namespace Client.Infrastructure.SettingsDomain
             var result = false;
             try
             {
-                var sqlCreateDBQuery = "SELECT database_id FROM sys.databases WHERE Name = '" + DATABASE_NAME + "'";
+                var sqlDatabaseExistsQuery = "SELECT database_id FROM sys.databases WHERE Name = '" + DATABASE_NAME + "'";
                 // Opened without a catalog because the database being looked for may not exist
                 // yet.
-                using var cmdCreateDatabase = await CreateCommandAsync(sqlCreateDBQuery, false);
-                using var connCreateDatabase = cmdCreateDatabase.Connection;
-                LogHelper.GravaLog("XXXX", "DatabaseSqlServer.VerificaSeExisteBancoDeDados", " SQL=" + sqlCreateDBQuery);
-                var databaseId = await cmdCreateDatabase.ExecuteScalarAsync();
+                using var cmdDatabaseExists = await CreateCommandAsync(sqlDatabaseExistsQuery, false);
+                using var connDatabaseExists = cmdDatabaseExists.Connection;
+                LogHelper.GravaLog("XXXX", "DatabaseSqlServer.VerificaSeExisteBancoDeDados", " SQL=" + sqlDatabaseExistsQuery);
+                var databaseId = await cmdDatabaseExists.ExecuteScalarAsync();
 
                 var intId = 0;
                 if (databaseId != null)

@@ -17,9 +17,7 @@ namespace Client.Infrastructure.Repositories.Helper
 
         public T GetEntityCache(string key)
         {
-            var entitySistPgtoCache = _cacheInMemory.GetCache<T>(key);
-
-            return entitySistPgtoCache ?? null;
+            return _cacheInMemory.GetCache<T>(key);
         }
 
         public void SetEntityInCache(string key, T entity)

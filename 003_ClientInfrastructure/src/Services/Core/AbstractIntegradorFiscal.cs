@@ -7,6 +7,7 @@ using Client.VALNENEX.Model;
 using Client.Common;
 using Client.Common.External;
 using Client.Common.Interfaces;
+using Client.Common.Models;
 using Client.Common.Models.IntegradorFiscal;
 using Client.Infrastructure.Interfaces.Repositories;
 using Client.Tools.Extensions;
@@ -103,7 +104,7 @@ public abstract class AbstractIntegradorFiscal : AbstractProduto
         retorno.CodigoPagamento = UtilTransformadores.GetConteudoTag(xml, "CodigoPagamento");
         retorno.ValorParametro = UtilTransformadores.GetConteudoTag(xml, "ValorPagamento");
         // A missing IdFila becomes 0, as with IdPagamento, and non-numeric text throws.
-        retorno.IdFila = Convert.ToInt32(string.IsNullOrWhiteSpace(UtilTransformadores.GetConteudoTag(xml, "IdFila")) ? 0 : Convert.ToInt32(UtilTransformadores.GetConteudoTag(xml, "IdFila")));
+        retorno.IdFila = string.IsNullOrWhiteSpace(UtilTransformadores.GetConteudoTag(xml, "IdFila")) ? 0 : Convert.ToInt32(UtilTransformadores.GetConteudoTag(xml, "IdFila"));
         retorno.Tipo = UtilTransformadores.GetConteudoTag(xml, "Tipo");
         retorno.Retorno = UtilTransformadores.GetConteudoTag(xml, "retorno");
 
@@ -337,7 +338,7 @@ public abstract class AbstractIntegradorFiscal : AbstractProduto
 
         // Production always uses the integrator when the flag is 1. Homologation also requires
         // config.UtilizaIntegradorHomol.
-        return (emissor.Utiliza_Integrador_Sefaz == 1 && emissor.Ambiente_Homologacao == 0) ||
-               (emissor.Utiliza_Integrador_Sefaz == 1 && emissor.Ambiente_Homologacao == 1 && config.UtilizaIntegradorHomol);
+        return (emissor.Utiliza_Integrador_Sefaz == (int)UtilizaIntegradorSefaz.Sim && emissor.Ambiente_Homologacao == 0) ||
+               (emissor.Utiliza_Integrador_Sefaz == (int)UtilizaIntegradorSefaz.Sim && emissor.Ambiente_Homologacao == 1 && config.UtilizaIntegradorHomol);
     }
 }

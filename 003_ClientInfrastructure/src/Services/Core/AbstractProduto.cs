@@ -235,7 +235,7 @@ public class AbstractProduto
             // For an access key the CNPJ is taken from the key itself through GetCNPJByChave.
             var cnpjStr = UtilCommon.GetCNPJByChave(chaveAcessoObj.ToString());
 
-            if (string.IsNullOrWhiteSpace(cnpjStr.ToString()))
+            if (string.IsNullOrWhiteSpace(cnpjStr))
             {
                 throw new RetornoPadraoException(msgErros.RetornaErro(CodigosErro.X003, [""]));
             }
@@ -311,7 +311,7 @@ public class AbstractProduto
             return null;
         }
 
-        var foraFormatacao = new StringBuilder();
+        var emailsValidos = new StringBuilder();
         var emails = email.Replace("\r", "").Replace("\n", "").Replace("\t", "").Replace(",", ";").Trim().Split(';');
 
         for (int x = 0; x < emails.Length; x++)
@@ -332,20 +332,20 @@ public class AbstractProduto
                 continue;
             }
 
-            if (foraFormatacao.Length > 0)
+            if (emailsValidos.Length > 0)
             {
-                foraFormatacao.Append(';');
+                emailsValidos.Append(';');
             }
 
-            foraFormatacao.Append(aux);
+            emailsValidos.Append(aux);
         }
 
-        if (foraFormatacao.Length == 0)
+        if (emailsValidos.Length == 0)
         {
             return null;
         }
 
-        return foraFormatacao.ToString();
+        return emailsValidos.ToString();
     }
 
     /// <summary>
@@ -375,7 +375,7 @@ public class AbstractProduto
             return;
         }
 
-        if (emissor.Inativo == 0)
+        if (emissor.Inativo == (int)SituacaoEmissor.Ativo)
         {
             return;
         }
@@ -425,9 +425,9 @@ public class AbstractProduto
     {
         // When the state uses CFe SAT, offline mode is switched off and the change is saved to
         // both the database and the cache.
-        if (emissor.Estado_Utiliza_CFe_SAT.Value == 1 && config.modoOffline == 1)
+        if (emissor.Estado_Utiliza_CFe_SAT.Value == (int)EstadoUtilizaCfeSat.Sim && config.modoOffline == (byte)ModoOffline.Sim)
         {
-            config.modoOffline = 0;
+            config.modoOffline = (byte)ModoOffline.Nao;
 
             await _unitOfWork.ConfiguracaoRepository.UpdateConfiguracoesInDatabaseAndCacheAsync(config);
 
@@ -466,7 +466,7 @@ public class AbstractProduto
         // NFSe.
         emissor = JsonSerializerHelper.Deserialize<DadosEmissor>(emitente.dadosEmissor);
 
-        if (emissor.Inativo == 1)
+        if (emissor.Inativo == (int)SituacaoEmissor.Inativo)
         {
             retorno = msgErros.RetornaErro(CodigosErro.X001);
             retorno.cStat = "M0002";
@@ -540,9 +540,7 @@ public class AbstractProduto
 
             // Replaces the dadosAutorizacao passed in with the stored data, or returns X012 with
             // null.
-            var result = await ReturnAuthorizationData();
-
-            return result;
+            return await ReturnAuthorizationData();
         }
         catch (RetornoPadraoException ex)
         {
@@ -696,9 +694,7 @@ public class AbstractProduto
 
     public async Task<(RetornoPadrao, DataAutorizacaoBll)> ValidateRequestData(object objeto, DataAutorizacaoBll dadosAutorizacao, string cnpjAux = null)
     {
-        var result = await ValidateDataBeforeSendingAsync(objeto, dadosAutorizacao, cnpjAux);
-
-        var (retorno, dadosAutorizacaoAux) = result;
+        var (retorno, dadosAutorizacaoAux) = await ValidateDataBeforeSendingAsync(objeto, dadosAutorizacao, cnpjAux);
 
         // After a successful validation the flag to load a new issuer is cleared so it does not
         // carry over into the next request.
