@@ -1,4 +1,10 @@
+using Client.Common.Models;
+using Client.HostedServices;
 using Client.Infrastructure.Classes;
+using Client.Infrastructure.Services;
+using Client.VALNENEX;
+using MidaZa.Domain.Extensions;
+using MidaZa.Domain.Models;
 using System.Text.Json;
 using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
@@ -117,6 +123,48 @@ public sealed class IntegradorJobsTests(ClientComNuvem client)
             Assert.Matches(RespostaFiscal(idFila), Assert.Single(pedidos, pedido => pedido.Contains($">{chave}</Valor>")));
             Assert.Equal(("AP", "RespostaFiscal atendido"), ((string)conciliacao["cStat"], (string)conciliacao["xMotivo"]));
         });
+    }
+
+    [Fact]
+    public async Task A_cancellation_the_integrador_confirmed_is_rebuilt_into_the_note_s_stored_documents()
+    {
+        const string chave = "35261211222333000181650010000009011000009010";
+        var configuracao = await client.GetJsonAsync("/Client/GetConfig");
+        await client.AjustaEmissorAsync((emit, dados) => (emit.Utiliza_Integrador_Sefaz, dados.Utiliza_Integrador_Sefaz) = (1, 1));
+        await client.ConfiguraAsync(c => c["UtilizaIntegradorHomol"] = true);
+        // The note authorized two hours ago, and the Integrador's batch that cancelled it (135).
+        var (idNota, idLote) = await client.NaBaseAsync(async u =>
+        {
+            var nota = await u.RetornoAutorizacoesRepository.SalvarAsync(new RetornoAutorizacoes
+            {
+                id_produto = (int)TipoProduto.NFCe, cnpj = ClientComNuvem.Cnpj, numeroNota = 901, serie = 1, data_solicitacao = DateTime.Now.AddHours(-2),
+                situacao = (int)SituacaoNota.Autorizada, StatusSincronizacaoMID = (int)StatusSincronizacaoMid.Sincronizado,
+                xml_enviado = $"""<nfeProc xmlns="http://www.portalfiscal.inf.br/nfe" versao="4.00"><NFe><infNFe Id="NFe{chave}" versao="4.00"><ide><nNF>901</nNF></ide></infNFe></NFe><protNFe versao="4.00"><infProt><chNFe>{chave}</chNFe><cStat>100</cStat></infProt></protNFe></nfeProc>""".EncodeToZIP()
+            });
+            var lote = await u.LoteRepository.SalvarAsync(new Lote
+            {
+                id_nota = nota.id_nota, data_inicio = DateTime.Now.AddHours(-1), CancelamentoPendente = true,
+                xmlEnvio = $"""<envEvento xmlns="http://www.portalfiscal.inf.br/nfe" versao="1.00"><idLote>1</idLote><evento versao="1.00"><infEvento Id="ID110111{chave}01"><chNFe>{chave}</chNFe><tpEvento>110111</tpEvento></infEvento></evento></envEvento>""".EncodeToZIP(),
+                xmlRetorno = $"""<retEnvEvento xmlns="http://www.portalfiscal.inf.br/nfe" versao="1.00"><cStat>128</cStat><retEvento versao="1.00"><infEvento><cStat>135</cStat><chNFe>{chave}</chNFe></infEvento></retEvento></retEnvEvento>""".EncodeToZIP()
+            });
+            return (nota.id_nota, lote.id_lote);
+        });
+        UtilCommon.DtInicioAutorizacao = default;
+        try
+        {
+            await client.RodaAsync<GuardaNFCeIntegradorWorker>();
+
+            var (nota, lote, notas) = await client.NaBaseAsync(async u => (await u.RetornoAutorizacoesRepository.FirstOrDefaultAsync(n => n.id_nota == idNota),
+                u.LoteRepository.GetLote().First(l => l.id_lote == idLote), u.RetornoAutorizacoesRepository.GetRetornoAutorizacoes().Count(n => n.numeroNota == 901 && n.serie == 1)));
+            Assert.Equal(((int)SituacaoNota.Cancelada, 1, false), (nota.situacao, notas, lote.CancelamentoPendente));
+            Assert.Contains("<retEvento", nota.xml_enviado.DecodeToZIP());
+            Assert.Contains($"<chNFe>{chave}</chNFe>", nota.XmlEventoDistribuicao.DecodeToZIP());
+        }
+        finally
+        {
+            await client.PostJsonAsync("/Client/UpdateConfig", configuracao.ToJsonString());
+            await client.EmissorDaNuvemAsync();
+        }
     }
 
     [Fact]
