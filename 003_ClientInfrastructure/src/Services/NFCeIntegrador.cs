@@ -449,7 +449,6 @@ namespace Client.Infrastructure.Services
                         notasParaGuarda.xml_enviado = xmlAjustadoAutorizado.EncodeToZIP();
                         notasParaGuarda.XmlEventoDistribuicao = xmlAjustadoCancelada.EncodeToZIP();
                         notasParaGuarda.situacao = (int)SituacaoNota.cancelada;
-                        notasParaGuarda.situacao = (int)SituacaoNota.cancelada;
                         notasParaGuarda.data_alteracao = DateTime.Now;
                         if (bInserir)
                         {
