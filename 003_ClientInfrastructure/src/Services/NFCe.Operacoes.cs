@@ -27,8 +27,8 @@ namespace Client.Infrastructure.Services
 {
     /// <summary>
     /// The NFC-e operations the callers use beside the authorization (NFCe.cs) and the query
-    /// (NFCe.2.cs): cancellation, voiding, contingency and incomplete-process resends, the stored
-    /// notes, and the private helpers those two parts call.
+    /// (NFCe.ConsultaGeral.cs): cancellation, voiding, contingency and incomplete-process resends,
+    /// the stored notes, and the private helpers those two parts call.
     /// </summary>
     public partial class NFCe : AbstractProduto, IOperacoes, ICancela, IConsulta, IInutiliza, IManifesta, IManifestaXml, IRecebeNF
     {
