@@ -1,6 +1,5 @@
 using MidaZa.Domain.Helpers;
 using MidaZa.Domain.Models;
-using System;
 using System.Security;
 using System.Xml.Linq;
 
@@ -20,21 +19,16 @@ namespace Client.Helpers
             // Single quotes around attributes keep the interpolated string free of escaped double
             // quotes.
             var xmlRetorno = $@"
-		    <protNFe versao='{Esc(schemaVersion)}' xmlns='{CommonConsts.NameSpaceSchemaNFCe}'>
-                <infProt><verAplic>NFCe {Esc(clientVersion)}</verAplic>
-                    <chNFe>{Esc(RetornoPadrao.chNFe)}</chNFe >
-                    <dhRecbto>{Esc(RetornoPadrao.dhRetorno)}</dhRecbto>
-                    <cStat>{Esc(RetornoPadrao.cStat)}</cStat>
-                    <xMotivo>{Esc(RetornoPadrao.xMotivo)}</xMotivo>
+		    <protNFe versao='{SecurityElement.Escape(schemaVersion)}' xmlns='{CommonConsts.NameSpaceSchemaNFCe}'>
+                <infProt><verAplic>NFCe {SecurityElement.Escape(clientVersion)}</verAplic>
+                    <chNFe>{SecurityElement.Escape(RetornoPadrao.chNFe)}</chNFe >
+                    <dhRecbto>{SecurityElement.Escape(RetornoPadrao.dhRetorno)}</dhRecbto>
+                    <cStat>{SecurityElement.Escape(RetornoPadrao.cStat)}</cStat>
+                    <xMotivo>{SecurityElement.Escape(RetornoPadrao.xMotivo)}</xMotivo>
                 </infProt>
             </protNFe>";
             retorno = XDocumentHelper.Parse(xmlRetorno);
             return retorno;
-        }
-
-        private static string Esc(object value)
-        {
-            return SecurityElement.Escape(Convert.ToString(value)) ?? string.Empty;
         }
     }
 }
