@@ -205,15 +205,15 @@ public class ContingenciaWorker : BackgroundRecurrentWorker
             return false;
 
         // A URL that already failed this pass is not retried. The item's dataLimite is pushed
-        // minutesNextExecution minutes ahead and false is returned, so the caller continues
-        // processing it. Only the first failing item per URL is skipped.
+        // minutesNextExecution minutes ahead and true is returned, so the caller skips it as it
+        // skips the first failing item.
         if (urlSemComunicacao.Contains(item.URL_Autorizacao))
         {
             item.dataLimite = DateTime.Now.AddMinutes(minutesNextExecution);
 
             await _unitOfWork.AutorizacoesPendentesRepository.AtualizarAutorizacaoAsync(item);
 
-            return false;
+            return true;
         }
 
         if (await _defaultAdapter.Conseguiu_AutenticacaoAsync())
@@ -307,14 +307,13 @@ public class ContingenciaWorker : BackgroundRecurrentWorker
 
         var iEnviando = (int)StatusContingencia.Envio;
 
-        var pendenteExecucao = (int)StatusContingencia.CancelamentoPendente;
+        var pendenteExecucao = (int)StatusContingencia.VendaPendente;
 
         var numeroNf = nnf.ToString();
 
-        // This looks for any record of the same issuer, product and series for the cancelled
-        // number that is still CancelamentoPendente or Envio. Such a record holds this
-        // cancellation back 5 minutes, so the cancellation is not sent ahead of its sale. The item
-        // itself also matches when its own numeroNota equals the parsed number.
+        // This looks for the sale of the cancelled number, same issuer, product and series, that
+        // is still VendaPendente or Envio. Such a record holds this cancellation back 5 minutes,
+        // so the cancellation is not sent ahead of its sale.
         var existeEnvio = await _unitOfWork.AutorizacoesPendentesRepository.FirstOrDefaultAsync(f => f.Id_emit == item.Id_emit &&
                                                                                             f.Id_produto == item.Id_produto &&
                                                                                             f.serie == item.serie &&
@@ -560,12 +559,9 @@ public class ContingenciaWorker : BackgroundRecurrentWorker
 
         while (true)
         {
-            // idAutorizacao is reset to 0 on every loop, so each batch starts again from the
-            // lowest id. The loop only ends because handled items either leave the Pendente state
-            // or get a DataProximaConsulta past dtLimite, or because the batch is empty, the stop
-            // signal comes, or an exception is raised.
-            idAutorizacao = 0;
-
+            // Each batch starts after the last id handled, so an item that stays Pendente is not
+            // selected again in this pass. The loop ends when the batch is empty, the stop signal
+            // comes, or an exception is raised.
             if (MustPostponeRun(DateTime.Now))
                 return (true, qtdnotassucesso);
 

@@ -1,7 +1,9 @@
+using Client.Common.Helpers;
 using Client.Common.Models;
 using Client.HostedServices;
 using Client.Infrastructure.Services;
 using Client.Tools.IO;
+using Client.VALNENEX;
 using MidaZa.Domain.Models;
 using System.Net;
 using System.Security.Cryptography;
@@ -46,6 +48,24 @@ public sealed class MidJobsTests(ClientComNuvem client)
             {"ChNFe":"{{chave}}","TpAmb":2,"TpEvento":110111,"DhEvento":"{{DateTimeOffset.Now:yyyy-MM-ddTHH:mm:sszzz}}","XJust":"Venda cancelada a pedido do cliente"}
             """);
         Assert.Equal("135", (string)cancelamento["cStat"]);
+    }
+
+    /// <summary>A step while the stored cloud address answers nothing and no sign-in is recent.</summary>
+    private async Task SemNuvemAsync(Func<Task> passo)
+    {
+        var comunicacao = await client.NaBaseAsync(u => u.ComunicacaoRepository.GetLastComunicacaoAsync());
+        var (url, autenticacao) = (comunicacao.URL, comunicacao.DataUltimaAutenticacao);
+        (comunicacao.URL, comunicacao.DataUltimaAutenticacao) = ("http://127.0.0.1:9/", null);
+        await client.NaBaseAsync(async u => { await u.ComunicacaoRepository.UpdateInDataBaseAndCacheAsync(comunicacao); return 0; });
+        try
+        {
+            await passo();
+        }
+        finally
+        {
+            (comunicacao.URL, comunicacao.DataUltimaAutenticacao) = (url, autenticacao);
+            await client.NaBaseAsync(async u => { await u.ComunicacaoRepository.UpdateInDataBaseAndCacheAsync(comunicacao); return 0; });
+        }
     }
 
     [Fact]
@@ -218,6 +238,84 @@ public sealed class MidJobsTests(ClientComNuvem client)
         Assert.Equal([("S", $"Inutilização do cupom 750 integrada: {Cnpj} série 7"), ("S", $"Cupom integrado: {chaves[0]}"),
             ("S", $"Cupom integrado: {chaves[1]}"), ("S", $"Cancelamento do cupom 741 integrado: {chaves[1]}"),
             ("S", $"Cupom integrado: {chaves[2]}"), ("S", $"Cancelamento do cupom 742 integrado: {chaves[2]}")], status);
+    }
+
+    [Fact]
+    public async Task With_the_database_flagged_corrupted_the_contingency_worker_passes_a_note_it_may_not_export_to_sap_once()
+    {
+        await client.AtivaEmissorAsync();
+        var marca = Client.Tools.Extensions.PathExtensions.CombineOSPlatform(AppDirectories.Log, Environment.MachineName, $"\\BD_CORROMPIDO{DateTime.Today:yyyyMMdd}.TXT");
+        Directory.CreateDirectory(Path.GetDirectoryName(marca)!);
+        File.WriteAllText(marca, "");
+        // A released note of an issuer without a SAP address stays pending for SAP.
+        var item = await client.NaBaseAsync(async u => await u.AutorizacoesPendentesRepository.AddAsync(new() { Id_produto = (int)TipoProduto.NFCe, xml = "", data = DateTime.Now,
+            dataLimite = DateTime.Now, numeroNota = "770", serie = "7", Lx_status = (int)StatusContingencia.VendaLiberadaRecebimento,
+            Id_emit = (await u.EmitRepository.GetEmitByCNPJAsync(Cnpj)).Id_emit, DataProximaConsulta = DateTime.Now.AddMinutes(-10) }));
+        UtilCommon.DtInicioAutorizacao = default;
+
+        var passagem = Task.Run(client.RodaAsync<ContingenciaWorker>);
+        var terminou = await Task.WhenAny(passagem, Task.Delay(TimeSpan.FromSeconds(30))) == passagem;
+        File.Delete(marca);
+        // A pass still running stops at its next check, as while a sale is being authorized.
+        UtilCommon.DtInicioAutorizacao = terminou ? default : DateTime.Now;
+
+        Assert.True(terminou);
+
+        var depois = await client.NaBaseAsync(u => u.AutorizacoesPendentesRepository.GetAutorizacoesByIdAsync(item.Id_autorizacao));
+        Assert.Equal((int)StatusSincronizacaoSap.Pendente, depois.StatusSincronizacaoSAP);
+        Assert.True(depois.DataProximaConsulta > DateTime.Now);
+    }
+
+    [Fact]
+    public async Task A_pending_sat_cancellation_waits_while_its_sale_is_pending()
+    {
+        await client.AtivaEmissorAsync();
+        var chave = $"35{DateTime.Now:yyMM}{Cnpj}59900000001000801123456" + "0";
+        var (venda, cancelamento) = await client.NaBaseAsync(async u =>
+        {
+            var idEmit = (await u.EmitRepository.GetEmitByCNPJAsync(Cnpj)).Id_emit;
+            AutorizacoesPendentes Linha(string numero, StatusContingencia status, DateTime data, string xml) => new() { Id_produto = (int)TipoProduto.CFe, xml = xml,
+                data = data, dataLimite = DateTime.Now.AddHours(-2), numeroNota = numero, serie = "900000001", Lx_status = (int)status, Id_emit = idEmit, json_canc_inut = "{}" };
+            // The sale was queued just now, so this pass leaves it pending.
+            return (await u.AutorizacoesPendentesRepository.AddAsync(Linha("801", StatusContingencia.VendaPendente, DateTime.Now, "<CFe/>")),
+                await u.AutorizacoesPendentesRepository.AddAsync(Linha("802", StatusContingencia.CancelamentoPendente, DateTime.Now.AddMinutes(-10),
+                    $"<CFeCanc><infCFe chCanc=\"CFe{chave}\" versao=\"0.07\"><ide><nCFe>000802</nCFe></ide></infCFe></CFeCanc>")));
+        });
+        UtilCommon.DtInicioAutorizacao = default;
+
+        await client.RodaAsync<ContingenciaWorker>();
+
+        var depois = await client.NaBaseAsync(u => u.AutorizacoesPendentesRepository.GetAutorizacoesByIdAsync(cancelamento.Id_autorizacao));
+        Assert.Equal((int)StatusContingencia.CancelamentoPendente, depois.Lx_status);
+        Assert.True(depois.dataLimite > DateTime.Now);
+        await client.NaBaseAsync(async u => { await u.AutorizacoesPendentesRepository.ExcluirAutorizacaoAsync(venda); await u.AutorizacoesPendentesRepository.ExcluirAutorizacaoAsync(depois); return 0; });
+    }
+
+    [Fact]
+    public async Task When_the_cloud_refuses_sign_in_every_sat_entry_of_that_address_is_held_back()
+    {
+        await client.AtivaEmissorAsync();
+        var autorizada = JsonSerializerHelper.Serialize(new RetornoPadrao { cStat = "06000", xMotivo = "Emitido com sucesso" });
+        var itens = await client.NaBaseAsync(async u =>
+        {
+            var idEmit = (await u.EmitRepository.GetEmitByCNPJAsync(Cnpj)).Id_emit;
+            var lista = new List<AutorizacoesPendentes>();
+            foreach (var numero in new[] { "811", "812" })
+                lista.Add(await u.AutorizacoesPendentesRepository.AddAsync(new() { Id_produto = (int)TipoProduto.CFe, xml = "<CFe/>", retorno = autorizada, data = DateTime.Now.AddMinutes(-10),
+                    dataLimite = DateTime.Now.AddHours(-2), numeroNota = numero, serie = "900000001", Lx_status = (int)StatusContingencia.VendaPendente, Id_emit = idEmit,
+                    URL_Autorizacao = client.UrlNuvem }));
+            return lista;
+        });
+        UtilCommon.DtInicioAutorizacao = default;
+
+        await SemNuvemAsync(client.RodaAsync<ContingenciaWorker>);
+
+        foreach (var item in itens)
+        {
+            var depois = await client.NaBaseAsync(u => u.AutorizacoesPendentesRepository.GetAutorizacoesByIdAsync(item.Id_autorizacao));
+            Assert.Equal((int)StatusContingencia.VendaPendente, depois.Lx_status);
+            await client.NaBaseAsync(async u => { await u.AutorizacoesPendentesRepository.ExcluirAutorizacaoAsync(depois); return 0; });
+        }
     }
 
     [Fact]
