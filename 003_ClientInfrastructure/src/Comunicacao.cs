@@ -217,9 +217,8 @@ namespace Client.Infrastructure
 
                         EnsureTokenIsValid(WEx.ToString(), Run_Again);
 
-                        // A WebException without a token code ends the loop and returns the last
-                        // result, which may still be empty.
-                        break;
+                        // A WebException without a token code ends the call with its error.
+                        throw new InvalidOperationException($"{WEx.Message} {Inner_Exception}");
                     }
                     catch (ExpiredTokenException)
                     {

@@ -336,6 +336,17 @@ public sealed class MidJobsTests(ClientComNuvem client)
     }
 
     [Fact]
+    public async Task The_pdv_s_data_are_not_reported_as_sent_while_the_cloud_answers_nothing()
+    {
+        await client.EmissorDaNuvemAsync();
+        JsonNode pdv = null;
+
+        await SemNuvemAsync(async () => pdv = await client.PostJsonAsync("/Mid/EnviaDadosPdv", """{"IdSolucao":2,"Nome":"PDV TESTE","Versao":"1.0"}"""));
+
+        Assert.NotEqual("Os dados do PDV foram enviados para a Nuvem.", (string)pdv["xMotivo"]);
+    }
+
+    [Fact]
     public async Task An_api_action_that_throws_answers_the_json_error_reply()
     {
         var resposta = await client.PostAsync("/Mid/ConsultaNotasRangeC", """{"cnpj":"99888777000166","produto":2,"listaNotas":[]}""");
