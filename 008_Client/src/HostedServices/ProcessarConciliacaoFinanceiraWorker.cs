@@ -173,10 +173,6 @@ namespace Client.HostedServices
                         await this._unitOfWork.ComunicacoesHistRepository.SalvarAsync(hist);
                         this.LogAsError(ex, "Erro inesperado");
                     }
-
-                    // Each event is followed by a blocking one-hour wait, so a batch of 100 can
-                    // span about 100 hours.
-                    WaitCustomPeriod(3600000);
                 }
 
                 hist.dataRetorno = DateTime.Now;

@@ -1,6 +1,10 @@
 using Client.Common.Models;
+using Client.Common.Models.DTO;
+using Client.HostedServices;
+using Client.Infrastructure.Services;
 using Client.Infrastructure.Interfaces.Repositories;
 using Client.VALNENEX;
+using Client.VALNENEX.Domains;
 using Microsoft.Extensions.DependencyInjection;
 using MidaZa.Domain.Extensions;
 using MidaZa.Domain.Models;
@@ -169,6 +173,30 @@ public sealed class NfceLegadoJobsTests(ClientComNuvem client)
 
         Assert.Equal(("135", "110750"), ((string)conciliacao["cStat"], (string)conciliacao["tpEvento"]));
         Assert.Equal(("135", "110751"), ((string)cancelamento["cStat"], (string)cancelamento["tpEvento"]));
+    }
+
+    [Fact]
+    public async Task The_e_conf_events_left_pending_are_all_sent_in_one_pass_of_their_worker()
+    {
+        await client.AtivaEmissorAsync();
+        var vendas = new[] { await client.PostJsonAsync("/NFCe/Autoriza", Venda(143)), await client.PostJsonAsync("/NFCe/Autoriza", Venda(144)) };
+        await client.NaBaseAsync(async unitOfWork =>
+        {
+            foreach (var venda in vendas)
+                await unitOfWork.ConciliacaoPendenteRepository.SalvarAsync(new ConciliacaoPendente { Cnpj = Cnpj, Protocolo = (string)venda["nProt"],
+                    TipoConciliacao = (int)TipoConciliacaoFinanceira.Emissao, LxStatus = (int)ConciliacaoPendenteStatus.Pendente, Data = DateTime.Now.AddHours(-2),
+                    DataLimite = DateTime.Now.AddDays(1), DadosConciliacaoFinanceira = $$"""
+                        {"ChNFe":"{{venda["chNFe"]}}","Protocolo":"{{venda["nProt"]}}","TpAmb":2,"TpEvento":110750,"DhEvento":"{{DateTimeOffset.Now:yyyy-MM-ddTHH:mm:sszzz}}","DetPagList":[{"tPag":3,"vPag":12.34}]}
+                        """ });
+            return 0;
+        });
+        UtilCommon.DtInicioAutorizacao = default;
+
+        var passagem = Task.Run(client.RodaAsync<ProcessarConciliacaoFinanceiraWorker>);
+
+        Assert.Same(passagem, await Task.WhenAny(passagem, Task.Delay(TimeSpan.FromSeconds(30))));
+        foreach (var venda in vendas)
+            Assert.Equal((int)StatusSincronizacaoMid.Sincronizado, (await client.NaBaseAsync(u => u.ConciliacaoPendenteRepository.GetConciliacaoPendenteByProtocoloECnpjAsync((string)venda["nProt"], Cnpj))).LxStatus);
     }
 
     [Fact]
