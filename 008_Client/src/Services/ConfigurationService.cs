@@ -171,8 +171,8 @@ public class ConfigurationService : IConfigurationService
 
     private async Task<ClientConfigResponse> CheckSatConfigurationAsync(ClientConfigRequest config)
     {
-        // Emission type 1 is rejected here even though earlier steps already saved the device
-        // settings for that type.
+        // Emission type 1 is rejected before the database step and the settings, device settings
+        // included, are saved.
         if (config.TipoEmissao == 1) return CreateResponse(400, false, ConfigurationMessages.SatConfigForbidden);
 
         return CreateResponse(200, true, ConfigurationMessages.ConfigurationSuccess);
@@ -233,8 +233,7 @@ public class ConfigurationService : IConfigurationService
 
         ClientParameters.SetInitializationState(true);
 
-        // Returns null on success; ConfigureAsync relies on DataBaseIsReady instead of this value,
-        // and returns it as is when the database is not ready.
+        // Returns null on success; ConfigureAsync goes on only then.
         return null!;
     }
 
@@ -312,17 +311,16 @@ public class ConfigurationService : IConfigurationService
 
             if (!response.Success) return response;
 
-            response = await HandleDatabaseManagementAsync(config);
-
-            // A ready database from an earlier setup lets a failed switch continue to the save
-            // step, because this checks the global state, not the response.
-            if (!ClientParameters.DataBaseIsReady) return response;
-
-            response = await SaveConfigurationsAsync(config);
+            response = await CheckSatConfigurationAsync(config);
 
             if (!response.Success) return response;
 
-            response = await CheckSatConfigurationAsync(config);
+            response = await HandleDatabaseManagementAsync(config);
+
+            // The database step answers null on success and its failure otherwise.
+            if (response != null) return response;
+
+            response = await SaveConfigurationsAsync(config);
 
             if (!response.Success) return response;
             

@@ -53,6 +53,23 @@ public sealed class ClientJobsTests(ClientComNuvem client)
     }
 
     [Fact]
+    public async Task A_setup_asking_for_the_sat_emission_type_is_refused_and_leaves_the_settings_as_they_were()
+    {
+        var antes = await client.GetJsonAsync("/Client/GetConfig");
+
+        var recusa = await client.PostAsync("/Client/Configuracoes", $$"""
+            {"AuthConfig":{"Usuario":"loja","Senha":"segredo","Ambiente":2,"IsOnRenrilix":0},"CnpjEmissorPrincipal":"{{ClientComNuvem.Cnpj}}",
+             "DatabaseConfig":{"DataBaseType":0},"IntervalsConfig":{"CicloThread":60,"IntervaloBackup":30},"TipoEmissao":1,
+             "SatConfig":{"Fabricante":3,"ModeloSat":9,"TempoTimeoutSat":30,"CodigoAtivacaoSat":"87654321"},
+             "PathConfig":{"CaminhoXml":"{{Path.Combine(ClientComNuvem.Pasta, "outro")}}","CaminhoDanfe":"{{Path.Combine(ClientComNuvem.Pasta, "outro")}}"},"PermiteSalvarXmlDanfe":1}
+            """);
+        var depois = await client.GetJsonAsync("/Client/GetConfig");
+
+        Assert.Equal(400, (int)JsonNode.Parse(await recusa.Content.ReadAsStringAsync())!["StatusCode"]);
+        Assert.Equal(antes.ToJsonString(), depois.ToJsonString());
+    }
+
+    [Fact]
     public async Task The_pdv_names_the_authorized_sat_makers()
     {
         await client.EmissorDaNuvemAsync();
