@@ -86,8 +86,8 @@ public class GeraXmlWorker : WorkerBase<AutorizaNf, RetornoPadraoClient>
         context.Xml = xml;
 
         // A null response means success, so a response is still created here to carry the access
-        // key and XML; XMLNaoGerado is the code returned in that case.
-        response ??= GenerateRetorno(CodigosErro.XMLNaoGerado, context.UfCodeEmissor);
+        // key and XML; XmlGeradoComSucesso is the code returned in that case.
+        response ??= GenerateRetorno(CodigosErro.XmlGeradoComSucesso, context.UfCodeEmissor);
 
         // The access key is read from the root Id attribute. It is null whenever no XML came back,
         // for example after a validation failure.

@@ -78,6 +78,7 @@ public sealed class NfceJobsTests(ClientComNuvem client)
         var retorno = await client.PostJsonAsync("/NFCe/GeraXML", Venda(20));
 
         var xml = ((string)retorno["XmlCompactado"]).DecodeToZIP();
+        Assert.Equal(("MC068", "Xml gerado com sucesso"), ((string)retorno["cStat"], (string)retorno["xMotivo"]));
         Assert.Contains($"Id=\"NFe{retorno["chNFe"]}\"", xml);
         Assert.Contains("<nNF>20</nNF>", xml);
     }
