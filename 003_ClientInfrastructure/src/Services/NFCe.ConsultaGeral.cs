@@ -256,7 +256,16 @@ namespace Client.Infrastructure.Services
                 DateTime? dataProximaConsulta = null;
 
                 comunicacao = new Comunicacao(_unitOfWork, _dadosAutorizacao, _logger);
-                (_, _dadosAutorizacao) = await comunicacao.RetornaDadosComunicacao(_dadosAutorizacao);
+                (retorno, _dadosAutorizacao) = await comunicacao.RetornaDadosComunicacao(_dadosAutorizacao);
+                // A result while loading connection data is returned as it stands, before any
+                // HTTP call.
+                if (retorno != null)
+                {
+                    await _utilRetorno.Complementa_Informacoes_RetornoAsync(retorno, config, emissor);
+                    _logger.LogAsInformation(InfrastructureUtil.TempoRetornoProcessamento(dtInicio_Autorizacao), retorno, false, nameof(ConsultaGeralAsync));
+
+                    return (RetornoPadrao: retorno, sURLConsultaEspecifica);
+                }
 
 
                 string restext;
