@@ -92,8 +92,8 @@ public class DanfeNfeSimplificadaReport : global::FastReport.DanfeNfeSimplificad
 
         var endereco = _danfeDataSet.emit[0].xLgr + ", " + _danfeDataSet.emit[0].nro;
         var cidade = _danfeDataSet.emit[0].xMun + "/" + _danfeDataSet.emit[0].UF;
-        // The IE suffix is left out when IEST is null or empty, giving just "CNPJ: <number>".
-        var inscricao = string.IsNullOrEmpty(_danfeDataSet.emit[0].IEST) ? "" : " IE: " + _danfeDataSet.emit[0].IEST;
+        // The IE suffix is left out when IE is null or empty, giving just "CNPJ: <number>".
+        var inscricao = string.IsNullOrEmpty(_danfeDataSet.emit[0].IE) ? "" : " IE: " + _danfeDataSet.emit[0].IE;
         var cnpj = "CNPJ: " + _danfeDataSet.emit[0].CNPJ + inscricao;
 
         // The district is appended only when present, e.g. "Rua A, 10 - Centro".
