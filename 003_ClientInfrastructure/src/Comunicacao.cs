@@ -218,7 +218,7 @@ namespace Client.Infrastructure
                         EnsureTokenIsValid(WEx.ToString(), Run_Again);
 
                         // A WebException without a token code ends the call with its error.
-                        throw new InvalidOperationException($"{WEx.Message} {Inner_Exception}");
+                        throw new InvalidOperationException(WEx.Message);
                     }
                     catch (ExpiredTokenException)
                     {
