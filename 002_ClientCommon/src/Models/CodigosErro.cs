@@ -330,7 +330,6 @@ namespace Client.Common.Models
         AguardeNotaEmProcessamento = NotaEmProcessamento,
         Erro049 = TipoProdutoInvalido,
         Erro061 = InformacaoInvalida,
-        XMLNaoGerado = XmlNaoGerado,
         Emissor_Erro_Inativo = CodStatusEmissorInativo,
         InativoAuto = CodStatusEmissorInativo,
         InativacaoDesenvolvedor = CodStatusEmissorInativo,
