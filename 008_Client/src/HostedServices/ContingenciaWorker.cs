@@ -191,8 +191,8 @@ public class ContingenciaWorker : BackgroundRecurrentWorker
     }
 
     /// <summary>
-    /// Returns true only when the item must be skipped because authentication just failed for its
-    /// URL. Each URL is tried at most once per pass: the lists are rebuilt in
+    /// Returns true only when the item must be skipped because authentication failed for its URL
+    /// in this pass. Each URL is tried at most once per pass: the lists are rebuilt in
     /// VerificaContingenciaAsync, and a URL stays known-good or known-bad until the next pass. An
     /// empty URL is never checked.
     /// </summary>
